@@ -1,0 +1,8 @@
+using UnityEngine;
+
+[System.Serializable]
+public class ParentSkill {
+	public int id;
+	
+	public float aAngle;
+}
