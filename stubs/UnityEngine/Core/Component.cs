@@ -1,0 +1,144 @@
+// Stand-in for UnityEngine.Component, Behaviour and MonoBehaviour: the component's owner, the
+// lookups that forward to it, enabled, and the per-behaviour lifecycle state that Engine drives.
+using System;
+using System.Collections;
+
+namespace UnityEngine {
+    public partial class Component : Object {
+        GameObject owner;
+        internal void Attach(GameObject go) { owner = go; }
+        internal virtual void ResetRuntimeState() { }
+
+        public GameObject gameObject { get { return owner; } }
+        public Transform transform { get { return owner == null ? null : owner.transform; } }
+        public override string name { get { return owner == null ? base.name : owner.name; } set { if (owner != null) owner.name = value; else base.name = value; } }
+        public string tag { get { return owner.tag; } set { owner.tag = value; } }
+        public bool CompareTag(string t) { return owner.CompareTag(t); }
+
+        public Component GetComponent(Type type) { return owner.GetComponent(type); }
+        public T GetComponent<T>() { return owner.GetComponent<T>(); }
+        public Component GetComponent(string type) { return owner.GetComponent(type); }
+        public Component[] GetComponents(Type type) { return owner.GetComponents(type); }
+        public T[] GetComponents<T>() { return owner.GetComponents<T>(); }
+        public Component GetComponentInChildren(Type type) { return owner.GetComponentInChildren(type); }
+        public T GetComponentInChildren<T>() { return owner.GetComponentInChildren<T>(); }
+        public Component[] GetComponentsInChildren(Type type) { return owner.GetComponentsInChildren(type); }
+        public Component[] GetComponentsInChildren(Type type, bool includeInactive) { return owner.GetComponentsInChildren(type, includeInactive); }
+        public T[] GetComponentsInChildren<T>() { return owner.GetComponentsInChildren<T>(); }
+        public T[] GetComponentsInChildren<T>(bool includeInactive) { return owner.GetComponentsInChildren<T>(includeInactive); }
+        public Component GetComponentInParent(Type type) { return owner.GetComponentInParent(type); }
+        public T GetComponentInParent<T>() { return owner.GetComponentInParent<T>(); }
+        public T[] GetComponentsInParent<T>() { return owner.GetComponentsInParent<T>(); }
+
+        public void SendMessage(string methodName) { owner.SendMessage(methodName); }
+        public void SendMessage(string methodName, object value) { owner.SendMessage(methodName, value); }
+        public void SendMessage(string methodName, SendMessageOptions options) { owner.SendMessage(methodName, options); }
+        public void SendMessage(string methodName, object value, SendMessageOptions options) { owner.SendMessage(methodName, value, options); }
+        public void SendMessageUpwards(string methodName) { owner.SendMessageUpwards(methodName); }
+        public void SendMessageUpwards(string methodName, object value) { owner.SendMessageUpwards(methodName, value); }
+        public void SendMessageUpwards(string methodName, SendMessageOptions options) { owner.SendMessageUpwards(methodName, options); }
+        public void SendMessageUpwards(string methodName, object value, SendMessageOptions options) { owner.SendMessageUpwards(methodName, value, options); }
+        public void BroadcastMessage(string methodName) { owner.BroadcastMessage(methodName); }
+        public void BroadcastMessage(string methodName, object value) { owner.BroadcastMessage(methodName, value); }
+        public void BroadcastMessage(string methodName, SendMessageOptions options) { owner.BroadcastMessage(methodName, options); }
+        public void BroadcastMessage(string methodName, object value, SendMessageOptions options) { owner.BroadcastMessage(methodName, value, options); }
+
+        internal override void DestroyNow() {
+            if (destroyed || this is Transform) return;
+            DestroyComponent(owner != null && owner.activeInHierarchy);
+            if (owner != null) owner.components.Remove(this);
+        }
+        internal virtual void DestroyComponent(bool wasActive) { destroyed = true; }
+    }
+
+    public partial class Behaviour : Component {
+        bool enabledFlag = true;
+        internal bool awoken, started, enableCalled;
+        public bool enabled {
+            get { return enabledFlag; }
+            set {
+                if (enabledFlag == value) return;
+                enabledFlag = value;
+                if (gameObject == null || !gameObject.activeInHierarchy || gameObject.isAsset) return;
+                if (value) { EnsureAwake(); CallEnable(); } else if (awoken) CallDisable();
+            }
+        }
+        public bool isActiveAndEnabled { get { return enabledFlag && gameObject.activeInHierarchy; } }
+        internal override void ResetRuntimeState() { awoken = started = enableCalled = false; }
+
+        internal void EnsureAwake() {
+            if (awoken) return;
+            awoken = true;
+            if (this is MonoBehaviour) Engine.Call((MonoBehaviour)this, "Awake", null, false);
+            Engine.Track(this);
+        }
+        internal void CallEnable() { if (enableCalled) return; enableCalled = true; if (this is MonoBehaviour) Engine.Call((MonoBehaviour)this, "OnEnable", null, false); }
+        internal void CallDisable() { if (!enableCalled) return; enableCalled = false; if (this is MonoBehaviour) Engine.Call((MonoBehaviour)this, "OnDisable", null, false); }
+
+        internal override void DestroyComponent(bool wasActive) {
+            if (destroyed) return;
+            if (wasActive && enabledFlag && awoken) CallDisable();
+            if (awoken && this is MonoBehaviour) Engine.Call((MonoBehaviour)this, "OnDestroy", null, false);
+            if (this is MonoBehaviour) Engine.StopRoutines((MonoBehaviour)this);
+            destroyed = true;
+            Engine.Untrack(this);
+        }
+    }
+
+    public partial class MonoBehaviour : Behaviour {
+        public bool useGUILayout = true;
+        public static void print(object message) { Debug.Log(message); }
+
+        public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartRoutine(this, routine, null); }
+        public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
+        public Coroutine StartCoroutine(string methodName, object value) {
+            object r = Engine.Invoke(this, methodName, value);
+            return r is IEnumerator ? Engine.StartRoutine(this, (IEnumerator)r, methodName) : null;
+        }
+        public Coroutine StartCoroutine_Auto(IEnumerator routine) { return StartCoroutine(routine); }
+        public void StopCoroutine(string methodName) { Engine.StopRoutine(this, methodName); }
+        public void StopCoroutine(IEnumerator routine) { Engine.StopRoutine(this, routine); }
+        public void StopCoroutine(Coroutine routine) { Engine.StopRoutine(this, routine); }
+        public void StopAllCoroutines() { Engine.StopRoutines(this); }
+
+        public void Invoke(string methodName, float time) { Engine.AddInvoke(this, methodName, time, -1f); }
+        public void InvokeRepeating(string methodName, float time, float repeatRate) { Engine.AddInvoke(this, methodName, time, repeatRate); }
+        public void CancelInvoke() { Engine.CancelInvoke(this, null); }
+        public void CancelInvoke(string methodName) { Engine.CancelInvoke(this, methodName); }
+        public bool IsInvoking() { return Engine.IsInvoking(this, null); }
+        public bool IsInvoking(string methodName) { return Engine.IsInvoking(this, methodName); }
+    }
+
+    public class YieldInstruction { }
+    public sealed class Coroutine : YieldInstruction {
+        internal IEnumerator routine;
+        internal string methodName;
+        internal MonoBehaviour owner;
+        internal object waitingFor;
+        internal float resumeAt;
+        internal bool done;
+        internal int resumeFrame;
+    }
+    public sealed class WaitForSeconds : YieldInstruction {
+        internal readonly float seconds;
+        public WaitForSeconds(float seconds) { this.seconds = seconds; }
+    }
+    public sealed class WaitForEndOfFrame : YieldInstruction { }
+    public sealed class WaitForFixedUpdate : YieldInstruction { }
+    public class AsyncOperation : YieldInstruction {
+        internal float progressValue;
+        internal bool doneFlag;
+        public bool isDone { get { return doneFlag; } }
+        public float progress { get { return progressValue; } }
+        public bool allowSceneActivation = true;
+        public int priority;
+    }
+
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+    public sealed class RequireComponent : Attribute {
+        public Type m_Type0, m_Type1, m_Type2;
+        public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
+        public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
+        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; m_Type2 = requiredComponent3; }
+    }
+}

@@ -1,0 +1,44 @@
+using System;
+using System.Globalization;
+
+namespace UnityEngine
+{
+    /// <summary>Screen/GUI rectangle: x, y is the top-left corner, y grows downwards.</summary>
+    [Serializable]
+    public struct Rect
+    {
+        public float x, y, width, height;
+
+        public Rect(float left, float top, float width, float height) { x = left; y = top; this.width = width; this.height = height; }
+
+        public float xMin { get { return x; } set { float xm = xMax; x = value; width = xm - x; } }
+        public float yMin { get { return y; } set { float ym = yMax; y = value; height = ym - y; } }
+        public float xMax { get { return x + width; } set { width = value - x; } }
+        public float yMax { get { return y + height; } set { height = value - y; } }
+
+        public Vector2 center
+        {
+            get { return new Vector2(x + width / 2f, y + height / 2f); }
+            set { x = value.x - width / 2f; y = value.y - height / 2f; }
+        }
+
+        /// <summary>Inside when xMin &lt;= x &lt; xMax and yMin &lt;= y &lt; yMax.</summary>
+        public bool Contains(Vector2 point)
+        {
+            return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
+        }
+
+        public bool Contains(Vector3 point) { return Contains(new Vector2(point.x, point.y)); }
+
+        public static bool operator ==(Rect l, Rect r) { return l.x == r.x && l.y == r.y && l.width == r.width && l.height == r.height; }
+        public static bool operator !=(Rect l, Rect r) { return !(l == r); }
+
+        public override bool Equals(object o) { return o is Rect && this == (Rect)o; }
+        public override int GetHashCode() { return x.GetHashCode() ^ (width.GetHashCode() << 2) ^ (y.GetHashCode() >> 2) ^ (height.GetHashCode() >> 1); }
+        public override string ToString()
+        {
+            CultureInfo c = CultureInfo.InvariantCulture;
+            return "(x:" + x.ToString("F2", c) + ", y:" + y.ToString("F2", c) + ", width:" + width.ToString("F2", c) + ", height:" + height.ToString("F2", c) + ")";
+        }
+    }
+}
