@@ -245,6 +245,11 @@ public partial class EnemyScript : MonoBehaviour
     }
 
 
+    private float fDist = 6.5f;
+    private float fAngle = 65f;
+    private float itemReCheckTimer = 1f;
+    private bool is_thinkingAboutItem;
+
     /// <summary>
     /// Scans for items in front of the head at most once per itemReCheckTimer; with a full
     /// inventory the next scan waits five times as long.

@@ -680,7 +680,7 @@ public partial class EnemyScript : MonoBehaviour
 		}
 	}
 
-	public void Speak(VoiceLine clip, bool loop)
+	public void Speak(VoiceLine clip, bool loop = false)
 	{
 		if (MainGame.Get)
 		{
@@ -819,7 +819,7 @@ public partial class EnemyScript : MonoBehaviour
 			Destroy(source);
 		}
 	}
-	IEnumerator PlaySound(AudioClip clip, float vol, bool speak, bool loop)
+	IEnumerator PlaySound(AudioClip clip, float vol, bool speak, bool loop = false)
 	{
 		AudioSource source = PlaySoundFunction(clip, vol, speak, loop);
 		while (source.isPlaying)

@@ -11,7 +11,6 @@ public partial class EnemyScript : MonoBehaviour
 	//AI Initialization
 	[HideInInspector]
 	public Gender gender = Gender.None;
-	enum MaterialType { male, female, freddy }
 	private MaterialType myMat;
 
 	[HideInInspector]

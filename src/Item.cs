@@ -6,6 +6,7 @@ using System.Linq;
 using System.Reflection;
 using System.ComponentModel;
 using SmartLocalization;
+using Component = UnityEngine.Component;
 
 [RequireComponent(typeof(Rigidbody))]
 public class Item : MonoBehaviour
@@ -148,6 +149,7 @@ public class Item : MonoBehaviour
         Tool,
         Interesting,
         Ladder,
+        Nothing,
     };
 
     public enum PropertyType
@@ -3543,12 +3545,12 @@ public class Item : MonoBehaviour
                         if (!sd.child)
                         {
                             IList list = pf.GetValue(Properties[sd.Index]) as IList;
-                            list.Add((((Component)so.gameObject).GetComponent(sd.Typee)));
+                            list.Add((so.gameObject.GetComponent(sd.Typee)));
                         }
                         else
                         {
                             IList list = pf.GetValue(Properties[sd.Index].Results[sd.Subidx].prop) as IList;
-                            list.Add((((Component)so.gameObject).GetComponent(sd.Typee)));
+                            list.Add((so.gameObject.GetComponent(sd.Typee)));
                         }
                         so.gameObject.SetActive(sd.Enabled);
                     }
@@ -3563,12 +3565,12 @@ public class Item : MonoBehaviour
                                 if (!sd.child)
                                 {
                                     IList list = pf.GetValue(Properties[sd.Index].Results[sd.Subidx]) as IList;
-                                    list.Add((((Component)child.gameObject).GetComponent(sd.Typee)));
+                                    list.Add((child.gameObject.GetComponent(sd.Typee)));
                                 }
                                 else
                                 {
                                     IList list = pf.GetValue(Properties[sd.Index].Results[sd.Subidx].prop.Results[sd.resIndex]) as IList;
-                                    list.Add((((Component)child.gameObject).GetComponent(sd.Typee)));
+                                    list.Add((child.gameObject.GetComponent(sd.Typee)));
                                 }
                                 if ((Component)source)
                                 {
@@ -3676,12 +3678,12 @@ public class Item : MonoBehaviour
                         if (!sd.child)
                         {
                             IList list = pf.GetValue(Properties[sd.Index].Results[sd.Subidx]) as IList;
-                            list.Add((((Component)so.gameObject).GetComponent(sd.Typee)));
+                            list.Add((so.gameObject.GetComponent(sd.Typee)));
                         }
                         else
                         {
                             IList list = pf.GetValue(Properties[sd.Index].Results[sd.Subidx].prop.Results[sd.resIndex]) as IList;
-                            list.Add((((Component)so.gameObject).GetComponent(sd.Typee)));
+                            list.Add((so.gameObject.GetComponent(sd.Typee)));
                         }
                         so.gameObject.SetActive(sd.Enabled);
                     }
@@ -3696,12 +3698,12 @@ public class Item : MonoBehaviour
                                 if (!sd.child)
                                 {
                                     IList list = pf.GetValue(Properties[sd.Index].Results[sd.Subidx]) as IList;
-                                    list.Add((((Component)child.gameObject).GetComponent(sd.Typee)));
+                                    list.Add((child.gameObject.GetComponent(sd.Typee)));
                                 }
                                 else
                                 {
                                     IList list = pf.GetValue(Properties[sd.Index].Results[sd.Subidx].prop.Results[sd.resIndex]) as IList;
-                                    list.Add((((Component)child.gameObject).GetComponent(sd.Typee)));
+                                    list.Add((child.gameObject.GetComponent(sd.Typee)));
                                 }
                                 if ((Component)source)
                                 {

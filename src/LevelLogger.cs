@@ -24,8 +24,8 @@ public class LevelLogger : MonoBehaviour {
 	
 	void OnLevelWasLoaded(int i) {
 		
-		// Normal quality switches every Sun-tagged light off; any other quality switches them on.
-		if(MainGame.Get.SelectedProfile.options.g_quality == Options.Quality.Normal ) {
+		// Low quality switches every Sun-tagged light off; any other quality switches them on.
+		if(MainGame.Get.SelectedProfile.options.g_quality == GraphicQuality.Low ) {
 			
 			GameObject[] targets =  GameObject.FindGameObjectsWithTag("Sun");
 			foreach (GameObject t in targets)

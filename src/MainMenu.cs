@@ -2459,9 +2459,8 @@ public class MainMenu : MonoBehaviour
             yield return null;
         }
         yield return new WaitForSeconds(1);
-        // MovieInstance is read without a null check here. A skip during INTRO stops this
-        // coroutine through StopAllCoroutines in CheckSkips before this point matters.
-        while (avplayer.MovieInstance.DisplayFrame < avplayer.MovieInstance.DurationFrames - 60)
+        // A movie that did not load leaves MovieInstance null, and the intro ends at once.
+        while (avplayer.MovieInstance != null && avplayer.MovieInstance.DisplayFrame < avplayer.MovieInstance.DurationFrames - 60)
         {
             UnityEngine.AudioListener.volume = 0;
             yield return null;

@@ -37,8 +37,8 @@ public class Mindcontrol : MonoBehaviour
 		targetTurn = Mathf.Lerp(targetTurn, TurnAngle(target), 0.1f);
 		animator.SetFloat("Direction", targetTurn);
 
-		// Control ends once the enemy leaves the Wait state.
-		if(enem.state != EnemyScript.ActionState.Wait)
+		// Control ends once the enemy leaves the Mindcontrol state.
+		if(enem.state != EnemyScript.State.Mindcontrol)
 			enem.MindControl(false);
 	}
 

@@ -109,7 +109,7 @@ public class MusicManager : MonoBehaviour {
     }
     
     
-    public void ChangeSong(MusicArea area,bool areadisable) {
+    public void ChangeSong(MusicArea area,bool areadisable = false) {
 				Debug.Log ("tmpSource" + tmpSource);
 				Debug.Log ("DisableChanging"+DisableChanging + " VS changeRunning"+changeRunning);
 				Debug.Log("fading"+fading);
@@ -138,7 +138,7 @@ public class MusicManager : MonoBehaviour {
 			}
 	}
 	
-public void ChangeSong(string song,bool areadisable) {
+public void ChangeSong(string song,bool areadisable = false) {
     if (song!=lastSong&&!DisableChanging) {
         Debug.Log ("Changing song");
         lastSong = song;

@@ -200,7 +200,7 @@ public class Player : MonoBehaviour
         SetRagdoll(false);
         MainGame.Get.RaycastMask = MainGame.Get.PlayerRaycastMask;
         movement = GetComponent<PlayerMovement>();
-        if (MainGame.Get.SelectedProfile.options.g_quality >= GameOptions.GraphicsQuality.AtmosphericEffects)
+        if (MainGame.Get.SelectedProfile.options.g_quality >= GraphicQuality.High)
         {
             Light l = Camera.main.transform.transform.gameObject.AddComponent<Light>();
 
@@ -2236,7 +2236,7 @@ public class Player : MonoBehaviour
         // Casts from one unit above the feet and keeps only hits on the floor layer. The ray
         // direction is scaled by 2, but that does not change its length: the overload without a
         // distance casts without limit, so floors far below can also be hit.
-        RaycastHit[] hits = Physics.RaycastAll(new Ray(transform.position+transform.up, -transform.up * 2), 1 << (int)MainGame.Get.FloorLayer);
+        RaycastHit[] hits = Physics.RaycastAll(new Ray(transform.position+transform.up, -transform.up * 2), FloorLayer);
         if (hits.Length > 0)
         {
             RaycastHit? floor=new RaycastHit?();

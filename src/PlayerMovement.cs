@@ -74,7 +74,7 @@ public class PlayerMovement : MonoBehaviour
 		checkMask = (1 << LayerMask.NameToLayer("Floors")) | (1 << LayerMask.NameToLayer("Default")) | (1 << LayerMask.NameToLayer("Enemy")) | (1 << LayerMask.NameToLayer("EnemyBase"));
 	}
 
-	public void StopMovement(bool state)
+	public void StopMovement(bool state = true)
 	{
 
 		stopMovement = state;

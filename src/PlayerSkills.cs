@@ -200,7 +200,7 @@ public class PlayerSkills : MonoBehaviour
 						
 						// A required prop overrides the target-type result; the target must be an
 						// Item of that prop type.
-						if(tempSkill.neededProp != PropType.None)
+						if(tempSkill.neededProp != Item.PropertyType.None)
 						{
 							if(Player.Get.TargetedObject.GetComponent<Item>() && Player.Get.TargetedObject.GetComponent<Item>().CheckType(tempSkill.neededProp))
 							{

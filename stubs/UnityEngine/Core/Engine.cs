@@ -46,7 +46,7 @@ namespace UnityEngine {
             foreach (GameObject go in scene.ToArray()) if (go.transform.parent == null) go.DestroyNow();
             scene.Clear(); behaviours.Clear(); routines.Clear(); invokes.Clear(); toDestroy.Clear();
             pendingLevel = -1; pendingAsync = null; fixedAccumulator = 0f; QuitRequested = false; FrameCount = 0;
-            Time.Reset(); Input.ResetAll(); Application.loadedLevelIndex = 0; Application.loadedLevelNameValue = "";
+            Time.Reset(); Input.ResetAll(); AudioListener.ResetState(); PlayerPrefs.Forget(); Application.loadedLevelIndex = 0; Application.loadedLevelNameValue = "";
         }
 
         internal static void Log(string line) {
@@ -103,9 +103,13 @@ namespace UnityEngine {
             ForEachActive("Update");
             RunInvokes();
             ResumeRoutines(ReadyAfterUpdate);
+            NavMeshAgent.StepAll(Time.deltaTime);
+            Animator.UpdateAll();
             ForEachActive("LateUpdate");
+            Renderer.SendRenderMessages();
             GUIRecorder.BeginFrame();
-            foreach (EventType pass in new[] { EventType.Layout, EventType.Repaint }) {
+            // A click comes as its own MouseUp event between the Layout and Repaint events.
+            foreach (EventType pass in GUIRecorder.HasClick ? new[] { EventType.Layout, EventType.MouseUp, EventType.Repaint } : new[] { EventType.Layout, EventType.Repaint }) {
                 GUIRecorder.BeginPass(pass);
                 ForEachActive("OnGUI");
             }

@@ -45,18 +45,18 @@ namespace UnityEngine
                 double m10 = 2 * (q.x * q.y + q.w * q.z), m11 = 1 - 2 * (q.x * q.x + q.z * q.z);
                 double m12 = 2 * (q.y * q.z - q.w * q.x);
                 double m00 = 1 - 2 * (q.y * q.y + q.z * q.z), m20 = 2 * (q.x * q.z - q.w * q.y);
-                double sx = -m12;
+                double cx = Math.Sqrt(m10 * m10 + m11 * m11); // |cos x|
                 double ex, ey, ez;
-                if (Math.Abs(sx) < 0.999999)
+                if (cx > 1e-6)
                 {
-                    ex = Math.Asin(sx);
+                    ex = Math.Atan2(-m12, cx);
                     ey = Math.Atan2(m02, m22);
                     ez = Math.Atan2(m10, m11);
                 }
                 else
                 {
                     // Looking straight up or down: Y and Z turn about the same axis; put it all in Y.
-                    ex = sx > 0 ? Math.PI / 2 : -Math.PI / 2;
+                    ex = m12 < 0 ? Math.PI / 2 : -Math.PI / 2;
                     ey = Math.Atan2(-m20, m00);
                     ez = 0;
                 }
@@ -149,8 +149,11 @@ namespace UnityEngine
         /// <summary>Angle in degrees between two rotations, 0..180.</summary>
         public static float Angle(Quaternion a, Quaternion b)
         {
-            float d = Math.Abs(Dot(Normalized(a), Normalized(b)));
-            if (d >= 1f) return 0f;
+            double na = Math.Sqrt((double)a.x * a.x + (double)a.y * a.y + (double)a.z * a.z + (double)a.w * a.w);
+            double nb = Math.Sqrt((double)b.x * b.x + (double)b.y * b.y + (double)b.z * b.z + (double)b.w * b.w);
+            if (na < 1e-12 || nb < 1e-12) return 0f;
+            double d = Math.Abs(((double)a.x * b.x + (double)a.y * b.y + (double)a.z * b.z + (double)a.w * b.w) / (na * nb));
+            if (d >= 1.0) return 0f;
             return (float)(2.0 * Math.Acos(d) * (180.0 / Math.PI));
         }
 

@@ -10,6 +10,7 @@ namespace UnityEngine
         public float x, y, width, height;
 
         public Rect(float left, float top, float width, float height) { x = left; y = top; this.width = width; this.height = height; }
+        public Rect(Rect source) { x = source.x; y = source.y; width = source.width; height = source.height; }
 
         public float xMin { get { return x; } set { float xm = xMax; x = value; width = xm - x; } }
         public float yMin { get { return y; } set { float ym = yMax; y = value; height = ym - y; } }

@@ -1,0 +1,167 @@
+// The start: does the host's part. It registers the levels, builds the Menu level's objects as the
+// scene holds them (art is a blank placeholder), runs the engine stand-in's frame loop and feeds it
+// the commands typed on standard input, printing what the screen shows after each.
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+
+public static class Program {
+    public static readonly string[] Levels = {
+        "Menu", "Tutorial",
+        "Chapter01_Level01", "Chapter01_Level02", "Chapter01_Level03", "Chapter01_Level04", "Chapter01_Level05",
+        "Chapter02_Level01", "Chapter02_Level02", "Chapter02_Level03", "Chapter02_Level04", "Chapter02_Level05",
+    };
+
+    public static int Main(string[] args) {
+        int i = Array.IndexOf(args, "--data");
+        string data = Path.GetFullPath(i >= 0 && i + 1 < args.Length ? args[i + 1] : "data");
+        Directory.CreateDirectory(data);
+        Engine.DataPath = data;
+        Screen.SetResolution(1280, 720, false);
+        RegisterLevels();
+        Engine.LoadLevelNow(0);
+        Engine.Frame();
+        PrintScreen();
+        string line;
+        while (!Engine.QuitRequested && (line = Console.ReadLine()) != null) {
+            line = line.Trim();
+            if (line.Length == 0) continue;
+            Console.WriteLine("> " + line);
+            if (!Command(line)) continue;
+            PrintScreen();
+        }
+        return 0;
+    }
+
+    public static void RegisterLevels() {
+        for (int l = 0; l < Levels.Length; l++) Engine.RegisterLevel(l, Levels[l], l == 0 ? (Action)Scenes.BuildMenu : Scenes.BuildLevel);
+    }
+
+    // Runs one command and the frames after it; false for an unknown command.
+    static bool Command(string line) {
+        string[] w = line.Split(new[] { ' ' }, 2);
+        string arg = w.Length > 1 ? w[1].Trim() : "";
+        int n;
+        switch (w[0].ToLowerInvariant()) {
+            case "click": if (!GUIRecorder.Click(arg) && !Click3D(arg)) { Console.WriteLine("nothing to click: " + arg); return false; } break;
+            case "key": Input.Press(Key(arg)); break;
+            case "hold": Input.Hold(Key(arg)); break;
+            case "release": Input.Release(Key(arg)); break;
+            case "type": { string[] p = arg.Split(new[] { ' ' }, 2); if (!int.TryParse(p[0], out n) || !GUIRecorder.Type(n, p.Length > 1 ? p[1] : "")) { Console.WriteLine("no text field " + p[0]); return false; } break; }
+            case "set": { string[] p = arg.Split(' '); if (p.Length < 2 || !int.TryParse(p[0], out n) || !GUIRecorder.Set(n, p[1])) { Console.WriteLine("no toggle or slider " + p[0]); return false; } break; }
+            case "wait": Engine.Run(int.TryParse(arg, out n) ? n : 1); return true;
+            case "quit": Application.Quit(); return false;
+            default: Console.WriteLine("commands: click CAPTION, key NAME, hold NAME, release NAME, type N TEXT, set N VALUE, wait N, quit"); return false;
+        }
+        Engine.Run(25);
+        return true;
+    }
+
+    static KeyCode Key(string name) {
+        KeyCode k = Input.ParseKey(name);
+        if (k == KeyCode.None) Console.WriteLine("unknown key: " + name);
+        return k;
+    }
+
+    // A 3D menu text: the mouse moves to its point on screen and clicks.
+    static bool Click3D(string caption) {
+        TextMesh text = UnityEngine.Object.FindObjectsOfType<TextMesh>().FirstOrDefault(t =>
+            string.Equals(t.text, caption, StringComparison.OrdinalIgnoreCase) || string.Equals(t.name, caption, StringComparison.OrdinalIgnoreCase));
+        if (text == null || Camera.main == null) return false;
+        Input.SetMousePosition(Camera.main.WorldToScreenPoint(text.transform.position));
+        Engine.Frame();
+        Input.PressMouse(0);
+        return true;
+    }
+
+    static void PrintScreen() {
+        Console.Write(GUIRecorder.Describe());
+        foreach (TextMesh t in UnityEngine.Object.FindObjectsOfType<TextMesh>())
+            if (t.GetComponent<Collider>() != null) Console.WriteLine("[3D] " + t.text);
+    }
+}
+
+// What each level holds for the scripts to run. Inspector values are set plainly; art is a blank
+// placeholder.
+public static class Scenes {
+    public static void BuildMenu() {
+        GameObject cam = Camera();
+        cam.AddComponent<AVProWindowsMediaMovie>();
+
+        GameObject main = new GameObject("MainGame");
+        main.SetActive(false);
+        main.AddComponent<MainGame>();
+        main.AddComponent<SaveManager>();
+        main.AddComponent<VersioIncrement>().Refresh();
+        main.AddComponent<LevelLogger>();
+        main.AddComponent<MainMenu>();
+        main.AddComponent<Audio>();
+        main.AddComponent<MusicManager>();
+        main.AddComponent<HUD>();
+        main.AddComponent<Cursor>();
+        main.AddComponent<SkillEditor>();
+        Child(main, "InputManager").AddComponent<InputManager>();
+        // Credits and Achievements each take their rows by message, so each has its own object.
+        Credits credits = Child(main, "Credits").AddComponent<Credits>();
+        credits.conn = credits.gameObject.AddComponent<UnityDataConnector>();
+        Achievements achievements = Child(main, "Achievements").AddComponent<Achievements>();
+        achievements.conn = achievements.gameObject.AddComponent<UnityDataConnector>();
+        FillArt(main);
+        credits.LoadFromGoogle();
+        achievements.LoadFromGoogle();
+        achievements.LoadStats();
+        main.SetActive(true);
+
+        GameObject menu = new GameObject("Menu3D");
+        Buttons3D buttons = menu.AddComponent<Buttons3D>();
+        buttons.TitleText = Text3D(menu, "TITLE", "", 3f).transform;
+        buttons.Play = Text3D(menu, "TEXT_PLAY", "PLAY", 1.5f).transform;
+        buttons.Continue = Text3D(menu, "TEXT_CONTINUE", "CONTINUE", 1.5f).transform;
+        Text3D(menu, "TEXT_LOAD", "LOAD", 0.5f);
+        Text3D(menu, "TEXT_OPTIONS", "OPTIONS", -0.5f);
+        Text3D(menu, "TEXT_PROFILES", "PROFILES", -1.5f);
+        Text3D(menu, "TEXT_QUIT", "QUIT", -2.5f);
+    }
+
+    public static void BuildLevel() {
+        Camera();
+    }
+
+    static GameObject Camera() {
+        GameObject cam = new GameObject("Main Camera");
+        cam.tag = "MainCamera";
+        cam.AddComponent<Camera>();
+        return cam;
+    }
+
+    static GameObject Child(GameObject parent, string name) {
+        GameObject go = new GameObject(name);
+        go.transform.parent = parent.transform;
+        return go;
+    }
+
+    // A menu text in front of the camera, with a collider for the mouse ray.
+    static GameObject Text3D(GameObject parent, string name, string text, float y) {
+        GameObject go = Child(parent, name);
+        go.transform.position = new Vector3(0f, y, 10f);
+        go.AddComponent<TextMesh>().text = text;
+        go.AddComponent<BoxCollider>().size = new Vector3(4f, 0.8f, 0.2f);
+        return go;
+    }
+
+    // Art the scene would hold: every empty art field of the object's components gets a blank
+    // placeholder of its type, and the main object's effect prefabs a blank prefab.
+    static void FillArt(GameObject root) {
+        foreach (MonoBehaviour c in root.GetComponentsInChildren<MonoBehaviour>(true))
+            foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public)) {
+                bool art = typeof(Texture).IsAssignableFrom(f.FieldType) || typeof(Material).IsAssignableFrom(f.FieldType) || f.FieldType == typeof(GUISkin)
+                    || f.FieldType == typeof(Font) || f.FieldType == typeof(AudioClip) || f.FieldType == typeof(AnimationClip)
+                    || (c is MainGame && (f.FieldType == typeof(GameObject) || f.FieldType == typeof(Transform)));
+                if (!art || (UnityEngine.Object)f.GetValue(c) != null) continue;
+                UnityEngine.Object placeholder = Resources.Load(c.GetType().Name + "." + f.Name, f.FieldType == typeof(Transform) ? typeof(GameObject) : f.FieldType);
+                f.SetValue(c, f.FieldType == typeof(Transform) ? ((GameObject)placeholder).transform : placeholder);
+            }
+    }
+}

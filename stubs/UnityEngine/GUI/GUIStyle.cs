@@ -1,0 +1,63 @@
+// Stand-in for UnityEngine.GUIStyle, GUIStyleState, RectOffset and the text layout enums: plain values that nothing draws.
+using System;
+
+namespace UnityEngine {
+    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
+    public enum ImagePosition { ImageLeft, ImageAbove, ImageOnly, TextOnly }
+    public enum TextClipping { Overflow, Clip }
+
+    [Serializable]
+    public class RectOffset {
+        public int left, right, top, bottom;
+        public RectOffset() { }
+        public RectOffset(int left, int right, int top, int bottom) { this.left = left; this.right = right; this.top = top; this.bottom = bottom; }
+        public int horizontal { get { return left + right; } }
+        public int vertical { get { return top + bottom; } }
+        internal RectOffset Copy() { return new RectOffset(left, right, top, bottom); }
+    }
+
+    [Serializable]
+    public class GUIStyleState {
+        public Texture2D background;
+        public Color textColor = Color.black;
+        internal GUIStyleState Copy() { return new GUIStyleState { background = background, textColor = textColor }; }
+    }
+
+    [Serializable]
+    public class GUIStyle {
+        public string name = "";
+        public GUIStyleState normal = new GUIStyleState(), hover = new GUIStyleState(), active = new GUIStyleState(), focused = new GUIStyleState();
+        public GUIStyleState onNormal = new GUIStyleState(), onHover = new GUIStyleState(), onActive = new GUIStyleState(), onFocused = new GUIStyleState();
+        public RectOffset border = new RectOffset(), margin = new RectOffset(), padding = new RectOffset(), overflow = new RectOffset();
+        public Font font;
+        public int fontSize;
+        public FontStyle fontStyle;
+        public TextAnchor alignment;
+        public bool wordWrap, richText = true, stretchWidth = true, stretchHeight;
+        public TextClipping clipping;
+        public ImagePosition imagePosition;
+        public Vector2 contentOffset;
+        public float fixedWidth, fixedHeight;
+
+        public GUIStyle() { }
+        public GUIStyle(GUIStyle other) {
+            if (other == null) return;
+            name = other.name;
+            normal = other.normal.Copy(); hover = other.hover.Copy(); active = other.active.Copy(); focused = other.focused.Copy();
+            onNormal = other.onNormal.Copy(); onHover = other.onHover.Copy(); onActive = other.onActive.Copy(); onFocused = other.onFocused.Copy();
+            border = other.border.Copy(); margin = other.margin.Copy(); padding = other.padding.Copy(); overflow = other.overflow.Copy();
+            font = other.font; fontSize = other.fontSize; fontStyle = other.fontStyle; alignment = other.alignment;
+            wordWrap = other.wordWrap; richText = other.richText; stretchWidth = other.stretchWidth; stretchHeight = other.stretchHeight;
+            clipping = other.clipping; imagePosition = other.imagePosition; contentOffset = other.contentOffset;
+            fixedWidth = other.fixedWidth; fixedHeight = other.fixedHeight;
+        }
+        internal GUIStyle(string name) { this.name = name; }
+
+        /// <summary>A fresh empty style each time, so a caller's changes stay its own.</summary>
+        public static GUIStyle none { get { return new GUIStyle("none"); } }
+        /// <summary>A style named in the current skin, as the scripts may pass "box" for a style.</summary>
+        public static implicit operator GUIStyle(string styleName) { return GUI.skin.GetStyle(styleName); }
+        public override string ToString() { return "GUIStyle '" + name + "'"; }
+    }
+}

@@ -1,0 +1,95 @@
+// Stand-in for ParticleSystem, the Unity 4 cloth components and TerrainData. No particle or cloth is simulated; a particle system's playback time runs on Time.time while it plays, and terrain splat weights are a plain array.
+using System;
+
+namespace UnityEngine {
+    public sealed class ParticleSystem : Component {
+        public struct CollisionEvent {
+            public Vector3 intersection;
+            public Vector3 normal;
+            public Vector3 velocity;
+            public Collider collider;
+        }
+
+        bool playing, paused;
+        float timeValue, syncedAt;
+        // Inspector values; a new system lasts five seconds and loops, as in Unity.
+        public float duration = 5f;
+        public bool loop = true;
+        public bool enableEmission = true;
+
+        public bool isPlaying { get { Sync(); return playing && !paused; } }
+        public float time { get { Sync(); return timeValue; } set { Sync(); timeValue = Mathf.Clamp(value, 0f, duration); } }
+
+        // Play and Pause act on the child systems too, as Unity's do by default.
+        public void Play() { foreach (ParticleSystem p in Tree()) p.PlayOne(); }
+        public void Pause() { foreach (ParticleSystem p in Tree()) { p.Sync(); p.paused = true; } }
+        public void Clear() { }
+        void PlayOne() {
+            Sync();
+            if (!playing && !paused && timeValue >= duration) timeValue = 0f;
+            playing = true;
+            paused = false;
+        }
+        ParticleSystem[] Tree() { return gameObject == null ? new[] { this } : gameObject.GetComponentsInChildren<ParticleSystem>(true); }
+
+        // Nothing collides without a simulation.
+        public int safeCollisionEventSize { get { return 0; } }
+        public int GetCollisionEvents(GameObject go, CollisionEvent[] collisionEvents) { return 0; }
+
+        void Sync() {
+            float now = Time.time;
+            float elapsed = now - syncedAt;
+            syncedAt = now;
+            if (!playing || paused || elapsed <= 0f || gameObject == null || !gameObject.activeInHierarchy) return;
+            timeValue += elapsed;
+            if (timeValue < duration) return;
+            if (loop && duration > 0f) timeValue %= duration;
+            else { timeValue = duration; playing = false; }
+        }
+    }
+
+    public class Cloth : Component { }
+    public sealed class InteractiveCloth : Cloth { }
+
+    public sealed class SplatPrototype {
+        public Texture2D texture;
+    }
+
+    public sealed class TerrainData : Object {
+        float[,,] maps = new float[0, 0, 0];
+        SplatPrototype[] splats = new SplatPrototype[0];
+        public Vector3 size = new Vector3(1000f, 600f, 1000f);
+        public int alphamapResolution = 512;
+
+        public int alphamapWidth { get { return alphamapResolution; } }
+        public int alphamapHeight { get { return alphamapResolution; } }
+        public int alphamapLayers { get { return splats.Length; } }
+        public SplatPrototype[] splatPrototypes { get { return (SplatPrototype[])splats.Clone(); } set { splats = (SplatPrototype[])value.Clone(); } }
+
+        // Weights per cell [y, x, layer]; cells never set weigh 0. Corners outside the map are
+        // moved to its edge.
+        public float[,,] GetAlphamaps(int x, int y, int width, int height) {
+            var r = new float[height, width, alphamapLayers];
+            for (int j = 0; j < height; j++)
+                for (int i = 0; i < width; i++)
+                    for (int l = 0; l < alphamapLayers; l++) {
+                        int cy = Mathf.Clamp(y + j, 0, alphamapResolution - 1), cx = Mathf.Clamp(x + i, 0, alphamapResolution - 1);
+                        r[j, i, l] = cy < maps.GetLength(0) && cx < maps.GetLength(1) && l < maps.GetLength(2) ? maps[cy, cx, l] : 0f;
+                    }
+            return r;
+        }
+        public void SetAlphamaps(int x, int y, float[,,] map) {
+            if (maps.GetLength(0) != alphamapResolution || maps.GetLength(2) != alphamapLayers) {
+                var grown = new float[alphamapResolution, alphamapResolution, alphamapLayers];
+                for (int j = 0; j < Math.Min(maps.GetLength(0), alphamapResolution); j++)
+                    for (int i = 0; i < Math.Min(maps.GetLength(1), alphamapResolution); i++)
+                        for (int l = 0; l < Math.Min(maps.GetLength(2), alphamapLayers); l++) grown[j, i, l] = maps[j, i, l];
+                maps = grown;
+            }
+            for (int j = 0; j < map.GetLength(0); j++)
+                for (int i = 0; i < map.GetLength(1); i++)
+                    for (int l = 0; l < Math.Min(map.GetLength(2), alphamapLayers); l++)
+                        if (y + j >= 0 && x + i >= 0 && y + j < alphamapResolution && x + i < alphamapResolution) maps[y + j, x + i, l] = map[j, i, l];
+        }
+    }
+}

@@ -1,0 +1,121 @@
+// Stand-in for UnityEngine.CharacterController, ControllerColliderHit and CollisionFlags: Move moves the transform, lands on (or steps up onto) a collider below, and reports what it touches.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine {
+    [Flags]
+    public enum CollisionFlags { None = 0, Sides = 1, CollidedSides = 1, Above = 2, CollidedAbove = 2, Below = 4, CollidedBelow = 4 }
+
+    public class ControllerColliderHit {
+        internal CharacterController m_Controller;
+        internal Collider m_Collider;
+        internal Vector3 m_Point, m_Normal, m_MoveDirection;
+        internal float m_MoveLength;
+        public CharacterController controller { get { return m_Controller; } }
+        public Collider collider { get { return m_Collider; } }
+        public Rigidbody rigidbody { get { return m_Collider == null ? null : m_Collider.attachedRigidbody; } }
+        public GameObject gameObject { get { return m_Collider == null ? null : m_Collider.gameObject; } }
+        public Transform transform { get { return m_Collider == null ? null : m_Collider.transform; } }
+        public Vector3 point { get { return m_Point; } }
+        public Vector3 normal { get { return m_Normal; } }
+        public Vector3 moveDirection { get { return m_MoveDirection; } }
+        public float moveLength { get { return m_MoveLength; } }
+    }
+
+    public class CharacterController : Collider {
+        public float height = 2f;
+        public float radius = 0.5f;
+        public Vector3 center = Vector3.zero;
+        public float slopeLimit = 45f;
+        public float stepOffset = 0.3f;
+        public float skinWidth = 0.08f;
+        public float minMoveDistance = 0.001f;
+        public bool detectCollisions = true;
+
+        Vector3 vel;
+        bool landed;
+        float fallSpeed;
+        CollisionFlags flags;
+
+        /// <summary>The last Move's displacement over that frame's deltaTime.</summary>
+        public Vector3 velocity { get { return vel; } }
+        public CollisionFlags collisionFlags { get { return flags; } }
+        /// <summary>The last Move went down onto a collider, or one lies just below the feet.</summary>
+        public bool isGrounded { get { return landed || (IsLive && GroundUnder(Bottom - skinWidth - 0.01f, Bottom + 0.01f) != null); } }
+
+        internal override Bounds WorldBounds() { return CapsuleBounds(transform, center, radius, height, 1); }
+        float Bottom { get { return bounds.min.y; } }
+
+        public CollisionFlags Move(Vector3 motion) {
+            flags = CollisionFlags.None;
+            landed = false;
+            if (!IsLive) return flags;
+            Vector3 start = transform.position;
+            transform.position = start + motion;
+            Collider ground = null;
+            if (motion.y <= 0f) {
+                float bottom = Bottom, oldBottom = bottom - motion.y;
+                float top;
+                ground = GroundUnder(bottom - 1e-4f, oldBottom + stepOffset + 1e-4f, out top);
+                if (ground != null) { transform.position += Vector3.up * (top - bottom); landed = true; flags |= CollisionFlags.Below; }
+            }
+            float dt = Time.deltaTime;
+            vel = dt > 0f ? (transform.position - start) / dt : Vector3.zero;
+            ReportContacts(motion, ground);
+            return flags;
+        }
+
+        /// <summary>Moves at speed (y ignored) with gravity that builds while not grounded; true when grounded.</summary>
+        public bool SimpleMove(Vector3 speed) {
+            float dt = Time.deltaTime;
+            fallSpeed = isGrounded ? 0f : fallSpeed + Physics.gravity.y * dt;
+            Move(new Vector3(speed.x, Mathf.Min(fallSpeed, -0.01f), speed.z) * dt);
+            return isGrounded;
+        }
+
+        // Solid live colliders outside this controller's own hierarchy, not ignored against it.
+        List<Collider> Others() {
+            var list = new List<Collider>();
+            foreach (Collider c in Physics.LiveColliders(Physics.AllLayers))
+                if (c != this && !c.isTrigger && !c.transform.IsChildOf(transform) && !Physics.Ignored(this, c)) list.Add(c);
+            return list;
+        }
+        static bool Overlaps(float aMin, float aMax, float bMin, float bMax) { return aMin < bMax && bMin < aMax; }
+
+        // The highest collider under the footprint whose top lies within [from, to].
+        Collider GroundUnder(float from, float to) { float t; return GroundUnder(from, to, out t); }
+        Collider GroundUnder(float from, float to, out float top) {
+            Bounds b = bounds;
+            Collider best = null; top = float.NegativeInfinity;
+            foreach (Collider c in Others()) {
+                Bounds cb = c.bounds;
+                if (!Overlaps(b.min.x, b.max.x, cb.min.x, cb.max.x) || !Overlaps(b.min.z, b.max.z, cb.min.z, cb.max.z)) continue;
+                float t = cb.max.y;
+                if (t >= from && t <= to && t > top) { top = t; best = c; }
+            }
+            return best;
+        }
+
+        // Sends OnControllerColliderHit for each collider touched after the move and sets the flags.
+        void ReportContacts(Vector3 motion, Collider ground) {
+            Bounds b = bounds;
+            Bounds skin = new Bounds(b.center, b.size + Vector3.one * 2f * skinWidth);
+            var hits = new List<ControllerColliderHit>();
+            foreach (Collider c in Others()) {
+                Bounds cb = c.bounds;
+                if (c != ground && !skin.Intersects(cb)) continue;
+                Vector3 p = cb.ClosestPoint(b.center), n;
+                if (c == ground || cb.max.y <= b.min.y + skinWidth + 1e-3f) { flags |= CollisionFlags.Below; n = Vector3.up; p.y = cb.max.y; }
+                else if (cb.min.y >= b.max.y - skinWidth - 1e-3f) { flags |= CollisionFlags.Above; n = Vector3.down; }
+                else {
+                    flags |= CollisionFlags.Sides;
+                    n = b.center - p; n.y = 0f;
+                    n = n.sqrMagnitude > 1e-10f ? n.normalized : -new Vector3(motion.x, 0f, motion.z).normalized;
+                }
+                hits.Add(new ControllerColliderHit { m_Controller = this, m_Collider = c, m_Point = p, m_Normal = n, m_MoveDirection = motion.normalized, m_MoveLength = motion.magnitude });
+            }
+            foreach (ControllerColliderHit h in hits)
+                if (!destroyed && gameObject.activeInHierarchy) gameObject.SendMessage("OnControllerColliderHit", h, SendMessageOptions.DontRequireReceiver);
+        }
+    }
+}

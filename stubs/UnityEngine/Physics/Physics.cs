@@ -1,0 +1,204 @@
+// Stand-in for UnityEngine.Physics, RaycastHit, Collision and ContactPoint: queries test rays, spheres and lines against the world bounds of live colliders.
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine {
+    public struct RaycastHit {
+        internal Vector3 m_Point, m_Normal;
+        internal float m_Distance;
+        internal Collider m_Collider;
+        internal int m_Triangle;
+        public Vector3 point { get { return m_Point; } set { m_Point = value; } }
+        public Vector3 normal { get { return m_Normal; } set { m_Normal = value; } }
+        public float distance { get { return m_Distance; } set { m_Distance = value; } }
+        public Collider collider { get { return m_Collider; } }
+        public Rigidbody rigidbody { get { return m_Collider == null ? null : m_Collider.attachedRigidbody; } }
+        /// <summary>The hit rigidbody's transform, else the collider's.</summary>
+        public Transform transform { get { Rigidbody r = rigidbody; return r != null ? r.transform : m_Collider == null ? null : m_Collider.transform; } }
+        /// <summary>0 on a mesh collider (the mesh is not read), else -1.</summary>
+        public int triangleIndex { get { return m_Triangle; } }
+        public Vector3 barycentricCoordinate { get { return new Vector3(1f, 0f, 0f); } }
+        public Vector2 textureCoord { get { return Vector2.zero; } }
+        public Vector2 textureCoord2 { get { return Vector2.zero; } }
+        public Vector2 lightmapCoord { get { return Vector2.zero; } }
+    }
+
+    public struct ContactPoint {
+        Vector3 m_Point, m_Normal;
+        Collider m_This, m_Other;
+        /// <summary>For the start and the tests, which stage collisions.</summary>
+        public ContactPoint(Vector3 point, Vector3 normal, Collider thisCollider, Collider otherCollider) { m_Point = point; m_Normal = normal; m_This = thisCollider; m_Other = otherCollider; }
+        public Vector3 point { get { return m_Point; } }
+        public Vector3 normal { get { return m_Normal; } }
+        public Collider thisCollider { get { return m_This; } }
+        public Collider otherCollider { get { return m_Other; } }
+    }
+
+    /// <summary>What OnCollisionEnter/Stay/Exit receive. Nothing sends them (no simulation); the tests can.</summary>
+    public class Collision : IEnumerable {
+        Collider m_Collider;
+        Vector3 m_RelativeVelocity;
+        ContactPoint[] m_Contacts;
+        public Collision() { m_Contacts = new ContactPoint[0]; }
+        /// <summary>For the start and the tests, which stage collisions.</summary>
+        public Collision(Collider other, Vector3 relativeVelocity, params ContactPoint[] contacts) { m_Collider = other; m_RelativeVelocity = relativeVelocity; m_Contacts = contacts ?? new ContactPoint[0]; }
+        public Collider collider { get { return m_Collider; } }
+        public Rigidbody rigidbody { get { return m_Collider == null ? null : m_Collider.attachedRigidbody; } }
+        /// <summary>The hit rigidbody's transform, else the collider's.</summary>
+        public Transform transform { get { Rigidbody r = rigidbody; return r != null ? r.transform : m_Collider == null ? null : m_Collider.transform; } }
+        public GameObject gameObject { get { Transform t = transform; return t == null ? null : t.gameObject; } }
+        public Vector3 relativeVelocity { get { return m_RelativeVelocity; } }
+        public ContactPoint[] contacts { get { return m_Contacts; } }
+        public IEnumerator GetEnumerator() { return m_Contacts.GetEnumerator(); }
+    }
+
+    public static class Physics {
+        public const int IgnoreRaycastLayer = 1 << 2;
+        public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
+        public const int AllLayers = -1;
+        public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
+        public static float bounceThreshold = 2f;
+        public static float sleepVelocity = 0.15f;
+        public static float sleepAngularVelocity = 0.14f;
+        public static float maxAngularVelocity = 7f;
+        public static int solverIterationCount = 6;
+
+        static readonly HashSet<long> ignoredPairs = new HashSet<long>();
+        static readonly int[] ignoredLayers = new int[32];
+
+        // ---- Raycast ----
+        public static bool Raycast(Vector3 origin, Vector3 direction) { return Raycast(origin, direction, Mathf.Infinity, DefaultRaycastLayers); }
+        public static bool Raycast(Vector3 origin, Vector3 direction, float distance) { return Raycast(origin, direction, distance, DefaultRaycastLayers); }
+        public static bool Raycast(Vector3 origin, Vector3 direction, float distance, int layerMask) { RaycastHit h; return Raycast(origin, direction, out h, distance, layerMask); }
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo) { return Raycast(origin, direction, out hitInfo, Mathf.Infinity, DefaultRaycastLayers); }
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance) { return Raycast(origin, direction, out hitInfo, distance, DefaultRaycastLayers); }
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance, int layerMask) { return First(Cast(origin, direction, 0f, distance, layerMask), out hitInfo); }
+        public static bool Raycast(Ray ray) { return Raycast(ray.origin, ray.direction); }
+        public static bool Raycast(Ray ray, float distance) { return Raycast(ray.origin, ray.direction, distance); }
+        public static bool Raycast(Ray ray, float distance, int layerMask) { return Raycast(ray.origin, ray.direction, distance, layerMask); }
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo) { return Raycast(ray.origin, ray.direction, out hitInfo); }
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance) { return Raycast(ray.origin, ray.direction, out hitInfo, distance); }
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance, int layerMask) { return Raycast(ray.origin, ray.direction, out hitInfo, distance, layerMask); }
+
+        // ---- RaycastAll: every hit, nearest first ----
+        public static RaycastHit[] RaycastAll(Ray ray) { return RaycastAll(ray.origin, ray.direction, Mathf.Infinity, DefaultRaycastLayers); }
+        public static RaycastHit[] RaycastAll(Ray ray, float distance) { return RaycastAll(ray.origin, ray.direction, distance, DefaultRaycastLayers); }
+        public static RaycastHit[] RaycastAll(Ray ray, float distance, int layerMask) { return RaycastAll(ray.origin, ray.direction, distance, layerMask); }
+        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction) { return RaycastAll(origin, direction, Mathf.Infinity, DefaultRaycastLayers); }
+        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float distance) { return RaycastAll(origin, direction, distance, DefaultRaycastLayers); }
+        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float distance, int layerMask) { return Cast(origin, direction, 0f, distance, layerMask).ToArray(); }
+
+        // ---- Linecast: a ray from start that ends at end ----
+        public static bool Linecast(Vector3 start, Vector3 end) { return Linecast(start, end, DefaultRaycastLayers); }
+        public static bool Linecast(Vector3 start, Vector3 end, int layerMask) { RaycastHit h; return Linecast(start, end, out h, layerMask); }
+        public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo) { return Linecast(start, end, out hitInfo, DefaultRaycastLayers); }
+        public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask) { return Raycast(start, end - start, out hitInfo, (end - start).magnitude, layerMask); }
+
+        // ---- SphereCast: the ray against the bounds grown by the radius ----
+        public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo) { return SphereCast(origin, radius, direction, out hitInfo, Mathf.Infinity, DefaultRaycastLayers); }
+        public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float distance) { return SphereCast(origin, radius, direction, out hitInfo, distance, DefaultRaycastLayers); }
+        public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float distance, int layerMask) { return First(Cast(origin, direction, radius, distance, layerMask), out hitInfo); }
+        public static bool SphereCast(Ray ray, float radius) { RaycastHit h; return SphereCast(ray.origin, radius, ray.direction, out h); }
+        public static bool SphereCast(Ray ray, float radius, float distance) { RaycastHit h; return SphereCast(ray.origin, radius, ray.direction, out h, distance); }
+        public static bool SphereCast(Ray ray, float radius, float distance, int layerMask) { RaycastHit h; return SphereCast(ray.origin, radius, ray.direction, out h, distance, layerMask); }
+        public static bool SphereCast(Ray ray, float radius, out RaycastHit hitInfo) { return SphereCast(ray.origin, radius, ray.direction, out hitInfo); }
+        public static bool SphereCast(Ray ray, float radius, out RaycastHit hitInfo, float distance) { return SphereCast(ray.origin, radius, ray.direction, out hitInfo, distance); }
+        public static bool SphereCast(Ray ray, float radius, out RaycastHit hitInfo, float distance, int layerMask) { return SphereCast(ray.origin, radius, ray.direction, out hitInfo, distance, layerMask); }
+        public static RaycastHit[] SphereCastAll(Vector3 origin, float radius, Vector3 direction) { return SphereCastAll(origin, radius, direction, Mathf.Infinity, DefaultRaycastLayers); }
+        public static RaycastHit[] SphereCastAll(Vector3 origin, float radius, Vector3 direction, float distance) { return SphereCastAll(origin, radius, direction, distance, DefaultRaycastLayers); }
+        public static RaycastHit[] SphereCastAll(Vector3 origin, float radius, Vector3 direction, float distance, int layerMask) { return Cast(origin, direction, radius, distance, layerMask).ToArray(); }
+        public static RaycastHit[] SphereCastAll(Ray ray, float radius) { return SphereCastAll(ray.origin, radius, ray.direction); }
+        public static RaycastHit[] SphereCastAll(Ray ray, float radius, float distance) { return SphereCastAll(ray.origin, radius, ray.direction, distance); }
+        public static RaycastHit[] SphereCastAll(Ray ray, float radius, float distance, int layerMask) { return SphereCastAll(ray.origin, radius, ray.direction, distance, layerMask); }
+
+        // ---- Overlaps: colliders whose bounds come within the radius, nearest first ----
+        public static Collider[] OverlapSphere(Vector3 position, float radius) { return OverlapSphere(position, radius, AllLayers); }
+        public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask) {
+            return LiveColliders(layerMask).Select(c => new { c, d = c.bounds.SqrDistance(position) }).Where(x => x.d <= radius * radius)
+                .OrderBy(x => x.d).Select(x => x.c).ToArray();
+        }
+        public static bool CheckSphere(Vector3 position, float radius) { return CheckSphere(position, radius, DefaultRaycastLayers); }
+        public static bool CheckSphere(Vector3 position, float radius, int layerMask) { return OverlapSphere(position, radius, layerMask).Length > 0; }
+
+        // ---- Ignored pairs: kept, and honoured by CharacterController contacts ----
+        public static void IgnoreCollision(Collider collider1, Collider collider2) { IgnoreCollision(collider1, collider2, true); }
+        public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore) {
+            if (collider1 == null || collider2 == null) return;
+            if (ignore) ignoredPairs.Add(PairKey(collider1, collider2)); else ignoredPairs.Remove(PairKey(collider1, collider2));
+        }
+        public static bool GetIgnoreCollision(Collider collider1, Collider collider2) { return collider1 != null && collider2 != null && ignoredPairs.Contains(PairKey(collider1, collider2)); }
+        public static void IgnoreLayerCollision(int layer1, int layer2) { IgnoreLayerCollision(layer1, layer2, true); }
+        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore) {
+            if (layer1 < 0 || layer1 > 31 || layer2 < 0 || layer2 > 31) return;
+            if (ignore) { ignoredLayers[layer1] |= 1 << layer2; ignoredLayers[layer2] |= 1 << layer1; }
+            else { ignoredLayers[layer1] &= ~(1 << layer2); ignoredLayers[layer2] &= ~(1 << layer1); }
+        }
+        public static bool GetIgnoreLayerCollision(int layer1, int layer2) { return layer1 >= 0 && layer1 <= 31 && layer2 >= 0 && layer2 <= 31 && (ignoredLayers[layer1] & (1 << layer2)) != 0; }
+        static long PairKey(Collider a, Collider b) {
+            int x = a.GetInstanceID(), y = b.GetInstanceID();
+            return x < y ? ((long)x << 32) | (uint)y : ((long)y << 32) | (uint)x;
+        }
+        internal static bool Ignored(Collider a, Collider b) { return ignoredPairs.Contains(PairKey(a, b)) || GetIgnoreLayerCollision(a.gameObject.layer, b.gameObject.layer); }
+
+        // ---- the shared work ----
+        /// <summary>Enabled colliders on active scene objects whose layer is in the mask.</summary>
+        internal static List<Collider> LiveColliders(int layerMask) {
+            var list = new List<Collider>();
+            foreach (GameObject go in Engine.SceneObjects()) {
+                if (go.isAsset || !go.activeInHierarchy || (layerMask & (1 << (go.layer & 31))) == 0) continue;
+                foreach (Component c in go.components) { Collider col = c as Collider; if (col != null && col.IsLive) list.Add(col); }
+            }
+            return list;
+        }
+
+        static List<RaycastHit> Cast(Vector3 origin, Vector3 direction, float radius, float distance, int layerMask) {
+            var hits = new List<RaycastHit>();
+            if (direction.sqrMagnitude < 1e-12f || distance < 0f || float.IsNaN(distance)) return hits;
+            Ray ray = new Ray(origin, direction);
+            foreach (Collider c in LiveColliders(layerMask)) { RaycastHit h; if (RayAgainst(c, ray, radius, distance, out h)) hits.Add(h); }
+            return hits.OrderBy(h => h.distance).ToList();
+        }
+        static bool First(List<RaycastHit> hits, out RaycastHit hitInfo) {
+            hitInfo = hits.Count > 0 ? hits[0] : new RaycastHit();
+            return hits.Count > 0;
+        }
+
+        /// <summary>A ray (or a sphere of the radius moving along it) against one collider's bounds. A
+        /// ray that starts inside the box does not hit it.</summary>
+        internal static bool RayAgainst(Collider c, Ray ray, float radius, float maxDistance, out RaycastHit hit) {
+            hit = new RaycastHit();
+            Bounds b = c.bounds;
+            if (radius > 0f) b = new Bounds(b.center, b.size + Vector3.one * 2f * radius);
+            Vector3 o = ray.origin, lo = b.min, hi = b.max;
+            if (o.x > lo.x && o.x < hi.x && o.y > lo.y && o.y < hi.y && o.z > lo.z && o.z < hi.z) return false;
+            float d;
+            if (!b.IntersectRay(ray, out d)) return false;
+            d = Mathf.Max(0f, d);
+            if (d > maxDistance) return false;
+            Vector3 p = ray.GetPoint(d), n = FaceNormal(b, p, ray.direction);
+            hit.m_Point = p - n * radius;
+            hit.m_Normal = n;
+            hit.m_Distance = d;
+            hit.m_Collider = c;
+            hit.m_Triangle = c is MeshCollider ? 0 : -1;
+            return true;
+        }
+
+        // The normal of the face that p lies on: the nearest face, turned against the ray.
+        static Vector3 FaceNormal(Bounds b, Vector3 p, Vector3 dir) {
+            Vector3 lo = b.min, hi = b.max;
+            int axis = 0; float best = float.MaxValue; float sign = 1f;
+            for (int i = 0; i < 3; i++) {
+                float dl = Mathf.Abs(p[i] - lo[i]), dh = Mathf.Abs(p[i] - hi[i]);
+                float g = Mathf.Min(dl, dh);
+                if (g < best - 1e-6f || (g <= best + 1e-6f && Mathf.Abs(dir[i]) > Mathf.Abs(dir[axis]))) {
+                    best = g; axis = i;
+                    sign = Mathf.Abs(dir[i]) > 1e-9f ? -Mathf.Sign(dir[i]) : (dl < dh ? -1f : 1f);
+                }
+            }
+            Vector3 n = Vector3.zero; n[axis] = sign;
+            return n;
+        }
+    }
+}

@@ -1,0 +1,145 @@
+// Stand-in for UnityEngine.Rigidbody and its enums: no simulation; forces change the kept velocities as their ForceMode says, Move* set the transform.
+using System;
+
+namespace UnityEngine {
+    public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
+    [Flags]
+    public enum RigidbodyConstraints {
+        None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8,
+        FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64,
+        FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126
+    }
+    public enum RigidbodyInterpolation { None, Interpolate, Extrapolate }
+    public enum CollisionDetectionMode { Discrete, Continuous, ContinuousDynamic }
+
+    public class Rigidbody : Component {
+        Vector3 vel, angVel;
+        bool sleeping;
+        Vector3? com;
+
+        public float mass = 1f;
+        public float drag = 0f;
+        public float angularDrag = 0.05f;
+        public bool useGravity = true;
+        public bool isKinematic;
+        public RigidbodyConstraints constraints;
+        public RigidbodyInterpolation interpolation;
+        public CollisionDetectionMode collisionDetectionMode;
+        public bool detectCollisions = true;
+        public float maxAngularVelocity = 7f;
+        public float sleepVelocity = 0.15f;
+        public float sleepAngularVelocity = 0.14f;
+        public int solverIterationCount = 6;
+        public Vector3 inertiaTensor = Vector3.one;
+        public Quaternion inertiaTensorRotation = Quaternion.identity;
+
+        public Vector3 velocity { get { return vel; } set { vel = value; if (value != Vector3.zero) sleeping = false; } }
+        public Vector3 angularVelocity { get { return angVel; } set { angVel = value; if (value != Vector3.zero) sleeping = false; } }
+        public bool freezeRotation {
+            get { return (constraints & RigidbodyConstraints.FreezeRotation) == RigidbodyConstraints.FreezeRotation; }
+            set { constraints = value ? constraints | RigidbodyConstraints.FreezeRotation : constraints & ~RigidbodyConstraints.FreezeRotation; }
+        }
+
+        public Vector3 position { get { return transform.position; } set { transform.position = value; } }
+        public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
+        public void MovePosition(Vector3 position) { transform.position = position; }
+        public void MoveRotation(Quaternion rot) { transform.rotation = rot; }
+
+        /// <summary>Local; unless set, the centre of the attached colliders' bounds.</summary>
+        public Vector3 centerOfMass {
+            get {
+                if (com.HasValue) return com.Value;
+                Collider c = GetComponent<Collider>();
+                return c == null ? Vector3.zero : transform.InverseTransformPoint(c.bounds.center);
+            }
+            set { com = value; }
+        }
+        public Vector3 worldCenterOfMass { get { return transform.TransformPoint(centerOfMass); } }
+        public void ResetCenterOfMass() { com = null; }
+        public void ResetInertiaTensor() { inertiaTensor = Vector3.one; }
+
+        /// <summary>Mass from the density and the volume of the collider bounds.</summary>
+        public void SetDensity(float density) {
+            Collider c = GetComponent<Collider>();
+            Vector3 s = c == null ? Vector3.one : c.bounds.size;
+            mass = density * s.x * s.y * s.z;
+        }
+
+        public void Sleep() { sleeping = true; vel = Vector3.zero; angVel = Vector3.zero; }
+        public void WakeUp() { sleeping = false; }
+        public bool IsSleeping() { return sleeping; }
+
+        // ---- forces: a velocity change, once; Force and Acceleration count one fixed step ----
+        Vector3 Change(Vector3 f, ForceMode mode) {
+            float m = mass > 0f ? mass : 1f;
+            switch (mode) {
+                case ForceMode.Force: return f / m * Time.fixedDeltaTime;
+                case ForceMode.Acceleration: return f * Time.fixedDeltaTime;
+                case ForceMode.Impulse: return f / m;
+                default: return f;
+            }
+        }
+        public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }
+        public void AddForce(Vector3 force, ForceMode mode) {
+            if (isKinematic) return;
+            Vector3 dv = Change(force, mode);
+            if ((constraints & RigidbodyConstraints.FreezePositionX) != 0) dv.x = 0f;
+            if ((constraints & RigidbodyConstraints.FreezePositionY) != 0) dv.y = 0f;
+            if ((constraints & RigidbodyConstraints.FreezePositionZ) != 0) dv.z = 0f;
+            vel += dv;
+            sleeping = false;
+        }
+        public void AddForce(float x, float y, float z) { AddForce(new Vector3(x, y, z)); }
+        public void AddForce(float x, float y, float z, ForceMode mode) { AddForce(new Vector3(x, y, z), mode); }
+        public void AddRelativeForce(Vector3 force) { AddForce(transform.TransformDirection(force)); }
+        public void AddRelativeForce(Vector3 force, ForceMode mode) { AddForce(transform.TransformDirection(force), mode); }
+        public void AddRelativeForce(float x, float y, float z) { AddRelativeForce(new Vector3(x, y, z)); }
+        public void AddRelativeForce(float x, float y, float z, ForceMode mode) { AddRelativeForce(new Vector3(x, y, z), mode); }
+
+        public void AddTorque(Vector3 torque) { AddTorque(torque, ForceMode.Force); }
+        public void AddTorque(Vector3 torque, ForceMode mode) {
+            if (isKinematic) return;
+            Vector3 dw = Change(torque, mode);
+            if ((constraints & RigidbodyConstraints.FreezeRotationX) != 0) dw.x = 0f;
+            if ((constraints & RigidbodyConstraints.FreezeRotationY) != 0) dw.y = 0f;
+            if ((constraints & RigidbodyConstraints.FreezeRotationZ) != 0) dw.z = 0f;
+            angVel = Vector3.ClampMagnitude(angVel + dw, maxAngularVelocity);
+            sleeping = false;
+        }
+        public void AddTorque(float x, float y, float z) { AddTorque(new Vector3(x, y, z)); }
+        public void AddTorque(float x, float y, float z, ForceMode mode) { AddTorque(new Vector3(x, y, z), mode); }
+        public void AddRelativeTorque(Vector3 torque) { AddTorque(transform.TransformDirection(torque)); }
+        public void AddRelativeTorque(Vector3 torque, ForceMode mode) { AddTorque(transform.TransformDirection(torque), mode); }
+        public void AddRelativeTorque(float x, float y, float z) { AddRelativeTorque(new Vector3(x, y, z)); }
+        public void AddRelativeTorque(float x, float y, float z, ForceMode mode) { AddRelativeTorque(new Vector3(x, y, z), mode); }
+
+        /// <summary>The force at a point: the linear part, plus a torque about the centre of mass.</summary>
+        public void AddForceAtPosition(Vector3 force, Vector3 position) { AddForceAtPosition(force, position, ForceMode.Force); }
+        public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode) {
+            AddForce(force, mode);
+            AddTorque(Vector3.Cross(position - worldCenterOfMass, force), mode);
+        }
+
+        /// <summary>A push away from the explosion, fading linearly to nothing at the radius (0 = no fade),
+        /// its source lowered by upwardsModifier.</summary>
+        public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius) { AddExplosionForce(explosionForce, explosionPosition, explosionRadius, 0f, ForceMode.Force); }
+        public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius, float upwardsModifier) { AddExplosionForce(explosionForce, explosionPosition, explosionRadius, upwardsModifier, ForceMode.Force); }
+        public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius, float upwardsModifier, ForceMode mode) {
+            Vector3 target = worldCenterOfMass;
+            Vector3 from = explosionPosition - Vector3.up * upwardsModifier;
+            Vector3 d = target - from;
+            float dist = (target - explosionPosition).magnitude;
+            if (explosionRadius > 0f && dist > explosionRadius) return;
+            float fade = explosionRadius > 0f ? 1f - dist / explosionRadius : 1f;
+            Vector3 dir = d.sqrMagnitude > 1e-10f ? d.normalized : Vector3.up;
+            AddForce(dir * explosionForce * fade, mode);
+        }
+
+        public Vector3 GetPointVelocity(Vector3 worldPoint) { return vel + Vector3.Cross(angVel, worldPoint - worldCenterOfMass); }
+        public Vector3 GetRelativePointVelocity(Vector3 relativePoint) { return GetPointVelocity(transform.TransformPoint(relativePoint)); }
+        public Vector3 ClosestPointOnBounds(Vector3 position) {
+            Collider c = GetComponent<Collider>();
+            return c == null ? transform.position : c.ClosestPointOnBounds(position);
+        }
+    }
+}

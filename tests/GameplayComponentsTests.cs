@@ -1,0 +1,399 @@
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The rules that the game's own gameplay components carry (issue 5): doors, fire, item results,
+/// enemies fetching items, and enemies and missions through save and load. Each test builds what
+/// it needs as a level would hold it and runs frames.
+/// </summary>
+[Collection("Engine")]
+public class GameplayComponentsTests
+{
+    [Fact]
+    public void DoorOpensAwayFromTheOpenerAndClosesAgain()
+    {
+        World.Reset();
+        World.NewMain();
+        GameObject door = new GameObject("Door");
+        BoxCollider box = door.AddComponent<BoxCollider>();
+        box.size = new Vector3(1, 2, 0.1f);
+        box.center = new Vector3(0.5f, 1, 0);
+        door.AddComponent<Rigidbody>();
+        Item item = door.AddComponent<Item>();
+        item.type = Item.ItemType.Door;
+        // Any side other than the four opens away from whoever opens it.
+        item.Properties.Add(new ItemProperty { type = Item.PropertyType.Door, value01 = 4 });
+        GameObject opener = new GameObject("Opener");
+        opener.transform.position = new Vector3(0.5f, 0, 2);
+        Engine.Run(5);
+
+        DoorTorque torque = door.GetComponent<DoorTorque>();
+        Assert.NotNull(torque);
+        item.Open(opener.transform);
+        Engine.Run(60);
+        Assert.Equal(DoorTorque.DoorState.OPEN, torque.doorState);
+        // The leaf swung to the far side of the opener.
+        Assert.True(door.collider.bounds.center.z < -0.3f);
+
+        item.Close();
+        Engine.Run(60);
+        Assert.Equal(DoorTorque.DoorState.CLOSED, torque.doorState);
+        Assert.True(Quaternion.Angle(door.transform.rotation, Quaternion.identity) < 0.1f);
+    }
+
+    [Fact]
+    public void FireMarksItsAreaDangerousOncePerFiveUnits()
+    {
+        World.Reset();
+        MainGame main = World.NewMain();
+        Fire first = new GameObject("Fire1").AddComponent<Fire>();
+        GameObject near = new GameObject("Fire2");
+        near.transform.position = new Vector3(1, 0, 0);
+        Fire second = near.AddComponent<Fire>();
+        Engine.Run(3);
+
+        Assert.Contains(first, main.DangerCarvers);
+        Assert.DoesNotContain(second, main.DangerCarvers);
+        Assert.True(first.GetComponent<NavMeshObstacle>().carving);
+
+        // When the first goes out, the one beside it takes the area over.
+        Object.Destroy(first.gameObject);
+        Engine.Run(60);
+        Assert.Contains(second, main.DangerCarvers);
+        Assert.True(second.GetComponent<NavMeshObstacle>().carving);
+    }
+
+    [Fact]
+    public void ResultsReachTheirItemInOrderAndFollowTheUsedState()
+    {
+        World.Reset();
+        World.NewMain();
+        World.NewPlayer();
+        GameObject lamp = new GameObject("Lamp");
+        lamp.AddComponent<BoxCollider>();
+        lamp.AddComponent<Rigidbody>();
+        Item item = lamp.AddComponent<Item>();
+        GameObject bulb = new GameObject("Bulb");
+        bulb.SetActive(false);
+
+        ItemProperty use = new ItemProperty();
+        use.type = Item.PropertyType.Usable;
+        use.Results.Add(new PropertyResult { type = Item.ResultType.ChangeProperties, objName = "Lit lamp", objType = Item.ItemType.Tool });
+        use.Results.Add(new PropertyResult { type = Item.ResultType.Wait, floatVal = 0.5f });
+        use.Results.Add(new PropertyResult { type = Item.ResultType._if, boolVal = true });
+        use.Results.Add(new PropertyResult { type = Item.ResultType.EnableObject, target = bulb.transform });
+        use.Results.Add(new PropertyResult { type = Item.ResultType._else });
+        use.Results.Add(new PropertyResult { type = Item.ResultType.DisableObject, target = bulb.transform });
+        item.Properties.Add(use);
+        Engine.Run(200);
+
+        item.Use();
+        Engine.Run(5);
+        Assert.Equal("Lit lamp", item.itemName);
+        Assert.Equal(Item.ItemType.Tool, item.type);
+        // The rest waits out the Wait result.
+        Assert.True(item.ResultsRunning);
+        Assert.False(bulb.activeSelf);
+        Engine.Run(30);
+        Assert.False(item.ResultsRunning);
+        Assert.True(bulb.activeSelf);
+        Assert.True(item.is_marked);
+
+        // Used again the switch is off, and the _else part runs.
+        Engine.Run(60);
+        item.Use();
+        Engine.Run(40);
+        Assert.False(bulb.activeSelf);
+    }
+
+    [Fact]
+    public void EnemyWalksToAnItemAndPocketsIt()
+    {
+        World.Reset();
+        MainGame main = World.NewMain();
+        World.NewPlayer().transform.position = new Vector3(0, 0, -30);
+        EnemyScript enemy = World.NewEnemy("Jack", Vector3.zero, main);
+        GameObject donut = new GameObject("Donut");
+        donut.transform.position = new Vector3(3, 0.5f, 4);
+        donut.AddComponent<BoxCollider>().size = Vector3.one * 0.2f;
+        donut.AddComponent<Rigidbody>();
+        Item item = donut.AddComponent<Item>();
+        item.Properties.Add(new ItemProperty { type = Item.PropertyType.Pickup });
+        Engine.Run(150);
+
+        enemy.GrabItem(item);
+        float closest = float.MaxValue;
+        for (int i = 0; i < 600; i++)
+        {
+            Engine.Run(1);
+            closest = Mathf.Min(closest, Vector3.Distance(enemy.transform.position, new Vector3(3, 0, 4)));
+        }
+        Assert.True(closest < 0.7f);
+        Assert.Contains(item, enemy.Inventory);
+        Engine.Run(10);
+        Assert.False(donut.activeSelf);
+        Assert.True(item.is_marked);
+        Assert.False(enemy.grabber.isFull());
+        Assert.Equal(EnemyScript.State.Normal, enemy.state);
+    }
+
+    [Fact]
+    public void EnemiesAndMissionsSurviveSaveAndLoad()
+    {
+        World.Reset();
+        MainGame main = World.NewMain();
+        main.gameObject.AddComponent<SkillEditor>();
+        Object.DontDestroyOnLoad(main.gameObject);
+        Engine.RegisterLevel(0, "Menu");
+        Engine.RegisterLevel(1, "Chapter01_Level02", World.BuildSaveLevel);
+        Engine.LoadLevelNow(1);
+        Engine.Run(120);
+
+        EnemyScript jack = GameObject.Find("Jack").GetComponent<EnemyScript>();
+        EnemyScript bob = GameObject.Find("Bob").GetComponent<EnemyScript>();
+        Assert.Equal(2, main.saves.Enemies.Count);
+        jack.nav.Stop();
+        jack.transform.position = new Vector3(5, 0, 5);
+        jack.suspicionvalue = 3;
+        jack.panicvalue = 2;
+        jack.Patrolling = GameObject.Find("LoopB").GetComponent<WaypointContainer>().Waypoints;
+        jack.curWaypInt = 0;
+        bob.DieRagdoll();
+        Engine.Run(5);
+        Vector3 bobHips = GameObject.Find("Bob").transform.Find("Hips").position;
+        MissionLog.Get.MissionDone(1, -1, true);
+        MissionLog.Get.MissionDone(2, 1, true);
+        main.saves.SaveGame(SaveManager.SaveType.SAVE, "test");
+
+        // The level comes back as it was built, and the save puts the state back.
+        Engine.LoadLevelNow(1);
+        Engine.Run(60);
+        EnemyScript jack2 = GameObject.Find("Jack").GetComponent<EnemyScript>();
+        Assert.Equal(Vector3.zero, jack2.transform.position);
+        main.saves.ReadSave("test_C1L2");
+        Engine.Run(2);
+
+        Assert.True(Vector3.Distance(jack2.transform.position, new Vector3(5, 0, 5)) < 0.5f);
+        Assert.Equal(3, jack2.suspicionvalue);
+        Assert.Equal(2, jack2.panicvalue);
+        Assert.Same(GameObject.Find("LoopB").GetComponent<WaypointContainer>().Waypoints, jack2.Patrolling);
+        GameObject bob2 = GameObject.Find("Bob");
+        Assert.Null(bob2.GetComponent<EnemyScript>());
+        Assert.True(bob2.GetComponent<Ragdoll>().ragdolled);
+        Assert.True(Vector3.Distance(bob2.transform.Find("Hips").position, bobHips) < 0.01f);
+
+        List<Mission> missions = MissionLog.Get.Missions;
+        Assert.True(missions[0].done);
+        Assert.False(missions[1].done);
+        Assert.True(missions[1].active);
+        Assert.True(missions[1].subMissions[0].done);
+        Assert.False(missions[1].subMissions[1].done);
+        Assert.False(missions[2].active);
+    }
+
+    /// <summary>
+    /// Builds the objects that a level holds, as the tests need them.
+    /// </summary>
+    static class World
+    {
+        public static void Reset()
+        {
+            Engine.Reset();
+            Engine.EchoLog = false;
+            Engine.DataPath = Path.Combine(Path.GetTempPath(), "gameplay-components-tests");
+            if (Directory.Exists(Engine.DataPath))
+            {
+                Directory.Delete(Engine.DataPath, true);
+            }
+            Directory.CreateDirectory(Engine.DataPath);
+        }
+
+        /// <summary>
+        /// A blank stand-in asset, for the prefabs that a level's objects are given.
+        /// </summary>
+        static Transform Asset(string name)
+        {
+            return (Resources.Load(name) as GameObject).transform;
+        }
+
+        /// <summary>
+        /// Gives every prefab, clip and clip list that the inspector would fill a blank one.
+        /// </summary>
+        static void FillInspector(object o)
+        {
+            foreach (System.Reflection.FieldInfo f in o.GetType().GetFields())
+            {
+                object v = f.GetValue(o);
+                if (f.FieldType == typeof(Transform) && v as Transform == null)
+                {
+                    f.SetValue(o, Asset("Test_" + f.Name));
+                }
+                else if (f.FieldType == typeof(GameObject) && v as GameObject == null)
+                {
+                    f.SetValue(o, Asset("Test_" + f.Name).gameObject);
+                }
+                else if (f.FieldType == typeof(AudioClip) && v as AudioClip == null)
+                {
+                    f.SetValue(o, Resources.Load("Test_" + f.Name, typeof(AudioClip)));
+                }
+                else if (f.FieldType == typeof(List<AudioClip>) && v == null)
+                {
+                    f.SetValue(o, new List<AudioClip>());
+                }
+            }
+        }
+
+        static Transform Bone(Transform parent, string name, Vector3 local)
+        {
+            GameObject bone = new GameObject(name);
+            bone.transform.parent = parent;
+            bone.transform.localPosition = local;
+            return bone.transform;
+        }
+
+        /// <summary>
+        /// The game's main object with the components the scripts find on it.
+        /// </summary>
+        public static MainGame NewMain()
+        {
+            GameObject go = new GameObject("Main");
+            go.SetActive(false);
+            go.AddComponent<SaveManager>();
+            go.AddComponent<VersioIncrement>();
+            go.AddComponent<LevelLogger>();
+            FillInspector(go.AddComponent<Audio>());
+            go.AddComponent<Achievements>();
+            go.AddComponent<MusicManager>();
+            MainGame main = go.AddComponent<MainGame>();
+            main.SelectedProfile = new Profile();
+            main.highlightMaterial = new Material();
+            FillInspector(main);
+            GameObject input = new GameObject("Input");
+            input.transform.parent = go.transform;
+            input.AddComponent<InputManager>();
+            go.SetActive(true);
+            return main;
+        }
+
+        /// <summary>
+        /// The player with a camera rig and a floor to stand on.
+        /// </summary>
+        public static Player NewPlayer()
+        {
+            GameObject rig = new GameObject("Rig");
+            rig.AddComponent<SmoothFollow>();
+            GameObject cam = new GameObject("Camera");
+            cam.transform.parent = rig.transform;
+            cam.tag = "MainCamera";
+            cam.AddComponent<Camera>();
+            cam.AddComponent<CamEffects>();
+            GameObject floor = new GameObject("Floor");
+            floor.layer = LayerMask.NameToLayer("Floors");
+            floor.AddComponent<BoxCollider>().size = new Vector3(200, 0.1f, 200);
+            floor.transform.position = new Vector3(0, -0.05f, 0);
+
+            GameObject go = new GameObject("Player");
+            go.SetActive(false);
+            go.AddComponent<Animator>();
+            go.AddComponent<CharacterController>();
+            go.AddComponent<PlayerSkills>();
+            go.AddComponent<PlayerInventory>();
+            go.AddComponent<PlayerMovement>();
+            Transform hips = Bone(go.transform, "Hips", new Vector3(0, 1, 0));
+            Transform chest = Bone(hips, "Chest", new Vector3(0, 0.4f, 0));
+            Bone(chest, "Head", new Vector3(0, 0.3f, 0));
+            Transform arm = Bone(chest, "RightLowerArm", new Vector3(0.4f, 0, 0));
+            Bone(arm, "RightHand", new Vector3(0.25f, 0, 0));
+            Player player = go.AddComponent<Player>();
+            FillInspector(player);
+            go.SetActive(true);
+            return player;
+        }
+
+        /// <summary>
+        /// An enemy as its prefab holds it: animator, agent, EnemyMovement, a humanoid skeleton of
+        /// rigidbody bones, and the components that EnemyScript looks up.
+        /// </summary>
+        public static EnemyScript NewEnemy(string name, Vector3 pos, MainGame main)
+        {
+            if (!main.Grabber.GetComponent<PickerUpper>())
+            {
+                main.Grabber.gameObject.AddComponent<PickerUpper>();
+            }
+            GameObject go = new GameObject(name);
+            go.SetActive(false);
+            go.transform.position = pos;
+            go.layer = LayerMask.NameToLayer("EnemyBase");
+            go.AddComponent<Animator>();
+            go.AddComponent<SkinnedMeshRenderer>();
+            go.AddComponent<Hackable>();
+            go.AddComponent<BodyGoreHit>();
+            go.AddComponent<CharacterController>();
+            go.AddComponent<Rigidbody>();
+            go.AddComponent<NavMeshAgent>();
+            go.AddComponent<EnemyMovement>();
+            Transform hips = Bone(go.transform, "Hips", new Vector3(0, 1, 0));
+            Transform spine = Bone(hips, "Spine", new Vector3(0, 0.2f, 0));
+            Transform chest = Bone(spine, "Chest", new Vector3(0, 0.2f, 0));
+            Transform neck = Bone(chest, "Neck", new Vector3(0, 0.2f, 0));
+            Transform head = Bone(neck, "Head", new Vector3(0, 0.1f, 0));
+            Bone(head, "Jaw", new Vector3(0, 0, 0.05f));
+            Transform rightUpper = Bone(chest, "RightUpperArm", new Vector3(0.2f, 0, 0));
+            Transform rightLower = Bone(rightUpper, "RightLowerArm", new Vector3(0.3f, 0, 0));
+            Bone(rightLower, "RightHand", new Vector3(0.25f, 0, 0));
+            Transform leftUpper = Bone(chest, "LeftUpperArm", new Vector3(-0.2f, 0, 0));
+            Transform leftLower = Bone(leftUpper, "LeftLowerArm", new Vector3(-0.3f, 0, 0));
+            leftLower.gameObject.AddComponent<HingeJoint>();
+            Bone(leftLower, "LeftHand", new Vector3(-0.25f, 0, 0));
+            Transform leg = Bone(hips, "RightUpperLeg", new Vector3(0.1f, -0.1f, 0));
+            Transform shin = Bone(leg, "RightLowerLeg", new Vector3(0, -0.4f, 0));
+            Bone(shin, "RightFoot", new Vector3(0, -0.4f, 0));
+            foreach (Transform t in new[] { hips, spine, chest, head, rightUpper, rightLower, leftUpper, leftLower, leg, shin })
+            {
+                t.gameObject.AddComponent<BoxCollider>().size = Vector3.one * 0.2f;
+                t.gameObject.AddComponent<Rigidbody>().isKinematic = true;
+                t.gameObject.layer = LayerMask.NameToLayer("Enemy");
+            }
+            EnemyScript enemy = go.AddComponent<EnemyScript>();
+            go.SetActive(true);
+            return enemy;
+        }
+
+        static void Loop(string name, Vector3 at)
+        {
+            WaypointContainer loop = new GameObject(name).AddComponent<WaypointContainer>();
+            GameObject point = new GameObject(name + "_WP");
+            point.transform.position = at;
+            loop.Waypoints.Add(point.AddComponent<Waypoint>());
+        }
+
+        /// <summary>
+        /// A level with the player, two loops, two enemies and a mission log of three missions, the
+        /// second with two sub-missions and the third waiting on the second.
+        /// </summary>
+        public static void BuildSaveLevel()
+        {
+            NewPlayer();
+            Loop("LoopA", new Vector3(0, 0, 40));
+            Loop("LoopB", new Vector3(40, 0, 0));
+            NewEnemy("Jack", new Vector3(0, 0, 0), MainGame.Get);
+            NewEnemy("Bob", new Vector3(10, 0, 0), MainGame.Get);
+            MissionLog log = new GameObject("Missions").AddComponent<MissionLog>();
+            Mission one = new Mission { name = "One", active = true };
+            Mission two = new Mission { name = "Two", active = true };
+            Mission twoA = new Mission { name = "Two-a", active = true };
+            Mission twoB = new Mission { name = "Two-b", active = true };
+            Mission three = new Mission { name = "Three" };
+            foreach (Mission m in new[] { one, two, twoA, twoB, three })
+            {
+                m.neededMissions = new List<int>();
+            }
+            three.neededMissions.Add(2);
+            two.subMissions.Add(twoA);
+            two.subMissions.Add(twoB);
+            log.Missions.AddRange(new[] { one, two, three });
+        }
+    }
+}
