@@ -64,6 +64,7 @@ namespace UnityEngine {
 
         public Component AddComponent(Type type) {
             Component c = (Component)Activator.CreateInstance(type, true);
+            if (c is MonoBehaviour) Serialization.ApplyDefaults(c, 0);
             c.Attach(this);
             components.Add(c);
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))

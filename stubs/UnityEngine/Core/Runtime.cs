@@ -66,7 +66,10 @@ namespace UnityEngine {
         public static void LogWarning(object message, Object context) { LogWarning(message); }
         public static void LogError(object message) { Engine.Log("Error: " + message); }
         public static void LogError(object message, Object context) { LogError(message); }
-        public static void LogException(Exception exception) { Engine.Log("Exception: " + exception); }
+        public static void LogException(Exception exception) {
+            string[] stack = (exception.StackTrace ?? "").Split('\n');
+            Engine.Log("Exception: " + exception.GetType().Name + ": " + exception.Message + "\n" + string.Join("\n", stack, 0, Math.Min(2, stack.Length)));
+        }
         public static void LogException(Exception exception, Object context) { LogException(exception); }
         public static void Break() { }
         public static void DrawLine(Vector3 start, Vector3 end) { }

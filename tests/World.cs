@@ -1,0 +1,211 @@
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+// The engine stand-in is static: tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Builds what the tests need as a level would hold it: the main object, the player, enemies.
+/// </summary>
+public static class World
+{
+    public static void Reset()
+    {
+        Engine.Reset();
+        Engine.EchoLog = false;
+        Engine.DataPath = Path.Combine(Path.GetTempPath(), "gameplay-components-tests");
+        if (Directory.Exists(Engine.DataPath))
+        {
+            Directory.Delete(Engine.DataPath, true);
+        }
+        Directory.CreateDirectory(Engine.DataPath);
+    }
+
+    /// <summary>
+    /// A blank stand-in asset, for the prefabs that a level's objects are given.
+    /// </summary>
+    static Transform Asset(string name)
+    {
+        return (Resources.Load(name) as GameObject).transform;
+    }
+
+    /// <summary>
+    /// Gives every prefab, clip and clip list that the inspector would fill a blank one.
+    /// </summary>
+    static void FillInspector(object o)
+    {
+        foreach (System.Reflection.FieldInfo f in o.GetType().GetFields())
+        {
+            object v = f.GetValue(o);
+            if (f.FieldType == typeof(Transform) && v as Transform == null)
+            {
+                f.SetValue(o, Asset("Test_" + f.Name));
+            }
+            else if (f.FieldType == typeof(GameObject) && v as GameObject == null)
+            {
+                f.SetValue(o, Asset("Test_" + f.Name).gameObject);
+            }
+            else if (f.FieldType == typeof(AudioClip) && v as AudioClip == null)
+            {
+                f.SetValue(o, Resources.Load("Test_" + f.Name, typeof(AudioClip)));
+            }
+            else if (f.FieldType == typeof(List<AudioClip>) && v == null)
+            {
+                f.SetValue(o, new List<AudioClip>());
+            }
+        }
+    }
+
+    static Transform Bone(Transform parent, string name, Vector3 local)
+    {
+        GameObject bone = new GameObject(name);
+        bone.transform.parent = parent;
+        bone.transform.localPosition = local;
+        return bone.transform;
+    }
+
+    /// <summary>
+    /// The game's main object with the components the scripts find on it.
+    /// </summary>
+    public static MainGame NewMain()
+    {
+        GameObject go = new GameObject("Main");
+        go.SetActive(false);
+        go.AddComponent<SaveManager>();
+        go.AddComponent<VersioIncrement>();
+        go.AddComponent<LevelLogger>();
+        FillInspector(go.AddComponent<Audio>());
+        go.AddComponent<Achievements>();
+        go.AddComponent<MusicManager>();
+        MainGame main = go.AddComponent<MainGame>();
+        main.SelectedProfile = new Profile();
+        main.highlightMaterial = new Material();
+        FillInspector(main);
+        GameObject input = new GameObject("Input");
+        input.transform.parent = go.transform;
+        input.AddComponent<InputManager>();
+        go.SetActive(true);
+        return main;
+    }
+
+    /// <summary>
+    /// The player with a camera rig and a floor to stand on.
+    /// </summary>
+    public static Player NewPlayer()
+    {
+        GameObject rig = new GameObject("Rig");
+        rig.AddComponent<SmoothFollow>();
+        GameObject cam = new GameObject("Camera");
+        cam.transform.parent = rig.transform;
+        cam.tag = "MainCamera";
+        cam.AddComponent<Camera>();
+        cam.AddComponent<CamEffects>();
+        GameObject floor = new GameObject("Floor");
+        floor.layer = LayerMask.NameToLayer("Floors");
+        floor.AddComponent<BoxCollider>().size = new Vector3(200, 0.1f, 200);
+        floor.transform.position = new Vector3(0, -0.05f, 0);
+
+        GameObject go = new GameObject("Player");
+        go.SetActive(false);
+        go.AddComponent<Animator>();
+        go.AddComponent<CharacterController>();
+        go.AddComponent<PlayerSkills>();
+        go.AddComponent<PlayerInventory>();
+        go.AddComponent<PlayerMovement>();
+        Transform hips = Bone(go.transform, "Hips", new Vector3(0, 1, 0));
+        Transform chest = Bone(hips, "Chest", new Vector3(0, 0.4f, 0));
+        Bone(chest, "Head", new Vector3(0, 0.3f, 0));
+        Transform arm = Bone(chest, "RightLowerArm", new Vector3(0.4f, 0, 0));
+        Bone(arm, "RightHand", new Vector3(0.25f, 0, 0));
+        Player player = go.AddComponent<Player>();
+        FillInspector(player);
+        go.SetActive(true);
+        return player;
+    }
+
+    /// <summary>
+    /// An enemy as its prefab holds it: animator, agent, EnemyMovement, a humanoid skeleton of
+    /// rigidbody bones, and the components that EnemyScript looks up.
+    /// </summary>
+    public static EnemyScript NewEnemy(string name, Vector3 pos, MainGame main)
+    {
+        if (!main.Grabber.GetComponent<PickerUpper>())
+        {
+            main.Grabber.gameObject.AddComponent<PickerUpper>();
+        }
+        GameObject go = new GameObject(name);
+        go.SetActive(false);
+        go.transform.position = pos;
+        go.layer = LayerMask.NameToLayer("EnemyBase");
+        go.AddComponent<Animator>();
+        go.AddComponent<SkinnedMeshRenderer>();
+        go.AddComponent<Hackable>();
+        go.AddComponent<BodyGoreHit>();
+        go.AddComponent<CharacterController>();
+        go.AddComponent<Rigidbody>();
+        go.AddComponent<NavMeshAgent>();
+        go.AddComponent<EnemyMovement>();
+        Transform hips = Bone(go.transform, "Hips", new Vector3(0, 1, 0));
+        Transform spine = Bone(hips, "Spine", new Vector3(0, 0.2f, 0));
+        Transform chest = Bone(spine, "Chest", new Vector3(0, 0.2f, 0));
+        Transform neck = Bone(chest, "Neck", new Vector3(0, 0.2f, 0));
+        Transform head = Bone(neck, "Head", new Vector3(0, 0.1f, 0));
+        Bone(head, "Jaw", new Vector3(0, 0, 0.05f));
+        Transform rightUpper = Bone(chest, "RightUpperArm", new Vector3(0.2f, 0, 0));
+        Transform rightLower = Bone(rightUpper, "RightLowerArm", new Vector3(0.3f, 0, 0));
+        Bone(rightLower, "RightHand", new Vector3(0.25f, 0, 0));
+        Transform leftUpper = Bone(chest, "LeftUpperArm", new Vector3(-0.2f, 0, 0));
+        Transform leftLower = Bone(leftUpper, "LeftLowerArm", new Vector3(-0.3f, 0, 0));
+        leftLower.gameObject.AddComponent<HingeJoint>();
+        Bone(leftLower, "LeftHand", new Vector3(-0.25f, 0, 0));
+        Transform leg = Bone(hips, "RightUpperLeg", new Vector3(0.1f, -0.1f, 0));
+        Transform shin = Bone(leg, "RightLowerLeg", new Vector3(0, -0.4f, 0));
+        Bone(shin, "RightFoot", new Vector3(0, -0.4f, 0));
+        foreach (Transform t in new[] { hips, spine, chest, head, rightUpper, rightLower, leftUpper, leftLower, leg, shin })
+        {
+            t.gameObject.AddComponent<BoxCollider>().size = Vector3.one * 0.2f;
+            t.gameObject.AddComponent<Rigidbody>().isKinematic = true;
+            t.gameObject.layer = LayerMask.NameToLayer("Enemy");
+        }
+        EnemyScript enemy = go.AddComponent<EnemyScript>();
+        go.SetActive(true);
+        return enemy;
+    }
+
+    static void Loop(string name, Vector3 at)
+    {
+        WaypointContainer loop = new GameObject(name).AddComponent<WaypointContainer>();
+        GameObject point = new GameObject(name + "_WP");
+        point.transform.position = at;
+        loop.Waypoints.Add(point.AddComponent<Waypoint>());
+    }
+
+    /// <summary>
+    /// A level with the player, two loops, two enemies and a mission log of three missions, the
+    /// second with two sub-missions and the third waiting on the second.
+    /// </summary>
+    public static void BuildSaveLevel()
+    {
+        NewPlayer();
+        Loop("LoopA", new Vector3(0, 0, 40));
+        Loop("LoopB", new Vector3(40, 0, 0));
+        NewEnemy("Jack", new Vector3(0, 0, 0), MainGame.Get);
+        NewEnemy("Bob", new Vector3(10, 0, 0), MainGame.Get);
+        MissionLog log = new GameObject("Missions").AddComponent<MissionLog>();
+        Mission one = new Mission { name = "One", active = true };
+        Mission two = new Mission { name = "Two", active = true };
+        Mission twoA = new Mission { name = "Two-a", active = true };
+        Mission twoB = new Mission { name = "Two-b", active = true };
+        Mission three = new Mission { name = "Three" };
+        foreach (Mission m in new[] { one, two, twoA, twoB, three })
+        {
+            m.neededMissions = new List<int>();
+        }
+        three.neededMissions.Add(2);
+        two.subMissions.Add(twoA);
+        two.subMissions.Add(twoB);
+        log.Missions.AddRange(new[] { one, two, three });
+    }
+}
