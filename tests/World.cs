@@ -9,7 +9,7 @@ using Xunit;
 /// <summary>
 /// Builds what the tests need as a level would hold it: the main object, the player, enemies.
 /// </summary>
-public static class World
+public static partial class World
 {
     public static void Reset()
     {
