@@ -96,12 +96,15 @@ public static class Scenes {
         main.AddComponent<SaveManager>();
         main.AddComponent<VersioIncrement>().Refresh();
         main.AddComponent<LevelLogger>();
-        main.AddComponent<MainMenu>();
+        MainMenu mainMenu = main.AddComponent<MainMenu>();
+        // Three profile slots and the loading screen's tips, as the scene's inspector holds them.
+        mainMenu.profiles.AddRange(new[] { new Profile(), new Profile(), new Profile() });
+        mainMenu.Tips.AddRange(new[] { "Enemies notice what is out of place.", "Bodies left in sight raise the alarm.", "Save often." });
         main.AddComponent<Audio>();
         main.AddComponent<MusicManager>();
         main.AddComponent<HUD>();
         main.AddComponent<Cursor>();
-        main.AddComponent<SkillEditor>();
+        main.AddComponent<SkillEditor>().editorEnabled = false;
         Child(main, "InputManager").AddComponent<InputManager>();
         // Credits and Achievements each take their rows by message, so each has its own object.
         Credits credits = Child(main, "Credits").AddComponent<Credits>();
@@ -160,7 +163,7 @@ public static class Scenes {
                     || f.FieldType == typeof(Font) || f.FieldType == typeof(AudioClip) || f.FieldType == typeof(AnimationClip)
                     || (c is MainGame && (f.FieldType == typeof(GameObject) || f.FieldType == typeof(Transform)));
                 if (!art || (UnityEngine.Object)f.GetValue(c) != null) continue;
-                UnityEngine.Object placeholder = Resources.Load(c.GetType().Name + "." + f.Name, f.FieldType == typeof(Transform) ? typeof(GameObject) : f.FieldType);
+                UnityEngine.Object placeholder = Resources.Load(f.Name, f.FieldType == typeof(Transform) ? typeof(GameObject) : f.FieldType);
                 f.SetValue(c, f.FieldType == typeof(Transform) ? ((GameObject)placeholder).transform : placeholder);
             }
     }

@@ -17,11 +17,11 @@ namespace UnityEngine {
         public GUIContent(GUIContent src) : this(src.text, src.image, src.tooltip) { }
         public static GUIContent none { get { return new GUIContent(""); } }
 
-        /// <summary>What the recorder shows for it: the text, else for an image its tooltip or "[image]".</summary>
+        /// <summary>What the recorder shows for it: the text, else for an image its tooltip, its name, or "[image]".</summary>
         internal string Caption {
             get {
                 if (!string.IsNullOrEmpty(text)) return text;
-                if (imageOnly || !ReferenceEquals(image, null)) return string.IsNullOrEmpty(tooltip) ? "[image]" : tooltip;
+                if (imageOnly || !ReferenceEquals(image, null)) return !string.IsNullOrEmpty(tooltip) ? tooltip : image ? "[" + image.name + "]" : "[image]";
                 return "";
             }
         }

@@ -49,13 +49,14 @@ namespace UnityEngine {
         static GUIControl At(int index) { return last.FirstOrDefault(c => c.Index == index); }
 
         /// <summary>Queues a click for the next frame on the control numbered so, else on the first button, toggle or
-        /// selection option whose caption equals it (any case, runs of white space as one space). False if none.</summary>
+        /// selection option whose caption equals it (any case, runs of white space as one space, an image's [name]
+        /// without its brackets). False if none.</summary>
         public static bool Click(string captionOrNumber) {
             int n;
             GUIControl c = null;
             if (int.TryParse((captionOrNumber ?? "").Trim(), out n)) c = At(n);
             if (c == null || !Clickable(c))
-                c = last.FirstOrDefault(x => Clickable(x) && string.Equals(Norm(x.Caption), Norm(captionOrNumber), StringComparison.OrdinalIgnoreCase));
+                c = last.FirstOrDefault(x => Clickable(x) && string.Equals(Norm(x.Caption).Trim('[', ']'), Norm(captionOrNumber).Trim('[', ']'), StringComparison.OrdinalIgnoreCase));
             if (c == null) return false;
             if (c.Kind == "Toggle") Queue(c, c.Value == "on" ? "off" : "on", false);
             else if (c.Kind == "Option") Queue(c, "on", false);
