@@ -66,7 +66,7 @@ public static class Program {
     }
 
     // A 3D menu text: the mouse moves to its point on screen and clicks.
-    static bool Click3D(string caption) {
+    public static bool Click3D(string caption) {
         TextMesh text = UnityEngine.Object.FindObjectsOfType<TextMesh>().FirstOrDefault(t =>
             string.Equals(t.text, caption, StringComparison.OrdinalIgnoreCase) || string.Equals(t.name, caption, StringComparison.OrdinalIgnoreCase));
         if (text == null || Camera.main == null) return false;

@@ -1754,7 +1754,8 @@ public class MainMenu : MonoBehaviour
             // Applying re-snapshots the options, so a later Back restores the applied values, not
             // the values from before the window opened.
             ApplyOptions();
-            MainGame.Get.saves.SaveOptions();
+            // Saving the profiles also saves the options, and keeps the key bindings with the profile.
+            MainGame.Get.saves.SaveProfiles();
             StartCoroutine(MenuChange(MenuState.MAIN, 1f));
         }
         GUILayout.FlexibleSpace();
