@@ -93,6 +93,7 @@ public static class Scenes {
         GameObject main = new GameObject("MainGame");
         main.SetActive(false);
         main.AddComponent<MainGame>();
+        main.AddComponent<AVProWindowsMediaMovie>();
         main.AddComponent<SaveManager>();
         main.AddComponent<VersioIncrement>().Refresh();
         main.AddComponent<LevelLogger>();
@@ -128,14 +129,69 @@ public static class Scenes {
         Text3D(menu, "TEXT_QUIT", "QUIT", -2.5f);
     }
 
+    // A gameplay level holds the camera rig, a floor, the player and the level's mission log; its
+    // geometry, enemies and items are not written.
     public static void BuildLevel() {
-        Camera();
+        GameObject rig = new GameObject("Rotator");
+        rig.AddComponent<SmoothFollow>();
+        GameObject cam = Camera();
+        cam.transform.parent = rig.transform;
+        cam.transform.localPosition = new Vector3(0f, 1.5f, -3f);
+        cam.AddComponent<CamEffects>();
+        cam.AddComponent<AVProWindowsMediaMovie>();
+        rig.AddComponent<MouseLook>();
+
+        GameObject floor = new GameObject("Floor");
+        floor.layer = LayerMask.NameToLayer("Floors");
+        floor.transform.position = new Vector3(0f, -0.05f, 0f);
+        floor.AddComponent<BoxCollider>().size = new Vector3(200f, 0.1f, 200f);
+
+        GameObject go = new GameObject("Player");
+        go.SetActive(false);
+        go.layer = LayerMask.NameToLayer("Player");
+        go.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController { layerCount = 4 };
+        CharacterController cc = go.AddComponent<CharacterController>();
+        cc.center = new Vector3(0f, 0.9f, 0f);
+        cc.height = 1.8f;
+        cc.radius = 0.3f;
+        go.AddComponent<AudioSource>();
+        go.AddComponent<PlayerSkills>();
+        go.AddComponent<PlayerInventory>();
+        go.AddComponent<PlayerMovement>();
+        go.AddComponent<ItemHandler>();
+        go.AddComponent<DrawThrowArc>();
+        Transform hips = Bone(go.transform, "Hips", new Vector3(0f, 1f, 0f));
+        Transform chest = Bone(hips, "Chest", new Vector3(0f, 0.4f, 0f));
+        Bone(chest, "Head", new Vector3(0f, 0.3f, 0f));
+        Bone(Bone(chest, "RightLowerArm", new Vector3(0.4f, 0f, 0f)), "RightHand", new Vector3(0.25f, 0f, 0f));
+        Player player = go.AddComponent<Player>();
+        player.FloorLayer = 1 << LayerMask.NameToLayer("Floors");
+        player.LevelUpEffect = Prefab("LevelUpEffect");
+        player.RespawnSmoke = Prefab("RespawnSmoke");
+        FillArt(go);
+        go.SetActive(true);
+
+        GameObject missions = new GameObject("MissionLog");
+        missions.AddComponent<CutsceneHandler>();
+        missions.AddComponent<MissionLog>();
     }
+
+    static Transform Bone(Transform parent, string name, Vector3 local) {
+        Transform bone = Child(parent.gameObject, name).transform;
+        bone.localPosition = local;
+        return bone;
+    }
+
+    static Transform Prefab(string name) { return ((GameObject)Resources.Load(name)).transform; }
 
     static GameObject Camera() {
         GameObject cam = new GameObject("Main Camera");
         cam.tag = "MainCamera";
         cam.AddComponent<Camera>();
+        // The image effects that the scripts switch on the main camera.
+        foreach (Type effect in new[] { typeof(BlurEffect), typeof(Vignetting), typeof(RadialBlur), typeof(ColorCorrectionCurves), typeof(SSAOEffect),
+            typeof(SSAOPro), typeof(AmbientObscurance), typeof(AntialiasingAsPostEffect), typeof(CandelaSSRR), typeof(CC_BrightnessContrastGamma) })
+            cam.AddComponent(effect);
         return cam;
     }
 
@@ -163,8 +219,7 @@ public static class Scenes {
                     || f.FieldType == typeof(Font) || f.FieldType == typeof(AudioClip) || f.FieldType == typeof(AnimationClip)
                     || (c is MainGame && (f.FieldType == typeof(GameObject) || f.FieldType == typeof(Transform)));
                 if (!art || (UnityEngine.Object)f.GetValue(c) != null) continue;
-                UnityEngine.Object placeholder = Resources.Load(f.Name, f.FieldType == typeof(Transform) ? typeof(GameObject) : f.FieldType);
-                f.SetValue(c, f.FieldType == typeof(Transform) ? ((GameObject)placeholder).transform : placeholder);
+                f.SetValue(c, f.FieldType == typeof(Transform) ? Prefab(f.Name) : Resources.Load(f.Name, f.FieldType));
             }
     }
 }

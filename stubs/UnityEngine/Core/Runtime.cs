@@ -59,7 +59,7 @@ namespace UnityEngine {
     }
 
     public static class Debug {
-        public static bool isDebugBuild { get { return true; } }
+        public static bool isDebugBuild { get { return false; } }
         public static void Log(object message) { Engine.Log(message == null ? "Null" : message.ToString()); }
         public static void Log(object message, Object context) { Log(message); }
         public static void LogWarning(object message) { Engine.Log("Warning: " + message); }
