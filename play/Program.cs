@@ -55,7 +55,7 @@ public static class Program {
             case "quit": Application.Quit(); return false;
             default: Console.WriteLine("commands: click CAPTION, key NAME, hold NAME, release NAME, type N TEXT, set N VALUE, wait N, quit"); return false;
         }
-        Engine.Run(25);
+        Engine.Run(100);
         return true;
     }
 
@@ -173,7 +173,8 @@ public static class Scenes {
 
         GameObject missions = new GameObject("MissionLog");
         missions.AddComponent<CutsceneHandler>();
-        missions.AddComponent<MissionLog>();
+        // Each level leads to the next one in the list.
+        missions.AddComponent<MissionLog>().NextLevel = Engine.LevelName(Application.loadedLevel + 1) ?? "";
     }
 
     static Transform Bone(Transform parent, string name, Vector3 local) {
