@@ -1,0 +1,188 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The game from the start (issue 7): a new game, the pause menu, saving and loading, stats,
+/// credits, the debug menu, leaving a level and game over, through the levels as the start builds
+/// them and a person's clicks and keys.
+/// </summary>
+public class FlowTests
+{
+    // A new profile plays: the loading screen passes and level 1 begins.
+    static void NewGame(string name)
+    {
+        World.StartMenu();
+        World.NewProfile(name);
+        World.Click("PLAY", 400);
+    }
+
+    static void Pause()
+    {
+        Input.Press(KeyCode.Escape);
+        Engine.Run(100);
+    }
+
+    static void SaveAs(string name)
+    {
+        World.Click("SAVE");
+        World.Click("New Save");
+        GUIRecorder.Type(World.Control("TextField").Index, name);
+        Engine.Run(2);
+    }
+
+    [Fact]
+    public void PlayOnANewProfileShowsTheLoadingScreenThenLevelOneWithTheHud()
+    {
+        World.StartMenu();
+        World.NewProfile("Gabe");
+        World.Click("PLAY", 60);
+        Assert.NotNull(World.Control("Label", "LOADING.."));
+        Assert.Contains(GUIRecorder.Controls, c => MainMenu.Get.Tips.Contains(c.Caption));
+        Engine.Run(400);
+        Assert.Equal(1, Application.loadedLevel);
+        Assert.Equal(MainMenu.State.GAME, MainMenu.Get.state);
+        Assert.NotNull(Player.Get);
+        Assert.True(HUD.Check());
+    }
+
+    [Fact]
+    public void EscapePausesWithTimeStoppedAndContinueOrEscapeResumes()
+    {
+        NewGame("Hana");
+        Pause();
+        Assert.Equal(MainMenu.State.MENU, MainMenu.Get.state);
+        foreach (string b in new[] { "CONTINUE", "SAVE", "LOAD", "OPTIONS", "PROFILES", "STATS", "CREDITS", "QUIT" })
+            Assert.NotNull(World.Control("Button", b));
+        Assert.True(Time.timeScale < 0.001f);
+        World.Click("CONTINUE");
+        Assert.Equal(MainMenu.State.GAME, MainMenu.Get.state);
+        Assert.Equal(1f, Time.timeScale);
+        Pause();
+        Pause();
+        Assert.Equal(MainMenu.State.GAME, MainMenu.Get.state);
+    }
+
+    [Fact]
+    public void ASaveIsWrittenUnderItsNameAndBecomesTheLastSaveWhileReservedNamesAreRefused()
+    {
+        NewGame("Ivan");
+        Pause();
+        foreach (string refused in new[] { "", "Start", "quicksave", "autosave" })
+        {
+            SaveAs(refused);
+            Assert.False(World.Control("Button", "[Accept]").Enabled);
+            World.Click("Decline");
+        }
+        SaveAs("mine");
+        World.Click("Accept");
+        Assert.True(File.Exists(Path.Combine(World.Data, "Ivan_mine_Tutorial.sav")));
+        Assert.Equal("mine_Tutorial", MainGame.Get.SelectedProfile.data.LastSave);
+        SaveAs("mine");
+        Assert.False(World.Control("Button", "[Accept]").Enabled);
+    }
+
+    [Fact]
+    public void QuicksaveAndQuickloadWithTheSaveAndLoadKeysRestoreThePlayer()
+    {
+        NewGame("Jade");
+        Vector3 saved = Player.Get.transform.position;
+        Input.Press(KeyCode.F5);
+        Engine.Run(5);
+        Assert.True(File.Exists(Path.Combine(World.Data, "Jade_quicksave_Tutorial.sav")));
+        Player.Get.transform.position = saved + new Vector3(3, 0, 4);
+        Input.Press(KeyCode.F9);
+        Engine.Run(400);
+        Assert.True(Vector3.Distance(saved, Player.Get.transform.position) < 0.01f);
+        Assert.Equal(MainMenu.State.GAME, MainMenu.Get.state);
+    }
+
+    [Fact]
+    public void LoadListsSavesNewestFirstAndContinueLoadsTheLastSaveAfterARestart()
+    {
+        NewGame("Kira");
+        Pause();
+        SaveAs("first");
+        World.Click("Accept");
+        File.SetLastWriteTime(Path.Combine(World.Data, "Kira_first_Tutorial.sav"), System.DateTime.Now.AddMinutes(-5));
+        World.Click("Decline");
+        SaveAs("second");
+        World.Click("Accept");
+        World.Click("Decline");
+        World.Click("LOAD");
+        string[] listed = GUIRecorder.Controls.Where(c => c.Kind == "Toggle").Select(c => c.Caption.Split(' ')[0]).ToArray();
+        Assert.Equal(new[] { "second", "first" }, listed);
+
+        World.StartMenu(false);
+        World.Click("Kira");
+        World.Click("CONTINUE", 400);
+        Assert.Equal("Tutorial", Application.loadedLevelName);
+        Assert.Equal(MainMenu.State.GAME, MainMenu.Get.state);
+    }
+
+    [Fact]
+    public void StatsShowTheProfileTotalsAndTheShippedAchievementsAndCreditsTheShippedRows()
+    {
+        NewGame("Liam");
+        Pause();
+        World.Click("STATS");
+        Assert.NotNull(World.Control("Label", "Murder count:"));
+        World.Click("ACHIEVEMENTS");
+        Assert.Contains(GUIRecorder.Controls, c => c.Caption.Contains("Headhunter"));
+        World.Click("Decline");
+        World.Click("CREDITS");
+        Assert.NotNull(World.Control("Label", "Special Thanks"));
+        Assert.NotNull(World.Control("Label", "Our players"));
+    }
+
+    [Fact]
+    public void TheDebugMenuFinishesTheLevelIntoTheNextOneAndAddsSkillpoints()
+    {
+        NewGame("Mona");
+        Pause();
+        Assert.Null(World.Control("Button", "DEBUG"));
+        // As started with "debug" on the command line.
+        MainGame.Get.DebugBuild = true;
+        Engine.Run(2);
+        World.Click("DEBUG");
+        int points = SkillEditor.Get.SkillPoints;
+        World.Click("Add Skillpoints");
+        Assert.Equal(points + 1, SkillEditor.Get.SkillPoints);
+        World.Click("Finish Level");
+        Assert.NotNull(World.Control("Label", "LEVEL COMPLETE!"));
+        World.Click("CONTINUE", 400);
+        Assert.Equal("Chapter01_Level01", Application.loadedLevelName);
+        Assert.True(File.Exists(Path.Combine(World.Data, "Mona_start_C1L1.sav")));
+        Assert.Equal(MainMenu.State.GAME, MainMenu.Get.state);
+        // The skill point added in the first level came along through the "start" save.
+        Assert.Equal(points + 1, SkillEditor.Get.SkillPoints);
+    }
+
+    [Fact]
+    public void GameOverReloadsTheLastSave()
+    {
+        NewGame("Nora");
+        Vector3 start = Player.Get.transform.position;
+        Input.Press(KeyCode.F5);
+        Engine.Run(5);
+        Player.Get.transform.position = start + Vector3.forward * 5;
+        Player.Get.Die();
+        Engine.Run(100);
+        Assert.Contains(GUIRecorder.Controls, c => c.Caption == "GAME OVER");
+        Engine.Run(600);
+        Assert.True(Vector3.Distance(start, Player.Get.transform.position) < 0.01f);
+        Assert.False(Player.Get.GetGameOver);
+    }
+
+    [Fact]
+    public void LevelNamesMapToTheirShortSaveFormAndBack()
+    {
+        World.Reset();
+        World.NewMain();
+        SaveManager saves = MainGame.Get.saves;
+        Assert.Equal("C1L2", saves.ParsedLevelName("Chapter01_Level02"));
+        Assert.Equal("Chapter01_Level02", saves.GetLevelName("mine_C1L2"));
+        Assert.Equal("Tutorial", saves.GetLevelName("Tutorial"));
+    }
+}
