@@ -185,4 +185,20 @@ public class FlowTests
         Assert.Equal("Chapter01_Level02", saves.GetLevelName("mine_C1L2"));
         Assert.Equal("Tutorial", saves.GetLevelName("Tutorial"));
     }
+
+    [Fact]
+    public void TheHudShowsOnlyInAPlayedLevelWhileEnabledAndNotHidden()
+    {
+        World.StartMenu();
+        World.NewProfile("Otto");
+        Assert.False(HUD.Check());
+        World.Click("PLAY", 400);
+        Assert.True(HUD.Check());
+        HUD.Get.Hidden = true;
+        Assert.False(HUD.Check());
+        HUD.Get.Hidden = false;
+        // The pause menu turns the HUD off.
+        Pause();
+        Assert.False(HUD.Check());
+    }
 }
