@@ -29,7 +29,12 @@ public static partial class World
         main.WallsMask = 1 << Layer("Walls");
         main.PlayerRaycastMask = (1 << Layer("Default")) | (1 << Layer("Walls")) | (1 << Layer("Floors")) | (1 << Layer("Enemy")) | (1 << Layer("Window"));
         main.EnemyHearMask = 1 << Layer("EnemyBase");
+        // The carry and shield effects are meshes with a distortion material.
+        main.CarryEffect.gameObject.AddComponent<MeshRenderer>();
+        main.TelekShieldEffect.gameObject.AddComponent<MeshRenderer>();
 
+        // The project's collision matrix: a thrown item does not hit its thrower.
+        Physics.IgnoreLayerCollision(Layer("Player"), Layer("ThrowLayer"));
         Player player = NewPlayer();
         // World.NewPlayer fills every empty Transform field with a blank prefab; these are the
         // player's runtime references, empty in a scene.
