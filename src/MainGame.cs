@@ -763,11 +763,11 @@ public partial class MainGame : MonoBehaviour {
                 }
             }
 
-            // Doors always open relative to the player, even when another user triggered the
-            // action.
+            // The Open/Close hotkey: doors open and close relative to the player, even when
+            // another user triggered the action.
             if (prop.type == Item.PropertyType.Door)
             {
-                item.Open(Player.Get.transform);
+                item.OpenClose(Player.Get.transform);
             }
 
             if (prop.type == Item.PropertyType.Drag)

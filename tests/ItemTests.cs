@@ -139,4 +139,147 @@ public class ItemTests
         Engine.Run(2);
         Assert.Null(p.DraggedItem);
     }
+
+    static PropertyResult Result(Item.ResultType type, Transform target = null, string function = null)
+    {
+        return new PropertyResult { type = type, target = target, function = function };
+    }
+
+    [Fact]
+    public void ASwitchIsUsedWithItsHotkey()
+    {
+        Player p;
+        Item lever = Aimed("Lever", out p, 45, 0.45f, World.Prop(Item.PropertyType.Usable, Result(Item.ResultType.EnableObject)));
+        GameObject bulb = new GameObject("Bulb");
+        bulb.SetActive(false);
+        lever.Properties[0].Results[0].target = bulb.transform;
+        Assert.True(PlayerTests.Shows("USE [E]"));
+        Press(KeyCode.E);
+        Assert.True(bulb.activeSelf);
+        Assert.True(lever.CheckUsed());
+        Assert.False(lever.ResultsRunning);
+    }
+
+    [Fact]
+    public void AFragileObjectBreaksOnAHardImpactOnly()
+    {
+        Player p = World.NewLevel(Vector3.zero);
+        ItemProperty fragile = World.Prop(Item.PropertyType.Breakable, Result(Item.ResultType.DisableObject));
+        fragile.value01 = 3;
+        Item vase = World.NewItem("Vase", new Vector3(0, 1, 3), Vector3.one * 0.3f, fragile);
+        Engine.Run(5);
+        // What the physics engine sends when the vase hits the floor.
+        Collision hit = new Collision(GameObject.Find("Floor").collider, Vector3.down);
+        vase.rigidbody.velocity = Vector3.down * 2;
+        vase.SendMessage("OnCollisionEnter", hit);
+        Engine.Run(2);
+        Assert.True(vase.gameObject.activeSelf);
+        Assert.True(vase.CheckType(Item.PropertyType.Breakable));
+        vase.rigidbody.velocity = Vector3.down * 4;
+        vase.SendMessage("OnCollisionEnter", hit);
+        Engine.Run(2);
+        Assert.False(vase.gameObject.activeSelf);
+        Assert.False(vase.CheckType(Item.PropertyType.Breakable));
+        Assert.Equal(0.2f, Time.timeScale, 3);
+    }
+
+    [Fact]
+    public void AHeldItemIsUsedWithTheTargetIntoTheResult()
+    {
+        Player p;
+        Item battery = Aimed("Battery", out p, 45, 0.45f, World.Prop(Item.PropertyType.Pickup));
+        Press(KeyCode.E, 30);
+        Assert.Same(battery.transform, p.SelectedItem);
+        ItemProperty with = World.Prop(Item.PropertyType.UsableWith, new PropertyResult { type = Item.ResultType.ChangeProperties, objName = "Working radio", objType = Item.ItemType.Electrified });
+        with.transform = battery.transform;
+        with.value02 = true;
+        Transform cam = Camera.main.transform;
+        Item radio = World.NewItem("Radio", cam.position + cam.forward * 0.45f, Vector3.one * 0.3f, with);
+        Engine.Run(10);
+        Assert.Same(radio.transform, p.TargetedObject);
+        Assert.True(PlayerTests.Shows("BATTERY [E]"));
+        Press(KeyCode.E, 10);
+        Assert.Equal("Working radio", radio.itemName);
+        Assert.Equal(Item.ItemType.Electrified, radio.type);
+        // The battery is used up.
+        Assert.Null(p.SelectedItem);
+        Assert.False(battery.gameObject.activeSelf);
+        Assert.True(radio.CheckUsed());
+    }
+
+    static Item Door(string name, Vector3 pos, params ItemProperty[] props)
+    {
+        GameObject door = new GameObject(name);
+        door.SetActive(false);
+        door.transform.position = pos;
+        BoxCollider box = door.AddComponent<BoxCollider>();
+        box.size = new Vector3(1, 2, 0.1f);
+        box.center = new Vector3(0.5f, 1, 0);
+        door.AddComponent<Rigidbody>();
+        Item item = door.AddComponent<Item>();
+        item.itemName = name;
+        item.type = Item.ItemType.Door;
+        item.Properties.AddRange(props);
+        door.SetActive(true);
+        return item;
+    }
+
+    [Fact]
+    public void ADoorOpensAndClosesWithItsHotkey()
+    {
+        Player p = World.NewLevel(Vector3.zero);
+        Item door = Door("Door", new Vector3(-0.5f, 0, 1.2f), World.Prop(Item.PropertyType.Door));
+        Input.SetAxis("Mouse Y", 9);
+        Engine.Run(1);
+        Input.SetAxis("Mouse Y", 0);
+        Engine.Run(20);
+        Assert.Same(door.transform, p.TargetedObject);
+        Assert.True(PlayerTests.Shows("OPEN/CLOSE [E]"));
+        // Pressed again as soon as the hotkey takes it, while the leaf is still the target.
+        Press(KeyCode.E, 27);
+        DoorTorque torque = door.GetComponent<DoorTorque>();
+        Assert.Equal(DoorTorque.DoorState.OPEN, torque.doorState);
+        Assert.Same(door.transform, p.TargetedObject);
+        Press(KeyCode.E, 60);
+        Assert.Equal(DoorTorque.DoorState.CLOSED, torque.doorState);
+    }
+
+    [Fact]
+    public void ALockedDoorOpensOnlyWithItsKey()
+    {
+        Player p = World.NewLevel(Vector3.zero);
+        Item key = World.NewItem("Key", new Vector3(3, 0.1f, 0), Vector3.one * 0.1f, World.Prop(Item.PropertyType.Pickup));
+        Item other = World.NewItem("Other key", new Vector3(4, 0.1f, 0), Vector3.one * 0.1f, World.Prop(Item.PropertyType.Pickup));
+        ItemProperty locked = World.Prop(Item.PropertyType.Locked, Result(Item.ResultType.LocalFunction, null, "Unlock"));
+        locked.transform = key.transform;
+        Item door = Door("Door", new Vector3(-0.5f, 0, 1.2f), locked);
+        Engine.Run(5);
+        // The key takes the lock's code and colour.
+        Assert.InRange(door.keyhash, 1000, 9998);
+        Assert.Equal(door.keyhash, key.keyhash);
+        Assert.Equal(door.keycol, key.keycol);
+        Assert.Equal(0, other.keyhash);
+
+        Input.SetAxis("Mouse Y", 9);
+        Engine.Run(1);
+        Input.SetAxis("Mouse Y", 0);
+        Engine.Run(20);
+        Assert.Same(door.transform, p.TargetedObject);
+        Assert.False(PlayerTests.Shows("OPEN/CLOSE [E]"));
+        Assert.False(PlayerTests.Shows("LOCK/UNLOCK [E]"));
+        // Holding another key changes nothing.
+        MainGame.Get.ChooseAction(other.Properties[0], other, p.transform);
+        Engine.Run(30);
+        Press(KeyCode.E, 60);
+        Assert.True(door.CheckLocked());
+        // With its key in the inventory, the lock opens and then the door.
+        p.GetComponent<PlayerInventory>().AddItem(key);
+        Engine.Run(30);
+        Assert.True(PlayerTests.Shows("LOCK/UNLOCK [E]"));
+        Press(KeyCode.E, 60);
+        Assert.False(door.CheckLocked());
+        Assert.True(PlayerTests.Shows("OPEN/CLOSE [E]"));
+        Press(KeyCode.E, 60);
+        Assert.Equal(DoorTorque.DoorState.OPEN, door.GetComponent<DoorTorque>().doorState);
+    }
 }
