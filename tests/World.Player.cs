@@ -29,6 +29,7 @@ public static partial class World
         main.WallsMask = 1 << Layer("Walls");
         main.PlayerRaycastMask = (1 << Layer("Default")) | (1 << Layer("Walls")) | (1 << Layer("Floors")) | (1 << Layer("Enemy")) | (1 << Layer("Window"));
         main.EnemyHearMask = 1 << Layer("EnemyBase");
+        main.MainSkin = main.MenuSkin = main.InventorySkin = (GUISkin)Resources.Load("Skin", typeof(GUISkin));
         // The carry and shield effects are meshes with a distortion material.
         main.CarryEffect.gameObject.AddComponent<MeshRenderer>();
         main.TelekShieldEffect.gameObject.AddComponent<MeshRenderer>();
