@@ -18,7 +18,8 @@ public static partial class World
     {
         Reset();
         Engine.RegisterLevel(0, "Menu");
-        Engine.RegisterLevel(3, "Chapter01_Level02");
+        // Built here, not by a builder another test left registered.
+        Engine.RegisterLevel(3, "Chapter01_Level02", () => { });
         Engine.LoadLevelNow(3);
         MainGame main = NewMain();
         main.gameObject.AddComponent<HUD>();
