@@ -115,4 +115,46 @@ public class PlayerTests
         Assert.True(Shows("GAME OVER"));
         Assert.False(p.GetComponent<PlayerMovement>().enabled);
     }
+
+    [Fact]
+    public void DamageKnocksBackIntoARagdollThatGetsUp()
+    {
+        Player p = World.NewLevel(Vector3.zero);
+        World.NewWall(new Vector3(0, 1, -2), new Vector3(4, 3, 0.2f));
+        GameObject blast = new GameObject("Blast");
+        blast.transform.position = new Vector3(0, 0.5f, 0.5f);
+        p.Explode(blast.transform);
+        Engine.Run(1);
+        // A wall behind: the body goes limp at once, flung back.
+        Assert.InRange(p.Health, 81, 90);
+        Assert.True(p.raggy);
+        Transform hips = p.transform.Find("Hips");
+        Assert.Equal(Vector3.back * 4, hips.rigidbody.velocity);
+        Assert.False(p.GetComponent<PlayerMovement>().enabled);
+        Assert.Same(p.Head, Camera.main.transform.parent.GetComponent<SmoothFollow>().target);
+        // The physics engine brings the body to rest; it gets up and play goes on.
+        hips.rigidbody.velocity = Vector3.zero;
+        Engine.Run(100);
+        Assert.False(p.raggy);
+        Assert.True(p.GetComponent<PlayerMovement>().enabled);
+        Assert.Same(p.transform, Camera.main.transform.parent.GetComponent<SmoothFollow>().target);
+        Assert.False(p.GetGameOver);
+    }
+
+    [Fact]
+    public void HealthBelowZeroIsDeathWithGameOverAndTheLastSaveLoads()
+    {
+        Player p = World.NewLevel(Vector3.zero);
+        p.SetHealth(0);
+        Engine.Run(5);
+        Assert.False(p.GetGameOver);
+        p.SetHealth(-5);
+        Engine.Run(60);
+        Assert.True(p.raggy);
+        Assert.True(p.GetGameOver);
+        Assert.True(Shows("GAME OVER"));
+        Assert.False(MainGame.Get.saves.IsLoading);
+        Engine.Run(200);
+        Assert.True(MainGame.Get.saves.IsLoading);
+    }
 }
