@@ -282,4 +282,48 @@ public class ItemTests
         Press(KeyCode.E, 60);
         Assert.Equal(DoorTorque.DoorState.OPEN, door.GetComponent<DoorTorque>().doorState);
     }
+
+    /// <summary>
+    /// Winds the rotary dial to the digit with the left mouse button from its rest at -15
+    /// degrees (36 degrees a digit, 90 a second) and lets go.
+    /// </summary>
+    static void DialDigit(int digit)
+    {
+        int d = digit == 0 ? 10 : digit;
+        Input.HoldMouse(0);
+        Engine.Run(Mathf.RoundToInt((36 * (d - 1) + 15) / 1.8f));
+        Input.ReleaseMouse(0);
+        Engine.Run(50);
+    }
+
+    [Fact]
+    public void DialingANumberOnTheRotaryDialRingsThePhoneThatHasIt()
+    {
+        Player p;
+        Item phone = Aimed("Phone", out p, 45, 0.45f, World.Prop(Item.PropertyType.Usable, Result(Item.ResultType.EnableObject)));
+        GameObject dial = new GameObject("Dial");
+        dial.SetActive(false);
+        dial.transform.parent = phone.transform;
+        new GameObject("Dial").transform.parent = dial.transform;
+        new GameObject("CurrentNumber").AddComponent<TextMesh>().transform.parent = dial.transform;
+        new GameObject("AllNumbers").AddComponent<TextMesh>().transform.parent = dial.transform;
+        dial.AddComponent<Dial>();
+        phone.Properties[0].Results[0].target = dial.transform;
+        GameObject ring = new GameObject("Ring");
+        ring.SetActive(false);
+        ItemProperty number = World.Prop(Item.PropertyType.Phone, Result(Item.ResultType.EnableObject, ring.transform));
+        number.value01 = 5608;
+        World.NewItem("Other phone", new Vector3(10, 0.2f, 10), Vector3.one * 0.3f, number);
+        Engine.Run(5);
+
+        Press(KeyCode.E, 20);
+        Assert.True(dial.activeSelf);
+        DialDigit(5);
+        DialDigit(6);
+        DialDigit(0);
+        Assert.Equal("555--560", dial.transform.Find("AllNumbers").GetComponent<TextMesh>().text);
+        Assert.False(ring.activeSelf);
+        DialDigit(8);
+        Assert.True(ring.activeSelf);
+    }
 }
