@@ -78,4 +78,34 @@ public class InventoryTests
         Assert.Empty(inv.Items);
         Assert.Null(p.SelectedItem);
     }
+
+    [Fact]
+    public void PositionHealthAndInventorySurviveSaveAndLoad()
+    {
+        Player p = World.NewLevel(Vector3.zero);
+        PlayerInventory inv = p.GetComponent<PlayerInventory>();
+        Item vase = Held(p, "Vase");
+        Item cup = World.NewItem("Cup", new Vector3(2, 0.1f, 2), Vector3.one * 0.2f, World.Prop(Item.PropertyType.Pickup));
+        // What the level load does for the items the level holds.
+        MainGame.Get.saves.Initialize();
+        Input.Press(KeyCode.G);
+        Engine.Run(30);
+        p.transform.position = new Vector3(3, 0, 4);
+        p.Health = 70;
+        Engine.Run(2);
+        MainGame.Get.saves.SaveGame(SaveManager.SaveType.SAVE, "test");
+
+        p.transform.position = Vector3.zero;
+        p.Health = 100;
+        inv.Items.Clear();
+        vase.gameObject.SetActive(true);
+        Engine.Run(2);
+        MainGame.Get.saves.ReadSave("test_C1L2");
+        Engine.Run(2);
+        Assert.True(Vector3.Distance(new Vector3(3, 0, 4), p.transform.position) < 0.05f);
+        Assert.Equal(70, p.Health);
+        Assert.Equal(new[] { vase }, inv.Items);
+        Assert.False(vase.gameObject.activeSelf);
+        Assert.True(cup.gameObject.activeSelf);
+    }
 }
