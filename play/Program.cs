@@ -77,7 +77,6 @@ public static class Program {
     }
 
     static void PrintScreen() {
-        Console.WriteLine("#DBG " + MainMenu.Get.state + " " + MainMenu.Get.menustate + " hud=" + HUD.Check() + " player=" + (Player.Get != null) + " lvl=" + Application.loadedLevelName + " stack=" + MainGame.Get.MenuStack.Count + " cut=" + MainGame.Get.CutsceneRunning + " ts=" + Time.timeScale);
         Console.Write(GUIRecorder.Describe());
         foreach (TextMesh t in UnityEngine.Object.FindObjectsOfType<TextMesh>())
             if (t.GetComponent<Collider>() != null) Console.WriteLine("[3D] " + t.text);
