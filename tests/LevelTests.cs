@@ -1,0 +1,85 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using Xunit.Abstractions;
+
+/// <summary>
+/// The level's own flow (issue 11): missions, level end, triggers, tutorial, achievements,
+/// cutscenes, music, map, the boss and the rest of the level's scripts, each run through the
+/// game's code on objects built as a level holds them.
+/// </summary>
+[Collection("Engine")]
+public class LevelTests
+{
+    readonly ITestOutputHelper output;
+    public LevelTests(ITestOutputHelper output) { this.output = output; }
+
+    void Dump()
+    {
+        foreach (string l in World.Log.Where(x => !x.Contains("AVPro") && !x.Contains("subs file"))) output.WriteLine(l);
+        output.WriteLine("state " + MainMenu.Get.state);
+        output.WriteLine(GUIRecorder.Describe());
+    }
+
+    static bool Shows(string caption)
+    {
+        return GUIRecorder.Controls.Any(c => c.Caption != null && System.Text.RegularExpressions.Regex.Replace(c.Caption, @"\s+", " ").Trim() == caption);
+    }
+
+    static void Click(string caption)
+    {
+        Assert.True(GUIRecorder.Click(caption), caption + " not on screen");
+        Engine.Run(2);
+    }
+
+    /// <summary>Three missions, the third waiting on the first two, each with a narration.</summary>
+    static MissionLog ThreeMissions()
+    {
+        World.NewLevelPlayer();
+        Mission three = World.NewMission("Three", 1, 2);
+        MissionLog log = World.NewMissionLog(World.NewMission("One"), World.NewMission("Two"), three);
+        foreach (Mission m in log.Missions) m.narration = "The story of " + m.name;
+        log.NextLevel = "Chapter01_Level02";
+        return log;
+    }
+
+    [Fact]
+    public void CompletingAnObjectiveOpensTheNextSavesAndFillsTheLog()
+    {
+        World.Reset();
+        MainGame main = World.NewGame();
+        World.Play("Chapter01_Level01", () => ThreeMissions());
+        MissionLog log = MissionLog.Get;
+        Engine.Run(50);
+
+        Assert.True(log.MissionDone(1));
+        Engine.Run(5);
+        Assert.True(Shows("[COMPLETE] ONE DONE"));
+        Assert.False(log.Missions[2].active);
+        Assert.False(log.Missions[2].mapTarget.gameObject.activeSelf);
+        Engine.Run(100);
+        Assert.True(File.Exists(Path.Combine(Engine.DataPath, "New Profile_autosave_C1L1.sav")));
+
+        Assert.True(log.MissionDone(2));
+        Assert.True(log.Missions[2].active);
+        Assert.True(log.Missions[2].mapTarget.gameObject.activeSelf);
+        // The narrations play one after the other.
+        Engine.Run(1000);
+        Assert.False(log.narrationRunning);
+
+        Input.Press(KeyCode.Q);
+        Engine.Run(2);
+        Assert.True(log.missionLogEnabled);
+        Assert.True(Shows("CURRENTLY ACTIVE MISSIONS"));
+        Assert.True(Shows("THREE"));
+        Assert.False(Shows("ONE"));
+        Click("NARRATIONS");
+        Assert.True(Shows("The story of One"));
+        Assert.True(Shows("The story of Two"));
+        Click("CONTINUE");
+        Assert.False(log.missionLogEnabled);
+        Dump();
+    }
+}
