@@ -82,4 +82,38 @@ public class LevelTests
         Assert.False(log.missionLogEnabled);
         Dump();
     }
+
+    [Fact]
+    public void TheLastMissionShowsTheScoreAndLoadsTheNextLevel()
+    {
+        World.Reset();
+        MainGame main = World.NewGame();
+        World.Play("Chapter01_Level01", () => ThreeMissions());
+        MissionLog log = MissionLog.Get;
+        Engine.Run(50);
+        main.logger.LogSecret();
+        main.logger.LogSuspect();
+        log.MissionDone(1, -1, true);
+        log.MissionDone(2, -1, true);
+        log.MissionDone(3);
+        Engine.Run(10);
+
+        Assert.True(log.chapterComplete);
+        Assert.True(Shows("LEVEL COMPLETE!"));
+        Assert.True(Shows("SECRETS:"));
+        // 100 for the secret, 100 for no lifeline used, less one suspicion and a quarter a second.
+        Assert.True(Shows("199"));
+        Assert.True(Shows("SARGATANAS"));
+        Assert.Equal(1, main.SelectedProfile.data.totalSecrets);
+        float time = main.SelectedProfile.data.totalTimeInSeconds;
+        Assert.True(time > 1f);
+        Assert.Equal(1f, Achievements.Get.achievementlist.Find(a => a.name == "ACH_LEVEL01").val);
+
+        Click("CONTINUE");
+        Engine.Run(300);
+        Assert.Equal("Chapter01_Level02", Application.loadedLevelName);
+        Assert.Equal(MainMenu.State.GAME, MainMenu.Get.state);
+        Assert.Equal("start_C1L2", main.SelectedProfile.data.LastSave);
+        Dump();
+    }
 }

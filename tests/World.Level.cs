@@ -38,7 +38,7 @@ public static partial class World
         }
         MainGame main = NewMain();
         GameObject go = main.gameObject;
-        go.AddComponent<MainMenu>();
+        go.AddComponent<MainMenu>().Tips.Add("A tip for the loading screen.");
         go.AddComponent<HUD>();
         go.AddComponent<Cursor>();
         go.AddComponent<SkillEditor>();
@@ -71,7 +71,7 @@ public static partial class World
         Engine.RegisterLevel(0, "Menu", () => MenuCamera());
         for (int i = 1; i < Levels.Length; i++)
         {
-            Engine.RegisterLevel(i, Levels[i], Levels[i] == level ? build : () => MenuCamera());
+            Engine.RegisterLevel(i, Levels[i], Levels[i] == level ? build : () => NewLevelPlayer());
         }
         Engine.LoadLevelNow(0);
         Engine.Frame();
