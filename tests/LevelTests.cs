@@ -116,4 +116,60 @@ public class LevelTests
         Assert.Equal("start_C1L2", main.SelectedProfile.data.LastSave);
         Dump();
     }
+
+    [Fact]
+    public void TriggerZonesActWhenThePlayerWalksIn()
+    {
+        World.Reset();
+        MainGame main = World.NewGame();
+        World.Play("Chapter01_Level01", () =>
+        {
+            ThreeMissions();
+            World.NewTrigger("Done", Trigger.TriggerType.CompleteMission, new Vector3(10, 0, 0)).int01 = 0;
+            World.NewTrigger("Restricted", Trigger.TriggerType.DetectionArea, new Vector3(20, 0, 0));
+            World.NewTrigger("Heal", Trigger.TriggerType.AddHealth, new Vector3(30, 0, 0));
+            World.NewTrigger("Mana", Trigger.TriggerType.AddMana, new Vector3(40, 0, 0));
+            World.NewEnemy("Jack", new Vector3(0, 0, 30), MainGame.Get);
+            WaypointContainer loop = new GameObject("Loop").AddComponent<WaypointContainer>();
+            GameObject point = new GameObject("Loop_WP");
+            point.transform.position = new Vector3(10, 0, 30);
+            loop.Waypoints.Add(point.AddComponent<Waypoint>());
+            Trigger route = World.NewTrigger("Route", Trigger.TriggerType.ChangeWaypointloop, new Vector3(50, 0, 0));
+            route.targets.Add(GameObject.Find("Jack").transform);
+            route.wpcontainers.Add(loop);
+            World.NewTrigger("Exit", Trigger.TriggerType.ChangeLevel, new Vector3(60, 0, 0)).message = "Chapter01_Level03";
+        });
+        Engine.Run(150);
+        Player player = Player.Get;
+
+        Trigger done = GameObject.Find("Done").GetComponent<Trigger>();
+        World.Enter(done);
+        Assert.True(MissionLog.Get.Missions[0].done);
+        Assert.True(done.GetUsed);
+        Assert.False(done.gameObject.activeSelf);
+
+        Trigger restricted = GameObject.Find("Restricted").GetComponent<Trigger>();
+        World.Enter(restricted);
+        Assert.True(player.Detectionflashtimer > 0);
+        Assert.False(restricted.GetUsed);
+
+        player.SetHealth(40);
+        player.Mana = 10;
+        World.Enter(GameObject.Find("Heal").GetComponent<Trigger>());
+        World.Enter(GameObject.Find("Mana").GetComponent<Trigger>());
+        Assert.Equal(100f, player.Health);
+        Assert.Equal(50f, player.Mana);
+
+        World.Enter(GameObject.Find("Route").GetComponent<Trigger>());
+        EnemyScript jack = GameObject.Find("Jack").GetComponent<EnemyScript>();
+        Assert.Same(GameObject.Find("Loop").GetComponent<WaypointContainer>().Waypoints, jack.Patrolling);
+        Engine.Run(100);
+        Assert.Equal(new Vector3(10, 0, 30), jack.GetComponent<NavMeshAgent>().destination);
+        Assert.True(jack.transform.position.x > 1f);
+
+        World.Enter(GameObject.Find("Exit").GetComponent<Trigger>());
+        Engine.Run(2);
+        Assert.Equal("Chapter01_Level03", Application.loadedLevelName);
+        Dump();
+    }
 }

@@ -47,6 +47,7 @@ public static partial class World
         ach.conn = go.AddComponent<UnityDataConnector>();
         ach.LoadFromGoogle();
         ach.LoadStats();
+        main.WorldTextObj.AddComponent<TextMesh>();
         main.MainSkin = new GUISkin();
         main.MenuSkin = new GUISkin();
         main.InventorySkin = new GUISkin();
@@ -119,5 +120,27 @@ public static partial class World
         go.AddComponent<CutsceneHandler>();
         go.SetActive(true);
         return log;
+    }
+
+    /// <summary>A trigger zone of the level: a box trigger with its (hidden) zone mesh.</summary>
+    public static Trigger NewTrigger(string name, Trigger.TriggerType type, Vector3 at)
+    {
+        GameObject go = new GameObject(name);
+        go.transform.position = at;
+        go.AddComponent<BoxCollider>().isTrigger = true;
+        go.AddComponent<MeshRenderer>();
+        Trigger trigger = go.AddComponent<Trigger>();
+        trigger.type = type;
+        return trigger;
+    }
+
+    /// <summary>
+    /// The player walks into a trigger zone. The stand-in has no physics simulation, so the
+    /// message is sent as the physics engine would send it.
+    /// </summary>
+    public static void Enter(Component zone)
+    {
+        Player.Get.transform.position = zone.transform.position;
+        zone.gameObject.SendMessage("OnTriggerEnter", Player.Get.collider);
     }
 }
