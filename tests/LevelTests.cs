@@ -172,4 +172,68 @@ public class LevelTests
         Assert.Equal("Chapter01_Level03", Application.loadedLevelName);
         Dump();
     }
+
+    /// <summary>The tutorial level: the guide with its groups of items, and a donut to pick up.</summary>
+    static void TutorialLevel()
+    {
+        World.NewLevelPlayer();
+        World.NewMissionLog();
+        GameObject go = new GameObject("NewTutorial");
+        NewTutorial tutorial = go.AddComponent<NewTutorial>();
+        tutorial.DevilVoices = new List<AudioClip> { (AudioClip)Resources.Load("Devil", typeof(AudioClip)) };
+        GameObject combine = new GameObject("Combine");
+        combine.transform.parent = go.transform;
+        GameObject donut = new GameObject("Donuts");
+        donut.transform.parent = combine.transform;
+        donut.transform.position = new Vector3(0, 0.5f, 1);
+        donut.AddComponent<BoxCollider>().size = Vector3.one * 0.2f;
+        donut.AddComponent<Rigidbody>();
+        donut.AddComponent<Item>().Properties.Add(new ItemProperty { type = Item.PropertyType.Pickup });
+        new GameObject("Skills").transform.parent = go.transform;
+    }
+
+    static void Press(KeyCode key, int frames = 3)
+    {
+        Input.Press(key);
+        Engine.Run(frames);
+    }
+
+    [Fact]
+    public void TheTutorialAdvancesWithThePlayerKeepsItsProgressAndLeadsToTheFirstChapter()
+    {
+        World.Reset();
+        MainGame main = World.NewGame();
+        World.Play("Tutorial", TutorialLevel);
+        Engine.Run(20);
+        NewTutorial tutorial = Object.FindObjectOfType<NewTutorial>();
+        Assert.Equal(NewTutorial.NewTutorialState.Begin, tutorial.state);
+        Assert.True(Shows("WELCOME TO THE TUTORIAL AT ANY POINT IN THE GAME YOU CAN PRESS [Q] TO RECHECK THE INFORMATION GIVEN HERE"));
+
+        Press(KeyCode.Space);
+        Press(KeyCode.Space);
+        Assert.Equal(NewTutorial.NewTutorialState.Pickup, tutorial.state);
+        Assert.True(GameObject.Find("Donuts").activeInHierarchy);
+        Item donut = GameObject.Find("Donuts").GetComponent<Item>();
+        donut.PickUp(Player.Get.transform);
+        Engine.Run(60);
+        Assert.Equal(NewTutorial.NewTutorialState.Holster, tutorial.state);
+        Assert.Equal((int)NewTutorial.NewTutorialState.Holster, main.SelectedProfile.options.tutorialprogress);
+        // Each step was written to the mission log's tutorial page.
+        Assert.Contains(MissionLog.Get.manual, m => m.StartsWith("Pickup-POINT AND PRESS [E]"));
+
+        // Enter skips a step at a time.
+        for (int i = 0; i < 40 && tutorial.state != NewTutorial.NewTutorialState.Exit; i++) Press(KeyCode.Return);
+        Assert.Equal(NewTutorial.NewTutorialState.Exit, tutorial.state);
+        Press(KeyCode.Space);
+        Engine.Run(300);
+        Assert.Equal("Chapter01_Level01", Application.loadedLevelName);
+
+        // On the next start the tutorial resumes where the profile left it.
+        Engine.Reset();
+        World.NewGame();
+        World.Play("Tutorial", TutorialLevel);
+        Engine.Run(5);
+        Assert.Equal(NewTutorial.NewTutorialState.Exit, Object.FindObjectOfType<NewTutorial>().state);
+        Dump();
+    }
 }
