@@ -28,6 +28,13 @@ public class LevelTests
         return GUIRecorder.Controls.Any(c => c.Caption != null && System.Text.RegularExpressions.Regex.Replace(c.Caption, @"\s+", " ").Trim() == caption);
     }
 
+    /// <summary>The caption of the control drawn right after the one with this caption.</summary>
+    static string After(string caption)
+    {
+        int at = GUIRecorder.Controls.First(c => c.Caption == caption).Index;
+        return GUIRecorder.Controls.First(c => c.Index == at + 1).Caption;
+    }
+
     static void Click(string caption)
     {
         Assert.True(GUIRecorder.Click(caption), caption + " not on screen");
@@ -235,5 +242,49 @@ public class LevelTests
         Engine.Run(5);
         Assert.Equal(NewTutorial.NewTutorialState.Exit, Object.FindObjectOfType<NewTutorial>().state);
         Dump();
+    }
+
+    [Fact]
+    public void AStatCountsOncePerSourceIsKeptOverARestartAndUnlocksItsAchievement()
+    {
+        World.Reset();
+        World.NewGame();
+        System.Action level = () =>
+        {
+            World.NewLevelPlayer();
+            World.NewMissionLog();
+            // An altar that turns the crosses in its reach, five points each, every second.
+            SendMessageToObjects altar = new GameObject("Altar").AddComponent<SendMessageToObjects>();
+            altar.transform.position = new Vector3(50, 0, 50);
+            altar.layer = 1 << LayerMask.NameToLayer("Default");
+            altar.size = 5;
+            altar.Message = "Turn";
+            altar.achievement = "ACH_CROSS";
+            altar.achtype = 2;
+            altar.achvalue = 5;
+            for (int i = 0; i < 2; i++)
+            {
+                GameObject cross = new GameObject("Cross" + i);
+                cross.transform.position = new Vector3(50 + i, 0, 53);
+                cross.AddComponent<BoxCollider>();
+            }
+        };
+        World.Play("Chapter01_Level01", level);
+        Engine.Run(300);
+        Assert.Equal(10f, Achievements.Get.GetStat("ACH_CROSS"));
+        Assert.True(File.Exists(Path.Combine(Engine.DataPath, "Achievements.ach")));
+
+        // The next start reads the stats back, and the pause menu's achievements show it done.
+        Engine.Reset();
+        World.NewGame();
+        World.Play("Chapter01_Level02", () => { World.NewLevelPlayer(); World.NewMissionLog(); });
+        Engine.Run(100);
+        Assert.Equal(10f, Achievements.Get.GetStat("ACH_CROSS"));
+        Press(KeyCode.Escape, 60);
+        Click("STATS");
+        Engine.Run(60);
+        Click("ACHIEVEMENTS");
+        Assert.Equal("100%", After("Crosses"));
+        Assert.Equal("0%", After("Headhunter"));
     }
 }

@@ -42,7 +42,6 @@ public static partial class World
         go.AddComponent<HUD>();
         go.AddComponent<Cursor>();
         go.AddComponent<SkillEditor>();
-        go.AddComponent<Steamworks>();
         Achievements ach = go.GetComponent<Achievements>();
         ach.conn = go.AddComponent<UnityDataConnector>();
         ach.LoadFromGoogle();
