@@ -287,4 +287,59 @@ public class LevelTests
         Assert.Equal("100%", After("Crosses"));
         Assert.Equal("0%", After("Headhunter"));
     }
+
+    [Fact]
+    public void CutscenesPlayWithSubtitlesCanBeSkippedAndPlayOncePerSave()
+    {
+        World.Reset();
+        MainGame main = World.NewGame();
+        World.NewMovie("Chapter01_Level01_start", 10, "1|They took my name.\n60|And now I take theirs.\n");
+        World.Play("Chapter01_Level01", () =>
+        {
+            World.NewLevelPlayer();
+            World.NewMissionLog(World.NewMission("One"));
+            GameObject cam = new GameObject("CutCam");
+            cam.AddComponent<Camera>().enabled = false;
+            CutCam cut = cam.AddComponent<CutCam>();
+            cut.enableTime = 5;
+            Trigger zone = World.NewTrigger("CutZone", Trigger.TriggerType.SendMessage, new Vector3(0, 0, 10));
+            zone.target = cam.transform;
+            zone.message = "EnableObject";
+        });
+        CutsceneHandler movie = CutsceneHandler.Get;
+        Engine.Run(20);
+        Assert.True(movie.cutsceneIsPlaying);
+        Assert.True(main.CutsceneRunning);
+        Assert.True(Time.timeScale < 0.001f);
+        Assert.True(Shows("THEY TOOK MY NAME."));
+        Engine.Run(100);
+        Assert.True(Shows("AND NOW I TAKE THEIRS."));
+        Press(KeyCode.Escape);
+        Assert.False(movie.cutsceneIsPlaying);
+        Assert.False(main.CutsceneRunning);
+        Assert.Equal(1f, Time.timeScale);
+
+        // The cutscene camera of the level: the player walks into its zone.
+        Engine.Run(100);
+        World.Enter(GameObject.Find("CutZone").GetComponent<Trigger>());
+        Engine.Run(5);
+        GameObject cam2 = GameObject.Find("CutCam");
+        Assert.True(cam2.camera.enabled);
+        Assert.False(HUD.Get.HudEnabled);
+        Assert.True(main.CutsceneRunning);
+        Press(KeyCode.Escape);
+        Assert.False(cam2.activeSelf);
+        Assert.True(HUD.Get.HudEnabled);
+        Assert.Empty(main.MenuStack);
+
+        // Saved and loaded again, the level does not replay its start movie.
+        Press(KeyCode.F5, 10);
+        Assert.Contains("Chapter01_Level01_Start", main.saves.Cutscenes);
+        int played = World.Log.Count(l => l == "Movie loaded");
+        Press(KeyCode.F9, 300);
+        Assert.Equal(MainMenu.State.GAME, MainMenu.Get.state);
+        Assert.Equal(played, World.Log.Count(l => l == "Movie loaded"));
+        Assert.False(CutsceneHandler.Get.cutsceneIsPlaying);
+        Dump();
+    }
 }

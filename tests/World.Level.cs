@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 
 /// <summary>
@@ -19,12 +20,17 @@ public static partial class World
     public static readonly List<string> Errors = new List<string>();
     public static readonly List<string> Log = new List<string>();
     static bool listening;
+    static readonly string StartFolder = Directory.GetCurrentDirectory();
 
     /// <summary>
     /// The main object with everything the level scripts find on it, kept over level loads.
     /// </summary>
     public static MainGame NewGame()
     {
+        // No movie of an earlier test is left where the game reads them.
+        Directory.SetCurrentDirectory(StartFolder);
+        string media = Path.Combine(Path.GetDirectoryName(Engine.DataPath), "media");
+        if (Directory.Exists(media)) Directory.Delete(media, true);
         Errors.Clear();
         Log.Clear();
         if (!listening)
@@ -141,5 +147,24 @@ public static partial class World
     {
         Player.Get.transform.position = zone.transform.position;
         zone.gameObject.SendMessage("OnTriggerEnter", Player.Get.collider);
+    }
+
+    /// <summary>
+    /// Writes the level's movie (a Windows Media header that says how long it runs) where the
+    /// game reads it, ./media under the working folder, and its subtitles beside the data
+    /// folder. The working folder is moved next to the data folder, so both are one folder.
+    /// </summary>
+    public static void NewMovie(string file, double seconds, string subtitles)
+    {
+        string root = Path.GetDirectoryName(Engine.DataPath);
+        Directory.SetCurrentDirectory(root);
+        string media = Path.Combine(root, "media");
+        Directory.CreateDirectory(media);
+        byte[] head = new byte[30 + 104];
+        new Guid("75B22630-668E-11CF-A6D9-00AA0062CE6C").ToByteArray().CopyTo(head, 0);
+        new Guid("8CABDCA1-A947-11CF-8EE4-00C00C205365").ToByteArray().CopyTo(head, 30);
+        BitConverter.GetBytes((ulong)(seconds * 1e7)).CopyTo(head, 30 + 64);
+        File.WriteAllBytes(Path.Combine(media, file + ".wmv.bin"), head);
+        File.WriteAllText(Path.Combine(media, file + ".subs"), subtitles);
     }
 }
