@@ -342,4 +342,63 @@ public class LevelTests
         Assert.False(CutsceneHandler.Get.cutsceneIsPlaying);
         Dump();
     }
+
+    /// <summary>The player stays in a music area; the physics engine reports it every step.</summary>
+    static void StayIn(MusicArea area, int frames)
+    {
+        for (int i = 0; i < frames; i++)
+        {
+            area.gameObject.SendMessage("OnTriggerStay", Player.Get.collider);
+            Engine.Frame();
+        }
+    }
+
+    [Fact]
+    public void TheAreaChoosesTheSongEventMusicTakesOverAndTheVolumeFollowsTheOptions()
+    {
+        World.Reset();
+        MainGame main = World.NewGame();
+        World.Play("Chapter01_Level01", () =>
+        {
+            World.NewLevelPlayer();
+            World.NewMissionLog(World.NewMission("One"));
+            World.Music("b1s_street", "b1s_detection");
+            GameObject street = new GameObject("Street");
+            street.AddComponent<BoxCollider>().isTrigger = true;
+            street.AddComponent<MusicArea>().clipname = "b1s_street.wav";
+            WaypointContainer madness = new GameObject("Madness").AddComponent<WaypointContainer>();
+            GameObject point = new GameObject("Madness_WP");
+            point.transform.position = new Vector3(0, 0, 30);
+            madness.Waypoints.Add(point.AddComponent<Waypoint>());
+            World.NewEnemy("Jack", new Vector3(0, 0, 20), MainGame.Get).madnessContainer = madness;
+        });
+        MusicManager music = MusicManager.Get;
+        MusicArea area = GameObject.Find("Street").GetComponent<MusicArea>();
+        main.SelectedProfile.options.a_musicvolume = 0.4f;
+        StayIn(area, 100);
+        Assert.Same(area, music.lastArea);
+        Assert.Equal("b1s_street.wav", music.lastSong);
+        Assert.Equal(0.4f, music.tmpSource.volume);
+        Assert.True(music.tmpSource.isPlaying);
+
+        // An enemy driven mad brings the detection music in.
+        AudioSource areaSource = music.tmpSource;
+        GameObject.Find("Jack").GetComponent<EnemyScript>().SetPanicValue(5);
+        Engine.Run(1);
+        Assert.Equal("b1s_detection", music.lastSong);
+        Assert.NotSame(areaSource, music.tmpSource);
+        Assert.True(music.tmpSource.isPlaying);
+        // Standing in the area, its song comes back when the area fires again.
+        StayIn(area, 600);
+        Assert.Equal("b1s_street.wav", music.lastSong);
+        Assert.Equal(0.4f, music.tmpSource.volume, 2);
+
+        // A murder stops the music for the kill jingle; the area's song then returns.
+        Player.Get.Murder(Player.Get.transform.position);
+        Engine.Run(1);
+        Assert.True(music.tmpSource == null);
+        StayIn(area, 600);
+        Assert.Equal("b1s_street.wav", music.lastSong);
+        Assert.True(music.tmpSource.isPlaying);
+    }
 }

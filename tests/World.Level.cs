@@ -167,4 +167,13 @@ public static partial class World
         File.WriteAllBytes(Path.Combine(media, file + ".wmv.bin"), head);
         File.WriteAllText(Path.Combine(media, file + ".subs"), subtitles);
     }
+
+    /// <summary>
+    /// Songs the project keeps under Resources, where the game loads them by name without a
+    /// type; the stand-in then hands out these (silent, one-second) clips.
+    /// </summary>
+    public static void Music(params string[] names)
+    {
+        foreach (string name in names) Resources.Load(name, typeof(AudioClip));
+    }
 }

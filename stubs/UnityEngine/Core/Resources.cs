@@ -22,6 +22,8 @@ namespace UnityEngine {
                     .FirstOrDefault(f => Path.ChangeExtension(f.Substring(Engine.ResourcesPath.Length + 1), null).Replace('\\', '/') == path)
                 : null;
             if (file != null && (type == typeof(Object) || type == typeof(TextAsset))) o = new TextAsset(File.ReadAllText(file)) { name = Path.GetFileNameWithoutExtension(file) };
+            // A path is one asset: asked without a type, it is the one already loaded there by type.
+            else if (type == typeof(Object) && (o = loaded.Where(p => p.Key.StartsWith(path + "|") && p.Value).Select(p => p.Value).FirstOrDefault()) != null) return o;
             else if (type == typeof(Object) || type == typeof(GameObject)) o = new GameObject(path, true);
             else if (!type.IsAbstract && typeof(Object).IsAssignableFrom(type) && !typeof(Component).IsAssignableFrom(type)) o = (Object)Activator.CreateInstance(type, true);
             else return null;
