@@ -401,4 +401,59 @@ public class LevelTests
         Assert.Equal("b1s_street.wav", music.lastSong);
         Assert.True(music.tmpSource.isPlaying);
     }
+
+    [Fact]
+    public void TheMapOpensPansZoomsAndShowsTheMissionMarkers()
+    {
+        World.Reset();
+        MainGame main = World.NewGame();
+        World.Play("Chapter01_Level01", () =>
+        {
+            Player player = World.NewLevelPlayer();
+            Mission one = World.NewMission("One");
+            World.NewMissionLog(one).Missions[0].mapTarget.position = new Vector3(20, 0, 0);
+            GameObject map = new GameObject("MapCamera");
+            map.AddComponent<Camera>().orthographic = true;
+            map.AddComponent<Map>().MapTexture = new Texture2D(1, 1);
+            GameObject mini = new GameObject("MiniMapCamera");
+            mini.transform.parent = player.transform;
+            mini.AddComponent<Camera>();
+            mini.AddComponent<MiniMap>();
+        });
+        Map map2 = Object.FindObjectOfType<Map>();
+        Transform marker = MissionLog.Get.Missions[0].mapTarget;
+        Engine.Run(20);
+        // Closed, the marker sits beside the player, pointing at the goal.
+        Assert.Equal(4f, Vector3.Distance(marker.position, Player.Get.transform.position), 3);
+        Assert.Equal(4f, marker.position.x, 1);
+        Assert.Equal(9f, GameObject.Find("MiniMapCamera").camera.orthographicSize);
+
+        Press(KeyCode.M);
+        Assert.True(map2.mapOpen);
+        Assert.True(main.MapOpen);
+        Assert.True(map2.camera.enabled);
+        Assert.False(HUD.Get.HudEnabled);
+        Assert.Equal(new Vector3(20, 0, 0), marker.position);
+        Assert.Equal(new Vector3(20, 2, 0), marker.GetComponent<MapTarget>().MapText.transform.position);
+
+        // Dragging with the middle button pans, the wheel zooms.
+        Vector3 before = map2.transform.position;
+        Input.HoldMouse(2);
+        Input.SetAxis("Mouse X", 1);
+        Engine.Run(20);
+        Input.ReleaseMouse(2);
+        Input.SetAxis("Mouse X", 0);
+        Assert.True(map2.transform.position.x < before.x - 10);
+        Input.SetAxis("Mouse ScrollWheel", -0.25f);
+        Engine.Run(1);
+        Input.SetAxis("Mouse ScrollWheel", 0);
+        Engine.Run(200);
+        Assert.Equal(25f, map2.camera.orthographicSize, 1);
+
+        Press(KeyCode.M);
+        Assert.False(main.MapOpen);
+        Assert.False(map2.camera.enabled);
+        Assert.True(HUD.Get.HudEnabled);
+        Assert.Equal(4f, marker.position.x, 1);
+    }
 }
