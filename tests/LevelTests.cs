@@ -456,4 +456,57 @@ public class LevelTests
         Assert.True(HUD.Get.HudEnabled);
         Assert.Equal(4f, marker.position.x, 1);
     }
+
+    [Fact]
+    public void TheBossFightRunsToDeathAndMissionCompleteAndSurvivesSaveAndLoad()
+    {
+        World.Reset();
+        MainGame main = World.NewGame();
+        World.Play("Chapter01_Level04", () =>
+        {
+            World.NewLevelPlayer();
+            World.NewMissionLog(World.NewMission("Defeat Isaac"), World.NewMission("Escape"));
+            World.NewBoss(new Vector3(0, 0, 15), 1);
+            Trigger arena = World.NewTrigger("Arena", Trigger.TriggerType.SendMessage, new Vector3(0, 0, 5));
+            arena.target = GameObject.Find("Isaac").transform;
+            arena.message = "StartIsac";
+        });
+        BossScript boss = Object.FindObjectOfType<BossScript>();
+        Engine.Run(100);
+        Assert.Equal(BossScript.MyState.WAITING, boss.mystate);
+        World.Enter(GameObject.Find("Arena").GetComponent<Trigger>());
+        Assert.Equal(BossScript.MyState.SHOOT, boss.mystate);
+        Engine.Run(300);
+        Assert.Equal(BossScript.MyState.WAITFORJUMP, boss.mystate);
+        Assert.Equal("b1s_TakingThehit", MusicManager.Get.lastSong);
+        Engine.Run(1200);
+        Assert.Equal(BossScript.MyState.FIGHTING, boss.mystate);
+        Assert.True(Vector3.Distance(boss.transform.position, new Vector3(0, 0, 10)) < 0.5f);
+
+        // Saved mid-fight and loaded again, the boss is back in the fight where it stood.
+        Press(KeyCode.F5, 10);
+        boss.transform.position = new Vector3(30, 0, 30);
+        Press(KeyCode.F9, 300);
+        boss = Object.FindObjectOfType<BossScript>();
+        Assert.Equal(BossScript.MyState.FIGHTING, boss.mystate);
+        Assert.True(Vector3.Distance(boss.transform.position, new Vector3(0, 0, 10)) < 0.5f);
+
+        // Salt thrown at it hurts through the shield here, 20 a hit at most every three seconds
+        // (slowed down after each); the hit after the fifth kills.
+        int throws = 0;
+        for (; throws < 20 && boss.mystate != BossScript.MyState.DEAD; throws++)
+        {
+            World.Hit(boss, "SaltCan", new Vector3(0, 0, 5));
+            Engine.Run(160);
+        }
+        Assert.True(throws >= 6);
+        Assert.Equal(BossScript.MyState.DEAD, boss.mystate);
+        Assert.True(boss.GetComponent<Ragdoll>().ragdolled);
+        Engine.Run(400);
+        Assert.True(MissionLog.Get.Missions[0].done);
+        Assert.False(boss.gameObject.activeSelf);
+        Press(KeyCode.F5, 10);
+        Press(KeyCode.F9, 300);
+        Assert.False(Resources.FindObjectsOfTypeAll<BossScript>().Single().gameObject.activeSelf);
+    }
 }

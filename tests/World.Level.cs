@@ -176,4 +176,45 @@ public static partial class World
     {
         foreach (string name in names) Resources.Load(name, typeof(AudioClip));
     }
+
+    /// <summary>
+    /// The end boss as its prefab holds it: animator, agent, movement, IK, a ragdoll with a head
+    /// bone, its effects, the versions swapped in the fight, and its jump target.
+    /// </summary>
+    public static BossScript NewBoss(Vector3 at, int mission)
+    {
+        GameObject go = new GameObject("Isaac");
+        go.SetActive(false);
+        go.transform.position = at;
+        go.AddComponent<Animator>();
+        go.AddComponent<NavMeshAgent>();
+        go.AddComponent<EnemyMovement>();
+        go.AddComponent<CharacterIK>();
+        go.AddComponent<Ragdoll>();
+        go.AddComponent<BoxCollider>().isTrigger = true;
+        Transform hips = Bone(go.transform, "Hips", new Vector3(0, 1, 0));
+        Bone(hips, "Head", new Vector3(0, 0.7f, 0)).gameObject.AddComponent<Rigidbody>();
+        Bone(hips, "LeftFoot", new Vector3(-0.1f, -1, 0));
+        Bone(hips, "LeftHand", new Vector3(-0.5f, 0.3f, 0));
+        Bone(hips, "RightHand", new Vector3(0.5f, 0.3f, 0));
+        BossScript boss = go.AddComponent<BossScript>();
+        FillInspector(boss);
+        boss.voicepack = ScriptableObject.CreateInstance<Voicepack>();
+        boss.MissionToComplete = mission;
+        boss.JumpTarget.transform.position = at + new Vector3(0, 0, -5);
+        go.SetActive(true);
+        return boss;
+    }
+
+    /// <summary>
+    /// A thrown object reaches a zone. The stand-in has no physics simulation, so the message is
+    /// sent as the physics engine would send it.
+    /// </summary>
+    public static void Hit(Component zone, string name, Vector3 velocity)
+    {
+        GameObject thrown = new GameObject(name);
+        thrown.transform.position = zone.transform.position;
+        thrown.AddComponent<Rigidbody>().velocity = velocity;
+        zone.gameObject.SendMessage("OnTriggerEnter", thrown.AddComponent<BoxCollider>());
+    }
 }
