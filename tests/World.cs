@@ -15,7 +15,8 @@ public static partial class World
     {
         Engine.Reset();
         Engine.EchoLog = false;
-        Engine.DataPath = Path.Combine(Path.GetTempPath(), "gameplay-components-tests");
+        // Beside the test assembly, so test runs in other worktrees do not share (and delete) it.
+        Engine.DataPath = Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "gameplay-components-tests");
         if (Directory.Exists(Engine.DataPath))
         {
             Directory.Delete(Engine.DataPath, true);
