@@ -509,4 +509,93 @@ public class LevelTests
         Press(KeyCode.F9, 300);
         Assert.False(Resources.FindObjectsOfTypeAll<BossScript>().Single().gameObject.activeSelf);
     }
+
+    [Fact]
+    public void WeatherTrafficExplosivesBobbleheadsAndAnimatedObjectsDoTheirPartInTheLevel()
+    {
+        World.Reset();
+        MainGame main = World.NewGame();
+        GameObject exploder = new GameObject("Exploder");
+        exploder.transform.parent = main.transform;
+        main.ExploderObjectInstance = exploder.AddComponent<ExploderObject>();
+        World.Play("Chapter01_Level03", () =>
+        {
+            World.NewLevelPlayer();
+            World.NewMissionLog(World.NewMission("One"));
+            Weather weather = new GameObject("Weather").AddComponent<Weather>();
+            weather.o_rain = (Resources.Load("Rain") as GameObject).transform;
+            weather.o_lightning = (Resources.Load("Lightning") as GameObject).transform;
+            if (!weather.o_lightning.light) weather.o_lightning.gameObject.AddComponent<Light>();
+            weather.Sound_Thunder = new[] { (AudioClip)Resources.Load("Thunder", typeof(AudioClip)) };
+            GameObject taxi = Resources.Load("Taxi") as GameObject;
+            if (!taxi.collider) { taxi.AddComponent<BoxCollider>(); taxi.AddComponent<Rigidbody>(); }
+            CarSpawner road = new GameObject("Road").AddComponent<CarSpawner>();
+            road.cars.Add(taxi);
+            road.Origin = new Vector3(-40, 0, -200);
+            road.Destination = new Vector3(-40, 0, 200);
+            road.MaxSpeed = 0.5f;
+            road.SpawnInterval = 0;
+            road.SpawnYitter = 0;
+            World.NewEnemy("Jack", new Vector3(-40, 0, 0), MainGame.Get);
+            // Bob's prefab has the mesh it shows burned.
+            GameObject burned = new GameObject("BobBurned");
+            burned.AddComponent<SkinnedMeshRenderer>();
+            burned.SetActive(false);
+            World.NewEnemy("Bob", new Vector3(40, 0, 0), MainGame.Get).heatVisionMesh = burned;
+            MainGame.Get.BurnedMat = new Material();
+            GameObject bomb = new GameObject("Bomb");
+            bomb.transform.position = new Vector3(10, 0, 10);
+            bomb.AddComponent<ExplodeTimer>().timer = 4;
+            new GameObject("Bobblehead").AddComponent<BobbleHead>().xpAmount = 50;
+            GameObject gate = new GameObject("Gate");
+            gate.transform.position = new Vector3(0, 0, 20);
+            Animation swing = gate.AddComponent<Animation>();
+            swing.clip = new AnimationClip { name = "Open", length = 2 };
+            swing.playAutomatically = false;
+            gate.AddComponent<AnimationSave>();
+        });
+        Engine.Run(20);
+        // The storm follows the player with its rain and lightning.
+        Weather storm = Weather.Get ?? Object.FindObjectOfType<Weather>();
+        Assert.Equal(Weather.WeatherType.STORM, storm.weathertype);
+        Assert.Same(storm.transform, storm.lightning.parent);
+        Assert.True(storm.lightning.light.intensity < 1f);
+        Player.Get.transform.position = new Vector3(5, 0, 5);
+        Engine.Run(5);
+        Assert.Equal(5f, storm.transform.position.x, 1);
+
+        // The bobblehead's secret counts in the level's and the profile's statistics.
+        Assert.Equal(1, main.SelectedProfile.data.totalSecrets);
+        Assert.Equal(50, Player.Get.pSkills.experience);
+
+        // A taxi at speed runs Jack over.
+        CarHandler car = Object.FindObjectOfType<CarHandler>();
+        Engine.Run(60);
+        Assert.True(car.GetVelocity() >= 5f);
+        EnemyScript jack = GameObject.Find("Jack").GetComponent<EnemyScript>();
+        car.gameObject.SendMessage("OnTriggerEnter", jack.transform.Find("Hips").collider);
+        Engine.Run(2);
+        Assert.True(GameObject.Find("Jack").GetComponent<Ragdoll>().ragdolled);
+        Assert.Equal(1f, Achievements.Get.achievementlist.Find(a => a.name == "ACH_SEECAR").val);
+
+        // An explosion beside Bob kills him; the timed bomb goes off.
+        GameObject blast = new GameObject("Blast");
+        blast.transform.position = new Vector3(41, 0, 0);
+        blast.AddComponent<ExplosionEffect>();
+        Engine.Run(300);
+        Assert.True(GameObject.Find("Bob").GetComponent<Ragdoll>().ragdolled);
+        Assert.Null(GameObject.Find("Bomb"));
+
+        // The gate opened, saved and loaded, is open again: used, it swings back shut.
+        AnimationSave gate = GameObject.Find("Gate").GetComponent<AnimationSave>();
+        gate.Play();
+        Engine.Run(150);
+        Press(KeyCode.F5, 10);
+        Press(KeyCode.F9, 300);
+        gate = GameObject.Find("Gate").GetComponent<AnimationSave>();
+        Assert.False(gate.clipFwd);
+        gate.Play();
+        Assert.Equal(-1f, gate.animation["Open"].speed);
+        Assert.True(gate.animation.IsPlaying("Open"));
+    }
 }

@@ -53,6 +53,7 @@ public static partial class World
         ach.LoadFromGoogle();
         ach.LoadStats();
         main.WorldTextObj.AddComponent<TextMesh>();
+        if (!main.FireSpawn.GetComponent<Fire>()) main.FireSpawn.gameObject.AddComponent<Fire>();
         main.MainSkin = new GUISkin();
         main.MenuSkin = new GUISkin();
         main.InventorySkin = new GUISkin();
