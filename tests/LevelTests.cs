@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
 /// <summary>
 /// The level's own flow (issue 11): missions, level end, triggers, tutorial, achievements,
@@ -13,25 +12,20 @@ using Xunit.Abstractions;
 [Collection("Engine")]
 public class LevelTests
 {
-    readonly ITestOutputHelper output;
-    public LevelTests(ITestOutputHelper output) { this.output = output; }
-
-    void Dump()
+    static string Norm(string caption)
     {
-        foreach (string l in World.Log.Where(x => !x.Contains("AVPro") && !x.Contains("subs file"))) output.WriteLine(l);
-        output.WriteLine("state " + MainMenu.Get.state);
-        output.WriteLine(GUIRecorder.Describe());
+        return System.Text.RegularExpressions.Regex.Replace(caption ?? "", @"\s+", " ").Trim();
     }
 
     static bool Shows(string caption)
     {
-        return GUIRecorder.Controls.Any(c => c.Caption != null && System.Text.RegularExpressions.Regex.Replace(c.Caption, @"\s+", " ").Trim() == caption);
+        return GUIRecorder.Controls.Any(c => Norm(c.Caption) == caption);
     }
 
     /// <summary>The caption of the control drawn right after the one with this caption.</summary>
     static string After(string caption)
     {
-        int at = GUIRecorder.Controls.First(c => c.Caption == caption).Index;
+        int at = GUIRecorder.Controls.First(c => Norm(c.Caption) == caption).Index;
         return GUIRecorder.Controls.First(c => c.Index == at + 1).Caption;
     }
 
@@ -87,7 +81,6 @@ public class LevelTests
         Assert.True(Shows("The story of Two"));
         Click("CONTINUE");
         Assert.False(log.missionLogEnabled);
-        Dump();
     }
 
     [Fact]
@@ -121,7 +114,6 @@ public class LevelTests
         Assert.Equal("Chapter01_Level02", Application.loadedLevelName);
         Assert.Equal(MainMenu.State.GAME, MainMenu.Get.state);
         Assert.Equal("start_C1L2", main.SelectedProfile.data.LastSave);
-        Dump();
     }
 
     [Fact]
@@ -177,7 +169,6 @@ public class LevelTests
         World.Enter(GameObject.Find("Exit").GetComponent<Trigger>());
         Engine.Run(2);
         Assert.Equal("Chapter01_Level03", Application.loadedLevelName);
-        Dump();
     }
 
     /// <summary>The tutorial level: the guide with its groups of items, and a donut to pick up.</summary>
@@ -241,7 +232,6 @@ public class LevelTests
         World.Play("Tutorial", TutorialLevel);
         Engine.Run(5);
         Assert.Equal(NewTutorial.NewTutorialState.Exit, Object.FindObjectOfType<NewTutorial>().state);
-        Dump();
     }
 
     [Fact]
@@ -340,7 +330,6 @@ public class LevelTests
         Assert.Equal(MainMenu.State.GAME, MainMenu.Get.state);
         Assert.Equal(played, World.Log.Count(l => l == "Movie loaded"));
         Assert.False(CutsceneHandler.Get.cutsceneIsPlaying);
-        Dump();
     }
 
     /// <summary>The player stays in a music area; the physics engine reports it every step.</summary>
@@ -597,5 +586,114 @@ public class LevelTests
         gate.Play();
         Assert.Equal(-1f, gate.animation["Open"].speed);
         Assert.True(gate.animation.IsPlaying("Open"));
+    }
+
+    [Fact]
+    public void MissionsOpenOnlyWhenAllTheyNeedIsDoneAndSubMissionsCompleteTheirMission()
+    {
+        World.Reset();
+        World.NewGame();
+        World.Play("Chapter01_Level01", () =>
+        {
+            MissionLog log = ThreeMissions();
+            log.Missions[1].subMissions.Add(new Mission { name = "Two-a", active = true });
+            log.Missions[1].subMissions.Add(new Mission { name = "Two-b", active = true });
+        });
+        MissionLog missions = MissionLog.Get;
+        Engine.Run(20);
+        // Numbers are 1-based; out of range, or a mission not yet open, completes nothing.
+        Assert.False(missions.MissionDone(0));
+        Assert.False(missions.MissionDone(4));
+        Assert.False(missions.MissionDone(3));
+        Assert.True(missions.MissionDone(2, 1, true));
+        Assert.False(missions.Missions[1].done);
+        Assert.True(missions.MissionDone(1, -1, true));
+        Assert.False(missions.Missions[2].active);
+        Assert.True(missions.MissionDone(2, 2, true));
+        Assert.True(missions.Missions[1].done);
+        Assert.True(missions.Missions[2].active);
+        Assert.False(missions.MissionDone(2, -1, true));
+    }
+
+    [Fact]
+    public void StatsCountOncePerHashAndUnknownStatsAreIgnored()
+    {
+        World.Reset();
+        World.NewGame();
+        World.Play("Chapter01_Level01", () => { World.NewLevelPlayer(); World.NewMissionLog(); });
+        Achievements ach = Achievements.Get;
+        ach.SetStat("ACH_DECAP", 1, 11);
+        ach.SetStat("ACH_DECAP", 1, 11);
+        ach.SetStat("ACH_DECAP", 2, 12);
+        ach.SetStat("ACH_NOSUCHSTAT", 1, 13);
+        Assert.Equal(3f, ach.GetStat("ACH_DECAP"));
+        Assert.Equal(0f, ach.GetStat("ACH_NOSUCHSTAT"));
+        Assert.Contains("MISSING ACH ACH_NOSUCHSTAT", World.Log);
+        // Every kill in one level is one source: the level.
+        World.NewEnemy("Jack", new Vector3(0, 0, 10), MainGame.Get);
+        World.NewEnemy("Bob", new Vector3(5, 0, 10), MainGame.Get);
+        Engine.Run(5);
+        foreach (string name in new[] { "Jack", "Bob" })
+        {
+            GameObject.Find(name).GetComponent<EnemyScript>().DieRagdoll();
+            Engine.Run(5);
+            MainGame.Get.logger.LogDeath();
+        }
+        Assert.Equal(1f, ach.GetStat("ACH_KILLS"));
+    }
+
+    [Fact]
+    public void TheLevelTitleFollowsTheScoreThresholds()
+    {
+        World.Reset();
+        MainGame main = World.NewGame();
+        World.Play("Chapter01_Level01", () => ThreeMissions());
+        Engine.Run(20);
+        MissionLog log = MissionLog.Get;
+        log.ToggleEndScreen();
+        Engine.Run(2);
+        // Ten lifelines used cancel their bonus; each death is 10, each secret 100.
+        var table = new[] { new { deaths = 9, secrets = 0, title = "SUBORDINATE" }, new { deaths = 10, secrets = 0, title = "SARGATANAS" },
+            new { deaths = 0, secrets = 2, title = "AGALIAREPT" }, new { deaths = 0, secrets = 4, title = "SATANACHIA" },
+            new { deaths = 0, secrets = 5, title = "LUCIFUGE ROFOCALE" }, new { deaths = 0, secrets = 6, title = "ASTAROTH" },
+            new { deaths = 0, secrets = 7, title = "BEELZEBUB" }, new { deaths = 0, secrets = 8, title = "SATAN" } };
+        foreach (var row in table)
+        {
+            main.logger.LoadData(new LevelLoggerData { lifelinesUsed = 10, deaths = row.deaths, secrets = row.secrets });
+            Engine.Run(1);
+            Assert.Equal(row.title, After("TITLE:"));
+        }
+    }
+
+    [Fact]
+    public void SaveIDsComeFromThePositionAndStayApartForObjectsInOnePlace()
+    {
+        World.Reset();
+        MainGame main = World.NewGame();
+        World.Play("Chapter01_Level01", () =>
+        {
+            ThreeMissions();
+            World.NewTrigger("Heal", Trigger.TriggerType.AddHealth, new Vector3(10, 0, 0));
+            World.NewTrigger("Mana", Trigger.TriggerType.AddMana, new Vector3(10, 0, 0));
+            GameObject lamp = new GameObject("Lamp");
+            lamp.transform.position = new Vector3(10, 0, 0);
+            lamp.AddComponent<BoxCollider>();
+            lamp.AddComponent<Rigidbody>();
+            lamp.AddComponent<Item>().Properties.Add(new ItemProperty { type = Item.PropertyType.Pickup });
+        });
+        Engine.Run(150);
+        Trigger heal = GameObject.Find("Heal").GetComponent<Trigger>();
+        Trigger mana = GameObject.Find("Mana").GetComponent<Trigger>();
+        // (10+500) * 500 * 500, one of the two stepped up by one.
+        Assert.Equal(new[] { 127500000, 127500001 }, new[] { heal.ID, mana.ID }.OrderBy(i => i));
+        Assert.Equal(127500000, GameObject.Find("Lamp").GetComponent<Item>().GetID);
+        Assert.DoesNotContain(World.Errors, e => e.Contains("AllocateID"));
+
+        Player.Get.SetHealth(50);
+        World.Enter(heal);
+        Press(KeyCode.F5, 10);
+        Press(KeyCode.F9, 300);
+        Assert.False(GameObject.Find("Heal") != null);
+        Assert.True(GameObject.Find("Mana").activeSelf);
     }
 }
