@@ -51,8 +51,11 @@ public class FlowTests
     public void EscapePausesWithTimeStoppedAndContinueOrEscapeResumes()
     {
         NewGame("Hana");
+        Assert.True(Screen.lockCursor);
+        Assert.False(Screen.showCursor);
         Pause();
         Assert.Equal(MainMenu.State.MENU, MainMenu.Get.state);
+        Assert.True(Screen.showCursor);
         foreach (string b in new[] { "CONTINUE", "SAVE", "LOAD", "OPTIONS", "PROFILES", "STATS", "CREDITS", "QUIT" })
             Assert.NotNull(World.Control("Button", b));
         Assert.True(Time.timeScale < 0.001f);
