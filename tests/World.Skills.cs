@@ -1,0 +1,188 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Skills (issue 9): the main object with the skill tree as the scene's SkillEditor holds it, a
+/// level with the player and enemies, and the player's hands on the tree and the skill keys.
+/// </summary>
+public static partial class World
+{
+    public const int TreeLevel = 2;
+
+    static Skill NewSkill(int id, string name, SkillType type, TargetType target, float mana, float cooldown, float x, float y, params int[] parents)
+    {
+        Skill s = new Skill { id = id, name = name, type = type, targetType = target, mana = mana, cooldown = cooldown, inUse = true };
+        s.myPos = new Vector2(x, y);
+        foreach (int p in parents)
+        {
+            s.pids.Add(new ParentSkill { id = p });
+        }
+        return s;
+    }
+
+    /// <summary>
+    /// The tree in three columns (mental, telekinetic, heat); a skill with parents opens once a
+    /// parent reaches level 3. Names are the messages the skills send.
+    /// </summary>
+    public static List<Skill> SkillTree()
+    {
+        Skill mind = NewSkill(4, "Mindcontrol", SkillType.Target, TargetType.Enemy, 20, 5, -2, 0);
+        mind.channeling = true;
+        Skill invis = NewSkill(9, "Invisibility", SkillType.Self, TargetType.Both, 10, 2, 1, 0);
+        invis.channeling = true;
+        Skill wave = NewSkill(15, "PushWave", SkillType.Area, TargetType.Both, 30, 4, 1, 1);
+        wave.skillname = "Push";
+        return new List<Skill>
+        {
+            NewSkill(1, "Blind", SkillType.Target, TargetType.Enemy, 20, 5, -3, 0),
+            NewSkill(2, "Paralyze", SkillType.Target, TargetType.Enemy, 20, 5, -3, 1, 1),
+            NewSkill(3, "Rage", SkillType.Target, TargetType.Enemy, 30, 5, -3, 2, 2),
+            mind,
+            NewSkill(5, "ControlLeap", SkillType.Target, TargetType.MCTarget, 10, 2, -2, 1, 4),
+            NewSkill(6, "ControlAttack", SkillType.Passive, TargetType.MCSelf, 0, 1, -2, 2, 4),
+            NewSkill(7, "Push", SkillType.Target, TargetType.Both, 10, 2, 0, 0),
+            NewSkill(8, "Pull", SkillType.Target, TargetType.Both, 10, 2, 0, 1, 7),
+            invis,
+            wave,
+            NewSkill(10, "FireSoul", SkillType.Passive, TargetType.Both, 0, 1, 2, 0),
+            NewSkill(11, "Burn", SkillType.Target, TargetType.Enemy, 40, 10, 2, 1, 10),
+            NewSkill(12, "HeatStroke", SkillType.Target, TargetType.Enemy, 30, 5, 3, 0),
+            NewSkill(13, "CardiacArrest", SkillType.Target, TargetType.Enemy, 30, 5, 3, 1, 12),
+            NewSkill(14, "ChokePoison", SkillType.Target, TargetType.Enemy, 30, 5, 3, 2, 13),
+        };
+    }
+
+    static GameObject Prefab(string name, params System.Type[] components)
+    {
+        GameObject go = Resources.Load(name) as GameObject;
+        foreach (System.Type t in components)
+        {
+            if (!go.GetComponent(t))
+            {
+                go.AddComponent(t);
+            }
+        }
+        return go;
+    }
+
+    /// <summary>
+    /// The main object as the first scene holds it, kept over level loads, with the skill tree
+    /// closed; then level 2 is loaded with what build puts in it (the player first).
+    /// </summary>
+    public static MainGame NewSkillGame(System.Action build)
+    {
+        Reset();
+        MainGame main = NewMain();
+        GameObject go = main.gameObject;
+        go.AddComponent<HUD>();
+        go.AddComponent<Cursor>();
+        go.AddComponent<MainMenu>().Tips.Add("Tip");
+        SkillEditor editor = go.AddComponent<SkillEditor>();
+        editor.editorEnabled = false;
+        editor.skills = SkillTree();
+        main.PlayerRaycastMask = LayerMask.GetMask("Default", "EnemyBase");
+        main.EnemyRaycastMask = LayerMask.GetMask("Default", "EnemyBase");
+        main.WallsMask = LayerMask.GetMask("Walls");
+        main.PieTimer = Prefab("Test_PieTimer", typeof(PieTimer), typeof(FollowTargetBoundsCenter));
+        Object.DontDestroyOnLoad(go);
+        // The project's input settings: the Drop button on the same key as the game's own binding.
+        Input.SetButton("Drop", KeyCode.X);
+        Engine.RegisterLevel(0, "Menu");
+        Engine.RegisterLevel(TreeLevel, "Chapter01_Level02", build);
+        Engine.LoadLevelNow(TreeLevel);
+        Engine.Run(60);
+        return main;
+    }
+
+    /// <summary>
+    /// The player as a level holds it, on its own layer, with the level-up light and the mouse
+    /// look on the camera rig.
+    /// </summary>
+    public static Player NewSkillPlayer()
+    {
+        Player player = NewPlayer();
+        player.gameObject.layer = LayerMask.NameToLayer("Player");
+        player.LevelUpEffect = Prefab("LevelUpLight", typeof(Light), typeof(LevelUpEffect)).transform;
+        Camera.main.transform.parent.gameObject.AddComponent<MouseLook>();
+        return player;
+    }
+
+    /// <summary>
+    /// An enemy with the heat-vision mesh its prefab carries.
+    /// </summary>
+    public static EnemyScript NewSkillEnemy(string name, Vector3 pos)
+    {
+        EnemyScript enemy = NewEnemy(name, pos, MainGame.Get);
+        GameObject mesh = new GameObject("HeatVisionMesh");
+        mesh.AddComponent<SkinnedMeshRenderer>();
+        mesh.transform.parent = enemy.transform;
+        mesh.SetActive(false);
+        enemy.heatVisionMesh = mesh;
+        return enemy;
+    }
+
+    /// <summary>
+    /// Moves the mouse to a point of the screen given in GUI coordinates (origin top left).
+    /// </summary>
+    public static void MouseAt(Vector2 gui)
+    {
+        Input.SetMousePosition(new Vector3(gui.x, Screen.height - gui.y, 0));
+    }
+
+    /// <summary>
+    /// The centre of a skill's icon in the tree, as SkillEditor places it.
+    /// </summary>
+    public static Vector2 IconCentre(Skill s)
+    {
+        float size = SkillEditor.Get.IconSize * ((float)Screen.height / 1080 * 1.5f);
+        return new Vector2(Screen.width / 2 + 20 - size + s.myPos.x * size + size / 2, size + s.myPos.y * (size + SkillEditor.Get.IconYCap) + size / 2);
+    }
+
+    public static Vector2 SlotCentre(int i)
+    {
+        return new Vector2(Screen.width / 2 - 150 + i * 55 + 25, Screen.height - 35);
+    }
+
+    public static Skill TreeSkill(string name)
+    {
+        return SkillEditor.Get.skills.Find(s => s.name == name);
+    }
+
+    /// <summary>
+    /// Clicks a skill's icon in the open tree, as often as asked.
+    /// </summary>
+    public static void ClickSkill(string name, int times = 1)
+    {
+        for (int i = 0; i < times; i++)
+        {
+            MouseAt(IconCentre(TreeSkill(name)));
+            Engine.Run(1);
+            Input.PressMouse(0);
+            Engine.Run(8);
+        }
+    }
+
+    /// <summary>
+    /// Presses a key for one frame and runs a few more.
+    /// </summary>
+    public static void Key(KeyCode key, int frames = 3)
+    {
+        Input.Press(key);
+        Engine.Run(frames);
+    }
+
+    /// <summary>
+    /// With points to spend, opens the tree, buys the levels asked (name, levels, ...), accepts.
+    /// </summary>
+    public static void Learn(params object[] buys)
+    {
+        SkillEditor.Get.SkillPoints += 20;
+        Key(KeyCode.C);
+        for (int i = 0; i < buys.Length; i += 2)
+        {
+            ClickSkill((string)buys[i], (int)buys[i + 1]);
+        }
+        GUIRecorder.Click("Accept");
+        Engine.Run(3);
+    }
+}
