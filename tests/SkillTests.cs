@@ -40,4 +40,52 @@ public class SkillTests
         Assert.False(soul);
         Assert.Equal(2, SkillEditor.Get.SkillPoints);
     }
+
+    [Fact]
+    public void TheSkillTreeSpendsPointsOpensChildrenFillsSlotsAndIsSavedAndLoaded()
+    {
+        World.NewSkillGame(() => World.NewSkillPlayer());
+        SkillEditor editor = SkillEditor.Get;
+        for (int i = 0; i < 5; i++)
+        {
+            Player.Get.LevelUp();
+        }
+        World.Key(KeyCode.C);
+        Assert.True(Shows("AVAILABLE POINTS: 5"));
+        Skill push = World.TreeSkill("Push"), pull = World.TreeSkill("Pull");
+        // A child is shut until its parent reaches level 3; a fourth level is not sold.
+        World.ClickSkill("Pull");
+        World.ClickSkill("Push", 2);
+        Assert.False(pull.enabled);
+        World.ClickSkill("Push", 2);
+        Assert.Equal(3, push.levels);
+        Assert.True(pull.enabled);
+        World.ClickSkill("Pull");
+        World.ClickSkill("Blind");
+        Assert.Equal(1, pull.levels);
+        Assert.Equal(0, editor.SkillPoints);
+        // Bought skills take the first free slots; a right click empties one, a drag fills one.
+        Assert.Equal(new[] { "Push", "Pull", "Blind" }, editor.slots.Where(s => s.skill != null).Select(s => s.skill.name));
+        World.MouseAt(World.SlotCentre(1));
+        Engine.Run(1);
+        Input.PressMouse(1);
+        Engine.Run(2);
+        World.Drag(World.IconCentre(pull), World.SlotCentre(5));
+        Assert.Same(pull, editor.slots[5].skill);
+        Assert.Null(editor.slots[1].skill);
+        GUIRecorder.Click("Accept");
+        Engine.Run(3);
+        Assert.False(Shows("Skill Tree"));
+        Assert.Equal(new[] { "Push", "Blind", "Pull" }, PlayerSkills.Get.Skills.Select(s => s.name));
+
+        // The next level starts from the profile's file.
+        string file = Path.Combine(Engine.DataPath, "Skills_" + MainGame.Get.SelectedProfile.name + ".xml");
+        Assert.Contains("<levels>3</levels>", File.ReadAllText(file));
+        Engine.LoadLevelNow(World.TreeLevel);
+        Engine.Run(5);
+        Assert.Equal(3, push.levels);
+        Assert.Equal(1, pull.levels);
+        Assert.Equal(0, editor.SkillPoints);
+        Assert.Equal(new[] { "Push", "Blind", "Pull" }, PlayerSkills.Get.Skills.Select(s => s.name));
+    }
 }

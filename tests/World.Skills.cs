@@ -163,6 +163,23 @@ public static partial class World
     }
 
     /// <summary>
+    /// Drags with the left button from one point of the screen to another (GUI coordinates).
+    /// </summary>
+    public static void Drag(Vector2 from, Vector2 to)
+    {
+        MouseAt(from);
+        Engine.Run(1);
+        Input.HoldMouse(0);
+        Engine.Run(1);
+        MouseAt(from + new Vector2(10, 0));
+        Engine.Run(1);
+        MouseAt(to);
+        Engine.Run(1);
+        Input.ReleaseMouse(0);
+        Engine.Run(2);
+    }
+
+    /// <summary>
     /// Presses a key for one frame and runs a few more.
     /// </summary>
     public static void Key(KeyCode key, int frames = 3)
