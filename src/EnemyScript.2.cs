@@ -833,15 +833,15 @@ public partial class EnemyScript : MonoBehaviour
     }
 
     /// <summary>
-    /// Order matters: leaving Normal triggers MindControl(false, false) even when the request is
-    /// then refused. Insane accepts only Dead, Dead accepts nothing, Panic accepts only Normal or
+    /// Order matters: leaving Mindcontrol triggers MindControl(false, false) even when the request
+    /// is then refused. Insane accepts only Dead, Dead accepts nothing, Panic accepts only Normal or
     /// Incapacitated.
     /// </summary>
     public void SetState(State stat)
     {
         if (state == State.Insane && stat != State.Dead) return;
-        if (state == State.Normal 
-            && stat != State.Normal) MindControl(false, false); ;
+        if (state == State.Mindcontrol 
+            && stat != State.Mindcontrol) MindControl(false, false); ;
         if (state == State.Dead) return;
         if (state == State.Panic && stat != State.Normal && stat != State.Incapacitated) return;
         if (state == State.Sitting && stat != State.Sitting) breakSit = true;

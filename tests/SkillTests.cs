@@ -88,4 +88,26 @@ public class SkillTests
         Assert.Equal(0, editor.SkillPoints);
         Assert.Equal(new[] { "Push", "Blind", "Pull" }, PlayerSkills.Get.Skills.Select(s => s.name));
     }
+
+    [Fact]
+    public void ASlottedSkillIsCastOnItsTargetPaysPowerThenCoolsDown()
+    {
+        EnemyScript jack = World.NewSkillGameWithJack();
+        World.Learn("Blind", 1);
+        Engine.Run(100);
+        Player player = Player.Get;
+        Skill blind = PlayerSkills.Get.Skills[0];
+        Assert.Same(jack.transform, player.TargetedObject);
+        World.Key(KeyCode.Alpha1, 20);
+        Assert.Equal(70f, player.Mana);
+        Assert.Equal(EnemyScript.State.Incapacitated, jack.state);
+        Assert.False(blind.ready);
+
+        // Pressed again while it cools down, it is refused.
+        World.Key(KeyCode.Alpha1, 30);
+        Assert.Equal(70f, player.Mana);
+        Assert.True(Shows("COOLDOWN"));
+        Engine.Run(250);
+        Assert.True(blind.ready);
+    }
 }

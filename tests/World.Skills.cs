@@ -30,8 +30,8 @@ public static partial class World
         mind.channeling = true;
         Skill invis = NewSkill(9, "Invisibility", SkillType.Self, TargetType.Both, 10, 2, 1, 0);
         invis.channeling = true;
-        Skill wave = NewSkill(15, "PushWave", SkillType.Area, TargetType.Both, 30, 4, 1, 1);
-        wave.skillname = "Push";
+        Skill cremation = NewSkill(15, "Cremation", SkillType.Area, TargetType.Both, 30, 4, 1, 1);
+        cremation.skillname = "Cremate";
         return new List<Skill>
         {
             NewSkill(1, "Blind", SkillType.Target, TargetType.Enemy, 20, 5, -3, 0),
@@ -43,7 +43,7 @@ public static partial class World
             NewSkill(7, "Push", SkillType.Target, TargetType.Both, 10, 2, 0, 0),
             NewSkill(8, "Pull", SkillType.Target, TargetType.Both, 10, 2, 0, 1, 7),
             invis,
-            wave,
+            cremation,
             NewSkill(10, "FireSoul", SkillType.Passive, TargetType.Both, 0, 1, 2, 0),
             NewSkill(11, "Burn", SkillType.Target, TargetType.Enemy, 40, 10, 2, 1, 10),
             NewSkill(12, "HeatStroke", SkillType.Target, TargetType.Enemy, 30, 5, 3, 0),
@@ -84,6 +84,7 @@ public static partial class World
         main.EnemyRaycastMask = LayerMask.GetMask("Default", "EnemyBase");
         main.WallsMask = LayerMask.GetMask("Walls");
         main.PieTimer = Prefab("Test_PieTimer", typeof(PieTimer), typeof(FollowTargetBoundsCenter));
+        Prefab("MagicParticles", typeof(EffectSettings));
         Object.DontDestroyOnLoad(go);
         // The project's input settings: the Drop button on the same key as the game's own binding.
         Input.SetButton("Drop", KeyCode.X);
@@ -103,6 +104,7 @@ public static partial class World
         Player player = NewPlayer();
         player.gameObject.layer = LayerMask.NameToLayer("Player");
         player.LevelUpEffect = Prefab("LevelUpLight", typeof(Light), typeof(LevelUpEffect)).transform;
+        player.gameObject.AddComponent<ItemHandler>();
         Camera.main.transform.parent.gameObject.AddComponent<MouseLook>();
         return player;
     }
@@ -177,6 +179,15 @@ public static partial class World
         Engine.Run(1);
         Input.ReleaseMouse(0);
         Engine.Run(2);
+    }
+
+    /// <summary>
+    /// A level with the player and, four steps ahead of the camera, Jack.
+    /// </summary>
+    public static EnemyScript NewSkillGameWithJack()
+    {
+        NewSkillGame(() => { NewSkillPlayer(); NewSkillEnemy("Jack", new Vector3(0, 0, 4)); });
+        return GameObject.Find("Jack").GetComponent<EnemyScript>();
     }
 
     /// <summary>
