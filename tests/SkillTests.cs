@@ -110,4 +110,105 @@ public class SkillTests
         Engine.Run(250);
         Assert.True(blind.ready);
     }
+
+    [Fact]
+    public void DeclineRefundsThePointsAndShutsTheOpenedChildAgain()
+    {
+        World.NewSkillGame(() => World.NewSkillPlayer());
+        World.Learn("Push", 1);
+        int points = SkillEditor.Get.SkillPoints;
+        World.Key(KeyCode.C);
+        World.ClickSkill("Push", 2);
+        World.ClickSkill("Pull");
+        Assert.Equal(1, World.TreeSkill("Pull").levels);
+        GUIRecorder.Click("Decline");
+        Engine.Run(3);
+        Assert.Equal(points, SkillEditor.Get.SkillPoints);
+        Assert.Equal(1, World.TreeSkill("Push").levels);
+        Assert.False(World.TreeSkill("Pull").enabled);
+        Assert.DoesNotContain(World.TreeSkill("Pull"), SkillEditor.Get.slots.Select(s => s.skill));
+    }
+
+    [Fact]
+    public void ACastIsRefusedWithoutTargetOrPower()
+    {
+        World.NewSkillGame(() => World.NewSkillPlayer());
+        World.Learn("Blind", 1);
+        World.Key(KeyCode.Alpha1, 30);
+        Assert.True(Shows("NEED A TARGET"));
+
+        EnemyScript jack = World.NewSkillGameWithJack();
+        World.Learn("Blind", 1);
+        Engine.Run(100);
+        Player.Get.Mana = 15;
+        World.Key(KeyCode.Alpha1, 30);
+        Assert.True(Shows("NOT ENOUGH POWER"));
+        Assert.Equal(15f, Player.Get.Mana);
+        Assert.Equal(EnemyScript.State.Normal, jack.state);
+        Assert.True(PlayerSkills.Get.Skills[0].ready);
+    }
+
+    [Fact]
+    public void AChannelledSkillDrainsPowerUntilDropped()
+    {
+        World.NewSkillGame(() => World.NewSkillPlayer());
+        World.Learn("Invisibility", 2);
+        Player player = Player.Get;
+        World.Key(KeyCode.Alpha1, 20);
+        Assert.True(player.invisible);
+        Assert.Equal(90f, player.Mana);
+        // Each second at level 2 costs 15 / 2.
+        Engine.Run(60);
+        Assert.Equal(82.5f, player.Mana);
+        Engine.Run(50);
+        Assert.Equal(75f, player.Mana);
+        World.Key(KeyCode.X);
+        Assert.False(PlayerSkills.Get.channeling);
+        Assert.False(player.invisible);
+        Engine.Run(100);
+        Assert.Equal(75f, player.Mana);
+    }
+
+    [Fact]
+    public void FireSoulRegeneratesPowerAndAKillAddsIt()
+    {
+        EnemyScript jack = World.NewSkillGameWithJack();
+        Player player = Player.Get;
+        player.Mana = 50;
+        Engine.Run(200);
+        Assert.Equal(50f, player.Mana);
+        World.Learn("FireSoul", 2);
+        // Two points a second per level, once the bar has settled.
+        Engine.Run(400);
+        Assert.True(player.Mana >= 58f && player.Mana % 4 == 2, "power " + player.Mana);
+        player.Mana = 20;
+        Engine.Run(60);
+        jack.Die();
+        Engine.Run(2);
+        // 40 for the kill and 10 a FireSoul level.
+        Assert.Equal(80f, player.Mana);
+    }
+
+    [Fact]
+    public void AnAreaSkillReachesWhatLiesAroundThePlayer()
+    {
+        World.NewSkillGame(() => World.NewSkillPlayer());
+        World.Learn("Cremation", 2);
+        GameObject near = Limb("Arm", new Vector3(1, 0.2f, 2)), far = Limb("Leg", new Vector3(0, 0.2f, 6));
+        World.Key(KeyCode.Alpha1, 20);
+        Assert.False(near.activeSelf);
+        Assert.True(far.activeSelf);
+        Assert.Equal(5, PlayerSkills.Get.experience);
+    }
+
+    // A limb cut off a body, as the slicing leaves it.
+    static GameObject Limb(string name, Vector3 pos)
+    {
+        GameObject limb = new GameObject(name);
+        limb.transform.position = pos;
+        limb.AddComponent<BoxCollider>().size = Vector3.one * 0.3f;
+        limb.AddComponent<Rigidbody>();
+        limb.AddComponent<SkillComponent>();
+        return limb;
+    }
 }

@@ -71,7 +71,15 @@ public static partial class World
     /// </summary>
     public static MainGame NewSkillGame(System.Action build)
     {
-        Reset();
+        // Reset's data folder is shared by every test run on the machine; these runs keep their own.
+        Engine.Reset();
+        Engine.EchoLog = false;
+        Engine.DataPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "skill-tests-" + System.Diagnostics.Process.GetCurrentProcess().Id);
+        if (System.IO.Directory.Exists(Engine.DataPath))
+        {
+            System.IO.Directory.Delete(Engine.DataPath, true);
+        }
+        System.IO.Directory.CreateDirectory(Engine.DataPath);
         MainGame main = NewMain();
         GameObject go = main.gameObject;
         go.AddComponent<HUD>();
@@ -83,7 +91,8 @@ public static partial class World
         main.PlayerRaycastMask = LayerMask.GetMask("Default", "EnemyBase");
         main.EnemyRaycastMask = LayerMask.GetMask("Default", "EnemyBase");
         main.WallsMask = LayerMask.GetMask("Walls");
-        main.PieTimer = Prefab("Test_PieTimer", typeof(PieTimer), typeof(FollowTargetBoundsCenter));
+        main.PieTimer = Prefab("Skills_PieTimer", typeof(PieTimer), typeof(FollowTargetBoundsCenter));
+        main.WorldTextObj = Prefab("Skills_WorldText", typeof(TextMesh));
         Prefab("MagicParticles", typeof(EffectSettings));
         Object.DontDestroyOnLoad(go);
         // The project's input settings: the Drop button on the same key as the game's own binding.
@@ -102,10 +111,13 @@ public static partial class World
     public static Player NewSkillPlayer()
     {
         Player player = NewPlayer();
+        // Held and targeted objects are the game's state, not inspector values.
+        player.TargetObject = player.TargetedObject = player.SelectedItem = player.DraggedItem = null;
         player.gameObject.layer = LayerMask.NameToLayer("Player");
         player.LevelUpEffect = Prefab("LevelUpLight", typeof(Light), typeof(LevelUpEffect)).transform;
         player.gameObject.AddComponent<ItemHandler>();
         Camera.main.transform.parent.gameObject.AddComponent<MouseLook>();
+        Camera.main.gameObject.AddComponent<Vignetting>();
         return player;
     }
 
