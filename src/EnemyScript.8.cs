@@ -293,14 +293,14 @@ public partial class EnemyScript : MonoBehaviour {
 	public void CardiacArrest(float skillLevel) {
 		SetState(State.Distracted);
 		nav.Stop();
-		// Success is uniform in [skillLevel, 10), and a value above 6 means the enemy survives.
-		// With skillLevel 4, survival is 4/6, about 67%. With skillLevel 6 or more it is certain.
+		// Success is uniform in [skillLevel, 10), and a value below 6 means the enemy survives.
+		// With skillLevel 3, survival is 3/7, about 43%. With skillLevel 6 or more it never is.
 		float Success = Random.Range(skillLevel, 10);
 		StartCoroutine( Cardiac(Success) );
 	}
 
 	IEnumerator Cardiac(float random) {
-		if (random > 6) {
+		if (random < 6) {
 			Debug.Log("Did not die");
 			animatr.SetInteger("OutsideAnim", 2);
 			// OutsideAnim is pulsed for 0.1 s and then cleared, so the animator fires the reaction
@@ -576,9 +576,9 @@ public partial class EnemyScript : MonoBehaviour {
 	
 	IEnumerator Raging(float range) {
 
-		// Only colliders on the "Enemy" layer within range are found. range is the skill level
-		// itself, used as a distance.
-		LayerMask Enemy = 1 << LayerMask.NameToLayer("Enemy");
+		// Only colliders on the "EnemyBase" layer (the characters' own colliders) within range are
+		// found. range is the skill level itself, used as a distance.
+		LayerMask Enemy = 1 << LayerMask.NameToLayer("EnemyBase");
 
 		Collider[] hitColls = Physics.OverlapSphere(transform.position, range, Enemy.value);
 		

@@ -211,4 +211,87 @@ public class SkillTests
         limb.AddComponent<SkillComponent>();
         return limb;
     }
+
+    [Theory]
+    [InlineData("Push", 2)]
+    [InlineData("Pull", 2)]
+    [InlineData("Blind", 2)]
+    [InlineData("Paralyze", 2)]
+    [InlineData("Rage", 3)]
+    [InlineData("Burn", 1)]
+    [InlineData("HeatStroke", 3)]
+    [InlineData("CardiacArrest", 3)]
+    [InlineData("ChokePoison", 1)]
+    public void EachEnemySkillReachesTheEnemyWithItsEffectAtItsLevel(string name, int level)
+    {
+        EnemyScript jack = World.NewSkillGameWithJack();
+        EnemyScript bob = World.NewSkillEnemy("Bob", new Vector3(2, 0, 4));
+        KeyCode key = World.LearnWithParents(name, level);
+        Engine.Run(100);
+        World.Key(key, 20);
+        Vector3 chest = jack.transform.Find("Hips/Spine/Chest").rigidbody.velocity;
+        switch (name)
+        {
+            case "Push":
+            case "Pull":
+                // Thrown, away or towards the player, at 20 a level.
+                Assert.True(jack.GetComponent<Ragdoll>().ragdolled);
+                Assert.Equal(name == "Push" ? 40f : -40f, chest.z, 0);
+                break;
+            case "Blind":
+                // Five seconds a level.
+                Assert.Equal(EnemyScript.State.Incapacitated, jack.state);
+                PieTimer timer = Object.FindObjectOfType<PieTimer>();
+                Assert.Equal("BLINDED", timer.Text);
+                Assert.InRange(timer.Timer, 9.5f, 10f);
+                break;
+            case "Paralyze":
+                // A second a level.
+                Engine.Run(80);
+                Assert.Equal(0f, jack.animatr.speed);
+                Engine.Run(20);
+                Assert.Equal(1f, jack.animatr.speed);
+                break;
+            case "Rage":
+                // Goes for the enemy within as many steps as its level.
+                Engine.Run(200);
+                Assert.Equal(EnemyScript.State.Distracted, bob.state);
+                Assert.True(Vector3.Distance(jack.transform.position, bob.transform.position) < 1f);
+                break;
+            case "Burn":
+                Assert.Equal(EnemyScript.State.Dead, jack.state);
+                Assert.NotNull(jack.transform.Find("Hips").Find("Hips FIRE"));
+                break;
+            case "HeatStroke":
+            case "CardiacArrest":
+                // Struck; whether it kills is the level's chance (see the test below).
+                Assert.Equal(EnemyScript.State.Distracted, jack.state);
+                break;
+            case "ChokePoison":
+                Engine.Run(40);
+                Assert.Equal(EnemyScript.State.Incapacitated, jack.state);
+                Assert.True(jack.animatr.GetCurrentAnimatorStateInfo(0).IsName("Choke"));
+                break;
+        }
+    }
+
+    [Theory]
+    [InlineData("HeatStroke", 0.35f)]
+    [InlineData("CardiacArrest", 0.5f)]
+    public void HeatStrokeAndCardiacArrestKillMoreSurelyAtAHigherLevel(string name, float draw)
+    {
+        EnemyScript jack = World.NewSkillGameWithJack();
+        EnemyScript bob = World.NewSkillEnemy("Bob", new Vector3(20, 0, 4));
+        Engine.Run(100);
+        // The same chance at level 1 spares Jack and at level 3 kills Bob.
+        int seed = 0;
+        for (Random.seed = seed; System.Math.Abs(Random.value - draw) > 0.02f; Random.seed = ++seed) { }
+        Random.seed = seed;
+        jack.SendMessage(name, 1);
+        Random.seed = seed;
+        bob.SendMessage(name, 3);
+        Engine.Run(150);
+        Assert.Equal(EnemyScript.State.Normal, jack.state);
+        Assert.Equal(EnemyScript.State.Dead, bob.state);
+    }
 }

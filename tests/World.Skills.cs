@@ -93,6 +93,8 @@ public static partial class World
         main.WallsMask = LayerMask.GetMask("Walls");
         main.PieTimer = Prefab("Skills_PieTimer", typeof(PieTimer), typeof(FollowTargetBoundsCenter));
         main.WorldTextObj = Prefab("Skills_WorldText", typeof(TextMesh));
+        main.FireSpawn = Prefab("Skills_Fire", typeof(SphereCollider), typeof(Fire)).transform;
+        main.BurnedMat = new Material();
         Prefab("MagicParticles", typeof(EffectSettings));
         Object.DontDestroyOnLoad(go);
         // The project's input settings: the Drop button on the same key as the game's own binding.
@@ -113,7 +115,7 @@ public static partial class World
         Player player = NewPlayer();
         // Held and targeted objects are the game's state, not inspector values.
         player.TargetObject = player.TargetedObject = player.SelectedItem = player.DraggedItem = null;
-        player.gameObject.layer = LayerMask.NameToLayer("Player");
+        player.gameObject.layer = LayerMask.NameToLayer("Lucius");
         player.LevelUpEffect = Prefab("LevelUpLight", typeof(Light), typeof(LevelUpEffect)).transform;
         player.gameObject.AddComponent<ItemHandler>();
         Camera.main.transform.parent.gameObject.AddComponent<MouseLook>();
@@ -132,6 +134,7 @@ public static partial class World
         mesh.transform.parent = enemy.transform;
         mesh.SetActive(false);
         enemy.heatVisionMesh = mesh;
+        enemy.voicepack = ScriptableObject.CreateInstance<Voicepack>();
         return enemy;
     }
 
@@ -191,6 +194,22 @@ public static partial class World
         Engine.Run(1);
         Input.ReleaseMouse(0);
         Engine.Run(2);
+    }
+
+    /// <summary>
+    /// Learns a skill at a level, and first each skill above it in the tree up to level 3; returns
+    /// the key of its slot.
+    /// </summary>
+    public static KeyCode LearnWithParents(string name, int level)
+    {
+        List<object> buys = new List<object> { name, level };
+        for (Skill s = TreeSkill(name); s.pids.Count > 0; )
+        {
+            s = SkillEditor.Get.skills.Find(o => o.id == s.pids[0].id);
+            buys.InsertRange(0, new object[] { s.name, 3 });
+        }
+        Learn(buys.ToArray());
+        return KeyCode.Alpha1 + PlayerSkills.Get.Skills.FindIndex(o => o.name == name);
     }
 
     /// <summary>
