@@ -294,4 +294,47 @@ public class SkillTests
         Assert.Equal(EnemyScript.State.Normal, jack.state);
         Assert.Equal(EnemyScript.State.Dead, bob.state);
     }
+
+    [Fact]
+    public void MindControlTakesABodyMovesItLeapsToAnotherAndEnds()
+    {
+        EnemyScript jack = World.NewSkillGameWithJack();
+        EnemyScript bob = World.NewSkillEnemy("Bob", new Vector3(0, 0, 10));
+        World.Learn("Mindcontrol", 3, "ControlLeap", 1);
+        Engine.Run(100);
+        Player player = Player.Get;
+        World.Key(KeyCode.Alpha1, 120);
+        Assert.True(player.MindContrlling);
+        Assert.Same(jack, player.mindControlled);
+        Assert.Equal(EnemyScript.State.Mindcontrol, jack.state);
+        Assert.Same(jack.transform, Camera.main.transform.root.GetComponent<SmoothFollow>().target);
+
+        // The player's keys walk the body; the player stays put.
+        Vector3 start = player.transform.position;
+        Input.Hold(KeyCode.W);
+        Engine.Run(50);
+        Input.Release(KeyCode.W);
+        Engine.Run(2);
+        Assert.True(jack.transform.position.z > 5.5f);
+        Assert.Equal(start, player.transform.position);
+
+        // Aimed at Bob, the first mind-control skill leaps into him.
+        Input.SetAxis("Mouse Y", 1f);
+        Engine.Run(1);
+        Input.SetAxis("Mouse Y", 0f);
+        Engine.Run(5);
+        Assert.Same(bob.transform, player.TargetedObject);
+        World.Key(KeyCode.Alpha1, 20);
+        Assert.Same(bob, player.mindControlled);
+        Assert.Equal(EnemyScript.State.Normal, jack.state);
+        Engine.Run(20);
+        Assert.Equal(EnemyScript.State.Mindcontrol, bob.state);
+        Assert.True(PlayerSkills.Get.channeling);
+
+        // Drop ends it.
+        World.Key(KeyCode.X);
+        Assert.False(player.MindContrlling);
+        Assert.Equal(EnemyScript.State.Normal, bob.state);
+        Assert.Same(player.transform, Camera.main.transform.root.GetComponent<SmoothFollow>().target);
+    }
 }

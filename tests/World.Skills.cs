@@ -28,6 +28,8 @@ public static partial class World
     {
         Skill mind = NewSkill(4, "Mindcontrol", SkillType.Target, TargetType.Enemy, 20, 5, -2, 0);
         mind.channeling = true;
+        Skill leap = NewSkill(5, "ControlLeap", SkillType.Target, TargetType.MCTarget, 10, 2, -2, 1, 4);
+        leap.channeling = true;
         Skill invis = NewSkill(9, "Invisibility", SkillType.Self, TargetType.Both, 10, 2, 1, 0);
         invis.channeling = true;
         Skill cremation = NewSkill(15, "Cremation", SkillType.Area, TargetType.Both, 30, 4, 1, 1);
@@ -38,7 +40,7 @@ public static partial class World
             NewSkill(2, "Paralyze", SkillType.Target, TargetType.Enemy, 20, 5, -3, 1, 1),
             NewSkill(3, "Rage", SkillType.Target, TargetType.Enemy, 30, 5, -3, 2, 2),
             mind,
-            NewSkill(5, "ControlLeap", SkillType.Target, TargetType.MCTarget, 10, 2, -2, 1, 4),
+            leap,
             NewSkill(6, "ControlAttack", SkillType.Passive, TargetType.MCSelf, 0, 1, -2, 2, 4),
             NewSkill(7, "Push", SkillType.Target, TargetType.Both, 10, 2, 0, 0),
             NewSkill(8, "Pull", SkillType.Target, TargetType.Both, 10, 2, 0, 1, 7),
@@ -120,6 +122,7 @@ public static partial class World
         player.gameObject.AddComponent<ItemHandler>();
         Camera.main.transform.parent.gameObject.AddComponent<MouseLook>();
         Camera.main.gameObject.AddComponent<Vignetting>();
+        Camera.main.gameObject.AddComponent<ColorCorrectionCurves>();
         return player;
     }
 
