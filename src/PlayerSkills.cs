@@ -454,6 +454,10 @@ public class PlayerSkills : MonoBehaviour
 	
 	void Skill(Skill skill)
 	{
+		if(Player.Get.MindContrlling)
+			return;
+			
+		// The MindContrlling term can never be true here because of the early return above.
 		if(skill.ready && (!channeling || Player.Get.MindContrlling) && skill.correct)
 		{
 					Player.Get.UseAnim(transform.position+transform.forward);
@@ -557,8 +561,8 @@ public class PlayerSkills : MonoBehaviour
 		}
 		else if(skill.type == SkillType.Target && targetedObject)
 		{
-			targetedObject.SendMessage(skill.name, skill.levels, SendMessageOptions.DontRequireReceiver);			
 			SkillManaDrain(skill);
+			targetedObject.SendMessage(skill.name, skill.levels, SendMessageOptions.DontRequireReceiver);			
 		}
 		else if(skill.type == SkillType.Area)
 		{

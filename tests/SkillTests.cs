@@ -296,11 +296,11 @@ public class SkillTests
     }
 
     [Fact]
-    public void MindControlTakesABodyMovesItLeapsToAnotherAndEnds()
+    public void MindControlTakesABodyWalksAttacksAndEnds()
     {
         EnemyScript jack = World.NewSkillGameWithJack();
-        EnemyScript bob = World.NewSkillEnemy("Bob", new Vector3(0, 0, 10));
-        World.Learn("Mindcontrol", 3, "ControlLeap", 1);
+        Item knife = Knife(new Vector3(0, 1.6f, 5.2f));
+        World.Learn("Mindcontrol", 3, "ControlAttack", 1, "ControlPickup", 1);
         Engine.Run(100);
         Player player = Player.Get;
         World.Key(KeyCode.Alpha1, 120);
@@ -308,6 +308,22 @@ public class SkillTests
         Assert.Same(jack, player.mindControlled);
         Assert.Equal(EnemyScript.State.Mindcontrol, jack.state);
         Assert.Same(jack.transform, Camera.main.transform.root.GetComponent<SmoothFollow>().target);
+
+        // Looking down at the knife, the body picks it up and swings it, for power.
+        Input.SetAxis("Mouse Y", 2f);
+        Engine.Run(1);
+        Input.SetAxis("Mouse Y", 0f);
+        Engine.Run(5);
+        World.Key(KeyCode.E, 60);
+        Assert.Same(knife.transform, player.SelectedItem);
+        Assert.Same(jack.transform, knife.transform.root);
+        float power = player.Mana;
+        World.Key(KeyCode.Mouse0, 2);
+        Assert.Equal(power - 10, player.Mana);
+        Assert.True(jack.attacking);
+        Engine.Run(8);
+        Assert.True(jack.animatr.GetNextAnimatorStateInfo(0).IsName("Swing"));
+        Engine.Run(100);
 
         // The player's keys walk the body; the player stays put.
         Vector3 start = player.transform.position;
@@ -318,23 +334,49 @@ public class SkillTests
         Assert.True(jack.transform.position.z > 5.5f);
         Assert.Equal(start, player.transform.position);
 
-        // Aimed at Bob, the first mind-control skill leaps into him.
-        Input.SetAxis("Mouse Y", 1f);
-        Engine.Run(1);
-        Input.SetAxis("Mouse Y", 0f);
-        Engine.Run(5);
-        Assert.Same(bob.transform, player.TargetedObject);
-        World.Key(KeyCode.Alpha1, 20);
-        Assert.Same(bob, player.mindControlled);
-        Assert.Equal(EnemyScript.State.Normal, jack.state);
-        Engine.Run(20);
-        Assert.Equal(EnemyScript.State.Mindcontrol, bob.state);
-        Assert.True(PlayerSkills.Get.channeling);
-
         // Drop ends it.
         World.Key(KeyCode.X);
         Assert.False(player.MindContrlling);
-        Assert.Equal(EnemyScript.State.Normal, bob.state);
+        Assert.Equal(EnemyScript.State.Normal, jack.state);
         Assert.Same(player.transform, Camera.main.transform.root.GetComponent<SmoothFollow>().target);
+    }
+
+    // A knife lying on a shelf.
+    static Item Knife(Vector3 pos)
+    {
+        GameObject knife = new GameObject("Knife");
+        knife.transform.position = pos;
+        knife.AddComponent<BoxCollider>().size = Vector3.one * 0.3f;
+        knife.AddComponent<Rigidbody>();
+        Item item = knife.AddComponent<Item>();
+        item.itemName = "Knife";
+        item.type = Item.ItemType.Sharp;
+        item.Properties.Add(new ItemProperty { type = Item.PropertyType.Pickup });
+        item.Properties.Add(new ItemProperty { type = Item.PropertyType.OnAttack });
+        return item;
+    }
+
+    [Fact]
+    public void MindControlRefusesAStunnedBodyAndEndsWhenPowerRunsOut()
+    {
+        EnemyScript jack = World.NewSkillGameWithJack();
+        World.Learn("Blind", 1, "Mindcontrol", 1);
+        Engine.Run(100);
+        World.Key(KeyCode.Alpha1, 20);
+        World.Key(KeyCode.Alpha2, 40);
+        Assert.True(Shows("TOO HARD TO MINDCONTROL"));
+        Assert.False(Player.Get.MindContrlling);
+        Assert.False(PlayerSkills.Get.channeling);
+
+        jack = World.NewSkillGameWithJack();
+        World.Learn("Mindcontrol", 1);
+        Engine.Run(100);
+        World.Key(KeyCode.Alpha1, 120);
+        Assert.True(Player.Get.MindContrlling);
+        // Level 1 costs 15 every half second.
+        Engine.Run(200);
+        Assert.Equal(0f, Player.Get.Mana);
+        Assert.False(Player.Get.MindContrlling);
+        Assert.Equal(EnemyScript.State.Normal, jack.state);
     }
 }

@@ -28,8 +28,6 @@ public static partial class World
     {
         Skill mind = NewSkill(4, "Mindcontrol", SkillType.Target, TargetType.Enemy, 20, 5, -2, 0);
         mind.channeling = true;
-        Skill leap = NewSkill(5, "ControlLeap", SkillType.Target, TargetType.MCTarget, 10, 2, -2, 1, 4);
-        leap.channeling = true;
         Skill invis = NewSkill(9, "Invisibility", SkillType.Self, TargetType.Both, 10, 2, 1, 0);
         invis.channeling = true;
         Skill cremation = NewSkill(15, "Cremation", SkillType.Area, TargetType.Both, 30, 4, 1, 1);
@@ -40,8 +38,9 @@ public static partial class World
             NewSkill(2, "Paralyze", SkillType.Target, TargetType.Enemy, 20, 5, -3, 1, 1),
             NewSkill(3, "Rage", SkillType.Target, TargetType.Enemy, 30, 5, -3, 2, 2),
             mind,
-            leap,
+            NewSkill(5, "ControlLeap", SkillType.Target, TargetType.MCTarget, 10, 2, -2, 1, 4),
             NewSkill(6, "ControlAttack", SkillType.Passive, TargetType.MCSelf, 0, 1, -2, 2, 4),
+            NewSkill(16, "ControlPickup", SkillType.Passive, TargetType.MCSelf, 0, 1, -1, 2, 4),
             NewSkill(7, "Push", SkillType.Target, TargetType.Both, 10, 2, 0, 0),
             NewSkill(8, "Pull", SkillType.Target, TargetType.Both, 10, 2, 0, 1, 7),
             invis,
@@ -97,6 +96,7 @@ public static partial class World
         main.WorldTextObj = Prefab("Skills_WorldText", typeof(TextMesh));
         main.FireSpawn = Prefab("Skills_Fire", typeof(SphereCollider), typeof(Fire)).transform;
         main.BurnedMat = new Material();
+        main.CarryEffect = Prefab("Skills_CarryEffect", typeof(MeshRenderer)).transform;
         Prefab("MagicParticles", typeof(EffectSettings));
         Object.DontDestroyOnLoad(go);
         // The project's input settings: the Drop button on the same key as the game's own binding.
@@ -138,6 +138,7 @@ public static partial class World
         mesh.SetActive(false);
         enemy.heatVisionMesh = mesh;
         enemy.voicepack = ScriptableObject.CreateInstance<Voicepack>();
+        Bone(enemy.transform.Find("Hips/Spine/Chest/RightUpperArm/RightLowerArm/RightHand"), "RightIndexProximal", new Vector3(0.08f, 0, 0));
         return enemy;
     }
 
