@@ -2,6 +2,7 @@
 // scene holds them (art is a blank placeholder), runs the engine stand-in's frame loop and feeds it
 // the commands typed on standard input, printing what the screen shows after each.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -21,6 +22,8 @@ public static class Program {
         Engine.DataPath = data;
         Screen.SetResolution(1280, 720, false);
         RegisterLevels();
+        // The project's input settings: the one virtual button the scripts read by name.
+        Input.SetButton("Drop", KeyCode.X);
         Engine.LoadLevelNow(0);
         Engine.Frame();
         PrintScreen();
@@ -105,7 +108,9 @@ public static class Scenes {
         main.AddComponent<MusicManager>();
         main.AddComponent<HUD>();
         main.AddComponent<Cursor>();
-        main.AddComponent<SkillEditor>().editorEnabled = false;
+        SkillEditor skills = main.AddComponent<SkillEditor>();
+        skills.editorEnabled = false;
+        skills.skills = SkillTree();
         Child(main, "InputManager").AddComponent<InputManager>();
         // Credits and Achievements each take their rows by message, so each has its own object.
         Credits credits = Child(main, "Credits").AddComponent<Credits>();
@@ -184,6 +189,42 @@ public static class Scenes {
     }
 
     static Transform Prefab(string name) { return ((GameObject)Resources.Load(name)).transform; }
+
+    static Skill NewSkill(int id, string name, SkillType type, TargetType target, float mana, float cooldown, float x, float y, params int[] parents) {
+        Skill s = new Skill { id = id, name = name, type = type, targetType = target, mana = mana, cooldown = cooldown, inUse = true };
+        s.myPos = new Vector2(x, y);
+        foreach (int p in parents) s.pids.Add(new ParentSkill { id = p });
+        return s;
+    }
+
+    // The scene's skill tree, in three columns (mental, telekinetic, heat); a skill with parents
+    // opens once a parent reaches level 3. Names are the messages the skills send.
+    public static List<Skill> SkillTree() {
+        Skill mind = NewSkill(4, "Mindcontrol", SkillType.Target, TargetType.Enemy, 20, 5, -2, 0);
+        mind.channeling = true;
+        Skill invis = NewSkill(9, "Invisibility", SkillType.Self, TargetType.Both, 10, 2, 1, 0);
+        invis.channeling = true;
+        Skill cremation = NewSkill(15, "Cremation", SkillType.Area, TargetType.Both, 30, 4, 1, 1);
+        cremation.skillname = "Cremate";
+        return new List<Skill> {
+            NewSkill(1, "Blind", SkillType.Target, TargetType.Enemy, 20, 5, -3, 0),
+            NewSkill(2, "Paralyze", SkillType.Target, TargetType.Enemy, 20, 5, -3, 1, 1),
+            NewSkill(3, "Rage", SkillType.Target, TargetType.Enemy, 30, 5, -3, 2, 2),
+            mind,
+            NewSkill(5, "ControlLeap", SkillType.Target, TargetType.MCTarget, 10, 2, -2, 1, 4),
+            NewSkill(6, "ControlAttack", SkillType.Passive, TargetType.MCSelf, 0, 1, -2, 2, 4),
+            NewSkill(16, "ControlPickup", SkillType.Passive, TargetType.MCSelf, 0, 1, -1, 2, 4),
+            NewSkill(7, "Push", SkillType.Target, TargetType.Both, 10, 2, 0, 0),
+            NewSkill(8, "Pull", SkillType.Target, TargetType.Both, 10, 2, 0, 1, 7),
+            invis,
+            cremation,
+            NewSkill(10, "FireSoul", SkillType.Passive, TargetType.Both, 0, 1, 2, 0),
+            NewSkill(11, "Burn", SkillType.Target, TargetType.Enemy, 40, 10, 2, 1, 10),
+            NewSkill(12, "HeatStroke", SkillType.Target, TargetType.Enemy, 30, 5, 3, 0),
+            NewSkill(13, "CardiacArrest", SkillType.Target, TargetType.Enemy, 30, 5, 3, 1, 12),
+            NewSkill(14, "ChokePoison", SkillType.Target, TargetType.Enemy, 30, 5, 3, 2, 13),
+        };
+    }
 
     static GameObject Camera() {
         GameObject cam = new GameObject("Main Camera");

@@ -9,50 +9,6 @@ public static partial class World
 {
     public const int TreeLevel = 2;
 
-    static Skill NewSkill(int id, string name, SkillType type, TargetType target, float mana, float cooldown, float x, float y, params int[] parents)
-    {
-        Skill s = new Skill { id = id, name = name, type = type, targetType = target, mana = mana, cooldown = cooldown, inUse = true };
-        s.myPos = new Vector2(x, y);
-        foreach (int p in parents)
-        {
-            s.pids.Add(new ParentSkill { id = p });
-        }
-        return s;
-    }
-
-    /// <summary>
-    /// The tree in three columns (mental, telekinetic, heat); a skill with parents opens once a
-    /// parent reaches level 3. Names are the messages the skills send.
-    /// </summary>
-    public static List<Skill> SkillTree()
-    {
-        Skill mind = NewSkill(4, "Mindcontrol", SkillType.Target, TargetType.Enemy, 20, 5, -2, 0);
-        mind.channeling = true;
-        Skill invis = NewSkill(9, "Invisibility", SkillType.Self, TargetType.Both, 10, 2, 1, 0);
-        invis.channeling = true;
-        Skill cremation = NewSkill(15, "Cremation", SkillType.Area, TargetType.Both, 30, 4, 1, 1);
-        cremation.skillname = "Cremate";
-        return new List<Skill>
-        {
-            NewSkill(1, "Blind", SkillType.Target, TargetType.Enemy, 20, 5, -3, 0),
-            NewSkill(2, "Paralyze", SkillType.Target, TargetType.Enemy, 20, 5, -3, 1, 1),
-            NewSkill(3, "Rage", SkillType.Target, TargetType.Enemy, 30, 5, -3, 2, 2),
-            mind,
-            NewSkill(5, "ControlLeap", SkillType.Target, TargetType.MCTarget, 10, 2, -2, 1, 4),
-            NewSkill(6, "ControlAttack", SkillType.Passive, TargetType.MCSelf, 0, 1, -2, 2, 4),
-            NewSkill(16, "ControlPickup", SkillType.Passive, TargetType.MCSelf, 0, 1, -1, 2, 4),
-            NewSkill(7, "Push", SkillType.Target, TargetType.Both, 10, 2, 0, 0),
-            NewSkill(8, "Pull", SkillType.Target, TargetType.Both, 10, 2, 0, 1, 7),
-            invis,
-            cremation,
-            NewSkill(10, "FireSoul", SkillType.Passive, TargetType.Both, 0, 1, 2, 0),
-            NewSkill(11, "Burn", SkillType.Target, TargetType.Enemy, 40, 10, 2, 1, 10),
-            NewSkill(12, "HeatStroke", SkillType.Target, TargetType.Enemy, 30, 5, 3, 0),
-            NewSkill(13, "CardiacArrest", SkillType.Target, TargetType.Enemy, 30, 5, 3, 1, 12),
-            NewSkill(14, "ChokePoison", SkillType.Target, TargetType.Enemy, 30, 5, 3, 2, 13),
-        };
-    }
-
     static GameObject Prefab(string name, params System.Type[] components)
     {
         GameObject go = Resources.Load(name) as GameObject;
@@ -88,7 +44,7 @@ public static partial class World
         go.AddComponent<MainMenu>().Tips.Add("Tip");
         SkillEditor editor = go.AddComponent<SkillEditor>();
         editor.editorEnabled = false;
-        editor.skills = SkillTree();
+        editor.skills = Scenes.SkillTree();
         main.PlayerRaycastMask = LayerMask.GetMask("Default", "EnemyBase");
         main.EnemyRaycastMask = LayerMask.GetMask("Default", "EnemyBase");
         main.WallsMask = LayerMask.GetMask("Walls");
