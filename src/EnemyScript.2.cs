@@ -563,11 +563,11 @@ public partial class EnemyScript : MonoBehaviour
         }
     }
     /// <summary>
-    /// Only advances when the guard is not Normal, wrapping to the first waypoint after the last.
+    /// Advances unless the guard is dead, wrapping to the first waypoint after the last.
     /// </summary>
     public void NextWaypoint()
     {
-        if (state != State.Normal)
+        if (state != State.Dead)
         {
             if (Patrolling.Count > curWaypInt + 1)
             {
