@@ -11,14 +11,11 @@ using Xunit;
 public class EnemyTests
 {
     /// <summary>
-    /// The main object and the player, standing far off the enemies' way.
+    /// A level with the player standing far off the enemies' way.
     /// </summary>
     static MainGame Level()
     {
-        World.Reset();
-        MainGame main = World.NewMain();
-        World.NewPlayer().transform.position = new Vector3(0, 0, -30);
-        return main;
+        return World.NewLevel(new Vector3(0, 0, -30));
     }
 
     /// <summary>
@@ -59,5 +56,61 @@ public class EnemyTests
         Engine.Run(800);
         Assert.Same(other.Waypoints, enemy.Patrolling);
         Assert.True(Vector3.Distance(enemy.transform.position, new Vector3(-5, 0, 5)) < 1f);
+    }
+
+    /// <summary>
+    /// Runs frames with the player standing in a restricted area (its trigger renews the flag every
+    /// physics step while the player is inside) until the condition holds or the frames run out.
+    /// </summary>
+    static bool InRestrictedAreaUntil(System.Func<bool> done, int frames)
+    {
+        for (int f = 0; f < frames; f++)
+        {
+            if (done()) return true;
+            Player.Get.SetDetectionArea();
+            Engine.Run(1);
+        }
+        return done();
+    }
+
+    /// <summary>
+    /// Job 2: a guard who sees the player in a restricted area turns hostile, comes over and grabs
+    /// the player; with no lifeline left the bust ends the game.
+    /// </summary>
+    [Fact]
+    public void SeenInARestrictedAreaThePlayerIsChasedAndBusted()
+    {
+        MainGame main = World.NewLevel(new Vector3(0, 0, 4));
+        Player player = Player.Get;
+        EnemyScript enemy = World.Guard("Jack", Vector3.zero, main);
+
+        Assert.True(InRestrictedAreaUntil(() => enemy.state == EnemyScript.State.Aggressive, 300));
+        Assert.True(player.Detected);
+        Assert.True(InRestrictedAreaUntil(() => player.Busted, 600));
+        Assert.True(Vector3.Distance(enemy.transform.position, player.transform.position) < 1.5f);
+        Assert.Same(enemy, player.busterKeaton);
+        Assert.True(InRestrictedAreaUntil(() => player.GetGameOver, 600));
+    }
+
+    static void O(string s) { System.IO.File.AppendAllText("/tmp/scratch/out.txt", s + "\n"); }
+
+    [Fact]
+    public void Explore()
+    {
+        MainGame main = World.NewLevel(new Vector3(0.5f, 0, -2));
+        List<string> log = World.Log();
+        Player player = Player.Get;
+        EnemyScript enemy = World.Guard("Jack", Vector3.zero, main);
+        Engine.Run(150);
+        Input.Hold(KeyCode.W);
+        for (int i = 0; i < 600; i++)
+        {
+            player.SetDetectionArea();
+            if (i % 10 == 0) player.SendMessage("Step");
+            Engine.Run(1);
+            if (i % 20 == 0 && player) O(i + " " + enemy.state + " ppos=" + player.transform.position + " vel=" + player.GetComponent<CharacterController>().velocity + " pos=" + enemy.transform.position + " " + enemy.distToPlayer);
+        }
+        foreach (string l in log.Where(l => l.Contains("xception") || l.Contains("Heard")).Distinct()) O(l);
+        Assert.True(false);
     }
 }

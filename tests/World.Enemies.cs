@@ -22,14 +22,80 @@ public static partial class World
     }
 
     /// <summary>
+    /// A played level (not the menu): the main object with the HUD and skill editor it holds in
+    /// the game, its wall masks, and the player on the player's layer.
+    /// </summary>
+    public static MainGame NewLevel(Vector3 playerAt)
+    {
+        Reset();
+        MainGame main = NewMain();
+        main.gameObject.AddComponent<HUD>();
+        main.gameObject.AddComponent<SkillEditor>();
+        main.gameObject.AddComponent<MainMenu>();
+        main.WallsMask = 1 << LayerMask.NameToLayer("Walls");
+        main.DetectionMask = main.WallsMask;
+        main.EnemyHearMask = 1 << LayerMask.NameToLayer("EnemyBase");
+        Object.DontDestroyOnLoad(main.gameObject);
+        Prefabs(main);
+        Engine.RegisterLevel(1, "Chapter01_Level02");
+        Engine.LoadLevelNow(1);
+        Player player = NewPlayer();
+        player.gameObject.layer = LayerMask.NameToLayer("Lucius");
+        player.transform.position = playerAt;
+        return main;
+    }
+
+    /// <summary>
+    /// Gives the blank prefabs the enemies spawn the components the game's prefabs hold (once;
+    /// the blank assets are shared by every test).
+    /// </summary>
+    static void Prefabs(MainGame main)
+    {
+        GameObject notify = Resources.Load("NotifyIcon") as GameObject;
+        if (!notify.GetComponent<FollowTargetBoundsCenter>()) notify.AddComponent<FollowTargetBoundsCenter>();
+        if (!main.PieTimer.GetComponent<PieTimer>())
+        {
+            main.PieTimer.AddComponent<PieTimer>().RunningClock = true;
+            main.PieTimer.AddComponent<FollowTargetBoundsCenter>();
+        }
+        if (!main.DeathIcon.GetComponent<MeshRenderer>()) main.DeathIcon.gameObject.AddComponent<MeshRenderer>();
+        if (!main.DeathDetector.GetComponent<DetectableObject>()) main.DeathDetector.gameObject.AddComponent<DetectableObject>();
+        if (!main.WorldTextObj.GetComponent<TextMesh>()) main.WorldTextObj.AddComponent<TextMesh>();
+        if (!main.FireSpawn.GetComponent<Fire>()) main.FireSpawn.gameObject.AddComponent<Fire>();
+    }
+
+    /// <summary>
+    /// A voice pack of one line a kind, each a one-second clip with its subtitle key.
+    /// </summary>
+    public static Voicepack Voices()
+    {
+        Voicepack pack = ScriptableObject.CreateInstance<Voicepack>();
+        foreach (List<VoiceLine> lines in new[] { pack.MeetPlayer, pack.Wondering, pack.Busted, pack.Findbody })
+        {
+            lines.Add(new VoiceLine { clip = new AudioClip(), subtitlestr = "Line" + lines.GetHashCode() });
+        }
+        return pack;
+    }
+
+    /// <summary>
     /// An enemy as a level places it: on a loop (or none), with the stopping distance its agent
-    /// is given in the inspector.
+    /// is given in the inspector, and the rig's hips and head turned so that their up axis points
+    /// the way the body faces, as the game's scripts take it.
     /// </summary>
     public static EnemyScript Guard(string name, Vector3 pos, MainGame main, WaypointContainer loop = null)
     {
         EnemyScript enemy = NewEnemy(name, pos, main);
         enemy.waypointContainer = loop;
+        enemy.voicepack = Voices();
         enemy.GetComponent<NavMeshAgent>().stoppingDistance = 0.5f;
+        foreach (Transform bone in new[] { enemy.transform.Find("Hips"), enemy.transform.Find("Hips/Spine/Chest/Neck/Head") })
+        {
+            List<Transform> kids = new List<Transform>();
+            for (int i = 0; i < bone.childCount; i++) kids.Add(bone.GetChild(i));
+            Vector3[] at = kids.ConvertAll(k => k.position).ToArray();
+            bone.localRotation = Quaternion.Euler(90, 0, 0);
+            for (int i = 0; i < kids.Count; i++) { kids[i].position = at[i]; kids[i].rotation = Quaternion.identity; }
+        }
         return enemy;
     }
 
