@@ -92,25 +92,113 @@ public class EnemyTests
         Assert.True(InRestrictedAreaUntil(() => player.GetGameOver, 600));
     }
 
-    static void O(string s) { System.IO.File.AppendAllText("/tmp/scratch/out.txt", s + "\n"); }
-
+    /// <summary>
+    /// Escaping a bust spends a lifeline: the player presses the prompted key while held, the guard
+    /// is thrown off and stunned, the bust is logged and the game goes on.
+    /// </summary>
     [Fact]
-    public void Explore()
+    public void ABustEscapedWithALifelineStunsTheGuardInsteadOfEndingTheGame()
     {
-        MainGame main = World.NewLevel(new Vector3(0.5f, 0, -2));
-        List<string> log = World.Log();
+        MainGame main = World.NewLevel(new Vector3(0, 0, 4));
+        Player player = Player.Get;
+        player.Lifelines = 1;
+        EnemyScript enemy = World.Guard("Jack", Vector3.zero, main);
+        Assert.True(InRestrictedAreaUntil(() => player.Busted, 900));
+        float health = player.Health;
+
+        Assert.True(InRestrictedAreaUntil(() => GUIRecorder.Controls.Any(c => c.Caption == "PRESS [E] TO USE LIFELINE"), 300));
+        Input.Press(KeyCode.E);
+        Engine.Run(150);
+        Assert.False(player.Busted);
+        Assert.Equal(EnemyScript.State.Incapacitated, enemy.state);
+        Assert.True(health - player.Health >= 20);
+        Assert.Equal(1, main.logger.SaveData().timesBusted);
+        // The stun wears off and the guard goes back to what it was doing.
+        Engine.Run(600);
+        Assert.Equal(EnemyScript.State.Normal, enemy.state);
+        Assert.False(player.GetGameOver);
+    }
+
+    /// <summary>
+    /// A guard hears the player walking (not sneaking) close behind in a restricted area and goes
+    /// to look where the sound came from, then takes up its round again.
+    /// </summary>
+    [Fact]
+    public void FootstepsCloseBehindAreInvestigated()
+    {
+        MainGame main = World.NewLevel(new Vector3(0.5f, 0, -1.5f));
+        Player player = Player.Get;
+        player.transform.rotation = Quaternion.Euler(0, 180, 0);
+        EnemyScript enemy = World.Guard("Jack", Vector3.zero, main, World.Patrol("Loop", new Vector3(0, 0, 1)));
+        Engine.Run(250);
+        Input.Hold(KeyCode.W);
+        // The walk's step event sounds the step.
+        Assert.True(InRestrictedAreaUntil(() => { player.SendMessage("Step"); return enemy.state == EnemyScript.State.Investigate; }, 50));
+        Vector3 heard = player.transform.position;
+        Input.Release(KeyCode.W);
+        Engine.Run(200);
+        Assert.True(Vector3.Distance(enemy.transform.position, heard) < 1.6f, enemy.transform.position + " " + heard);
+        Engine.Run(500);
+        Assert.Equal(EnemyScript.State.Normal, enemy.state);
+    }
+
+    /// <summary>
+    /// A guard sees only what lies within 6.5 units, less than 65 degrees off the way its head
+    /// faces, with no wall between.
+    /// </summary>
+    [Fact]
+    public void SightReachesOnlyIntoTheConeAndNotThroughWalls()
+    {
+        MainGame main = World.NewLevel(new Vector3(0, 0, 4));
+        Player player = Player.Get;
+        GameObject wall = World.Wall(new Vector3(0, 1, 2), new Vector3(4, 3, 0.2f));
+        World.Guard("Jack", Vector3.zero, main);
+        System.Func<Vector3, bool> seenAt = at =>
+        {
+            player.transform.position = at;
+            Engine.Run(120);
+            return player.Detected;
+        };
+        Assert.False(seenAt(new Vector3(0, 0, 4)));
+        wall.SetActive(false);
+        Assert.True(seenAt(new Vector3(0, 0, 4)));
+        Assert.True(seenAt(new Vector3(3, 0, 3.5f)));
+        Assert.False(seenAt(new Vector3(5, 0, 1)));
+        Assert.False(seenAt(new Vector3(0, 0, -3)));
+        Assert.False(seenAt(new Vector3(0, 0, 7)));
+    }
+
+    /// <summary>
+    /// Each forbidden act the guard sees the player do adds one to its suspicion; at five it turns
+    /// hostile, the player is a suspect and is busted.
+    /// </summary>
+    [Fact]
+    public void SuspicionTurnsHostileAtFive()
+    {
+        MainGame main = World.NewLevel(new Vector3(0, 0, 3));
         Player player = Player.Get;
         EnemyScript enemy = World.Guard("Jack", Vector3.zero, main);
-        Engine.Run(150);
-        Input.Hold(KeyCode.W);
-        for (int i = 0; i < 600; i++)
+        Item rock = World.Usable("Rock", new Vector3(0, 1.5f, 0.3f), Item.PropertyType.Pickup);
+        Engine.Run(200);
+        for (int hit = 1; hit <= 4; hit++)
         {
-            player.SetDetectionArea();
-            if (i % 10 == 0) player.SendMessage("Step");
-            Engine.Run(1);
-            if (i % 20 == 0 && player) O(i + " " + enemy.state + " ppos=" + player.transform.position + " vel=" + player.GetComponent<CharacterController>().velocity + " pos=" + enemy.transform.position + " " + enemy.distToPlayer);
+            // As a thrown item does when it strikes him (Item's collision).
+            enemy.head.SendMessageUpwards("Hit", rock.transform);
+            Engine.Run(120);
+            Assert.Equal(hit, enemy.suspicionvalue);
+            Assert.Equal(EnemyScript.State.Normal, enemy.state);
         }
-        foreach (string l in log.Where(l => l.Contains("xception") || l.Contains("Heard")).Distinct()) O(l);
-        Assert.True(false);
+        Assert.False(player.isSuspect);
+        enemy.head.SendMessageUpwards("Hit", rock.transform);
+        Engine.Run(1);
+        Assert.Equal(EnemyScript.State.Aggressive, enemy.state);
+        Assert.True(player.isSuspect);
+        // Hostile, he runs the player down, restricted area or not.
+        Engine.Run(100);
+        Assert.True(player.Busted);
     }
+
+    static bool Fail(string s) { O(s); return false; }
+    static void O(string s) { System.IO.File.AppendAllText("/tmp/scratch/out.txt", s + "\n"); }
+
 }
