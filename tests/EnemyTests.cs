@@ -198,6 +198,97 @@ public class EnemyTests
         Assert.True(player.Busted);
     }
 
+    /// <summary>
+    /// Runs frames of the telekinesis skill lifting an item at the point (a supernatural event each
+    /// frame) until the guard reaches the state.
+    /// </summary>
+    static void TelekinesisUntil(Vector3 at, EnemyScript enemy, EnemyScript.State state, System.Action frame = null)
+    {
+        for (int f = 0; f < 1000 && enemy.state != state; f++)
+        {
+            Player.Get.UsingTelek = true;
+            MainGame.Get.Supernatural(at, 5f, false);
+            Engine.Run(1);
+            if (frame != null) frame();
+        }
+        Player.Get.UsingTelek = false;
+    }
+
+    /// <summary>
+    /// Job 3: a guard who watches telekinesis at work without seeing the player fills its panic
+    /// meter, shown over its head, three at a time; at five it panics, and the panic is logged.
+    /// </summary>
+    [Fact]
+    public void SupernaturalEventsFillThePanicMeterUntilTheGuardPanics()
+    {
+        MainGame main = World.NewLevel(new Vector3(0, 0, -4));
+        EnemyScript enemy = World.Guard("Jack", new Vector3(2, 0, 0), main);
+        Engine.Run(150);
+        bool meter = false;
+        TelekinesisUntil(new Vector3(0, 0.3f, 4), enemy, EnemyScript.State.Panic, () =>
+        {
+            if (enemy.panicvalue == 3)
+            {
+                Assert.Equal(EnemyScript.State.Normal, enemy.state);
+                meter |= GUIRecorder.Controls.Any(c => c.Caption == "PANIC");
+            }
+        });
+        Assert.True(meter);
+        Assert.Equal(6, enemy.panicvalue);
+        Assert.Equal(EnemyScript.State.Panic, enemy.state);
+        Assert.Equal(1, main.logger.SaveData().timesPaniced);
+        // It stays in panic for as long as the PANIC countdown over its head runs.
+        Engine.Run(300);
+        Assert.Equal(EnemyScript.State.Panic, enemy.state);
+        PieTimer countdown = Object.FindObjectsOfType<PieTimer>().Single();
+        Assert.Equal("PANIC", countdown.Text);
+        Assert.InRange(countdown.Timer, 20f, 30f);
+    }
+
+    /// <summary>
+    /// A weak-minded guard (one given a madness loop) goes mad at the panic limit instead: insane,
+    /// it walks its madness loop and nothing else takes it off.
+    /// </summary>
+    [Fact]
+    public void AtThePanicLimitAWeakMindedGuardGoesMad()
+    {
+        MainGame main = World.NewLevel(new Vector3(0, 0, -4));
+        EnemyScript enemy = World.Guard("Jack", new Vector3(-2, 0, 0), main, World.Patrol("Loop", new Vector3(-2, 0, 1)));
+        WaypointContainer madness = World.Patrol("Madness", new Vector3(-8, 0, 0), new Vector3(-8, 0, 8));
+        enemy.madnessContainer = madness;
+        Engine.Run(150);
+        TelekinesisUntil(new Vector3(0, 0.3f, 4), enemy, EnemyScript.State.Insane);
+        Assert.Equal(EnemyScript.State.Insane, enemy.state);
+        Assert.Same(madness.Waypoints, enemy.Patrolling);
+        Assert.Equal(1, main.logger.SaveData().timesMadness);
+        enemy.ChangeLoop(GameObject.Find("Loop").GetComponent<WaypointContainer>());
+        enemy.SetState(EnemyScript.State.Normal);
+        Engine.Run(600);
+        Assert.Equal(EnemyScript.State.Insane, enemy.state);
+        Assert.True(Vector3.Distance(enemy.transform.position, new Vector3(-8, 0, 0)) < 1f);
+    }
+
+    [Fact]
+    public void Explore()
+    {
+        MainGame main = World.NewLevel(new Vector3(0, 0, -4));
+        List<string> log = World.Log();
+        Player player = Player.Get;
+        EnemyScript strong = World.Guard("Strong", new Vector3(2, 0, 0), main);
+        EnemyScript weak = World.Guard("Weak", new Vector3(-2, 0, 0), main);
+        weak.madnessContainer = World.Patrol("Madness", new Vector3(-8, 0, 0), new Vector3(-8, 0, 8));
+        Engine.Run(150);
+        for (int i = 0; i < 1500; i++)
+        {
+            player.UsingTelek = true;
+            main.Supernatural(new Vector3(0, 0.3f, 4), 5f, false);
+            Engine.Run(1);
+            if (i % 25 == 0) O(i + " " + GUIRecorder.Controls.Count + " sel=" + player.SelectedItem + " drag=" + player.DraggedItem + " det=" + player.Detected + " S " + strong.state + " s=" + strong.suspicionvalue + " p=" + strong.panicvalue + " " + strong.transform.position + " | W " + weak.state + " p=" + weak.panicvalue + " " + weak.transform.position + " " + string.Join("|", GUIRecorder.Controls.Where(c => c.Index > 14).Select(c => c.Caption)));
+        }
+        foreach (string l in log.Where(l => l.Contains("xception")).Distinct()) O(l);
+        Assert.True(false);
+    }
+
     static bool Fail(string s) { O(s); return false; }
     static void O(string s) { System.IO.File.AppendAllText("/tmp/scratch/out.txt", s + "\n"); }
 

@@ -42,6 +42,11 @@ public static partial class World
         Player player = NewPlayer();
         player.gameObject.layer = LayerMask.NameToLayer("Lucius");
         player.transform.position = playerAt;
+        // The player starts the level holding, dragging and aiming at nothing (NewPlayer fills
+        // these as if they were prefabs).
+        player.DraggedItem = player.TargetedObject = player.TargetObject = null;
+        // The camera's image effects that the enemies' red screen and madness drive.
+        Camera.main.gameObject.AddComponent<Vignetting>();
         return main;
     }
 
