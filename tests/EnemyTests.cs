@@ -44,7 +44,7 @@ public class EnemyTests
         for (int f = 1; f < 2000 && used == 0; f++)
         {
             Engine.Run(1);
-            if (arrived == 0 && Vector3.Distance(enemy.transform.position, new Vector3(0, 0, 5)) < 0.6f) arrived = f;
+            if (arrived == 0 && Vector3.Distance(enemy.transform.position, new Vector3(0, 0, 5)) < 0.8f) arrived = f;
             if (animated == 0 && enemy.animatr.runtimeAnimatorController is AnimatorOverrideController) animated = f;
             if (sat == 0 && enemy.state == EnemyScript.State.Sitting) sat = f;
             if (lamp.is_used) used = f;
@@ -126,7 +126,7 @@ public class EnemyTests
     [Fact]
     public void FootstepsCloseBehindAreInvestigated()
     {
-        MainGame main = World.NewLevel(new Vector3(0.5f, 0, -1.5f));
+        MainGame main = World.NewLevel(new Vector3(0.5f, 0, -2.5f));
         Player player = Player.Get;
         player.transform.rotation = Quaternion.Euler(0, 180, 0);
         EnemyScript enemy = World.Guard("Jack", Vector3.zero, main, World.Patrol("Loop", new Vector3(0, 0, 1)));
@@ -135,9 +135,14 @@ public class EnemyTests
         // The walk's step event sounds the step.
         Assert.True(InRestrictedAreaUntil(() => { player.SendMessage("Step"); return enemy.state == EnemyScript.State.Investigate; }, 50));
         Vector3 heard = player.transform.position;
+        float away = Vector3.Distance(enemy.transform.position, heard);
         Input.Release(KeyCode.W);
         Engine.Run(200);
-        Assert.True(Vector3.Distance(enemy.transform.position, heard) < 1.6f, enemy.transform.position + " " + heard);
+        // It came up to the noise and faces it.
+        Vector3 to = heard - enemy.transform.position;
+        to.y = 0;
+        Assert.True(away - to.magnitude > 0.5f);
+        Assert.True(Vector3.Angle(enemy.transform.forward, to) < 10f);
         Engine.Run(500);
         Assert.Equal(EnemyScript.State.Normal, enemy.state);
     }

@@ -92,7 +92,7 @@ public static partial class World
         EnemyScript enemy = NewEnemy(name, pos, main);
         enemy.waypointContainer = loop;
         enemy.voicepack = Voices();
-        enemy.GetComponent<NavMeshAgent>().stoppingDistance = 0.5f;
+        enemy.GetComponent<NavMeshAgent>().stoppingDistance = 0.7f;
         foreach (Transform bone in new[] { enemy.transform.Find("Hips"), enemy.transform.Find("Hips/Spine/Chest/Neck/Head") })
         {
             List<Transform> kids = new List<Transform>();
