@@ -273,22 +273,86 @@ public class EnemyTests
         Assert.True(Vector3.Distance(enemy.transform.position, new Vector3(-8, 0, 0)) < 1f);
     }
 
+    /// <summary>
+    /// Kills the enemy where it stands and lays the limp body flat on the floor, where a real
+    /// physics engine would let it fall.
+    /// </summary>
+    static void KillAndLayDown(EnemyScript enemy)
+    {
+        Vector3 at = enemy.transform.position;
+        enemy.DieRagdoll();
+        Transform hips = enemy.transform.Find("Hips");
+        hips.position = at + Vector3.up * 0.15f;
+        hips.rotation = Quaternion.Euler(90, 0, 0);
+    }
+
+    /// <summary>
+    /// Job 4: a guard who sees a colleague die raises the alarm, runs to the body, gives it first
+    /// aid for half a minute, has it removed and goes back home; the death is logged.
+    /// </summary>
+    [Fact]
+    public void AGuardFindsABodyGivesFirstAidAndHasItRemoved()
+    {
+        MainGame main = Level();
+        EnemyScript jack = World.Guard("Jack", Vector3.zero, main);
+        EnemyScript bob = World.Guard("Bob", new Vector3(1, 0, 5), main);
+        Engine.Run(150);
+        GameObject body = bob.gameObject;
+        KillAndLayDown(bob);
+        Assert.Equal(1, main.logger.SaveData().deaths);
+        Assert.NotNull(body.transform.Find("Hips").GetComponent<Item>());
+
+        for (int f = 0; f < 300 && jack.state != EnemyScript.State.Hostile; f++) Engine.Run(1);
+        Assert.Equal(EnemyScript.State.Hostile, jack.state);
+        PieTimer firstAid = null;
+        for (int f = 0; f < 600 && !firstAid; f++)
+        {
+            Engine.Run(1);
+            firstAid = Object.FindObjectsOfType<PieTimer>().FirstOrDefault(t => t.Text == "FIRST AID");
+        }
+        Assert.NotNull(firstAid);
+        Assert.True(Vector3.Distance(jack.transform.position, body.transform.Find("Hips").position) < 1.5f);
+        Engine.Run(1550);
+        Assert.False(body.activeSelf);
+        Assert.Equal(EnemyScript.State.Normal, jack.state);
+        Engine.Run(400);
+        Assert.True(jack.transform.position.magnitude < 1f);
+    }
+
+    /// <summary>
+    /// A guard who has the player in sight when a colleague dies takes the player for the murderer:
+    /// suspicion goes straight to the limit and it turns hostile.
+    /// </summary>
+    [Fact]
+    public void ADeathWithThePlayerInSightMakesThePlayerTheSuspect()
+    {
+        MainGame main = World.NewLevel(new Vector3(-1, 0, 4));
+        EnemyScript jack = World.Guard("Jack", Vector3.zero, main);
+        EnemyScript bob = World.Guard("Bob", new Vector3(1, 0, 5), main);
+        Engine.Run(150);
+        KillAndLayDown(bob);
+        Assert.Equal(5, jack.suspicionvalue);
+        Assert.Equal(EnemyScript.State.Aggressive, jack.state);
+        Assert.True(Player.Get.isSuspect);
+    }
+
     [Fact]
     public void Explore()
     {
-        MainGame main = World.NewLevel(new Vector3(0, 0, -4));
+        MainGame main = World.NewLevel(new Vector3(0, 0, -30));
         List<string> log = World.Log();
-        Player player = Player.Get;
-        EnemyScript strong = World.Guard("Strong", new Vector3(2, 0, 0), main);
-        EnemyScript weak = World.Guard("Weak", new Vector3(-2, 0, 0), main);
-        weak.madnessContainer = World.Patrol("Madness", new Vector3(-8, 0, 0), new Vector3(-8, 0, 8));
+        EnemyScript jack = World.Guard("Jack", Vector3.zero, main);
+        EnemyScript bob = World.Guard("Bob", new Vector3(1, 0, 5), main);
         Engine.Run(150);
-        for (int i = 0; i < 1500; i++)
+        bob.DieRagdoll();
+        // The limp body falls flat (the stand-in has no physics).
+        Transform hips = bob.transform.Find("Hips");
+        hips.position = new Vector3(1, 0.15f, 5);
+        hips.rotation = Quaternion.Euler(90, 0, 0);
+        for (int i = 0; i < 3000; i++)
         {
-            player.UsingTelek = true;
-            main.Supernatural(new Vector3(0, 0.3f, 4), 5f, false);
             Engine.Run(1);
-            if (i % 25 == 0) O(i + " " + GUIRecorder.Controls.Count + " sel=" + player.SelectedItem + " drag=" + player.DraggedItem + " det=" + player.Detected + " S " + strong.state + " s=" + strong.suspicionvalue + " p=" + strong.panicvalue + " " + strong.transform.position + " | W " + weak.state + " p=" + weak.panicvalue + " " + weak.transform.position + " " + string.Join("|", GUIRecorder.Controls.Where(c => c.Index > 14).Select(c => c.Caption)));
+            if (i % 25 == 0) O(i + " J " + jack.state + " " + jack.transform.position + " d=" + jack.nav.nav.destination + jack.nav.nav.hasPath + jack.nav.stopMovement + " bob=" + bob.gameObject.activeSelf + " deaths=" + main.logger.SaveData().deaths + " " + string.Join(",", Object.FindObjectsOfType<PieTimer>().Select(t => t.Text + t.Timer)));
         }
         foreach (string l in log.Where(l => l.Contains("xception")).Distinct()) O(l);
         Assert.True(false);
