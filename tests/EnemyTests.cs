@@ -336,6 +336,53 @@ public class EnemyTests
         Assert.True(Player.Get.isSuspect);
     }
 
+    /// <summary>
+    /// Job 5: an enemy dies by each of the ways the game kills, each reaching it as the game sends
+    /// it, and leaves a body the player can drag and the things it carried as loot; the death is
+    /// logged.
+    /// </summary>
+    [Theory]
+    [InlineData("fall")]
+    [InlineData("fire")]
+    [InlineData("electricity")]
+    [InlineData("impaling")]
+    [InlineData("explosion")]
+    [InlineData("skill")]
+    public void AnEnemyDiesLeavingADraggableBodyAndItsLoot(string death)
+    {
+        MainGame main = Level();
+        EnemyScript enemy = World.Guard("Jack", death == "fall" ? new Vector3(0, 8, 0) : Vector3.zero, main);
+        Item key = World.Usable("Key", new Vector3(5, 0.1f, 5), Item.PropertyType.Pickup);
+        enemy.Inventory.Add(key);
+        GameObject source = new GameObject("Source");
+        source.transform.position = new Vector3(0, 0.5f, 1);
+        Engine.Run(50);
+        Assert.False(key.gameObject.activeSelf);
+
+        switch (death)
+        {
+            case "fall": break; // Standing 8 above the floor, it falls.
+            case "fire": enemy.SendMessage("Fire", source.transform); break; // As a Fire that reaches it.
+            case "electricity": enemy.head.SendMessageUpwards("Electrified", source.transform); break; // As a live wire.
+            case "impaling": // As a pointed item that sticks in it, into a wall behind.
+                enemy.head.SendMessageUpwards("PointedDeath");
+                enemy.head.SendMessageUpwards("DieRagdoll");
+                break;
+            case "explosion": enemy.SendMessage("Explode", source.transform); break; // As an ExplosionEffect in reach.
+            case "skill": enemy.SendMessage("HeatStroke", 5f); break; // The heat stroke skill at level 5.
+        }
+        for (int f = 0; f < 800 && enemy; f++) Engine.Run(1);
+        Engine.Run(5);
+
+        Assert.False(enemy);
+        Item body = main.saves.Enemies[0].transform.Find("Hips").GetComponent<Item>();
+        Assert.Equal("Dead body", body.itemName);
+        Assert.True(body.CheckType(Item.PropertyType.Drag));
+        Assert.True(key.gameObject.activeSelf);
+        Assert.NotNull(key.GetComponent<LootIcon>());
+        Assert.Equal(1, main.logger.SaveData().deaths);
+    }
+
     [Fact]
     public void Explore()
     {

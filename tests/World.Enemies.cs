@@ -35,6 +35,8 @@ public static partial class World
         main.WallsMask = 1 << LayerMask.NameToLayer("Walls");
         main.DetectionMask = main.WallsMask;
         main.EnemyHearMask = 1 << LayerMask.NameToLayer("EnemyBase");
+        main.BurnedMat = new Material(Shader.Find("Diffuse"));
+        main.ElectrifiedMat = main.AcidMat = main.ElectrocuteMat = main.BurnedMat;
         Object.DontDestroyOnLoad(main.gameObject);
         Prefabs(main);
         Engine.RegisterLevel(1, "Chapter01_Level02");
@@ -47,6 +49,7 @@ public static partial class World
         player.DraggedItem = player.TargetedObject = player.TargetObject = null;
         // The camera's image effects that the enemies' red screen and madness drive.
         Camera.main.gameObject.AddComponent<Vignetting>();
+        Camera.main.transform.parent.gameObject.AddComponent<MouseLook>();
         return main;
     }
 
@@ -92,6 +95,10 @@ public static partial class World
         EnemyScript enemy = NewEnemy(name, pos, main);
         enemy.waypointContainer = loop;
         enemy.voicepack = Voices();
+        // The prefab's heat-vision copy of the body, which burns and shocks show on.
+        GameObject heat = new GameObject("HeatVisionMesh");
+        heat.transform.parent = enemy.transform;
+        heat.AddComponent<SkinnedMeshRenderer>();
         enemy.GetComponent<NavMeshAgent>().stoppingDistance = 0.7f;
         foreach (Transform bone in new[] { enemy.transform.Find("Hips"), enemy.transform.Find("Hips/Spine/Chest/Neck/Head") })
         {
