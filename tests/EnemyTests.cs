@@ -383,26 +383,26 @@ public class EnemyTests
         Assert.Equal(1, main.logger.SaveData().deaths);
     }
 
+    /// <summary>
+    /// Job 6: a guard notices a shiny item lying in front of it, walks over, picks it up and
+    /// pockets it.
+    /// </summary>
     [Fact]
-    public void Explore()
+    public void AGuardNoticesAShinyItemAndPocketsIt()
     {
-        MainGame main = World.NewLevel(new Vector3(0, 0, -30));
-        List<string> log = World.Log();
-        EnemyScript jack = World.Guard("Jack", Vector3.zero, main);
-        EnemyScript bob = World.Guard("Bob", new Vector3(1, 0, 5), main);
-        Engine.Run(150);
-        bob.DieRagdoll();
-        // The limp body falls flat (the stand-in has no physics).
-        Transform hips = bob.transform.Find("Hips");
-        hips.position = new Vector3(1, 0.15f, 5);
-        hips.rotation = Quaternion.Euler(90, 0, 0);
-        for (int i = 0; i < 3000; i++)
-        {
-            Engine.Run(1);
-            if (i % 25 == 0) O(i + " J " + jack.state + " " + jack.transform.position + " d=" + jack.nav.nav.destination + jack.nav.nav.hasPath + jack.nav.stopMovement + " bob=" + bob.gameObject.activeSelf + " deaths=" + main.logger.SaveData().deaths + " " + string.Join(",", Object.FindObjectsOfType<PieTimer>().Select(t => t.Text + t.Timer)));
-        }
-        foreach (string l in log.Where(l => l.Contains("xception")).Distinct()) O(l);
-        Assert.True(false);
+        MainGame main = Level();
+        EnemyScript enemy = World.Guard("Jack", Vector3.zero, main);
+        Item donut = World.Usable("Donut", new Vector3(1, 0.1f, 4), Item.PropertyType.Pickup);
+        donut.gameObject.layer = LayerMask.NameToLayer("Compelling");
+        for (int f = 0; f < 300 && enemy.state != EnemyScript.State.Using; f++) Engine.Run(1);
+        Assert.Equal(EnemyScript.State.Using, enemy.state);
+        Assert.True(donut.BeingPicked);
+        for (int f = 0; f < 800 && !enemy.Inventory.Contains(donut); f++) Engine.Run(1);
+        Assert.Contains(donut, enemy.Inventory);
+        Assert.True(Vector3.Distance(enemy.transform.position, new Vector3(1, 0, 4)) < 1f);
+        Engine.Run(10);
+        Assert.False(donut.gameObject.activeSelf);
+        Assert.Equal(EnemyScript.State.Normal, enemy.state);
     }
 
     static bool Fail(string s) { O(s); return false; }
