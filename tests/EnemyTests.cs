@@ -405,7 +405,42 @@ public class EnemyTests
         Assert.Equal(EnemyScript.State.Normal, enemy.state);
     }
 
-    static bool Fail(string s) { O(s); return false; }
-    static void O(string s) { System.IO.File.AppendAllText("/tmp/scratch/out.txt", s + "\n"); }
-
+    /// <summary>
+    /// Job 7: the player walks into a conversation trigger; the two guards go to their places and
+    /// speak their lines in turn with subtitles; a voice behind a wall reaches the player muffled.
+    /// </summary>
+    [Fact]
+    public void AConversationPlaysItsLinesWithSubtitlesAndWallsMuffleThem()
+    {
+        MainGame main = World.NewLevel(new Vector3(1, 0, -2));
+        List<string> log = World.Log();
+        EnemyScript jack = World.Guard("Jack", Vector3.zero, main);
+        EnemyScript bob = World.Guard("Bob", new Vector3(3, 0, 0), main);
+        new GameObject("Missions").AddComponent<MissionLog>();
+        World.Wall(new Vector3(2.5f, 1, -0.5f), new Vector3(0.2f, 3, 1));
+        ConversationTrigger talk = new GameObject("Talk").AddComponent<ConversationTrigger>();
+        talk.InvolvedParties.Add(new TriggerPerson { enem = jack });
+        talk.InvolvedParties.Add(new TriggerPerson { enem = bob });
+        foreach (EnemyScript who in new[] { jack, bob })
+        {
+            GameObject spot = new GameObject(who.name + "Spot");
+            spot.transform.position = who.transform.position + Vector3.forward;
+            talk.Lines.Add(new Line { who = who.transform, waypoint = spot, line = new VoiceLine { clip = new AudioClip(), subtitlestr = who.name } });
+        }
+        Engine.Run(150);
+        // As the physics engine does when the player walks into the trigger's collider.
+        talk.SendMessage("OnTriggerEnter", Player.Get.collider);
+        Engine.Run(100);
+        Assert.Equal(EnemyScript.State.Talking, jack.state);
+        for (int f = 0; f < 300 && !jack.SpeakSource.isPlaying; f++) Engine.Run(1);
+        Assert.Same(talk.Lines[0].line.clip, jack.SpeakSource.clip);
+        Assert.Equal(5000, jack.GetComponent<AudioLowPassFilter>().cutoffFrequency);
+        for (int f = 0; f < 300 && !bob.SpeakSource.isPlaying; f++) Engine.Run(1);
+        Assert.Same(talk.Lines[1].line.clip, bob.SpeakSource.clip);
+        Assert.False(jack.SpeakSource.isPlaying);
+        Assert.True(bob.GetComponent<AudioLowPassFilter>().cutoffFrequency < 4000);
+        Assert.Equal(2, log.Count(l => l.StartsWith("Subtitles:")));
+        Engine.Run(200);
+        Assert.Equal(EnemyScript.State.Normal, bob.state);
+    }
 }

@@ -2,7 +2,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// The builders of the enemy tests: patrol loops with their actions, walls, a log reader.
+/// The builders of the enemy tests: a played level, guards as their prefab holds them, patrol
+/// loops, items, walls, a log reader.
 /// </summary>
 public static partial class World
 {
@@ -23,7 +24,8 @@ public static partial class World
 
     /// <summary>
     /// A played level (not the menu): the main object with the HUD and skill editor it holds in
-    /// the game, its wall masks, and the player on the player's layer.
+    /// the game, its wall masks and materials, the camera rig's effects, and the player on the
+    /// player's layer.
     /// </summary>
     public static MainGame NewLevel(Vector3 playerAt)
     {
