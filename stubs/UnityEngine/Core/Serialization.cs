@@ -1,5 +1,6 @@
 // Unity's serializer gives a scene component's serialized fields their defaults before Awake: an
-// empty string, an empty list or array, and a new instance of a [Serializable] class, never null.
+// empty string, an empty list or array, and a new instance of a [Serializable] class, never null,
+// also inside an instance of such a class that a field initializer made.
 using System;
 using System.Collections;
 using System.Reflection;

@@ -1,0 +1,446 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The jobs of the enemies (issue 10), each run through the game's own code on an enemy as a level
+/// holds it, then the rules they rest on.
+/// </summary>
+[Collection("Engine")]
+public class EnemyTests
+{
+    /// <summary>
+    /// A level with the player standing far off the enemies' way.
+    /// </summary>
+    static MainGame Level()
+    {
+        return World.NewLevel(new Vector3(0, 0, -30));
+    }
+
+    /// <summary>
+    /// Job 1: the enemy walks its loop and carries out each waypoint's actions in order: wait,
+    /// animate, sit, use, then switch to another loop.
+    /// </summary>
+    [Fact]
+    public void PatrolWalksTheLoopAndCarriesOutEachWaypointsActions()
+    {
+        MainGame main = Level();
+        WaypointContainer loop = World.Patrol("Loop", new Vector3(0, 0, 5), new Vector3(5, 0, 5));
+        WaypointContainer other = World.Patrol("Other", new Vector3(-5, 0, 5));
+        Transform chair = new GameObject("Chair").transform;
+        chair.position = new Vector3(2, 0, 8);
+        Item lamp = World.Usable("Lamp", new Vector3(6, 1, 6));
+        List<WaypointAction> first = loop.Waypoints[0].actions, second = loop.Waypoints[1].actions;
+        first.Add(new WaypointAction { type = WaypointAction.Type.IDLE, val01 = 1 });
+        first.Add(new WaypointAction { type = WaypointAction.Type.ANIMATION, name = "Wave", animation = new AnimationClip() });
+        first.Add(new WaypointAction { type = WaypointAction.Type.SIT, obj01 = chair, val01 = 2 });
+        second.Add(new WaypointAction { type = WaypointAction.Type.USE, obj01 = lamp.transform });
+        second.Add(new WaypointAction { type = WaypointAction.Type.CHANGEWAYPOINT, WPContainer = other });
+        EnemyScript enemy = World.Guard("Jack", Vector3.zero, main, loop);
+
+        // The frame on which each action is first seen.
+        int arrived = 0, animated = 0, sat = 0, used = 0;
+        for (int f = 1; f < 2000 && used == 0; f++)
+        {
+            Engine.Run(1);
+            if (arrived == 0 && Vector3.Distance(enemy.transform.position, new Vector3(0, 0, 5)) < 0.8f) arrived = f;
+            if (animated == 0 && enemy.animatr.runtimeAnimatorController is AnimatorOverrideController) animated = f;
+            if (sat == 0 && enemy.state == EnemyScript.State.Sitting) sat = f;
+            if (lamp.is_used) used = f;
+        }
+        // It waits a second on arriving before the animation, sits after it, then walks on to use.
+        Assert.True(arrived > 0 && animated - arrived >= 50, arrived + " " + animated);
+        Assert.True(sat > animated && used > sat, sat + " " + used);
+        Assert.True(Vector3.Distance(enemy.transform.position, new Vector3(5, 0, 5)) < 1f);
+        Engine.Run(800);
+        Assert.Same(other.Waypoints, enemy.Patrolling);
+        Assert.True(Vector3.Distance(enemy.transform.position, new Vector3(-5, 0, 5)) < 1f);
+    }
+
+    /// <summary>
+    /// Runs frames with the player standing in a restricted area (its trigger renews the flag every
+    /// physics step while the player is inside) until the condition holds or the frames run out.
+    /// </summary>
+    static bool InRestrictedAreaUntil(System.Func<bool> done, int frames)
+    {
+        for (int f = 0; f < frames; f++)
+        {
+            if (done()) return true;
+            Player.Get.SetDetectionArea();
+            Engine.Run(1);
+        }
+        return done();
+    }
+
+    /// <summary>
+    /// Job 2: a guard who sees the player in a restricted area turns hostile, comes over and grabs
+    /// the player; with no lifeline left the bust ends the game.
+    /// </summary>
+    [Fact]
+    public void SeenInARestrictedAreaThePlayerIsChasedAndBusted()
+    {
+        MainGame main = World.NewLevel(new Vector3(0, 0, 4));
+        Player player = Player.Get;
+        EnemyScript enemy = World.Guard("Jack", Vector3.zero, main);
+
+        Assert.True(InRestrictedAreaUntil(() => enemy.state == EnemyScript.State.Aggressive, 300));
+        Assert.True(player.Detected);
+        Assert.True(InRestrictedAreaUntil(() => player.Busted, 600));
+        Assert.True(Vector3.Distance(enemy.transform.position, player.transform.position) < 1.5f);
+        Assert.Same(enemy, player.busterKeaton);
+        Assert.True(InRestrictedAreaUntil(() => player.GetGameOver, 600));
+    }
+
+    /// <summary>
+    /// Escaping a bust spends a lifeline: the player presses the prompted key while held, the guard
+    /// is thrown off and stunned, the bust is logged and the game goes on.
+    /// </summary>
+    [Fact]
+    public void ABustEscapedWithALifelineStunsTheGuardInsteadOfEndingTheGame()
+    {
+        MainGame main = World.NewLevel(new Vector3(0, 0, 4));
+        Player player = Player.Get;
+        player.Lifelines = 1;
+        EnemyScript enemy = World.Guard("Jack", Vector3.zero, main);
+        Assert.True(InRestrictedAreaUntil(() => player.Busted, 900));
+        float health = player.Health;
+
+        Assert.True(InRestrictedAreaUntil(() => GUIRecorder.Controls.Any(c => c.Caption == "PRESS [E] TO USE LIFELINE"), 300));
+        Input.Press(KeyCode.E);
+        Engine.Run(150);
+        Assert.False(player.Busted);
+        Assert.Equal(EnemyScript.State.Incapacitated, enemy.state);
+        Assert.True(health - player.Health >= 20);
+        Assert.Equal(1, main.logger.SaveData().timesBusted);
+        // The stun wears off and the guard goes back to what it was doing.
+        Engine.Run(600);
+        Assert.Equal(EnemyScript.State.Normal, enemy.state);
+        Assert.False(player.GetGameOver);
+    }
+
+    /// <summary>
+    /// A guard hears the player walking (not sneaking) close behind in a restricted area and goes
+    /// to look where the sound came from, then takes up its round again.
+    /// </summary>
+    [Fact]
+    public void FootstepsCloseBehindAreInvestigated()
+    {
+        MainGame main = World.NewLevel(new Vector3(0.5f, 0, -2.5f));
+        Player player = Player.Get;
+        player.transform.rotation = Quaternion.Euler(0, 180, 0);
+        EnemyScript enemy = World.Guard("Jack", Vector3.zero, main, World.Patrol("Loop", new Vector3(0, 0, 1)));
+        Engine.Run(250);
+        Input.Hold(KeyCode.W);
+        // The walk's step event sounds the step.
+        Assert.True(InRestrictedAreaUntil(() => { player.SendMessage("Step"); return enemy.state == EnemyScript.State.Investigate; }, 50));
+        Vector3 heard = player.transform.position;
+        float away = Vector3.Distance(enemy.transform.position, heard);
+        Input.Release(KeyCode.W);
+        Engine.Run(200);
+        // It came up to the noise and faces it.
+        Vector3 to = heard - enemy.transform.position;
+        to.y = 0;
+        Assert.True(away - to.magnitude > 0.5f);
+        Assert.True(Vector3.Angle(enemy.transform.forward, to) < 10f);
+        Engine.Run(500);
+        Assert.Equal(EnemyScript.State.Normal, enemy.state);
+    }
+
+    /// <summary>
+    /// A guard sees only what lies within 6.5 units, less than 65 degrees off the way its head
+    /// faces, with no wall between.
+    /// </summary>
+    [Fact]
+    public void SightReachesOnlyIntoTheConeAndNotThroughWalls()
+    {
+        MainGame main = World.NewLevel(new Vector3(0, 0, 4));
+        Player player = Player.Get;
+        GameObject wall = World.Wall(new Vector3(0, 1, 2), new Vector3(4, 3, 0.2f));
+        World.Guard("Jack", Vector3.zero, main);
+        System.Func<Vector3, bool> seenAt = at =>
+        {
+            player.transform.position = at;
+            Engine.Run(120);
+            return player.Detected;
+        };
+        Assert.False(seenAt(new Vector3(0, 0, 4)));
+        wall.SetActive(false);
+        Assert.True(seenAt(new Vector3(0, 0, 4)));
+        Assert.True(seenAt(new Vector3(3, 0, 3.5f)));
+        Assert.False(seenAt(new Vector3(5, 0, 1)));
+        Assert.False(seenAt(new Vector3(0, 0, -3)));
+        Assert.False(seenAt(new Vector3(0, 0, 7)));
+    }
+
+    /// <summary>
+    /// Each forbidden act the guard sees the player do adds one to its suspicion; at five it turns
+    /// hostile, the player is a suspect and is busted.
+    /// </summary>
+    [Fact]
+    public void SuspicionTurnsHostileAtFive()
+    {
+        MainGame main = World.NewLevel(new Vector3(0, 0, 3));
+        Player player = Player.Get;
+        EnemyScript enemy = World.Guard("Jack", Vector3.zero, main);
+        Item rock = World.Usable("Rock", new Vector3(0, 1.5f, 0.3f), Item.PropertyType.Pickup);
+        Engine.Run(200);
+        for (int hit = 1; hit <= 4; hit++)
+        {
+            // As a thrown item does when it strikes him (Item's collision).
+            enemy.head.SendMessageUpwards("Hit", rock.transform);
+            Engine.Run(120);
+            Assert.Equal(hit, enemy.suspicionvalue);
+            Assert.Equal(EnemyScript.State.Normal, enemy.state);
+        }
+        Assert.False(player.isSuspect);
+        enemy.head.SendMessageUpwards("Hit", rock.transform);
+        Engine.Run(1);
+        Assert.Equal(EnemyScript.State.Aggressive, enemy.state);
+        Assert.True(player.isSuspect);
+        // Hostile, he runs the player down, restricted area or not.
+        Engine.Run(100);
+        Assert.True(player.Busted);
+    }
+
+    /// <summary>
+    /// Runs frames of the telekinesis skill lifting an item at the point (a supernatural event each
+    /// frame) until the guard reaches the state.
+    /// </summary>
+    static void TelekinesisUntil(Vector3 at, EnemyScript enemy, EnemyScript.State state, System.Action frame = null)
+    {
+        for (int f = 0; f < 1000 && enemy.state != state; f++)
+        {
+            Player.Get.UsingTelek = true;
+            MainGame.Get.Supernatural(at, 5f, false);
+            Engine.Run(1);
+            if (frame != null) frame();
+        }
+        Player.Get.UsingTelek = false;
+    }
+
+    /// <summary>
+    /// Job 3: a guard who watches telekinesis at work without seeing the player fills its panic
+    /// meter, shown over its head, three at a time; at five it panics, and the panic is logged.
+    /// </summary>
+    [Fact]
+    public void SupernaturalEventsFillThePanicMeterUntilTheGuardPanics()
+    {
+        MainGame main = World.NewLevel(new Vector3(0, 0, -4));
+        EnemyScript enemy = World.Guard("Jack", new Vector3(2, 0, 0), main);
+        Engine.Run(150);
+        bool meter = false;
+        TelekinesisUntil(new Vector3(0, 0.3f, 4), enemy, EnemyScript.State.Panic, () =>
+        {
+            if (enemy.panicvalue == 3)
+            {
+                Assert.Equal(EnemyScript.State.Normal, enemy.state);
+                meter |= GUIRecorder.Controls.Any(c => c.Caption == "PANIC");
+            }
+        });
+        Assert.True(meter);
+        Assert.Equal(6, enemy.panicvalue);
+        Assert.Equal(EnemyScript.State.Panic, enemy.state);
+        Assert.Equal(1, main.logger.SaveData().timesPaniced);
+        // It stays in panic for as long as the PANIC countdown over its head runs.
+        Engine.Run(300);
+        Assert.Equal(EnemyScript.State.Panic, enemy.state);
+        PieTimer countdown = Object.FindObjectsOfType<PieTimer>().Single();
+        Assert.Equal("PANIC", countdown.Text);
+        Assert.InRange(countdown.Timer, 20f, 30f);
+    }
+
+    /// <summary>
+    /// A weak-minded guard (one given a madness loop) goes mad at the panic limit instead: insane,
+    /// it walks its madness loop and nothing else takes it off.
+    /// </summary>
+    [Fact]
+    public void AtThePanicLimitAWeakMindedGuardGoesMad()
+    {
+        MainGame main = World.NewLevel(new Vector3(0, 0, -4));
+        EnemyScript enemy = World.Guard("Jack", new Vector3(-2, 0, 0), main, World.Patrol("Loop", new Vector3(-2, 0, 1)));
+        WaypointContainer madness = World.Patrol("Madness", new Vector3(-8, 0, 0), new Vector3(-8, 0, 8));
+        enemy.madnessContainer = madness;
+        Engine.Run(150);
+        TelekinesisUntil(new Vector3(0, 0.3f, 4), enemy, EnemyScript.State.Insane);
+        Assert.Equal(EnemyScript.State.Insane, enemy.state);
+        Assert.Same(madness.Waypoints, enemy.Patrolling);
+        Assert.Equal(1, main.logger.SaveData().timesMadness);
+        enemy.ChangeLoop(GameObject.Find("Loop").GetComponent<WaypointContainer>());
+        enemy.SetState(EnemyScript.State.Normal);
+        Engine.Run(600);
+        Assert.Equal(EnemyScript.State.Insane, enemy.state);
+        Assert.True(Vector3.Distance(enemy.transform.position, new Vector3(-8, 0, 0)) < 1f);
+    }
+
+    /// <summary>
+    /// Kills the enemy where it stands and lays the limp body flat on the floor, where a real
+    /// physics engine would let it fall.
+    /// </summary>
+    static void KillAndLayDown(EnemyScript enemy)
+    {
+        Vector3 at = enemy.transform.position;
+        enemy.DieRagdoll();
+        Transform hips = enemy.transform.Find("Hips");
+        hips.position = at + Vector3.up * 0.15f;
+        hips.rotation = Quaternion.Euler(90, 0, 0);
+    }
+
+    /// <summary>
+    /// Job 4: a guard who sees a colleague die raises the alarm, runs to the body, gives it first
+    /// aid for half a minute, has it removed and goes back home; the death is logged.
+    /// </summary>
+    [Fact]
+    public void AGuardFindsABodyGivesFirstAidAndHasItRemoved()
+    {
+        MainGame main = Level();
+        EnemyScript jack = World.Guard("Jack", Vector3.zero, main);
+        EnemyScript bob = World.Guard("Bob", new Vector3(1, 0, 5), main);
+        Engine.Run(150);
+        GameObject body = bob.gameObject;
+        KillAndLayDown(bob);
+        Assert.Equal(1, main.logger.SaveData().deaths);
+        Assert.NotNull(body.transform.Find("Hips").GetComponent<Item>());
+
+        for (int f = 0; f < 300 && jack.state != EnemyScript.State.Hostile; f++) Engine.Run(1);
+        Assert.Equal(EnemyScript.State.Hostile, jack.state);
+        PieTimer firstAid = null;
+        for (int f = 0; f < 600 && !firstAid; f++)
+        {
+            Engine.Run(1);
+            firstAid = Object.FindObjectsOfType<PieTimer>().FirstOrDefault(t => t.Text == "FIRST AID");
+        }
+        Assert.NotNull(firstAid);
+        Assert.True(Vector3.Distance(jack.transform.position, body.transform.Find("Hips").position) < 1.5f);
+        Engine.Run(1550);
+        Assert.False(body.activeSelf);
+        Assert.Equal(EnemyScript.State.Normal, jack.state);
+        Engine.Run(400);
+        Assert.True(jack.transform.position.magnitude < 1f);
+    }
+
+    /// <summary>
+    /// A guard who has the player in sight when a colleague dies takes the player for the murderer:
+    /// suspicion goes straight to the limit and it turns hostile.
+    /// </summary>
+    [Fact]
+    public void ADeathWithThePlayerInSightMakesThePlayerTheSuspect()
+    {
+        MainGame main = World.NewLevel(new Vector3(-1, 0, 4));
+        EnemyScript jack = World.Guard("Jack", Vector3.zero, main);
+        EnemyScript bob = World.Guard("Bob", new Vector3(1, 0, 5), main);
+        Engine.Run(150);
+        KillAndLayDown(bob);
+        Assert.Equal(5, jack.suspicionvalue);
+        Assert.Equal(EnemyScript.State.Aggressive, jack.state);
+        Assert.True(Player.Get.isSuspect);
+    }
+
+    /// <summary>
+    /// Job 5: an enemy dies by each of the ways the game kills, each reaching it as the game sends
+    /// it, and leaves a body the player can drag and the things it carried as loot; the death is
+    /// logged.
+    /// </summary>
+    [Theory]
+    [InlineData("fall")]
+    [InlineData("fire")]
+    [InlineData("electricity")]
+    [InlineData("impaling")]
+    [InlineData("explosion")]
+    [InlineData("skill")]
+    public void AnEnemyDiesLeavingADraggableBodyAndItsLoot(string death)
+    {
+        MainGame main = Level();
+        EnemyScript enemy = World.Guard("Jack", death == "fall" ? new Vector3(0, 8, 0) : Vector3.zero, main);
+        Item key = World.Usable("Key", new Vector3(5, 0.1f, 5), Item.PropertyType.Pickup);
+        enemy.Inventory.Add(key);
+        GameObject source = new GameObject("Source");
+        source.transform.position = new Vector3(0, 0.5f, 1);
+        Engine.Run(50);
+        Assert.False(key.gameObject.activeSelf);
+
+        switch (death)
+        {
+            case "fall": break; // Standing 8 above the floor, it falls.
+            case "fire": enemy.SendMessage("Fire", source.transform); break; // As a Fire that reaches it.
+            case "electricity": enemy.head.SendMessageUpwards("Electrified", source.transform); break; // As a live wire.
+            case "impaling": // As a pointed item that sticks in it, into a wall behind.
+                enemy.head.SendMessageUpwards("PointedDeath");
+                enemy.head.SendMessageUpwards("DieRagdoll");
+                break;
+            case "explosion": enemy.SendMessage("Explode", source.transform); break; // As an ExplosionEffect in reach.
+            case "skill": enemy.SendMessage("HeatStroke", 5f); break; // The heat stroke skill at level 5.
+        }
+        for (int f = 0; f < 800 && enemy; f++) Engine.Run(1);
+        Engine.Run(5);
+
+        Assert.False(enemy);
+        Item body = main.saves.Enemies[0].transform.Find("Hips").GetComponent<Item>();
+        Assert.Equal("Dead body", body.itemName);
+        Assert.True(body.CheckType(Item.PropertyType.Drag));
+        Assert.True(key.gameObject.activeSelf);
+        Assert.NotNull(key.GetComponent<LootIcon>());
+        Assert.Equal(1, main.logger.SaveData().deaths);
+    }
+
+    /// <summary>
+    /// Job 6: a guard notices a shiny item lying in front of it, walks over, picks it up and
+    /// pockets it.
+    /// </summary>
+    [Fact]
+    public void AGuardNoticesAShinyItemAndPocketsIt()
+    {
+        MainGame main = Level();
+        EnemyScript enemy = World.Guard("Jack", Vector3.zero, main);
+        Item donut = World.Usable("Donut", new Vector3(1, 0.1f, 4), Item.PropertyType.Pickup);
+        donut.gameObject.layer = LayerMask.NameToLayer("Compelling");
+        for (int f = 0; f < 300 && enemy.state != EnemyScript.State.Using; f++) Engine.Run(1);
+        Assert.Equal(EnemyScript.State.Using, enemy.state);
+        Assert.True(donut.BeingPicked);
+        for (int f = 0; f < 800 && !enemy.Inventory.Contains(donut); f++) Engine.Run(1);
+        Assert.Contains(donut, enemy.Inventory);
+        Assert.True(Vector3.Distance(enemy.transform.position, new Vector3(1, 0, 4)) < 1f);
+        Engine.Run(10);
+        Assert.False(donut.gameObject.activeSelf);
+        Assert.Equal(EnemyScript.State.Normal, enemy.state);
+    }
+
+    /// <summary>
+    /// Job 7: the player walks into a conversation trigger; the two guards go to their places and
+    /// speak their lines in turn with subtitles; a voice behind a wall reaches the player muffled.
+    /// </summary>
+    [Fact]
+    public void AConversationPlaysItsLinesWithSubtitlesAndWallsMuffleThem()
+    {
+        MainGame main = World.NewLevel(new Vector3(1, 0, -2));
+        List<string> log = World.Log();
+        EnemyScript jack = World.Guard("Jack", Vector3.zero, main);
+        EnemyScript bob = World.Guard("Bob", new Vector3(3, 0, 0), main);
+        new GameObject("Missions").AddComponent<MissionLog>();
+        World.Wall(new Vector3(2.5f, 1, -0.5f), new Vector3(0.2f, 3, 1));
+        ConversationTrigger talk = new GameObject("Talk").AddComponent<ConversationTrigger>();
+        talk.InvolvedParties.Add(new TriggerPerson { enem = jack });
+        talk.InvolvedParties.Add(new TriggerPerson { enem = bob });
+        foreach (EnemyScript who in new[] { jack, bob })
+        {
+            GameObject spot = new GameObject(who.name + "Spot");
+            spot.transform.position = who.transform.position + Vector3.forward;
+            talk.Lines.Add(new Line { who = who.transform, waypoint = spot, line = new VoiceLine { clip = new AudioClip(), subtitlestr = who.name } });
+        }
+        Engine.Run(150);
+        // As the physics engine does when the player walks into the trigger's collider.
+        talk.SendMessage("OnTriggerEnter", Player.Get.collider);
+        Engine.Run(100);
+        Assert.Equal(EnemyScript.State.Talking, jack.state);
+        for (int f = 0; f < 300 && !jack.SpeakSource.isPlaying; f++) Engine.Run(1);
+        Assert.Same(talk.Lines[0].line.clip, jack.SpeakSource.clip);
+        Assert.Equal(5000, jack.GetComponent<AudioLowPassFilter>().cutoffFrequency);
+        for (int f = 0; f < 300 && !bob.SpeakSource.isPlaying; f++) Engine.Run(1);
+        Assert.Same(talk.Lines[1].line.clip, bob.SpeakSource.clip);
+        Assert.False(jack.SpeakSource.isPlaying);
+        Assert.True(bob.GetComponent<AudioLowPassFilter>().cutoffFrequency < 4000);
+        Assert.Equal(2, log.Count(l => l.StartsWith("Subtitles:")));
+        Engine.Run(200);
+        Assert.Equal(EnemyScript.State.Normal, bob.state);
+    }
+}

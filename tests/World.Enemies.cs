@@ -1,0 +1,155 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// The builders of the enemy tests: a played level, guards as their prefab holds them, patrol
+/// loops, items, walls, a log reader.
+/// </summary>
+public static partial class World
+{
+    /// <summary>
+    /// A patrol loop of waypoints at the given points, each facing +z.
+    /// </summary>
+    public static WaypointContainer Patrol(string name, params Vector3[] points)
+    {
+        WaypointContainer loop = new GameObject(name).AddComponent<WaypointContainer>();
+        for (int i = 0; i < points.Length; i++)
+        {
+            GameObject point = new GameObject(name + "_WP" + i);
+            point.transform.position = points[i];
+            loop.Waypoints.Add(point.AddComponent<Waypoint>());
+        }
+        return loop;
+    }
+
+    /// <summary>
+    /// A played level (not the menu): the main object with the HUD and skill editor it holds in
+    /// the game, its wall masks and materials, the camera rig's effects, and the player on the
+    /// player's layer.
+    /// </summary>
+    public static MainGame NewLevel(Vector3 playerAt)
+    {
+        Reset();
+        MainGame main = NewMain();
+        main.gameObject.AddComponent<HUD>();
+        main.gameObject.AddComponent<SkillEditor>();
+        main.gameObject.AddComponent<MainMenu>();
+        main.WallsMask = 1 << LayerMask.NameToLayer("Walls");
+        main.DetectionMask = main.WallsMask;
+        main.EnemyHearMask = 1 << LayerMask.NameToLayer("EnemyBase");
+        main.BurnedMat = new Material(Shader.Find("Diffuse"));
+        main.ElectrifiedMat = main.AcidMat = main.ElectrocuteMat = main.BurnedMat;
+        Object.DontDestroyOnLoad(main.gameObject);
+        Prefabs(main);
+        Engine.RegisterLevel(1, "Chapter01_Level02");
+        Engine.LoadLevelNow(1);
+        Player player = NewPlayer();
+        player.gameObject.layer = LayerMask.NameToLayer("Lucius");
+        player.transform.position = playerAt;
+        // The player starts the level holding, dragging and aiming at nothing (NewPlayer fills
+        // these as if they were prefabs).
+        player.DraggedItem = player.TargetedObject = player.TargetObject = null;
+        // The camera's image effects that the enemies' red screen and madness drive.
+        Camera.main.gameObject.AddComponent<Vignetting>();
+        Camera.main.transform.parent.gameObject.AddComponent<MouseLook>();
+        return main;
+    }
+
+    /// <summary>
+    /// Gives the blank prefabs the enemies spawn the components the game's prefabs hold (once;
+    /// the blank assets are shared by every test).
+    /// </summary>
+    static void Prefabs(MainGame main)
+    {
+        GameObject notify = Resources.Load("NotifyIcon") as GameObject;
+        if (!notify.GetComponent<FollowTargetBoundsCenter>()) notify.AddComponent<FollowTargetBoundsCenter>();
+        if (!main.PieTimer.GetComponent<PieTimer>())
+        {
+            main.PieTimer.AddComponent<PieTimer>().RunningClock = true;
+            main.PieTimer.AddComponent<FollowTargetBoundsCenter>();
+        }
+        if (!main.DeathIcon.GetComponent<MeshRenderer>()) main.DeathIcon.gameObject.AddComponent<MeshRenderer>();
+        if (!main.DeathDetector.GetComponent<DetectableObject>()) main.DeathDetector.gameObject.AddComponent<DetectableObject>();
+        if (!main.WorldTextObj.GetComponent<TextMesh>()) main.WorldTextObj.AddComponent<TextMesh>();
+        if (!main.FireSpawn.GetComponent<Fire>()) main.FireSpawn.gameObject.AddComponent<Fire>();
+    }
+
+    /// <summary>
+    /// A voice pack of one line a kind, each a one-second clip with its subtitle key.
+    /// </summary>
+    public static Voicepack Voices()
+    {
+        Voicepack pack = ScriptableObject.CreateInstance<Voicepack>();
+        foreach (List<VoiceLine> lines in new[] { pack.MeetPlayer, pack.Wondering, pack.Busted, pack.Findbody })
+        {
+            lines.Add(new VoiceLine { clip = new AudioClip(), subtitlestr = "Line" + lines.GetHashCode() });
+        }
+        return pack;
+    }
+
+    /// <summary>
+    /// An enemy as a level places it: on a loop (or none), with the stopping distance its agent
+    /// is given in the inspector, and the rig's hips and head turned so that their up axis points
+    /// the way the body faces, as the game's scripts take it.
+    /// </summary>
+    public static EnemyScript Guard(string name, Vector3 pos, MainGame main, WaypointContainer loop = null)
+    {
+        EnemyScript enemy = NewEnemy(name, pos, main);
+        enemy.waypointContainer = loop;
+        enemy.voicepack = Voices();
+        // The prefab's heat-vision copy of the body, which burns and shocks show on.
+        GameObject heat = new GameObject("HeatVisionMesh");
+        heat.transform.parent = enemy.transform;
+        heat.AddComponent<SkinnedMeshRenderer>();
+        enemy.GetComponent<NavMeshAgent>().stoppingDistance = 0.7f;
+        foreach (Transform bone in new[] { enemy.transform.Find("Hips"), enemy.transform.Find("Hips/Spine/Chest/Neck/Head") })
+        {
+            List<Transform> kids = new List<Transform>();
+            for (int i = 0; i < bone.childCount; i++) kids.Add(bone.GetChild(i));
+            Vector3[] at = kids.ConvertAll(k => k.position).ToArray();
+            bone.localRotation = Quaternion.Euler(90, 0, 0);
+            for (int i = 0; i < kids.Count; i++) { kids[i].position = at[i]; kids[i].rotation = Quaternion.identity; }
+        }
+        return enemy;
+    }
+
+    /// <summary>
+    /// A small physics item with one property of the given type.
+    /// </summary>
+    public static Item Usable(string name, Vector3 pos, Item.PropertyType type = Item.PropertyType.Usable)
+    {
+        GameObject go = new GameObject(name);
+        go.transform.position = pos;
+        go.AddComponent<BoxCollider>().size = Vector3.one * 0.2f;
+        go.AddComponent<Rigidbody>();
+        Item item = go.AddComponent<Item>();
+        item.Properties.Add(new ItemProperty { type = type });
+        return item;
+    }
+
+    /// <summary>
+    /// A wall on the Walls layer between two points on the floor, two units high.
+    /// </summary>
+    public static GameObject Wall(Vector3 center, Vector3 size)
+    {
+        GameObject wall = new GameObject("Wall");
+        wall.layer = LayerMask.NameToLayer("Walls");
+        wall.transform.position = center;
+        wall.AddComponent<BoxCollider>().size = size;
+        return wall;
+    }
+
+    /// <summary>
+    /// Every line the game logs from now on.
+    /// </summary>
+    public static List<string> Log()
+    {
+        List<string> lines = new List<string>();
+        Engine.Logged -= logTo;
+        logTo = lines.Add;
+        Engine.Logged += logTo;
+        return lines;
+    }
+
+    static System.Action<string> logTo;
+}
