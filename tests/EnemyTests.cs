@@ -15,7 +15,7 @@ public class EnemyTests
     /// </summary>
     static MainGame Level()
     {
-        return World.NewLevel(new Vector3(0, 0, -30));
+        return World.NewGuardLevel(new Vector3(0, 0, -30));
     }
 
     /// <summary>
@@ -80,7 +80,7 @@ public class EnemyTests
     [Fact]
     public void SeenInARestrictedAreaThePlayerIsChasedAndBusted()
     {
-        MainGame main = World.NewLevel(new Vector3(0, 0, 4));
+        MainGame main = World.NewGuardLevel(new Vector3(0, 0, 4));
         Player player = Player.Get;
         EnemyScript enemy = World.Guard("Jack", Vector3.zero, main);
 
@@ -99,7 +99,7 @@ public class EnemyTests
     [Fact]
     public void ABustEscapedWithALifelineStunsTheGuardInsteadOfEndingTheGame()
     {
-        MainGame main = World.NewLevel(new Vector3(0, 0, 4));
+        MainGame main = World.NewGuardLevel(new Vector3(0, 0, 4));
         Player player = Player.Get;
         player.Lifelines = 1;
         EnemyScript enemy = World.Guard("Jack", Vector3.zero, main);
@@ -126,7 +126,7 @@ public class EnemyTests
     [Fact]
     public void FootstepsCloseBehindAreInvestigated()
     {
-        MainGame main = World.NewLevel(new Vector3(0.5f, 0, -2.5f));
+        MainGame main = World.NewGuardLevel(new Vector3(0.5f, 0, -2.5f));
         Player player = Player.Get;
         player.transform.rotation = Quaternion.Euler(0, 180, 0);
         EnemyScript enemy = World.Guard("Jack", Vector3.zero, main, World.Patrol("Loop", new Vector3(0, 0, 1)));
@@ -154,7 +154,7 @@ public class EnemyTests
     [Fact]
     public void SightReachesOnlyIntoTheConeAndNotThroughWalls()
     {
-        MainGame main = World.NewLevel(new Vector3(0, 0, 4));
+        MainGame main = World.NewGuardLevel(new Vector3(0, 0, 4));
         Player player = Player.Get;
         GameObject wall = World.Wall(new Vector3(0, 1, 2), new Vector3(4, 3, 0.2f));
         World.Guard("Jack", Vector3.zero, main);
@@ -180,7 +180,7 @@ public class EnemyTests
     [Fact]
     public void SuspicionTurnsHostileAtFive()
     {
-        MainGame main = World.NewLevel(new Vector3(0, 0, 3));
+        MainGame main = World.NewGuardLevel(new Vector3(0, 0, 3));
         Player player = Player.Get;
         EnemyScript enemy = World.Guard("Jack", Vector3.zero, main);
         Item rock = World.Usable("Rock", new Vector3(0, 1.5f, 0.3f), Item.PropertyType.Pickup);
@@ -226,7 +226,7 @@ public class EnemyTests
     [Fact]
     public void SupernaturalEventsFillThePanicMeterUntilTheGuardPanics()
     {
-        MainGame main = World.NewLevel(new Vector3(0, 0, -4));
+        MainGame main = World.NewGuardLevel(new Vector3(0, 0, -4));
         EnemyScript enemy = World.Guard("Jack", new Vector3(2, 0, 0), main);
         Engine.Run(150);
         bool meter = false;
@@ -257,7 +257,7 @@ public class EnemyTests
     [Fact]
     public void AtThePanicLimitAWeakMindedGuardGoesMad()
     {
-        MainGame main = World.NewLevel(new Vector3(0, 0, -4));
+        MainGame main = World.NewGuardLevel(new Vector3(0, 0, -4));
         EnemyScript enemy = World.Guard("Jack", new Vector3(-2, 0, 0), main, World.Patrol("Loop", new Vector3(-2, 0, 1)));
         WaypointContainer madness = World.Patrol("Madness", new Vector3(-8, 0, 0), new Vector3(-8, 0, 8));
         enemy.madnessContainer = madness;
@@ -326,7 +326,7 @@ public class EnemyTests
     [Fact]
     public void ADeathWithThePlayerInSightMakesThePlayerTheSuspect()
     {
-        MainGame main = World.NewLevel(new Vector3(-1, 0, 4));
+        MainGame main = World.NewGuardLevel(new Vector3(-1, 0, 4));
         EnemyScript jack = World.Guard("Jack", Vector3.zero, main);
         EnemyScript bob = World.Guard("Bob", new Vector3(1, 0, 5), main);
         Engine.Run(150);
@@ -412,8 +412,8 @@ public class EnemyTests
     [Fact]
     public void AConversationPlaysItsLinesWithSubtitlesAndWallsMuffleThem()
     {
-        MainGame main = World.NewLevel(new Vector3(1, 0, -2));
-        List<string> log = World.Log();
+        MainGame main = World.NewGuardLevel(new Vector3(1, 0, -2));
+        List<string> log = World.GuardLog();
         EnemyScript jack = World.Guard("Jack", Vector3.zero, main);
         EnemyScript bob = World.Guard("Bob", new Vector3(3, 0, 0), main);
         new GameObject("Missions").AddComponent<MissionLog>();

@@ -27,7 +27,7 @@ public static partial class World
     /// the game, its wall masks and materials, the camera rig's effects, and the player on the
     /// player's layer.
     /// </summary>
-    public static MainGame NewLevel(Vector3 playerAt)
+    public static MainGame NewGuardLevel(Vector3 playerAt)
     {
         Reset();
         MainGame main = NewMain();
@@ -142,7 +142,7 @@ public static partial class World
     /// <summary>
     /// Every line the game logs from now on.
     /// </summary>
-    public static List<string> Log()
+    public static List<string> GuardLog()
     {
         List<string> lines = new List<string>();
         Engine.Logged -= logTo;

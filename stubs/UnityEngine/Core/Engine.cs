@@ -41,12 +41,12 @@ namespace UnityEngine {
         internal static void Track(Behaviour b) { behaviours.Add(b); }
         internal static void Untrack(Behaviour b) { behaviours.Remove(b); }
 
-        /// <summary>Destroys every object, clears time and the level registry. For tests.</summary>
+        /// <summary>Destroys every object, clears time, the level registry and loaded assets. For tests.</summary>
         public static void Reset() {
             foreach (GameObject go in scene.ToArray()) if (go.transform.parent == null) go.DestroyNow();
             scene.Clear(); behaviours.Clear(); levelNames.Clear(); levelBuilders.Clear(); routines.Clear(); invokes.Clear(); toDestroy.Clear();
             pendingLevel = -1; pendingAsync = null; fixedAccumulator = 0f; QuitRequested = false; FrameCount = 0;
-            Time.Reset(); Input.ResetAll(); AudioListener.ResetState(); PlayerPrefs.Forget(); Application.loadedLevelIndex = 0; Application.loadedLevelNameValue = "";
+            Time.Reset(); Input.ResetAll(); AudioListener.ResetState(); PlayerPrefs.Forget(); Resources.Forget(); Application.loadedLevelIndex = 0; Application.loadedLevelNameValue = "";
         }
 
         internal static void Log(string line) {

@@ -11,6 +11,7 @@ namespace UnityEngine {
     public static class Resources {
         static readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>();
 
+        internal static void Forget() { loaded.Clear(); }
         public static Object Load(string path) { return Load(path, typeof(Object)); }
         public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
         public static Object Load(string path, Type type) {
