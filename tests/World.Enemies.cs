@@ -48,7 +48,6 @@ public static partial class World
         player.transform.position = playerAt;
         // The player starts the level holding, dragging and aiming at nothing (NewPlayer fills
         // these as if they were prefabs).
-        player.DraggedItem = player.TargetedObject = player.TargetObject = null;
         // The camera's image effects that the enemies' red screen and madness drive.
         Camera.main.gameObject.AddComponent<Vignetting>();
         Camera.main.transform.parent.gameObject.AddComponent<MouseLook>();

@@ -38,10 +38,6 @@ public static partial class World
         // The project's collision matrix: a thrown item does not hit its thrower.
         Physics.IgnoreLayerCollision(Layer("Player"), Layer("ThrowLayer"));
         Player player = NewPlayer();
-        // World.NewPlayer fills every empty Transform field with a blank prefab; these are the
-        // player's runtime references, empty in a scene.
-        player.TargetObject = player.TargetedObject = player.SelectedItem = player.DraggedItem = null;
-        player.rTargetObj = player.lTargetObj = null;
         GameObject go = player.gameObject;
         go.layer = Layer("Player");
         go.transform.position = pos;

@@ -72,7 +72,6 @@ public static partial class World
     {
         Player player = NewPlayer();
         // Held and targeted objects are the game's state, not inspector values.
-        player.TargetObject = player.TargetedObject = player.SelectedItem = player.DraggedItem = null;
         player.gameObject.layer = LayerMask.NameToLayer("Lucius");
         player.LevelUpEffect = Prefab("LevelUpLight", typeof(Light), typeof(LevelUpEffect)).transform;
         player.gameObject.AddComponent<ItemHandler>();

@@ -122,6 +122,9 @@ public static partial class World
         Bone(arm, "RightHand", new Vector3(0.25f, 0, 0));
         Player player = go.AddComponent<Player>();
         FillInspector(player);
+        // The player's runtime references are empty in a scene: only its prefabs are filled.
+        player.TargetObject = player.TargetedObject = player.SelectedItem = player.DraggedItem = null;
+        player.rTargetObj = player.lTargetObj = null;
         go.SetActive(true);
         return player;
     }
