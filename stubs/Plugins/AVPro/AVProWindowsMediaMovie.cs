@@ -20,13 +20,15 @@ public class AVProWindowsMediaMovie : MonoBehaviour {
     /// <summary>The loaded movie; null while none is loaded.</summary>
     public AVProWindowsMedia MovieInstance { get; private set; }
 
-    /// <summary>Loads the movie file; with autoPlay it starts playing at once.</summary>
+    static readonly System.Collections.Generic.HashSet<string> warned = new System.Collections.Generic.HashSet<string>();
+
+    /// <summary>Loads the movie file; with autoPlay it starts playing at once. A missing file is reported once.</summary>
     public bool LoadMovie(bool autoPlay) {
         UnloadMovie();
         string path = string.IsNullOrEmpty(_folder) ? _filename ?? "" : _folder + "/" + _filename;
         AVProWindowsMedia movie = AVProWindowsMedia.Open(path);
         if (movie == null) {
-            Debug.LogWarning("AVProWindowsMedia: could not load " + path);
+            if (warned.Add(path)) Debug.LogWarning("AVProWindowsMedia: could not load " + path);
             return false;
         }
         MovieInstance = movie;
