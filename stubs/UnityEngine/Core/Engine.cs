@@ -108,11 +108,13 @@ namespace UnityEngine {
             ForEachActive("LateUpdate");
             Renderer.SendRenderMessages();
             GUIRecorder.BeginFrame();
-            // A click comes as its own MouseUp event between the Layout and Repaint events.
-            foreach (EventType pass in GUIRecorder.HasClick ? new[] { EventType.Layout, EventType.MouseUp, EventType.Repaint } : new[] { EventType.Layout, EventType.Repaint }) {
-                GUIRecorder.BeginPass(pass);
-                ForEachActive("OnGUI");
-            }
+            // A click comes as its own MouseUp event between the Layout and Repaint events; a mouse moved with a button
+            // held, as a MouseDrag event.
+            foreach (EventType pass in new[] { EventType.Layout, EventType.MouseDrag, EventType.MouseUp, EventType.Repaint })
+                if ((pass != EventType.MouseDrag || Input.MouseDragged) && (pass != EventType.MouseUp || GUIRecorder.HasClick)) {
+                    GUIRecorder.BeginPass(pass);
+                    ForEachActive("OnGUI");
+                }
             GUIRecorder.EndFrame();
             ResumeRoutines(r => r.waitingFor is WaitForEndOfFrame);
             DestroyPending();
@@ -141,8 +143,10 @@ namespace UnityEngine {
 
         static void ForEachActive(string method) {
             foreach (Behaviour b in behaviours.ToArray())
-                if (b.started && b.enabled && !b.destroyed && b is MonoBehaviour && b.gameObject.activeInHierarchy)
+                if (b.started && b.enabled && !b.destroyed && b is MonoBehaviour && b.gameObject.activeInHierarchy) {
+                    if (method == "OnGUI") GUILayoutUtility.Reset();   // each OnGUI lays out afresh
                     Call((MonoBehaviour)b, method, null, false);
+                }
         }
 
         static void DestroyPending() {

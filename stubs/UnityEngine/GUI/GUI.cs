@@ -86,7 +86,9 @@ namespace UnityEngine {
         }
         internal static Rect DoWindow(int id, Rect rect, WindowFunction func, GUIContent title) {
             GUIRecorder.Record("Window", title == null ? "" : title.Caption, null);
+            GUILayoutUtility.BeginArea(rect);
             if (func != null) func(id);
+            GUILayoutUtility.EndArea();
             return rect;
         }
 
@@ -109,7 +111,7 @@ namespace UnityEngine {
         public static bool Button(Rect position, Texture image, GUIStyle style) { return DoButton("Button", C(image)); }
         public static bool Button(Rect position, GUIContent content, GUIStyle style) { return DoButton("Button", content); }
 
-        /// <summary>Records the title, then calls func(id) at once (in both passes).</summary>
+        /// <summary>Records the title, then calls func(id) at once (in both passes), its layout starting at the rect's corner.</summary>
         public static Rect Window(int id, Rect clientRect, WindowFunction func, string text) { return DoWindow(id, clientRect, func, C(text)); }
         public static Rect Window(int id, Rect clientRect, WindowFunction func, Texture image) { return DoWindow(id, clientRect, func, C(image)); }
         public static Rect Window(int id, Rect clientRect, WindowFunction func, GUIContent content) { return DoWindow(id, clientRect, func, content); }

@@ -99,6 +99,7 @@ namespace UnityEngine {
         internal static KeyCode FirstKeyDown {
             get { return downOrder.FirstOrDefault(k => (k < KeyCode.RightShift || k > KeyCode.LeftCommand) && (k < KeyCode.Mouse0 || k > KeyCode.Mouse6)); }
         }
+        internal static bool MouseDragged { get { return mouse != lastMouse && held.Any(k => k >= KeyCode.Mouse0 && k <= KeyCode.Mouse6); } }
         internal static Vector2 MouseDelta { get { return new Vector2(mouse.x - lastMouse.x, lastMouse.y - mouse.y); } }
 
         // ---- the API the scripts call ----
