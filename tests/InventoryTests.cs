@@ -4,7 +4,7 @@ using Xunit;
 
 /// <summary>
 /// Issue 8, the inventory: storing and equipping with the holster key, the inventory screen, the
-/// "Picked up" notice, and the slot rules.
+/// "Picked up" notice, dropping, combining and splitting on the screen with the mouse, and the slot rules.
 /// </summary>
 [Collection("Engine")]
 public class InventoryTests
@@ -54,6 +54,105 @@ public class InventoryTests
         Assert.Empty(inv.Items);
         Assert.True(vase.gameObject.activeSelf);
         Assert.Same(vase.transform, p.SelectedItem);
+    }
+
+    // Items stored (as the holster key stores them) and the screen open.
+    static PlayerInventory Opened(Player p, params Item[] items)
+    {
+        PlayerInventory inv = p.GetComponent<PlayerInventory>();
+        foreach (Item it in items) inv.AddItem(it);
+        Engine.Run(30);
+        Input.Press(KeyCode.I);
+        Engine.Run(2);
+        return inv;
+    }
+
+    // The mouse over slot i (row of seven; 60 pixel slots 5 apart) of the 800 by 500 window that is
+    // centred on screen, below the title and the two captions.
+    static void Over(int i, float dx = 0)
+    {
+        float x = Screen.width / 2 - 400 + 65 * (i % 7) + 30 + dx, y = Screen.height / 2 - 200 + 85 + 65 * (i / 7) + 30;
+        Input.SetMousePosition(new Vector3(x, Screen.height - y, 0));
+    }
+
+    static Item Stored(string name, float x, params ItemProperty[] props)
+    {
+        return World.NewItem(name, new Vector3(x, 0.1f, 5), Vector3.one * 0.2f, props);
+    }
+
+    // Pressed on slot from, moved a little, dragged over slot to and let go there.
+    static bool Drag(int from, int to)
+    {
+        Over(from);
+        Input.HoldMouse(0);
+        Engine.Run(1);
+        Over(from, 3);
+        Engine.Run(1);
+        Over(to);
+        Engine.Run(1);
+        bool offered = PlayerTests.Shows("COMBINE?");
+        Input.ReleaseMouse(0);
+        // Past the double click time, so the next press is a press of its own.
+        Engine.Run(30);
+        return offered;
+    }
+
+    [Fact]
+    public void ASlotClickedIsSelectedAndDropPutsItsItemDown()
+    {
+        Player p = World.NewLevel(Vector3.zero);
+        Item cup = Stored("Cup", 1, World.Prop(Item.PropertyType.Pickup)), vase = Stored("Vase", 2, World.Prop(Item.PropertyType.Pickup));
+        PlayerInventory inv = Opened(p, cup, vase);
+        Assert.DoesNotContain(GUIRecorder.Controls, c => c.Caption == "DROP");
+        Over(1);
+        Input.PressMouse(0);
+        Engine.Run(2);
+        Assert.True(PlayerTests.Shows("VASE"));
+        Assert.True(GUIRecorder.Click("DROP"));
+        Engine.Run(2);
+        Assert.Equal(new[] { cup }, inv.Items);
+        Assert.True(vase.gameObject.activeSelf);
+        Assert.False(vase.rigidbody.isKinematic);
+        Assert.True(vase.collider.enabled);
+        Assert.True(Vector3.Distance(p.pickupTransRight.position + p.transform.right * 0.4f, vase.transform.position) < 0.1f);
+    }
+
+    [Fact]
+    public void AnItemDraggedOntoAnotherCombinesIntoItAndBreakSplitsThem()
+    {
+        Player p = World.NewLevel(Vector3.zero);
+        Item tape = Stored("Tape", 1, World.Prop(Item.PropertyType.Combinable)), bottle = Stored("Bottle", 2, World.Prop(Item.PropertyType.Combinable));
+        PlayerInventory inv = Opened(p, tape, bottle);
+        Assert.True(Drag(0, 1));
+        // The dragged item goes into the one it was let go on.
+        Assert.Equal(new[] { bottle }, inv.Items);
+        Assert.Equal(new[] { tape }, bottle.CombinedItems);
+        Assert.Same(bottle.transform, tape.transform.parent);
+        Assert.True(PlayerTests.Shows("+TAPE"));
+        Assert.True(GUIRecorder.Click("BREAK"));
+        Engine.Run(30);
+        Assert.Equal(new[] { bottle, tape }, inv.Items);
+        Assert.Empty(bottle.CombinedItems);
+        Assert.Null(tape.transform.parent);
+        Assert.False(tape.combineChild);
+    }
+
+    [Fact]
+    public void OnlyCombinableItemsCombineAndAParentOnlyOneIsAlwaysTheParent()
+    {
+        Player p = World.NewLevel(Vector3.zero);
+        Item cap = Stored("Cap", 1, World.Prop(Item.PropertyType.Combinable)), lid = Stored("Lid", 2, World.Prop(Item.PropertyType.Combinable));
+        Item vase = Stored("Vase", 3, World.Prop(Item.PropertyType.Pickup)), cup = Stored("Cup", 4, World.Prop(Item.PropertyType.Combinable));
+        cap.combineParentOnly = lid.combineParentOnly = true;
+        PlayerInventory inv = Opened(p, cap, lid, vase, cup);
+        // Not offered onto a plain item, nor onto itself; two parent-only items refuse each other.
+        Assert.False(Drag(3, 2));
+        Assert.False(Drag(0, 0));
+        Assert.True(Drag(0, 1));
+        Assert.Equal(4, inv.Items.Count);
+        Assert.True(Drag(0, 3));
+        Assert.Equal(new[] { cup }, cap.CombinedItems);
+        Assert.Equal(new[] { cap, lid, vase }, inv.Items);
     }
 
     [Fact]
