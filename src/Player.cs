@@ -1325,6 +1325,7 @@ public class Player : MonoBehaviour
         {
             mindControlled.MindControl(false, true);
         }
+         StartCoroutine(LifeLineEffect());
          lifelinelosing = true;
          SetHealth(Health - UnityEngine.Random.Range(20, 30));
 

@@ -94,7 +94,7 @@ public class EnemyTests
 
     /// <summary>
     /// Escaping a bust spends a lifeline: the player presses the prompted key while held, the guard
-    /// is thrown off and stunned, the bust is logged and the game goes on.
+    /// is thrown off and stunned, the bust and the lifeline are logged and the game goes on.
     /// </summary>
     [Fact]
     public void ABustEscapedWithALifelineStunsTheGuardInsteadOfEndingTheGame()
@@ -112,11 +112,13 @@ public class EnemyTests
         Assert.False(player.Busted);
         Assert.Equal(EnemyScript.State.Incapacitated, enemy.state);
         Assert.True(health - player.Health >= 20);
+        Assert.Equal(0, player.Lifelines);
         Assert.Equal(1, main.logger.SaveData().timesBusted);
         // The stun wears off and the guard goes back to what it was doing.
         Engine.Run(600);
         Assert.Equal(EnemyScript.State.Normal, enemy.state);
         Assert.False(player.GetGameOver);
+        Assert.Equal(1, main.logger.SaveData().lifelinesUsed);
     }
 
     /// <summary>
@@ -274,6 +276,29 @@ public class EnemyTests
     }
 
     /// <summary>
+    /// Job 3, danger: a fire warns the guards around it once a second and marks its area
+    /// dangerous; a guard who sees it and finds no extinguisher flees it, and the fright takes a
+    /// panic of four (from earlier frights) to the limit: it panics, and the panic is logged.
+    /// </summary>
+    [Fact]
+    public void AFireInSightTakesAShakenGuardsPanicToTheLimit()
+    {
+        MainGame main = Level();
+        EnemyScript enemy = World.Guard("Jack", Vector3.zero, main);
+        // Each flight from a fire adds one; the stand-in's navmesh has no edge to corner the guard
+        // within the fire's reach, so it flees once and the earlier frights are given.
+        enemy.panicvalue = 4;
+        Fire fire = World.Flame(new Vector3(0, 0, 3));
+        Engine.Run(200);
+        Assert.Contains(fire, main.DangerCarvers);
+        Assert.True(fire.GetComponent<NavMeshObstacle>().carving);
+        Assert.Equal(5, enemy.panicvalue);
+        Assert.Equal(EnemyScript.State.Panic, enemy.state);
+        Assert.Equal(1, main.logger.SaveData().timesPaniced);
+        Assert.True(enemy.transform.position.z < -3f);
+    }
+
+    /// <summary>
     /// Kills the enemy where it stands and lays the limp body flat on the floor, where a real
     /// physics engine would let it fall.
     /// </summary>
@@ -403,6 +428,92 @@ public class EnemyTests
         Engine.Run(10);
         Assert.False(donut.gameObject.activeSelf);
         Assert.Equal(EnemyScript.State.Normal, enemy.state);
+    }
+
+    /// <summary>
+    /// A guard notices a usable item (a compelling one) lying in front of it, walks over and uses
+    /// it, then goes back to what it was doing.
+    /// </summary>
+    [Fact]
+    public void AGuardNoticesAUsableItemAndUsesIt()
+    {
+        MainGame main = Level();
+        EnemyScript enemy = World.Guard("Jack", Vector3.zero, main);
+        Item lamp = World.Usable("Lamp", new Vector3(1, 0.1f, 4));
+        lamp.Properties.Add(new ItemProperty { type = Item.PropertyType.Compelling });
+        for (int f = 0; f < 300 && enemy.state != EnemyScript.State.Using; f++) Engine.Run(1);
+        Assert.Equal(EnemyScript.State.Using, enemy.state);
+        for (int f = 0; f < 800 && !lamp.is_used; f++) Engine.Run(1);
+        Assert.True(lamp.is_used);
+        Assert.True(Vector3.Distance(enemy.transform.position, lamp.transform.position) < 1f);
+        Engine.Run(200);
+        Assert.Equal(EnemyScript.State.Normal, enemy.state);
+    }
+
+    /// <summary>
+    /// A guard who sees a fire fetches the level's extinguisher, carries it up to the fire and
+    /// sprays; the spray puts the fire out, and the guard puts the extinguisher back for others.
+    /// </summary>
+    [Fact]
+    public void AGuardPutsOutAFireWithAnExtinguisher()
+    {
+        MainGame main = Level();
+        EnemyScript enemy = World.Guard("Jack", Vector3.zero, main);
+        Item extinguisher = World.Usable("Extinguisher", new Vector3(-3, 0.3f, -1), Item.PropertyType.Extinguisher);
+        GameObject spray = new GameObject("Spray");
+        spray.AddComponent<ParticleSystem>();
+        spray.transform.parent = extinguisher.transform;
+        spray.SetActive(false);
+        Fire fire = World.Flame(new Vector3(0, 0, 3));
+        for (int f = 0; f < 600 && !spray.activeInHierarchy; f++) Engine.Run(1);
+        Assert.True(spray.activeInHierarchy);
+        Assert.Same(enemy.rightHand, extinguisher.transform.parent);
+        Assert.True(Vector3.Distance(enemy.transform.position, fire.transform.position) < 3f);
+        // The stand-in does not simulate particles: the spray's particles reach the fire, and the
+        // physics engine tells the fire so, as here.
+        fire.SendMessage("OnParticleCollision", spray);
+        Engine.Run(1);
+        Assert.False(fire);
+        Engine.Run(600);
+        Assert.Equal(EnemyScript.State.Normal, enemy.state);
+        Assert.Null(extinguisher.transform.parent);
+        Assert.Contains(extinguisher.gameObject, main.Extinguishers);
+    }
+
+    /// <summary>
+    /// Job 8: a save keeps what a guard carries and a guard's madness; the level comes back as it
+    /// was built, and loading the save pockets the items again and sets the mad guard back on its
+    /// madness loop.
+    /// </summary>
+    [Fact]
+    public void CarriedItemsAndMadnessSurviveSaveAndLoad()
+    {
+        MainGame main = Level();
+        Engine.RegisterLevel(1, "Chapter01_Level02", World.GuardSaveLevel);
+        Engine.LoadLevelNow(1);
+        Engine.Run(60);
+        EnemyScript jack = GameObject.Find("Jack").GetComponent<EnemyScript>();
+        jack.Inventory.Add(GameObject.Find("Key").GetComponent<Item>());
+        jack.Inventory.Add(GameObject.Find("Coin").GetComponent<Item>());
+        GameObject.Find("Bob").GetComponent<EnemyScript>().SetPanicValue(5);
+        Engine.Run(100);
+        main.saves.SaveGame(SaveManager.SaveType.SAVE, "test");
+
+        Engine.LoadLevelNow(1);
+        Engine.Run(60);
+        jack = GameObject.Find("Jack").GetComponent<EnemyScript>();
+        EnemyScript bob = GameObject.Find("Bob").GetComponent<EnemyScript>();
+        Assert.Empty(jack.Inventory);
+        Assert.Equal(EnemyScript.State.Normal, bob.state);
+        main.saves.ReadSave("test_C1L2");
+        Engine.Run(2);
+        Assert.Equal(new[] { "Key", "Coin" }, jack.Inventory.Select(i => i.name));
+        Assert.All(jack.Inventory, i => Assert.False(i.gameObject.activeSelf));
+        Assert.Equal(EnemyScript.State.Insane, bob.state);
+        Assert.Same(GameObject.Find("Madness").GetComponent<WaypointContainer>().Waypoints, bob.Patrolling);
+        Engine.Run(600);
+        Assert.Equal(EnemyScript.State.Insane, bob.state);
+        Assert.True(Vector3.Distance(bob.transform.position, new Vector3(6, 0, 10)) < 1f);
     }
 
     /// <summary>

@@ -43,15 +43,34 @@ public static partial class World
         Prefabs(main);
         Engine.RegisterLevel(1, "Chapter01_Level02");
         Engine.LoadLevelNow(1);
+        GuardLevelPlayer(playerAt);
+        return main;
+    }
+
+    /// <summary>
+    /// The level's player on the player's layer, with the camera's image effects that the
+    /// enemies' red screen and madness drive.
+    /// </summary>
+    static void GuardLevelPlayer(Vector3 at)
+    {
         Player player = NewPlayer();
         player.gameObject.layer = LayerMask.NameToLayer("Lucius");
-        player.transform.position = playerAt;
-        // The player starts the level holding, dragging and aiming at nothing (NewPlayer fills
-        // these as if they were prefabs).
-        // The camera's image effects that the enemies' red screen and madness drive.
+        player.transform.position = at;
         Camera.main.gameObject.AddComponent<Vignetting>();
         Camera.main.transform.parent.gameObject.AddComponent<MouseLook>();
-        return main;
+    }
+
+    /// <summary>
+    /// A level of two guards as it is built on every load: Jack by two items lying on the floor,
+    /// Bob weak-minded (with a madness loop), the player far off.
+    /// </summary>
+    public static void GuardSaveLevel()
+    {
+        GuardLevelPlayer(new Vector3(0, 0, -30));
+        Guard("Jack", Vector3.zero, MainGame.Get);
+        Guard("Bob", new Vector3(6, 0, 0), MainGame.Get).madnessContainer = Patrol("Madness", new Vector3(6, 0, 10), new Vector3(12, 0, 10));
+        Usable("Key", new Vector3(2, 0.1f, -3), Item.PropertyType.Pickup);
+        Usable("Coin", new Vector3(-2, 0.1f, -3), Item.PropertyType.Pickup);
     }
 
     /// <summary>
@@ -124,6 +143,17 @@ public static partial class World
         Item item = go.AddComponent<Item>();
         item.Properties.Add(new ItemProperty { type = type });
         return item;
+    }
+
+    /// <summary>
+    /// A fire burning on the floor, with the trigger collider its flames are hit and seen by.
+    /// </summary>
+    public static Fire Flame(Vector3 at)
+    {
+        GameObject fire = new GameObject("Fire");
+        fire.transform.position = at;
+        fire.AddComponent<BoxCollider>().isTrigger = true;
+        return fire.AddComponent<Fire>();
     }
 
     /// <summary>
