@@ -89,12 +89,7 @@ namespace UnityEngine {
             vel += dv;
             sleeping = false;
         }
-        public void AddForce(float x, float y, float z) { AddForce(new Vector3(x, y, z)); }
-        public void AddForce(float x, float y, float z, ForceMode mode) { AddForce(new Vector3(x, y, z), mode); }
         public void AddRelativeForce(Vector3 force) { AddForce(transform.TransformDirection(force)); }
-        public void AddRelativeForce(Vector3 force, ForceMode mode) { AddForce(transform.TransformDirection(force), mode); }
-        public void AddRelativeForce(float x, float y, float z) { AddRelativeForce(new Vector3(x, y, z)); }
-        public void AddRelativeForce(float x, float y, float z, ForceMode mode) { AddRelativeForce(new Vector3(x, y, z), mode); }
 
         public void AddTorque(Vector3 torque) { AddTorque(torque, ForceMode.Force); }
         public void AddTorque(Vector3 torque, ForceMode mode) {
@@ -106,37 +101,8 @@ namespace UnityEngine {
             angVel = Vector3.ClampMagnitude(angVel + dw, maxAngularVelocity);
             sleeping = false;
         }
-        public void AddTorque(float x, float y, float z) { AddTorque(new Vector3(x, y, z)); }
-        public void AddTorque(float x, float y, float z, ForceMode mode) { AddTorque(new Vector3(x, y, z), mode); }
         public void AddRelativeTorque(Vector3 torque) { AddTorque(transform.TransformDirection(torque)); }
-        public void AddRelativeTorque(Vector3 torque, ForceMode mode) { AddTorque(transform.TransformDirection(torque), mode); }
-        public void AddRelativeTorque(float x, float y, float z) { AddRelativeTorque(new Vector3(x, y, z)); }
-        public void AddRelativeTorque(float x, float y, float z, ForceMode mode) { AddRelativeTorque(new Vector3(x, y, z), mode); }
 
-        /// <summary>The force at a point: the linear part, plus a torque about the centre of mass.</summary>
-        public void AddForceAtPosition(Vector3 force, Vector3 position) { AddForceAtPosition(force, position, ForceMode.Force); }
-        public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode) {
-            AddForce(force, mode);
-            AddTorque(Vector3.Cross(position - worldCenterOfMass, force), mode);
-        }
-
-        /// <summary>A push away from the explosion, fading linearly to nothing at the radius (0 = no fade),
-        /// its source lowered by upwardsModifier.</summary>
-        public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius) { AddExplosionForce(explosionForce, explosionPosition, explosionRadius, 0f, ForceMode.Force); }
-        public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius, float upwardsModifier) { AddExplosionForce(explosionForce, explosionPosition, explosionRadius, upwardsModifier, ForceMode.Force); }
-        public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius, float upwardsModifier, ForceMode mode) {
-            Vector3 target = worldCenterOfMass;
-            Vector3 from = explosionPosition - Vector3.up * upwardsModifier;
-            Vector3 d = target - from;
-            float dist = (target - explosionPosition).magnitude;
-            if (explosionRadius > 0f && dist > explosionRadius) return;
-            float fade = explosionRadius > 0f ? 1f - dist / explosionRadius : 1f;
-            Vector3 dir = d.sqrMagnitude > 1e-10f ? d.normalized : Vector3.up;
-            AddForce(dir * explosionForce * fade, mode);
-        }
-
-        public Vector3 GetPointVelocity(Vector3 worldPoint) { return vel + Vector3.Cross(angVel, worldPoint - worldCenterOfMass); }
-        public Vector3 GetRelativePointVelocity(Vector3 relativePoint) { return GetPointVelocity(transform.TransformPoint(relativePoint)); }
         public Vector3 ClosestPointOnBounds(Vector3 position) {
             Collider c = GetComponent<Collider>();
             return c == null ? transform.position : c.ClosestPointOnBounds(position);
