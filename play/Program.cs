@@ -97,6 +97,10 @@ public static class Scenes {
         main.SetActive(false);
         main.AddComponent<MainGame>();
         main.AddComponent<AVProWindowsMediaMovie>();
+        main.AddComponent<Steamworks>();
+        // Achievements take Steam's values at Start; the stand-in Steam starts each run with none,
+        // so they start before SaveManager, which reads the saved stats over them.
+        Achievements achievements = Child(main, "Achievements").AddComponent<Achievements>();
         main.AddComponent<SaveManager>();
         main.AddComponent<VersioIncrement>().Refresh();
         main.AddComponent<LevelLogger>();
@@ -115,7 +119,6 @@ public static class Scenes {
         // Credits and Achievements each take their rows by message, so each has its own object.
         Credits credits = Child(main, "Credits").AddComponent<Credits>();
         credits.conn = credits.gameObject.AddComponent<UnityDataConnector>();
-        Achievements achievements = Child(main, "Achievements").AddComponent<Achievements>();
         achievements.conn = achievements.gameObject.AddComponent<UnityDataConnector>();
         FillArt(main);
         credits.LoadFromGoogle();

@@ -227,12 +227,14 @@ public partial class EnemyScript : MonoBehaviour
 
     /// <summary>
     /// Leaping releases the currently controlled body first, which clears
-    /// Player.Get.mindControlled. Only then is this body taken.
+    /// Player.Get.mindControlled and ends the channel; the channel goes on into this body, which
+    /// is taken only then.
     /// </summary>
     void ControlLeap(float skillLevel)
     {
         Debug.Log("Leap control" + GetHashCode());
         Player.Get.mindControlled.MindControl(false, true);
+        Player.Get.pSkills.channeling = true;
         MindControl(true);
     }
 

@@ -454,10 +454,6 @@ public class PlayerSkills : MonoBehaviour
 	
 	void Skill(Skill skill)
 	{
-		if(Player.Get.MindContrlling)
-			return;
-			
-		// The MindContrlling term can never be true here because of the early return above.
 		if(skill.ready && (!channeling || Player.Get.MindContrlling) && skill.correct)
 		{
 					Player.Get.UseAnim(transform.position+transform.forward);

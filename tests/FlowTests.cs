@@ -163,6 +163,23 @@ public class FlowTests
     }
 
     [Fact]
+    public void TheDebugMenuClearsTheKeptStats()
+    {
+        NewGame("Olga");
+        Achievements.Get.SetStat("ACH_CROSS", 5, 1);
+        Assert.True(File.Exists(Path.Combine(World.Data, "Achievements.ach")));
+        Pause();
+        MainGame.Get.DebugBuild = true;
+        Engine.Run(2);
+        World.Click("DEBUG");
+        World.Click("Clear Achievements");
+        Assert.False(File.Exists(Path.Combine(World.Data, "Achievements.ach")));
+
+        World.StartMenu(false);
+        Assert.Equal(0f, Achievements.Get.GetStat("ACH_CROSS"));
+    }
+
+    [Fact]
     public void GameOverReloadsTheLastSave()
     {
         NewGame("Nora");

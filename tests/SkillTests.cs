@@ -341,6 +341,28 @@ public class SkillTests
         Assert.Same(player.transform, Camera.main.transform.root.GetComponent<SmoothFollow>().target);
     }
 
+    [Fact]
+    public void MindControlLeapsToAnotherBodyInView()
+    {
+        EnemyScript jack = World.NewSkillGameWithJack();
+        EnemyScript bob = World.NewSkillEnemy("Bob", new Vector3(0, 0, 9));
+        World.Learn("Mindcontrol", 3, "ControlLeap", 1);
+        Engine.Run(100);
+        World.Key(KeyCode.Alpha1, 120);
+        Assert.Same(jack, Player.Get.mindControlled);
+        Input.SetAxis("Mouse Y", 0.5f);
+        Engine.Run(1);
+        Input.SetAxis("Mouse Y", 0f);
+        Engine.Run(30);
+
+        World.Key(KeyCode.Alpha1, 60);
+        Assert.True(Player.Get.MindContrlling);
+        Assert.Same(bob, Player.Get.mindControlled);
+        Assert.Equal(EnemyScript.State.Mindcontrol, bob.state);
+        Assert.Equal(EnemyScript.State.Normal, jack.state);
+        Assert.Same(bob.transform, Camera.main.transform.root.GetComponent<SmoothFollow>().target);
+    }
+
     // A knife lying on a shelf.
     static Item Knife(Vector3 pos)
     {
