@@ -24,6 +24,14 @@ public class FlowTests
         Engine.Run(100);
     }
 
+    // From the pause menu, as started with "debug" on the command line.
+    static void OpenDebugMenu()
+    {
+        MainGame.Get.DebugBuild = true;
+        Engine.Run(2);
+        World.Click("DEBUG");
+    }
+
     static void SaveAs(string name)
     {
         World.Click("SAVE");
@@ -145,10 +153,7 @@ public class FlowTests
         NewGame("Mona");
         Pause();
         Assert.Null(World.Control("Button", "DEBUG"));
-        // As started with "debug" on the command line.
-        MainGame.Get.DebugBuild = true;
-        Engine.Run(2);
-        World.Click("DEBUG");
+        OpenDebugMenu();
         int points = SkillEditor.Get.SkillPoints;
         World.Click("Add Skillpoints");
         Assert.Equal(points + 1, SkillEditor.Get.SkillPoints);
@@ -169,9 +174,7 @@ public class FlowTests
         Achievements.Get.SetStat("ACH_CROSS", 5, 1);
         Assert.True(File.Exists(Path.Combine(World.Data, "Achievements.ach")));
         Pause();
-        MainGame.Get.DebugBuild = true;
-        Engine.Run(2);
-        World.Click("DEBUG");
+        OpenDebugMenu();
         World.Click("Clear Achievements");
         Assert.False(File.Exists(Path.Combine(World.Data, "Achievements.ach")));
 
