@@ -200,7 +200,6 @@ public class SkillEditor : MonoBehaviour {
 						skill.enabled = true;
 				}
 				Reset();
-				Load();
 			}
 		}
 	}
@@ -368,7 +367,6 @@ public class SkillEditor : MonoBehaviour {
 			
 			Toggle();
 			addedPoints = 0;
-			Save();
 		}
 		if(GUI.Button (new Rect(Screen.width-180, Screen.height-45, 70, 25), "Decline")|| (joydecline && Event.current.type == EventType.Repaint))
 		{

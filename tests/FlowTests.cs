@@ -168,6 +168,45 @@ public class FlowTests
     }
 
     [Fact]
+    public void ASkillSlottedInTheTutorialCastsThereInTheNextLevelAndAfterARestartContinue()
+    {
+        NewGame("Pia");
+        Pause();
+        OpenDebugMenu();
+        World.Click("Add Skillpoints");
+        World.Click("Add Skillpoints");
+        Pause();
+        World.Key(KeyCode.C);
+        World.ClickSkill("Invisibility");
+        World.Click("Accept", 3);
+        CastsInvisibility();
+
+        Pause();
+        OpenDebugMenu();
+        World.Click("Finish Level");
+        World.Click("CONTINUE", 400);
+        Assert.Equal("Chapter01_Level01", Application.loadedLevelName);
+        CastsInvisibility();
+
+        World.StartMenu(false);
+        World.Click("Pia");
+        World.Click("CONTINUE", 400);
+        Assert.Equal("Chapter01_Level01", Application.loadedLevelName);
+        Assert.Equal(1, SkillEditor.Get.SkillPoints);
+        Assert.Equal(1, World.TreeSkill("Invisibility").levels);
+        CastsInvisibility();
+    }
+
+    // The first slot holds Invisibility and its key casts it.
+    static void CastsInvisibility()
+    {
+        Assert.Same(World.TreeSkill("Invisibility"), SkillEditor.Get.slots[0].skill);
+        Assert.False(Player.Get.invisible);
+        World.Key(KeyCode.Alpha1, 20);
+        Assert.True(Player.Get.invisible);
+    }
+
+    [Fact]
     public void TheDebugMenuClearsTheKeptStats()
     {
         NewGame("Olga");

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -42,7 +41,7 @@ public class SkillTests
     }
 
     [Fact]
-    public void TheSkillTreeSpendsPointsOpensChildrenFillsSlotsAndIsSavedAndLoaded()
+    public void TheSkillTreeSpendsPointsOpensChildrenAndFillsSlots()
     {
         World.NewSkillGame(() => World.NewSkillPlayer());
         SkillEditor editor = SkillEditor.Get;
@@ -76,16 +75,6 @@ public class SkillTests
         GUIRecorder.Click("Accept");
         Engine.Run(3);
         Assert.False(Shows("Skill Tree"));
-        Assert.Equal(new[] { "Push", "Blind", "Pull" }, PlayerSkills.Get.Skills.Select(s => s.name));
-
-        // The next level starts from the profile's file.
-        string file = Path.Combine(Engine.DataPath, "Skills_" + MainGame.Get.SelectedProfile.name + ".xml");
-        Assert.Contains("<levels>3</levels>", File.ReadAllText(file));
-        Engine.LoadLevelNow(World.TreeLevel);
-        Engine.Run(5);
-        Assert.Equal(3, push.levels);
-        Assert.Equal(1, pull.levels);
-        Assert.Equal(0, editor.SkillPoints);
         Assert.Equal(new[] { "Push", "Blind", "Pull" }, PlayerSkills.Get.Skills.Select(s => s.name));
     }
 
