@@ -54,9 +54,10 @@ public static class Program {
             case "release": Input.Release(Key(arg)); break;
             case "type": { string[] p = arg.Split(new[] { ' ' }, 2); if (!int.TryParse(p[0], out n) || !GUIRecorder.Type(n, p.Length > 1 ? p[1] : "")) { Console.WriteLine("no text field " + p[0]); return false; } break; }
             case "set": { string[] p = arg.Split(' '); if (p.Length < 2 || !int.TryParse(p[0], out n) || !GUIRecorder.Set(n, p[1])) { Console.WriteLine("no toggle or slider " + p[0]); return false; } break; }
+            case "mouse": { string[] p = arg.Split(' '); float x, y; if (p.Length < 2 || !float.TryParse(p[0], out x) || !float.TryParse(p[1], out y)) { Console.WriteLine("mouse X Y"); return false; } Input.SetMousePosition(new Vector3(x, Screen.height - y, 0f)); break; }
             case "wait": Engine.Run(int.TryParse(arg, out n) ? n : 1); return true;
             case "quit": Application.Quit(); return false;
-            default: Console.WriteLine("commands: click CAPTION, key NAME, hold NAME, release NAME, type N TEXT, set N VALUE, wait N, quit"); return false;
+            default: Console.WriteLine("commands: click CAPTION, key NAME, hold NAME, release NAME, type N TEXT, set N VALUE, mouse X Y, wait N, quit"); return false;
         }
         Engine.Run(100);
         return true;
