@@ -151,7 +151,7 @@ public class ItemData : ISerializable
 
 	public List<ItemProperty> Props = null;
 
-	public List<SerialData> vars = new List<SerialData>();
+	public List<SerialData> vars = null;
 
 
 	public string clipName = string.Empty;
