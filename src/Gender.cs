@@ -4,6 +4,5 @@
 public enum Gender
 {
 	None,
-	Male,
-	Female
+	Male
 }
