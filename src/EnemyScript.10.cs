@@ -5,11 +5,10 @@ public partial class EnemyScript : MonoBehaviour
 {
     /// <summary>
     /// Walks up to the item, plays the grab and takes it into the grabber, as GoAndUse does for
-    /// using one. With pocket set the item is first tried out when it is usable and then goes into
-    /// the inventory, marked as taken; otherwise it stays in the hand, turned by pickupDir and
-    /// grabAxis, for the caller to go on with. After every wait the grab is called off if the
-    /// character died, burns, is electrified, taken over or (when pocketing) became busy, or if the
-    /// item went away. Every exit clears grabbing.
+    /// using one. With pocket set the item goes into the inventory, marked as taken; otherwise it
+    /// stays in the hand, turned by pickupDir and grabAxis, for the caller to go on with. After
+    /// every wait the grab is called off if the character died, burns, is electrified, taken over
+    /// or (when pocketing) became busy, or if the item went away. Every exit clears grabbing.
     /// </summary>
     IEnumerator GoAndGrab(Item obj, bool pocket = true, Vector3? pickupDir = null, Vector3? grabAxis = null)
     {
@@ -83,18 +82,6 @@ public partial class EnemyScript : MonoBehaviour
             {
                 grabbing = false;
                 yield break;
-            }
-            // A usable find is tried out before it is put away.
-            if (obj.CheckType(Item.PropertyType.Usable))
-            {
-                obj.UseEnemy(this);
-                compellingWait = Time.time + 5;
-                yield return new WaitForSeconds(2f);
-                if (state == State.Dead || !obj)
-                {
-                    grabbing = false;
-                    yield break;
-                }
             }
             // The hand lets go of the item as it goes into the pocket.
             grabber.RemoveReference();

@@ -9,9 +9,8 @@ public partial class MainGame : MonoBehaviour {
     /// <summary>
     /// Carries out a property's results in their order, on the item, on the results' targets and
     /// on the user. Wait holds the rest back; _if runs what follows it up to an _else only when its
-    /// condition holds, and the _else part only when it does not. A result that fails is logged and
-    /// the rest still run. At the end the item is marked when mark is set, and its results are no
-    /// longer running, so it can be used again.
+    /// condition holds, and the _else part only when it does not. At the end the item is marked when
+    /// mark is set, and its results are no longer running, so it can be used again.
     /// </summary>
     IEnumerator ResultRoutine(ItemProperty prop, Item item, Transform user, bool mark) {
         // A copy, since results may add or remove properties and results while they run.
@@ -48,11 +47,7 @@ public partial class MainGame : MonoBehaviour {
                 }
                 continue;
             }
-            try {
-                RunResult(res, item, user);
-            } catch (Exception e) {
-                Debug.LogException(e);
-            }
+            RunResult(res, item, user);
         }
         if (item) {
             if (mark) {
