@@ -1,3 +1,4 @@
+// Stand-in for UnityEngine.Bounds: an axis-aligned box with Unity's containment, intersection and encapsulation math.
 using System;
 
 namespace UnityEngine

@@ -1,3 +1,4 @@
+// Stand-in for UnityEngine.Color: RGBA values with Unity's named colours, arithmetic and Lerp.
 using System;
 using System.Globalization;
 

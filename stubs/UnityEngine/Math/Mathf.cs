@@ -1,3 +1,4 @@
+// Stand-in for UnityEngine.Mathf: Unity's float math helpers (clamps, lerps, angles, smoothing) with Unity's semantics.
 using System;
 
 namespace UnityEngine

@@ -1,3 +1,4 @@
+// Stand-in for UnityEngine.Matrix4x4: real 4x4 matrix math (TRS, multiply, inverse, point and vector transforms).
 using System;
 using System.Globalization;
 

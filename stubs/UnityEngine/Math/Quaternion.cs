@@ -1,3 +1,4 @@
+// Stand-in for UnityEngine.Quaternion: real rotation math with Unity's Euler order and left-handed frame.
 using System;
 using System.Globalization;
 

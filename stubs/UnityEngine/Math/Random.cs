@@ -1,3 +1,4 @@
+// Stand-in for UnityEngine.Random: Unity's ranges, values and random points from one seeded generator.
 using System;
 
 namespace UnityEngine

@@ -1,3 +1,4 @@
+// Stand-in for UnityEngine.Ray: an origin and a normalized direction.
 using System;
 
 namespace UnityEngine

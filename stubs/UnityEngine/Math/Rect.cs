@@ -1,3 +1,4 @@
+// Stand-in for UnityEngine.Rect: a GUI rectangle (top-left origin, y down) with Contains.
 using System;
 using System.Globalization;
 

@@ -1,3 +1,4 @@
+// Stand-in for UnityEngine.Vector2: real 2D vector math with Unity's operators and helpers.
 using System;
 using System.Globalization;
 

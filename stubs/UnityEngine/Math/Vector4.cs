@@ -1,3 +1,4 @@
+// Stand-in for UnityEngine.Vector4: the 4D vector that mesh tangents use.
 using System;
 using System.Globalization;
 
