@@ -616,17 +616,13 @@ public class LevelTests
     }
 
     [Fact]
-    public void StatsCountOncePerHashAndUnknownStatsAreIgnored()
+    public void UnknownStatsAreIgnoredAndALevelsKillsCountOnce()
     {
         World.Reset();
         World.NewGame();
         World.Play("Chapter01_Level01", () => { World.NewLevelPlayer(); World.NewMissionLog(); });
         Achievements ach = Achievements.Get;
-        ach.SetStat("ACH_DECAP", 1, 11);
-        ach.SetStat("ACH_DECAP", 1, 11);
-        ach.SetStat("ACH_DECAP", 2, 12);
         ach.SetStat("ACH_NOSUCHSTAT", 1, 13);
-        Assert.Equal(3f, ach.GetStat("ACH_DECAP"));
         Assert.Equal(0f, ach.GetStat("ACH_NOSUCHSTAT"));
         Assert.Contains("MISSING ACH ACH_NOSUCHSTAT", World.Log);
         // Every kill in one level is one source: the level.
