@@ -351,7 +351,6 @@ public class LevelTests
         {
             World.NewLevelPlayer();
             World.NewMissionLog(World.NewMission("One"));
-            World.Music("b1s_street", "b1s_detection");
             GameObject street = new GameObject("Street");
             street.AddComponent<BoxCollider>().isTrigger = true;
             street.AddComponent<MusicArea>().clipname = "b1s_street.wav";

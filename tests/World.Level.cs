@@ -170,15 +170,6 @@ public static partial class World
     }
 
     /// <summary>
-    /// Songs the project keeps under Resources, where the game loads them by name without a
-    /// type; the stand-in then hands out these (silent, one-second) clips.
-    /// </summary>
-    public static void Music(params string[] names)
-    {
-        foreach (string name in names) Resources.Load(name, typeof(AudioClip));
-    }
-
-    /// <summary>
     /// The end boss as its prefab holds it: animator, agent, movement, IK, a ragdoll with a head
     /// bone, its effects, the versions swapped in the fight, and its jump target.
     /// </summary>

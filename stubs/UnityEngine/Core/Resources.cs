@@ -1,7 +1,7 @@
 // Stand-in for Resources and PlayerPrefs. Resources.Load serves the data files that the game ships
 // under src/Resources/ (copied beside the assemblies); any other asset is missing art and gets a
-// blank placeholder of the asked type, the same object for the same path. PlayerPrefs live in a file
-// under persistentDataPath.
+// blank placeholder of the asked type (a song asked without a type is a clip), the same object for
+// the same path. PlayerPrefs live in a file under persistentDataPath.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -15,6 +15,9 @@ namespace UnityEngine {
         public static Object Load(string path) { return Load(path, typeof(Object)); }
         public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
         public static Object Load(string path, Type type) {
+            // The songs (the project's music, "b1s_..." and "effect_..."), which the scripts load
+            // without a type, are clips.
+            if (type == typeof(Object) && (path.StartsWith("b1s_") || path.StartsWith("effect_"))) type = typeof(AudioClip);
             string key = path + "|" + type.Name;
             Object o;
             if (loaded.TryGetValue(key, out o) && o) return o;
