@@ -22,8 +22,6 @@ public static class Program {
         Engine.DataPath = data;
         Screen.SetResolution(1280, 720, false);
         RegisterLevels();
-        // The project's input settings: the one virtual button the scripts read by name.
-        Input.SetButton("Drop", KeyCode.X);
         Engine.LoadLevelNow(0);
         Engine.Frame();
         PrintScreen();
@@ -38,7 +36,12 @@ public static class Program {
         return 0;
     }
 
+    // The project's settings: the level list, the input settings' one virtual button that the
+    // scripts read by name, and the collision matrix's pair that lets a thrown item (ItemHandler
+    // puts it on ThrowLayer) leave the player.
     public static void RegisterLevels() {
+        Input.SetButton("Drop", KeyCode.X);
+        Physics.IgnoreLayerCollision(LayerMask.NameToLayer("Lucius"), LayerMask.NameToLayer("ThrowLayer"));
         for (int l = 0; l < Levels.Length; l++) Engine.RegisterLevel(l, Levels[l], l == 0 ? (Action)Scenes.BuildMenu : Scenes.BuildLevel);
     }
 
@@ -95,12 +98,12 @@ public static class Scenes {
 
         GameObject main = new GameObject("MainGame");
         main.SetActive(false);
-        main.AddComponent<MainGame>();
+        MainGame game = main.AddComponent<MainGame>();
         main.AddComponent<AVProWindowsMediaMovie>();
         main.AddComponent<Steamworks>();
         // Achievements take Steam's values at Start; the stand-in Steam starts each run with none,
         // so they start before SaveManager, which reads the saved stats over them.
-        Achievements achievements = Child(main, "Achievements").AddComponent<Achievements>();
+        Achievements achievements = main.AddComponent<Achievements>();
         main.AddComponent<SaveManager>();
         main.AddComponent<VersioIncrement>().Refresh();
         main.AddComponent<LevelLogger>();
@@ -116,10 +119,37 @@ public static class Scenes {
         skills.editorEnabled = false;
         skills.skills = SkillTree();
         Child(main, "InputManager").AddComponent<InputManager>();
-        // Credits and Achievements each take their rows by message, so each has its own object.
+        // Credits take their rows by the same message as Achievements, so they have their own object.
         Credits credits = Child(main, "Credits").AddComponent<Credits>();
         credits.conn = credits.gameObject.AddComponent<UnityDataConnector>();
-        achievements.conn = achievements.gameObject.AddComponent<UnityDataConnector>();
+        achievements.conn = main.AddComponent<UnityDataConnector>();
+        // The layers that the scripts name. The aim ray stops at walls, floors, doors and windows and
+        // hits items and enemies; a controlled body's aim leaves out its own bones (Enemy). Walls
+        // block sight and voices; the player is hidden by what blocks an enemy's own view check
+        // (EnemyScript.Awake); enemies hear on their base layer.
+        game.PlayerRaycastMask = LayerMask.GetMask("Default", "Walls", "Floors", "Door", "Window", "Compelling", "RaycastOnly", "EnemyBase", "Enemy");
+        game.EnemyRaycastMask = LayerMask.GetMask("Default", "Walls", "Door", "Window", "Compelling", "RaycastOnly", "EnemyBase");
+        game.WallsMask = LayerMask.GetMask("Walls");
+        game.DetectionMask = LayerMask.GetMask("Default", "Walls", "Floors", "Door");
+        game.EnemyHearMask = LayerMask.GetMask("EnemyBase");
+        // The colours that locks and their keys are marked with.
+        game.KeyColList.AddRange(new[] { Color.red, Color.green, Color.blue, Color.yellow });
+        // The prefabs whose clones the code reads components of hold the game's components.
+        game.WorldTextObj = Prefab("WorldTextObj", typeof(TextMesh)).gameObject;
+        Transform label = Prefab("MissionText", typeof(TextMesh), typeof(MeshRenderer));
+        if (label.childCount == 0) Child(label.gameObject, "Dot").AddComponent<MeshRenderer>();
+        game.MissionText = label.gameObject;
+        game.FireSpawn = Prefab("FireSpawn", typeof(Fire));
+        game.Grabber = Prefab("Grabber", typeof(PickerUpper));
+        game.PieTimer = Prefab("PieTimer", typeof(PieTimer), typeof(FollowTargetBoundsCenter)).gameObject;
+        game.PieTimer.GetComponent<PieTimer>().RunningClock = true;
+        Prefab("NotifyIcon", typeof(FollowTargetBoundsCenter));
+        Prefab("MagicParticles", typeof(EffectSettings));
+        game.DeathDetector = Prefab("DeathDetector", typeof(DetectableObject));
+        game.DeathIcon = Prefab("DeathIcon", typeof(MeshRenderer));
+        game.CarryEffect = Prefab("CarryEffect", typeof(MeshRenderer));
+        game.ExplosionEffect = Prefab("ExplosionEffect", typeof(ExplosionEffect));
+        game.ExploderObjectInstance = Child(main, "Exploder").AddComponent<ExploderObject>();
         FillArt(main);
         credits.LoadFromGoogle();
         achievements.LoadFromGoogle();
@@ -156,7 +186,8 @@ public static class Scenes {
 
         GameObject go = new GameObject("Player");
         go.SetActive(false);
-        go.layer = LayerMask.NameToLayer("Player");
+        // The layer the enemies look for the player on.
+        go.layer = LayerMask.NameToLayer("Lucius");
         go.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController { layerCount = 4 };
         CharacterController cc = go.AddComponent<CharacterController>();
         cc.center = new Vector3(0f, 0.9f, 0f);
@@ -169,12 +200,16 @@ public static class Scenes {
         go.AddComponent<ItemHandler>();
         go.AddComponent<DrawThrowArc>();
         Transform hips = Bone(go.transform, "Hips", new Vector3(0f, 1f, 0f));
+        hips.gameObject.AddComponent<Rigidbody>();
         Transform chest = Bone(hips, "Chest", new Vector3(0f, 0.4f, 0f));
         Bone(chest, "Head", new Vector3(0f, 0.3f, 0f));
         Bone(Bone(chest, "RightLowerArm", new Vector3(0.4f, 0f, 0f)), "RightHand", new Vector3(0.25f, 0f, 0f));
         Player player = go.AddComponent<Player>();
         player.FloorLayer = 1 << LayerMask.NameToLayer("Floors");
-        player.LevelUpEffect = Prefab("LevelUpEffect");
+        // Where an item taken from the inventory is put.
+        player.pickupTransRight = Bone(go.transform, "PickupRight", new Vector3(0.3f, 1f, 0.5f));
+        player.pickupTransLeft = Bone(go.transform, "PickupLeft", new Vector3(-0.3f, 1f, 0.5f));
+        player.LevelUpEffect = Prefab("LevelUpEffect", typeof(Light), typeof(LevelUpEffect));
         player.RespawnSmoke = Prefab("RespawnSmoke");
         FillArt(go);
         go.SetActive(true);
@@ -191,7 +226,12 @@ public static class Scenes {
         return bone;
     }
 
-    static Transform Prefab(string name) { return ((GameObject)Resources.Load(name)).transform; }
+    // A blank prefab (one asset a name) holding the given components of the game.
+    static Transform Prefab(string name, params Type[] components) {
+        GameObject go = (GameObject)Resources.Load(name);
+        foreach (Type c in components) if (!go.GetComponent(c)) go.AddComponent(c);
+        return go.transform;
+    }
 
     static Skill NewSkill(int id, string name, SkillType type, TargetType target, float mana, float cooldown, float x, float y, params int[] parents) {
         Skill s = new Skill { id = id, name = name, type = type, targetType = target, mana = mana, cooldown = cooldown, inUse = true };
