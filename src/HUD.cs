@@ -1,5 +1,4 @@
 using UnityEngine;
-using System.Reflection;
 
 /// <summary>
 /// The in-game overlay's switches and the textures the other scripts draw it with. The scripts
@@ -78,17 +77,8 @@ public class HUD : MonoBehaviour {
     public Texture2D VisibleTexture;
     #endregion
 
-    /// <summary>
-    /// The art is not assigned here, so every texture left empty gets a blank 1x1 placeholder;
-    /// most callers draw them without a null check.
-    /// </summary>
     private void Awake() {
         if (_instance == null) _instance = this;
-        foreach (FieldInfo field in GetType().GetFields()) {
-            if (field.FieldType == typeof(Texture2D) && (Texture2D)field.GetValue(this) == null) {
-                field.SetValue(this, new Texture2D(1, 1));
-            }
-        }
     }
 
     /// <summary>

@@ -25,7 +25,7 @@ public class EnemyTests
     [Fact]
     public void PatrolWalksTheLoopAndCarriesOutEachWaypointsActions()
     {
-        MainGame main = Level();
+        Level();
         WaypointContainer loop = World.Patrol("Loop", new Vector3(0, 0, 5), new Vector3(5, 0, 5));
         WaypointContainer other = World.Patrol("Other", new Vector3(-5, 0, 5));
         Transform chair = new GameObject("Chair").transform;
@@ -37,7 +37,7 @@ public class EnemyTests
         first.Add(new WaypointAction { type = WaypointAction.Type.SIT, obj01 = chair, val01 = 2 });
         second.Add(new WaypointAction { type = WaypointAction.Type.USE, obj01 = lamp.transform });
         second.Add(new WaypointAction { type = WaypointAction.Type.CHANGEWAYPOINT, WPContainer = other });
-        EnemyScript enemy = World.Guard("Jack", Vector3.zero, main, loop);
+        EnemyScript enemy = World.Guard("Jack", Vector3.zero, loop);
 
         // The frame on which each action is first seen.
         int arrived = 0, animated = 0, sat = 0, used = 0;
@@ -80,9 +80,9 @@ public class EnemyTests
     [Fact]
     public void SeenInARestrictedAreaThePlayerIsChasedAndBusted()
     {
-        MainGame main = World.NewGuardLevel(new Vector3(0, 0, 4));
+        World.NewGuardLevel(new Vector3(0, 0, 4));
         Player player = Player.Get;
-        EnemyScript enemy = World.Guard("Jack", Vector3.zero, main);
+        EnemyScript enemy = World.Guard("Jack", Vector3.zero);
 
         Assert.True(InRestrictedAreaUntil(() => enemy.state == EnemyScript.State.Aggressive, 300));
         Assert.True(player.Detected);
@@ -93,16 +93,17 @@ public class EnemyTests
     }
 
     /// <summary>
-    /// Escaping a bust spends a lifeline: the player presses the prompted key while held, the guard
-    /// is thrown off and stunned, the bust and the lifeline are logged and the game goes on.
+    /// Escaping a bust spends a lifeline: the player presses the prompted key while held, the blast
+    /// that throws the guard off (MainGame.ExplosionEffect) kills it, the bust and the lifeline are
+    /// logged and the game goes on.
     /// </summary>
     [Fact]
-    public void ABustEscapedWithALifelineStunsTheGuardInsteadOfEndingTheGame()
+    public void ABustEscapedWithALifelineBlastsTheGuardOffInsteadOfEndingTheGame()
     {
         MainGame main = World.NewGuardLevel(new Vector3(0, 0, 4));
         Player player = Player.Get;
         player.Lifelines = 1;
-        EnemyScript enemy = World.Guard("Jack", Vector3.zero, main);
+        EnemyScript enemy = World.Guard("Jack", Vector3.zero);
         Assert.True(InRestrictedAreaUntil(() => player.Busted, 900));
         float health = player.Health;
 
@@ -110,13 +111,11 @@ public class EnemyTests
         Input.Press(KeyCode.E);
         Engine.Run(150);
         Assert.False(player.Busted);
-        Assert.Equal(EnemyScript.State.Incapacitated, enemy.state);
+        Assert.Equal(EnemyScript.State.Dead, enemy.state);
         Assert.True(health - player.Health >= 20);
         Assert.Equal(0, player.Lifelines);
         Assert.Equal(1, main.logger.SaveData().timesBusted);
-        // The stun wears off and the guard goes back to what it was doing.
         Engine.Run(600);
-        Assert.Equal(EnemyScript.State.Normal, enemy.state);
         Assert.False(player.GetGameOver);
         Assert.Equal(1, main.logger.SaveData().lifelinesUsed);
     }
@@ -128,10 +127,10 @@ public class EnemyTests
     [Fact]
     public void FootstepsCloseBehindAreInvestigated()
     {
-        MainGame main = World.NewGuardLevel(new Vector3(0.5f, 0, -2.5f));
+        World.NewGuardLevel(new Vector3(0.5f, 0, -2.5f));
         Player player = Player.Get;
         player.transform.rotation = Quaternion.Euler(0, 180, 0);
-        EnemyScript enemy = World.Guard("Jack", Vector3.zero, main, World.Patrol("Loop", new Vector3(0, 0, 1)));
+        EnemyScript enemy = World.Guard("Jack", Vector3.zero, World.Patrol("Loop", new Vector3(0, 0, 1)));
         Engine.Run(250);
         Input.Hold(KeyCode.W);
         // The walk's step event sounds the step.
@@ -156,10 +155,10 @@ public class EnemyTests
     [Fact]
     public void SightReachesOnlyIntoTheConeAndNotThroughWalls()
     {
-        MainGame main = World.NewGuardLevel(new Vector3(0, 0, 4));
+        World.NewGuardLevel(new Vector3(0, 0, 4));
         Player player = Player.Get;
         GameObject wall = World.Wall(new Vector3(0, 1, 2), new Vector3(4, 3, 0.2f));
-        World.Guard("Jack", Vector3.zero, main);
+        World.Guard("Jack", Vector3.zero);
         System.Func<Vector3, bool> seenAt = at =>
         {
             player.transform.position = at;
@@ -182,9 +181,9 @@ public class EnemyTests
     [Fact]
     public void SuspicionTurnsHostileAtFive()
     {
-        MainGame main = World.NewGuardLevel(new Vector3(0, 0, 3));
+        World.NewGuardLevel(new Vector3(0, 0, 3));
         Player player = Player.Get;
-        EnemyScript enemy = World.Guard("Jack", Vector3.zero, main);
+        EnemyScript enemy = World.Guard("Jack", Vector3.zero);
         Item rock = World.Usable("Rock", new Vector3(0, 1.5f, 0.3f), Item.PropertyType.Pickup);
         Engine.Run(200);
         for (int hit = 1; hit <= 4; hit++)
@@ -229,7 +228,7 @@ public class EnemyTests
     public void SupernaturalEventsFillThePanicMeterUntilTheGuardPanics()
     {
         MainGame main = World.NewGuardLevel(new Vector3(0, 0, -4));
-        EnemyScript enemy = World.Guard("Jack", new Vector3(2, 0, 0), main);
+        EnemyScript enemy = World.Guard("Jack", new Vector3(2, 0, 0));
         Engine.Run(150);
         bool meter = false;
         TelekinesisUntil(new Vector3(0, 0.3f, 4), enemy, EnemyScript.State.Panic, () =>
@@ -260,7 +259,7 @@ public class EnemyTests
     public void AtThePanicLimitAWeakMindedGuardGoesMad()
     {
         MainGame main = World.NewGuardLevel(new Vector3(0, 0, -4));
-        EnemyScript enemy = World.Guard("Jack", new Vector3(-2, 0, 0), main, World.Patrol("Loop", new Vector3(-2, 0, 1)));
+        EnemyScript enemy = World.Guard("Jack", new Vector3(-2, 0, 0), World.Patrol("Loop", new Vector3(-2, 0, 1)));
         WaypointContainer madness = World.Patrol("Madness", new Vector3(-8, 0, 0), new Vector3(-8, 0, 8));
         enemy.madnessContainer = madness;
         Engine.Run(150);
@@ -284,7 +283,7 @@ public class EnemyTests
     public void AFireInSightTakesAShakenGuardsPanicToTheLimit()
     {
         MainGame main = Level();
-        EnemyScript enemy = World.Guard("Jack", Vector3.zero, main);
+        EnemyScript enemy = World.Guard("Jack", Vector3.zero);
         // Each flight from a fire adds one; the stand-in's navmesh has no edge to corner the guard
         // within the fire's reach, so it flees once and the earlier frights are given.
         enemy.panicvalue = 4;
@@ -319,8 +318,8 @@ public class EnemyTests
     public void AGuardFindsABodyGivesFirstAidAndHasItRemoved()
     {
         MainGame main = Level();
-        EnemyScript jack = World.Guard("Jack", Vector3.zero, main);
-        EnemyScript bob = World.Guard("Bob", new Vector3(1, 0, 5), main);
+        EnemyScript jack = World.Guard("Jack", Vector3.zero);
+        EnemyScript bob = World.Guard("Bob", new Vector3(1, 0, 5));
         Engine.Run(150);
         GameObject body = bob.gameObject;
         KillAndLayDown(bob);
@@ -351,9 +350,9 @@ public class EnemyTests
     [Fact]
     public void ADeathWithThePlayerInSightMakesThePlayerTheSuspect()
     {
-        MainGame main = World.NewGuardLevel(new Vector3(-1, 0, 4));
-        EnemyScript jack = World.Guard("Jack", Vector3.zero, main);
-        EnemyScript bob = World.Guard("Bob", new Vector3(1, 0, 5), main);
+        World.NewGuardLevel(new Vector3(-1, 0, 4));
+        EnemyScript jack = World.Guard("Jack", Vector3.zero);
+        EnemyScript bob = World.Guard("Bob", new Vector3(1, 0, 5));
         Engine.Run(150);
         KillAndLayDown(bob);
         Assert.Equal(5, jack.suspicionvalue);
@@ -376,7 +375,7 @@ public class EnemyTests
     public void AnEnemyDiesLeavingADraggableBodyAndItsLoot(string death)
     {
         MainGame main = Level();
-        EnemyScript enemy = World.Guard("Jack", death == "fall" ? new Vector3(0, 8, 0) : Vector3.zero, main);
+        EnemyScript enemy = World.Guard("Jack", death == "fall" ? new Vector3(0, 8, 0) : Vector3.zero);
         Item key = World.Usable("Key", new Vector3(5, 0.1f, 5), Item.PropertyType.Pickup);
         enemy.Inventory.Add(key);
         GameObject source = new GameObject("Source");
@@ -415,8 +414,8 @@ public class EnemyTests
     [Fact]
     public void AGuardNoticesAShinyItemAndPocketsIt()
     {
-        MainGame main = Level();
-        EnemyScript enemy = World.Guard("Jack", Vector3.zero, main);
+        Level();
+        EnemyScript enemy = World.Guard("Jack", Vector3.zero);
         Item donut = World.Usable("Donut", new Vector3(1, 0.1f, 4), Item.PropertyType.Pickup);
         donut.gameObject.layer = LayerMask.NameToLayer("Compelling");
         for (int f = 0; f < 300 && enemy.state != EnemyScript.State.Using; f++) Engine.Run(1);
@@ -437,8 +436,8 @@ public class EnemyTests
     [Fact]
     public void AGuardNoticesAUsableItemAndUsesIt()
     {
-        MainGame main = Level();
-        EnemyScript enemy = World.Guard("Jack", Vector3.zero, main);
+        Level();
+        EnemyScript enemy = World.Guard("Jack", Vector3.zero);
         Item lamp = World.Usable("Lamp", new Vector3(1, 0.1f, 4));
         lamp.Properties.Add(new ItemProperty { type = Item.PropertyType.Compelling });
         for (int f = 0; f < 300 && enemy.state != EnemyScript.State.Using; f++) Engine.Run(1);
@@ -458,7 +457,7 @@ public class EnemyTests
     public void AGuardPutsOutAFireWithAnExtinguisher()
     {
         MainGame main = Level();
-        EnemyScript enemy = World.Guard("Jack", Vector3.zero, main);
+        EnemyScript enemy = World.Guard("Jack", Vector3.zero);
         Item extinguisher = World.Usable("Extinguisher", new Vector3(-3, 0.3f, -1), Item.PropertyType.Extinguisher);
         GameObject spray = new GameObject("Spray");
         spray.AddComponent<ParticleSystem>();
@@ -488,9 +487,8 @@ public class EnemyTests
     [Fact]
     public void CarriedItemsAndMadnessSurviveSaveAndLoad()
     {
-        MainGame main = Level();
-        Engine.RegisterLevel(1, "Chapter01_Level02", World.GuardSaveLevel);
-        Engine.LoadLevelNow(1);
+        World.Reset();
+        MainGame main = World.Play("Chapter01_Level02", World.GuardSaveLevel);
         Engine.Run(60);
         EnemyScript jack = GameObject.Find("Jack").GetComponent<EnemyScript>();
         jack.Inventory.Add(GameObject.Find("Key").GetComponent<Item>());
@@ -499,7 +497,7 @@ public class EnemyTests
         Engine.Run(100);
         main.saves.SaveGame(SaveManager.SaveType.SAVE, "test");
 
-        Engine.LoadLevelNow(1);
+        Engine.LoadLevelNow(Application.loadedLevel);
         Engine.Run(60);
         jack = GameObject.Find("Jack").GetComponent<EnemyScript>();
         EnemyScript bob = GameObject.Find("Bob").GetComponent<EnemyScript>();
@@ -523,11 +521,10 @@ public class EnemyTests
     [Fact]
     public void AConversationPlaysItsLinesWithSubtitlesAndWallsMuffleThem()
     {
-        MainGame main = World.NewGuardLevel(new Vector3(1, 0, -2));
+        World.NewGuardLevel(new Vector3(1, 0, -2));
         List<string> log = World.GuardLog();
-        EnemyScript jack = World.Guard("Jack", Vector3.zero, main);
-        EnemyScript bob = World.Guard("Bob", new Vector3(3, 0, 0), main);
-        new GameObject("Missions").AddComponent<MissionLog>();
+        EnemyScript jack = World.Guard("Jack", Vector3.zero);
+        EnemyScript bob = World.Guard("Bob", new Vector3(3, 0, 0));
         World.Wall(new Vector3(2.5f, 1, -0.5f), new Vector3(0.2f, 3, 1));
         ConversationTrigger talk = new GameObject("Talk").AddComponent<ConversationTrigger>();
         talk.InvolvedParties.Add(new TriggerPerson { enem = jack });

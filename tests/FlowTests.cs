@@ -201,8 +201,7 @@ public class FlowTests
     [Fact]
     public void LevelNamesMapToTheirShortSaveFormAndBack()
     {
-        World.Reset();
-        World.NewMain();
+        World.StartMenu();
         SaveManager saves = MainGame.Get.saves;
         Assert.Equal("C1L2", saves.ParsedLevelName("Chapter01_Level02"));
         Assert.Equal("Chapter01_Level02", saves.GetLevelName("mine_C1L2"));

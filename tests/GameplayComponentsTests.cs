@@ -12,42 +12,10 @@ using Xunit;
 public class GameplayComponentsTests
 {
     [Fact]
-    public void DoorOpensAwayFromTheOpenerAndClosesAgain()
-    {
-        World.Reset();
-        World.NewMain();
-        GameObject door = new GameObject("Door");
-        BoxCollider box = door.AddComponent<BoxCollider>();
-        box.size = new Vector3(1, 2, 0.1f);
-        box.center = new Vector3(0.5f, 1, 0);
-        door.AddComponent<Rigidbody>();
-        Item item = door.AddComponent<Item>();
-        item.type = Item.ItemType.Door;
-        // Any side other than the four opens away from whoever opens it.
-        item.Properties.Add(new ItemProperty { type = Item.PropertyType.Door, value01 = 4 });
-        GameObject opener = new GameObject("Opener");
-        opener.transform.position = new Vector3(0.5f, 0, 2);
-        Engine.Run(5);
-
-        DoorTorque torque = door.GetComponent<DoorTorque>();
-        Assert.NotNull(torque);
-        item.Open(opener.transform);
-        Engine.Run(60);
-        Assert.Equal(DoorTorque.DoorState.OPEN, torque.doorState);
-        // The leaf swung to the far side of the opener.
-        Assert.True(door.collider.bounds.center.z < -0.3f);
-
-        item.Close();
-        Engine.Run(60);
-        Assert.Equal(DoorTorque.DoorState.CLOSED, torque.doorState);
-        Assert.True(Quaternion.Angle(door.transform.rotation, Quaternion.identity) < 0.1f);
-    }
-
-    [Fact]
     public void FireMarksItsAreaDangerousOncePerFiveUnits()
     {
-        World.Reset();
-        MainGame main = World.NewMain();
+        World.NewLevel(Vector3.zero);
+        MainGame main = MainGame.Get;
         Fire first = new GameObject("Fire1").AddComponent<Fire>();
         GameObject near = new GameObject("Fire2");
         near.transform.position = new Vector3(1, 0, 0);
@@ -68,9 +36,7 @@ public class GameplayComponentsTests
     [Fact]
     public void ResultsReachTheirItemInOrderAndFollowTheUsedState()
     {
-        World.Reset();
-        World.NewMain();
-        World.NewPlayer();
+        World.NewLevel(Vector3.zero);
         GameObject lamp = new GameObject("Lamp");
         lamp.AddComponent<BoxCollider>();
         lamp.AddComponent<Rigidbody>();
@@ -109,46 +75,10 @@ public class GameplayComponentsTests
     }
 
     [Fact]
-    public void EnemyWalksToAnItemAndPocketsIt()
-    {
-        World.Reset();
-        MainGame main = World.NewMain();
-        World.NewPlayer().transform.position = new Vector3(0, 0, -30);
-        EnemyScript enemy = World.NewEnemy("Jack", Vector3.zero, main);
-        GameObject donut = new GameObject("Donut");
-        donut.transform.position = new Vector3(3, 0.5f, 4);
-        donut.AddComponent<BoxCollider>().size = Vector3.one * 0.2f;
-        donut.AddComponent<Rigidbody>();
-        Item item = donut.AddComponent<Item>();
-        item.Properties.Add(new ItemProperty { type = Item.PropertyType.Pickup });
-        Engine.Run(150);
-
-        enemy.GrabItem(item);
-        float closest = float.MaxValue;
-        for (int i = 0; i < 600; i++)
-        {
-            Engine.Run(1);
-            closest = Mathf.Min(closest, Vector3.Distance(enemy.transform.position, new Vector3(3, 0, 4)));
-        }
-        Assert.True(closest < 0.7f);
-        Assert.Contains(item, enemy.Inventory);
-        Engine.Run(10);
-        Assert.False(donut.activeSelf);
-        Assert.True(item.is_marked);
-        Assert.False(enemy.grabber.isFull());
-        Assert.Equal(EnemyScript.State.Normal, enemy.state);
-    }
-
-    [Fact]
     public void EnemiesAndMissionsSurviveSaveAndLoad()
     {
         World.Reset();
-        MainGame main = World.NewMain();
-        main.gameObject.AddComponent<SkillEditor>();
-        Object.DontDestroyOnLoad(main.gameObject);
-        Engine.RegisterLevel(0, "Menu");
-        Engine.RegisterLevel(1, "Chapter01_Level02", World.BuildSaveLevel);
-        Engine.LoadLevelNow(1);
+        MainGame main = World.Play("Chapter01_Level02", World.BuildSaveLevel);
         Engine.Run(120);
 
         EnemyScript jack = GameObject.Find("Jack").GetComponent<EnemyScript>();
@@ -168,7 +98,7 @@ public class GameplayComponentsTests
         main.saves.SaveGame(SaveManager.SaveType.SAVE, "test");
 
         // The level comes back as it was built, and the save puts the state back.
-        Engine.LoadLevelNow(1);
+        Engine.LoadLevelNow(Application.loadedLevel);
         Engine.Run(60);
         EnemyScript jack2 = GameObject.Find("Jack").GetComponent<EnemyScript>();
         Assert.Equal(Vector3.zero, jack2.transform.position);

@@ -38,11 +38,9 @@ public class LevelTests
     /// <summary>Three missions, the third waiting on the first two, each with a narration.</summary>
     static MissionLog ThreeMissions()
     {
-        World.NewLevelPlayer();
         Mission three = World.NewMission("Three", 1, 2);
-        MissionLog log = World.NewMissionLog(World.NewMission("One"), World.NewMission("Two"), three);
+        MissionLog log = World.Missions(World.NewMission("One"), World.NewMission("Two"), three);
         foreach (Mission m in log.Missions) m.narration = "The story of " + m.name;
-        log.NextLevel = "Chapter01_Level02";
         return log;
     }
 
@@ -50,8 +48,7 @@ public class LevelTests
     public void CompletingAnObjectiveOpensTheNextSavesAndFillsTheLog()
     {
         World.Reset();
-        MainGame main = World.NewGame();
-        World.Play("Chapter01_Level01", () => ThreeMissions());
+        MainGame main = World.Play("Chapter01_Level01", () => ThreeMissions());
         MissionLog log = MissionLog.Get;
         Engine.Run(50);
 
@@ -87,8 +84,7 @@ public class LevelTests
     public void TheLastMissionShowsTheScoreAndLoadsTheNextLevel()
     {
         World.Reset();
-        MainGame main = World.NewGame();
-        World.Play("Chapter01_Level01", () => ThreeMissions());
+        MainGame main = World.Play("Chapter01_Level01", () => ThreeMissions());
         MissionLog log = MissionLog.Get;
         Engine.Run(50);
         main.logger.LogSecret();
@@ -120,15 +116,14 @@ public class LevelTests
     public void TriggerZonesActWhenThePlayerWalksIn()
     {
         World.Reset();
-        MainGame main = World.NewGame();
-        World.Play("Chapter01_Level01", () =>
+        MainGame main = World.Play("Chapter01_Level01", () =>
         {
             ThreeMissions();
             World.NewTrigger("Done", Trigger.TriggerType.CompleteMission, new Vector3(10, 0, 0)).int01 = 0;
             World.NewTrigger("Restricted", Trigger.TriggerType.DetectionArea, new Vector3(20, 0, 0));
             World.NewTrigger("Heal", Trigger.TriggerType.AddHealth, new Vector3(30, 0, 0));
             World.NewTrigger("Mana", Trigger.TriggerType.AddMana, new Vector3(40, 0, 0));
-            World.NewEnemy("Jack", new Vector3(0, 0, 30), MainGame.Get);
+            World.NewEnemy("Jack", new Vector3(0, 0, 30));
             WaypointContainer loop = new GameObject("Loop").AddComponent<WaypointContainer>();
             GameObject point = new GameObject("Loop_WP");
             point.transform.position = new Vector3(10, 0, 30);
@@ -174,8 +169,6 @@ public class LevelTests
     /// <summary>The tutorial level: the guide with its groups of items, and a donut to pick up.</summary>
     static void TutorialLevel()
     {
-        World.NewLevelPlayer();
-        World.NewMissionLog();
         GameObject go = new GameObject("NewTutorial");
         NewTutorial tutorial = go.AddComponent<NewTutorial>();
         tutorial.DevilVoices = new List<AudioClip> { (AudioClip)Resources.Load("Devil", typeof(AudioClip)) };
@@ -200,8 +193,7 @@ public class LevelTests
     public void TheTutorialAdvancesWithThePlayerKeepsItsProgressAndLeadsToTheFirstChapter()
     {
         World.Reset();
-        MainGame main = World.NewGame();
-        World.Play("Tutorial", TutorialLevel);
+        MainGame main = World.Play("Tutorial", TutorialLevel);
         Engine.Run(20);
         NewTutorial tutorial = Object.FindObjectOfType<NewTutorial>();
         Assert.Equal(NewTutorial.NewTutorialState.Begin, tutorial.state);
@@ -228,7 +220,6 @@ public class LevelTests
 
         // On the next start the tutorial resumes where the profile left it.
         Engine.Reset();
-        World.NewGame();
         World.Play("Tutorial", TutorialLevel);
         Engine.Run(5);
         Assert.Equal(NewTutorial.NewTutorialState.Exit, Object.FindObjectOfType<NewTutorial>().state);
@@ -238,11 +229,8 @@ public class LevelTests
     public void AStatCountsOncePerSourceIsKeptOverARestartAndUnlocksItsAchievement()
     {
         World.Reset();
-        World.NewGame();
         System.Action level = () =>
         {
-            World.NewLevelPlayer();
-            World.NewMissionLog();
             // An altar that turns the crosses in its reach, five points each, every second.
             SendMessageToObjects altar = new GameObject("Altar").AddComponent<SendMessageToObjects>();
             altar.transform.position = new Vector3(50, 0, 50);
@@ -266,8 +254,7 @@ public class LevelTests
 
         // The next start reads the stats back, and the pause menu's achievements show it done.
         Engine.Reset();
-        World.NewGame();
-        World.Play("Chapter01_Level02", () => { World.NewLevelPlayer(); World.NewMissionLog(); });
+        World.Play("Chapter01_Level02");
         Engine.Run(100);
         Assert.Equal(10f, Achievements.Get.GetStat("ACH_CROSS"));
         Press(KeyCode.Escape, 60);
@@ -282,12 +269,10 @@ public class LevelTests
     public void CutscenesPlayWithSubtitlesCanBeSkippedAndPlayOncePerSave()
     {
         World.Reset();
-        MainGame main = World.NewGame();
         World.NewMovie("Chapter01_Level01_start", 10, "1|They took my name.\n60|And now I take theirs.\n");
-        World.Play("Chapter01_Level01", () =>
+        MainGame main = World.Play("Chapter01_Level01", () =>
         {
-            World.NewLevelPlayer();
-            World.NewMissionLog(World.NewMission("One"));
+            World.Missions(World.NewMission("One"));
             GameObject cam = new GameObject("CutCam");
             cam.AddComponent<Camera>().enabled = false;
             CutCam cut = cam.AddComponent<CutCam>();
@@ -346,11 +331,9 @@ public class LevelTests
     public void TheAreaChoosesTheSongEventMusicTakesOverAndTheVolumeFollowsTheOptions()
     {
         World.Reset();
-        MainGame main = World.NewGame();
-        World.Play("Chapter01_Level01", () =>
+        MainGame main = World.Play("Chapter01_Level01", () =>
         {
-            World.NewLevelPlayer();
-            World.NewMissionLog(World.NewMission("One"));
+            World.Missions(World.NewMission("One"));
             GameObject street = new GameObject("Street");
             street.AddComponent<BoxCollider>().isTrigger = true;
             street.AddComponent<MusicArea>().clipname = "b1s_street.wav";
@@ -358,7 +341,7 @@ public class LevelTests
             GameObject point = new GameObject("Madness_WP");
             point.transform.position = new Vector3(0, 0, 30);
             madness.Waypoints.Add(point.AddComponent<Waypoint>());
-            World.NewEnemy("Jack", new Vector3(0, 0, 20), MainGame.Get).madnessContainer = madness;
+            World.NewEnemy("Jack", new Vector3(0, 0, 20)).madnessContainer = madness;
         });
         MusicManager music = MusicManager.Get;
         MusicArea area = GameObject.Find("Street").GetComponent<MusicArea>();
@@ -394,17 +377,15 @@ public class LevelTests
     public void TheMapOpensPansZoomsAndShowsTheMissionMarkers()
     {
         World.Reset();
-        MainGame main = World.NewGame();
-        World.Play("Chapter01_Level01", () =>
+        MainGame main = World.Play("Chapter01_Level01", () =>
         {
-            Player player = World.NewLevelPlayer();
             Mission one = World.NewMission("One");
-            World.NewMissionLog(one).Missions[0].mapTarget.position = new Vector3(20, 0, 0);
+            World.Missions(one).Missions[0].mapTarget.position = new Vector3(20, 0, 0);
             GameObject map = new GameObject("MapCamera");
             map.AddComponent<Camera>().orthographic = true;
             map.AddComponent<Map>().MapTexture = new Texture2D(1, 1);
             GameObject mini = new GameObject("MiniMapCamera");
-            mini.transform.parent = player.transform;
+            mini.transform.parent = Player.Get.transform;
             mini.AddComponent<Camera>();
             mini.AddComponent<MiniMap>();
         });
@@ -449,11 +430,9 @@ public class LevelTests
     public void TheBossFightRunsToDeathAndMissionCompleteAndSurvivesSaveAndLoad()
     {
         World.Reset();
-        MainGame main = World.NewGame();
-        World.Play("Chapter01_Level04", () =>
+        MainGame main = World.Play("Chapter01_Level04", () =>
         {
-            World.NewLevelPlayer();
-            World.NewMissionLog(World.NewMission("Defeat Isaac"), World.NewMission("Escape"));
+            World.Missions(World.NewMission("Defeat Isaac"), World.NewMission("Escape"));
             World.NewBoss(new Vector3(0, 0, 15), 1);
             Trigger arena = World.NewTrigger("Arena", Trigger.TriggerType.SendMessage, new Vector3(0, 0, 5));
             arena.target = GameObject.Find("Isaac").transform;
@@ -502,14 +481,9 @@ public class LevelTests
     public void WeatherTrafficExplosivesBobbleheadsAndAnimatedObjectsDoTheirPartInTheLevel()
     {
         World.Reset();
-        MainGame main = World.NewGame();
-        GameObject exploder = new GameObject("Exploder");
-        exploder.transform.parent = main.transform;
-        main.ExploderObjectInstance = exploder.AddComponent<ExploderObject>();
-        World.Play("Chapter01_Level03", () =>
+        MainGame main = World.Play("Chapter01_Level03", () =>
         {
-            World.NewLevelPlayer();
-            World.NewMissionLog(World.NewMission("One"));
+            World.Missions(World.NewMission("One"));
             Weather weather = new GameObject("Weather").AddComponent<Weather>();
             weather.o_rain = (Resources.Load("Rain") as GameObject).transform;
             weather.o_lightning = (Resources.Load("Lightning") as GameObject).transform;
@@ -524,13 +498,12 @@ public class LevelTests
             road.MaxSpeed = 0.5f;
             road.SpawnInterval = 0;
             road.SpawnYitter = 0;
-            World.NewEnemy("Jack", new Vector3(-40, 0, 0), MainGame.Get);
+            World.NewEnemy("Jack", new Vector3(-40, 0, 0));
             // Bob's prefab has the mesh it shows burned.
             GameObject burned = new GameObject("BobBurned");
             burned.AddComponent<SkinnedMeshRenderer>();
             burned.SetActive(false);
-            World.NewEnemy("Bob", new Vector3(40, 0, 0), MainGame.Get).heatVisionMesh = burned;
-            MainGame.Get.BurnedMat = new Material();
+            World.NewEnemy("Bob", new Vector3(40, 0, 0)).heatVisionMesh = burned;
             GameObject bomb = new GameObject("Bomb");
             bomb.transform.position = new Vector3(10, 0, 10);
             bomb.AddComponent<ExplodeTimer>().timer = 4;
@@ -591,7 +564,6 @@ public class LevelTests
     public void MissionsOpenOnlyWhenAllTheyNeedIsDoneAndSubMissionsCompleteTheirMission()
     {
         World.Reset();
-        World.NewGame();
         World.Play("Chapter01_Level01", () =>
         {
             MissionLog log = ThreeMissions();
@@ -618,8 +590,7 @@ public class LevelTests
     public void StatsCountOncePerHashAndUnknownStatsAreIgnored()
     {
         World.Reset();
-        World.NewGame();
-        World.Play("Chapter01_Level01", () => { World.NewLevelPlayer(); World.NewMissionLog(); });
+        World.Play("Chapter01_Level01");
         Achievements ach = Achievements.Get;
         ach.SetStat("ACH_DECAP", 1, 11);
         ach.SetStat("ACH_DECAP", 1, 11);
@@ -629,8 +600,8 @@ public class LevelTests
         Assert.Equal(0f, ach.GetStat("ACH_NOSUCHSTAT"));
         Assert.Contains("MISSING ACH ACH_NOSUCHSTAT", World.Log);
         // Every kill in one level is one source: the level.
-        World.NewEnemy("Jack", new Vector3(0, 0, 10), MainGame.Get);
-        World.NewEnemy("Bob", new Vector3(5, 0, 10), MainGame.Get);
+        World.NewEnemy("Jack", new Vector3(0, 0, 10));
+        World.NewEnemy("Bob", new Vector3(5, 0, 10));
         Engine.Run(5);
         foreach (string name in new[] { "Jack", "Bob" })
         {
@@ -645,8 +616,7 @@ public class LevelTests
     public void TheLevelTitleFollowsTheScoreThresholds()
     {
         World.Reset();
-        MainGame main = World.NewGame();
-        World.Play("Chapter01_Level01", () => ThreeMissions());
+        MainGame main = World.Play("Chapter01_Level01", () => ThreeMissions());
         Engine.Run(20);
         MissionLog log = MissionLog.Get;
         log.ToggleEndScreen();
@@ -668,8 +638,7 @@ public class LevelTests
     public void SaveIDsComeFromThePositionAndStayApartForObjectsInOnePlace()
     {
         World.Reset();
-        MainGame main = World.NewGame();
-        World.Play("Chapter01_Level01", () =>
+        MainGame main = World.Play("Chapter01_Level01", () =>
         {
             ThreeMissions();
             World.NewTrigger("Heal", Trigger.TriggerType.AddHealth, new Vector3(10, 0, 0));

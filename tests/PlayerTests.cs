@@ -99,7 +99,7 @@ public class PlayerTests
         p.transform.position = new Vector3(0, 2.5f, 0);
         Engine.Run(60);
         Assert.Equal(0, p.transform.position.y, 2);
-        Assert.NotNull(GameObject.Find("Test_Hitground(Clone)"));
+        Assert.NotNull(GameObject.Find("Hitground(Clone)"));
         Assert.False(p.raggy);
         Assert.Equal(100, p.Health);
     }

@@ -19,7 +19,7 @@ public class SkillTests
     [Fact]
     public void EveryHundredXpAndASoulGiveALevelAndASkillPoint()
     {
-        World.NewSkillGame(() => World.NewSkillPlayer());
+        World.NewSkillGame();
         PlayerSkills skills = PlayerSkills.Get;
         skills.AddExp(60);
         Engine.Run(5);
@@ -44,7 +44,7 @@ public class SkillTests
     [Fact]
     public void TheSkillTreeSpendsPointsOpensChildrenFillsSlotsAndIsSavedAndLoaded()
     {
-        World.NewSkillGame(() => World.NewSkillPlayer());
+        World.NewSkillGame();
         SkillEditor editor = SkillEditor.Get;
         for (int i = 0; i < 5; i++)
         {
@@ -114,7 +114,7 @@ public class SkillTests
     [Fact]
     public void DeclineRefundsThePointsAndShutsTheOpenedChildAgain()
     {
-        World.NewSkillGame(() => World.NewSkillPlayer());
+        World.NewSkillGame();
         World.Learn("Push", 1);
         int points = SkillEditor.Get.SkillPoints;
         World.Key(KeyCode.C);
@@ -132,7 +132,7 @@ public class SkillTests
     [Fact]
     public void ACastIsRefusedWithoutTargetOrPower()
     {
-        World.NewSkillGame(() => World.NewSkillPlayer());
+        World.NewSkillGame();
         World.Learn("Blind", 1);
         World.Key(KeyCode.Alpha1, 30);
         Assert.True(Shows("NEED A TARGET"));
@@ -151,7 +151,7 @@ public class SkillTests
     [Fact]
     public void AChannelledSkillDrainsPowerUntilDropped()
     {
-        World.NewSkillGame(() => World.NewSkillPlayer());
+        World.NewSkillGame();
         World.Learn("Invisibility", 2);
         Player player = Player.Get;
         World.Key(KeyCode.Alpha1, 20);
@@ -192,7 +192,7 @@ public class SkillTests
     [Fact]
     public void AnAreaSkillReachesWhatLiesAroundThePlayer()
     {
-        World.NewSkillGame(() => World.NewSkillPlayer());
+        World.NewSkillGame();
         World.Learn("Cremation", 2);
         GameObject near = Limb("Arm", new Vector3(1, 0.2f, 2)), far = Limb("Leg", new Vector3(0, 0.2f, 6));
         World.Key(KeyCode.Alpha1, 20);

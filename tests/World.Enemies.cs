@@ -23,41 +23,12 @@ public static partial class World
     }
 
     /// <summary>
-    /// A played level (not the menu): the main object with the HUD and skill editor it holds in
-    /// the game, its wall masks and materials, the camera rig's effects, and the player on the
-    /// player's layer.
+    /// A played level (not the menu), as NewLevel starts it, with the player at playerAt.
     /// </summary>
     public static MainGame NewGuardLevel(Vector3 playerAt)
     {
-        Reset();
-        MainGame main = NewMain();
-        main.gameObject.AddComponent<HUD>();
-        main.gameObject.AddComponent<SkillEditor>();
-        main.gameObject.AddComponent<MainMenu>();
-        main.WallsMask = 1 << LayerMask.NameToLayer("Walls");
-        main.DetectionMask = main.WallsMask;
-        main.EnemyHearMask = 1 << LayerMask.NameToLayer("EnemyBase");
-        main.BurnedMat = new Material(Shader.Find("Diffuse"));
-        main.ElectrifiedMat = main.AcidMat = main.ElectrocuteMat = main.BurnedMat;
-        Object.DontDestroyOnLoad(main.gameObject);
-        Prefabs(main);
-        Engine.RegisterLevel(1, "Chapter01_Level02");
-        Engine.LoadLevelNow(1);
-        GuardLevelPlayer(playerAt);
-        return main;
-    }
-
-    /// <summary>
-    /// The level's player on the player's layer, with the camera's image effects that the
-    /// enemies' red screen and madness drive.
-    /// </summary>
-    static void GuardLevelPlayer(Vector3 at)
-    {
-        Player player = NewPlayer();
-        player.gameObject.layer = LayerMask.NameToLayer("Lucius");
-        player.transform.position = at;
-        Camera.main.gameObject.AddComponent<Vignetting>();
-        Camera.main.transform.parent.gameObject.AddComponent<MouseLook>();
+        NewLevel(playerAt);
+        return MainGame.Get;
     }
 
     /// <summary>
@@ -66,30 +37,11 @@ public static partial class World
     /// </summary>
     public static void GuardSaveLevel()
     {
-        GuardLevelPlayer(new Vector3(0, 0, -30));
-        Guard("Jack", Vector3.zero, MainGame.Get);
-        Guard("Bob", new Vector3(6, 0, 0), MainGame.Get).madnessContainer = Patrol("Madness", new Vector3(6, 0, 10), new Vector3(12, 0, 10));
+        Player.Get.transform.position = new Vector3(0, 0, -30);
+        Guard("Jack", Vector3.zero);
+        Guard("Bob", new Vector3(6, 0, 0)).madnessContainer = Patrol("Madness", new Vector3(6, 0, 10), new Vector3(12, 0, 10));
         Usable("Key", new Vector3(2, 0.1f, -3), Item.PropertyType.Pickup);
         Usable("Coin", new Vector3(-2, 0.1f, -3), Item.PropertyType.Pickup);
-    }
-
-    /// <summary>
-    /// Gives the blank prefabs the enemies spawn the components the game's prefabs hold (once;
-    /// the blank assets are shared by every test).
-    /// </summary>
-    static void Prefabs(MainGame main)
-    {
-        GameObject notify = Resources.Load("NotifyIcon") as GameObject;
-        if (!notify.GetComponent<FollowTargetBoundsCenter>()) notify.AddComponent<FollowTargetBoundsCenter>();
-        if (!main.PieTimer.GetComponent<PieTimer>())
-        {
-            main.PieTimer.AddComponent<PieTimer>().RunningClock = true;
-            main.PieTimer.AddComponent<FollowTargetBoundsCenter>();
-        }
-        if (!main.DeathIcon.GetComponent<MeshRenderer>()) main.DeathIcon.gameObject.AddComponent<MeshRenderer>();
-        if (!main.DeathDetector.GetComponent<DetectableObject>()) main.DeathDetector.gameObject.AddComponent<DetectableObject>();
-        if (!main.WorldTextObj.GetComponent<TextMesh>()) main.WorldTextObj.AddComponent<TextMesh>();
-        if (!main.FireSpawn.GetComponent<Fire>()) main.FireSpawn.gameObject.AddComponent<Fire>();
     }
 
     /// <summary>
@@ -110,9 +62,9 @@ public static partial class World
     /// is given in the inspector, and the rig's hips and head turned so that their up axis points
     /// the way the body faces, as the game's scripts take it.
     /// </summary>
-    public static EnemyScript Guard(string name, Vector3 pos, MainGame main, WaypointContainer loop = null)
+    public static EnemyScript Guard(string name, Vector3 pos, WaypointContainer loop = null)
     {
-        EnemyScript enemy = NewEnemy(name, pos, main);
+        EnemyScript enemy = NewEnemy(name, pos);
         enemy.waypointContainer = loop;
         enemy.voicepack = Voices();
         // The prefab's heat-vision copy of the body, which burns and shocks show on.

@@ -19,6 +19,7 @@ public static partial class World
         if (fresh && Directory.Exists(Data)) Directory.Delete(Data, true);
         Directory.CreateDirectory(Data);
         Engine.DataPath = Data;
+        NewRun();
         Program.RegisterLevels();
         Engine.LoadLevelNow(0);
         Engine.Run(400);

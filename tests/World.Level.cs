@@ -4,117 +4,25 @@ using System.IO;
 using UnityEngine;
 
 /// <summary>
-/// A game level as the scene holds it: the main object kept over loads (with the menu, HUD,
-/// cursor, skills and the achievements read from the shipped spreadsheet), the level list, and
-/// the level's own objects (player, mission log, map, ...).
+/// A game level's own objects besides what the start builds: missions with their map markers,
+/// trigger zones, movies, the boss.
 /// </summary>
 public static partial class World
 {
-    public static readonly string[] Levels = {
-        "Menu", "Tutorial",
-        "Chapter01_Level01", "Chapter01_Level02", "Chapter01_Level03", "Chapter01_Level04", "Chapter01_Level05",
-        "Chapter02_Level01", "Chapter02_Level02", "Chapter02_Level03", "Chapter02_Level04", "Chapter02_Level05",
-    };
-
     /// <summary>Every error and exception the engine logged since Reset.</summary>
     public static readonly List<string> Errors = new List<string>();
     public static readonly List<string> Log = new List<string>();
     static bool listening;
     static readonly string StartFolder = Directory.GetCurrentDirectory();
 
-    /// <summary>
-    /// The main object with everything the level scripts find on it, kept over level loads.
-    /// </summary>
-    public static MainGame NewGame()
-    {
-        // No movie of an earlier test is left where the game reads them.
-        Directory.SetCurrentDirectory(StartFolder);
-        string media = Path.Combine(Path.GetDirectoryName(Engine.DataPath), "media");
-        if (Directory.Exists(media)) Directory.Delete(media, true);
-        Errors.Clear();
-        Log.Clear();
-        if (!listening)
-        {
-            listening = true;
-            Engine.Logged += line =>
-            {
-                Log.Add(line);
-                if (line.Contains("Exception") || line.StartsWith("Error")) Errors.Add(line);
-            };
-        }
-        MainGame main = NewMain();
-        GameObject go = main.gameObject;
-        go.AddComponent<MainMenu>().Tips.Add("A tip for the loading screen.");
-        go.AddComponent<HUD>();
-        go.AddComponent<Cursor>();
-        go.AddComponent<SkillEditor>();
-        Achievements ach = go.GetComponent<Achievements>();
-        ach.conn = go.AddComponent<UnityDataConnector>();
-        ach.LoadFromGoogle();
-        ach.LoadStats();
-        main.WorldTextObj.AddComponent<TextMesh>();
-        if (!main.FireSpawn.GetComponent<Fire>()) main.FireSpawn.gameObject.AddComponent<Fire>();
-        main.MainSkin = new GUISkin();
-        main.MenuSkin = new GUISkin();
-        main.InventorySkin = new GUISkin();
-        main.MissionText = new GameObject("MissionText");
-        main.MissionText.AddComponent<TextMesh>();
-        main.MissionText.AddComponent<MeshRenderer>();
-        GameObject dot = new GameObject("Dot");
-        dot.AddComponent<MeshRenderer>();
-        dot.transform.parent = main.MissionText.transform;
-        main.MissionText.SetActive(false);
-        UnityEngine.Object.DontDestroyOnLoad(main.MissionText);
-        UnityEngine.Object.DontDestroyOnLoad(go);
-        return main;
-    }
-
-    /// <summary>
-    /// Registers the level list with build for the named level, loads it and runs frames until
-    /// the menu hands over to the game.
-    /// </summary>
-    public static void Play(string level, Action build)
-    {
-        Engine.RegisterLevel(0, "Menu", () => MenuCamera());
-        for (int i = 1; i < Levels.Length; i++)
-        {
-            Engine.RegisterLevel(i, Levels[i], Levels[i] == level ? build : () => NewLevelPlayer());
-        }
-        Engine.LoadLevelNow(0);
-        Engine.Frame();
-        for (int i = 0; i < 1000 && MainMenu.Get.state != MainMenu.State.MENU; i++) Engine.Frame();
-        Engine.LoadLevelNow(Engine.LevelIndex(level));
-        for (int i = 0; i < 300 && MainMenu.Get.state != MainMenu.State.GAME; i++) Engine.Frame();
-    }
-
-    static void MenuCamera()
-    {
-        GameObject cam = new GameObject("Main Camera");
-        cam.tag = "MainCamera";
-        cam.AddComponent<Camera>();
-        cam.AddComponent<AVProWindowsMediaMovie>();
-    }
-
-    /// <summary>The player as NewPlayer builds it, its camera with the effects the level gives it.</summary>
-    public static Player NewLevelPlayer()
-    {
-        Player player = NewPlayer();
-        Camera.main.gameObject.AddComponent<Vignetting>();
-        Camera.main.gameObject.AddComponent<AVProWindowsMediaMovie>();
-        return player;
-    }
-
     public static Mission NewMission(string name, params int[] needed)
     {
         return new Mission { name = name, description = name + " done", active = needed.Length == 0, neededMissions = new List<int>(needed) };
     }
 
-    /// <summary>The level's mission log, with a map marker for each mission.</summary>
-    public static MissionLog NewMissionLog(params Mission[] missions)
+    /// <summary>The level's missions in its mission log, each with a map marker.</summary>
+    public static MissionLog Missions(params Mission[] missions)
     {
-        GameObject go = new GameObject("Missions");
-        go.SetActive(false);
-        MissionLog log = go.AddComponent<MissionLog>();
         foreach (Mission m in missions)
         {
             GameObject marker = new GameObject(m.name + "_Marker");
@@ -122,10 +30,8 @@ public static partial class World
             marker.AddComponent<MapTarget>();
             m.mapTarget = marker.transform;
         }
-        log.Missions.AddRange(missions);
-        go.AddComponent<CutsceneHandler>();
-        go.SetActive(true);
-        return log;
+        MissionLog.Get.Missions.AddRange(missions);
+        return MissionLog.Get;
     }
 
     /// <summary>A trigger zone of the level: a box trigger with its (hidden) zone mesh.</summary>

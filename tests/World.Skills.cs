@@ -2,31 +2,18 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Skills (issue 9): the main object with the skill tree as the scene's SkillEditor holds it, a
-/// level with the player and enemies, and the player's hands on the tree and the skill keys.
+/// Skills (issue 9): a level with the player and enemies, and the player's hands on the tree and
+/// the skill keys.
 /// </summary>
 public static partial class World
 {
-    public const int TreeLevel = 2;
-
-    static GameObject Prefab(string name, params System.Type[] components)
-    {
-        GameObject go = Resources.Load(name) as GameObject;
-        foreach (System.Type t in components)
-        {
-            if (!go.GetComponent(t))
-            {
-                go.AddComponent(t);
-            }
-        }
-        return go;
-    }
+    public const int TreeLevel = 3;
 
     /// <summary>
-    /// The main object as the first scene holds it, kept over level loads, with the skill tree
-    /// closed; then level 2 is loaded with what build puts in it (the player first).
+    /// A start played into the program's Chapter01_Level02 (build adds the level's own objects)
+    /// on a data folder of this run.
     /// </summary>
-    public static MainGame NewSkillGame(System.Action build)
+    public static void NewSkillGame(System.Action build = null)
     {
         // Reset's data folder is shared by every test run on the machine; these runs keep their own.
         Engine.Reset();
@@ -37,48 +24,10 @@ public static partial class World
             System.IO.Directory.Delete(Engine.DataPath, true);
         }
         System.IO.Directory.CreateDirectory(Engine.DataPath);
-        MainGame main = NewMain();
-        GameObject go = main.gameObject;
-        go.AddComponent<HUD>();
-        go.AddComponent<Cursor>();
-        go.AddComponent<MainMenu>().Tips.Add("Tip");
-        SkillEditor editor = go.AddComponent<SkillEditor>();
-        editor.editorEnabled = false;
-        editor.skills = Scenes.SkillTree();
-        main.PlayerRaycastMask = LayerMask.GetMask("Default", "EnemyBase");
-        main.EnemyRaycastMask = LayerMask.GetMask("Default", "EnemyBase");
-        main.WallsMask = LayerMask.GetMask("Walls");
-        main.PieTimer = Prefab("Skills_PieTimer", typeof(PieTimer), typeof(FollowTargetBoundsCenter));
-        main.WorldTextObj = Prefab("Skills_WorldText", typeof(TextMesh));
-        main.FireSpawn = Prefab("Skills_Fire", typeof(SphereCollider), typeof(Fire)).transform;
-        main.BurnedMat = new Material();
-        main.CarryEffect = Prefab("Skills_CarryEffect", typeof(MeshRenderer)).transform;
-        Prefab("MagicParticles", typeof(EffectSettings));
-        Object.DontDestroyOnLoad(go);
-        // The project's input settings: the Drop button on the same key as the game's own binding.
-        Input.SetButton("Drop", KeyCode.X);
-        Engine.RegisterLevel(0, "Menu");
-        Engine.RegisterLevel(TreeLevel, "Chapter01_Level02", build);
-        Engine.LoadLevelNow(TreeLevel);
+        // Straight into the level: loaded after the menu, the level's SkillEditor.Load (which issue 17
+        // takes out) leaves the skill bar without slots.
+        Play("Chapter01_Level02", build, false);
         Engine.Run(60);
-        return main;
-    }
-
-    /// <summary>
-    /// The player as a level holds it, on its own layer, with the level-up light and the mouse
-    /// look on the camera rig.
-    /// </summary>
-    public static Player NewSkillPlayer()
-    {
-        Player player = NewPlayer();
-        // Held and targeted objects are the game's state, not inspector values.
-        player.gameObject.layer = LayerMask.NameToLayer("Lucius");
-        player.LevelUpEffect = Prefab("LevelUpLight", typeof(Light), typeof(LevelUpEffect)).transform;
-        player.gameObject.AddComponent<ItemHandler>();
-        Camera.main.transform.parent.gameObject.AddComponent<MouseLook>();
-        Camera.main.gameObject.AddComponent<Vignetting>();
-        Camera.main.gameObject.AddComponent<ColorCorrectionCurves>();
-        return player;
     }
 
     /// <summary>
@@ -86,7 +35,7 @@ public static partial class World
     /// </summary>
     public static EnemyScript NewSkillEnemy(string name, Vector3 pos)
     {
-        EnemyScript enemy = NewEnemy(name, pos, MainGame.Get);
+        EnemyScript enemy = NewEnemy(name, pos);
         GameObject mesh = new GameObject("HeatVisionMesh");
         mesh.AddComponent<SkinnedMeshRenderer>();
         mesh.transform.parent = enemy.transform;
@@ -176,7 +125,7 @@ public static partial class World
     /// </summary>
     public static EnemyScript NewSkillGameWithJack()
     {
-        NewSkillGame(() => { NewSkillPlayer(); NewSkillEnemy("Jack", new Vector3(0, 0, 4)); });
+        NewSkillGame(() => NewSkillEnemy("Jack", new Vector3(0, 0, 4)));
         return GameObject.Find("Jack").GetComponent<EnemyScript>();
     }
 

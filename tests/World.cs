@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
@@ -7,7 +8,8 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// Builds what the tests need as a level would hold it: the main object, the player, enemies.
+/// Starts the program's levels as the start builds them (the main object, the camera rig, the
+/// player, the mission log) and adds what a level's scene holds besides: enemies, items, missions.
 /// </summary>
 public static partial class World
 {
@@ -22,6 +24,52 @@ public static partial class World
             Directory.Delete(Engine.DataPath, true);
         }
         Directory.CreateDirectory(Engine.DataPath);
+        // No movie of an earlier test is left where the game reads them.
+        Directory.SetCurrentDirectory(StartFolder);
+        string media = Path.Combine(Path.GetDirectoryName(Engine.DataPath), "media");
+        if (Directory.Exists(media)) Directory.Delete(media, true);
+        Errors.Clear();
+        Log.Clear();
+        if (!listening)
+        {
+            listening = true;
+            Engine.Logged += line =>
+            {
+                Log.Add(line);
+                if (line.Contains("Exception") || line.StartsWith("Error")) Errors.Add(line);
+            };
+        }
+    }
+
+    /// <summary>
+    /// Starts the program's levels on the data folder: the Menu level, which builds the main
+    /// object, until its menu shows; then the named level as the start builds it, with build
+    /// adding the level's own objects. Runs until the menu hands over to the game. Without the
+    /// menu, the level is loaded before the Menu level's first frame, and the main object starts
+    /// in it as in a game already started.
+    /// </summary>
+    public static MainGame Play(string level, Action build = null, bool menu = true)
+    {
+        NewRun();
+        Program.RegisterLevels();
+        Engine.RegisterLevel(Engine.LevelIndex(level), level, () => { Scenes.BuildLevel(); if (build != null) build(); });
+        Engine.LoadLevelNow(0);
+        if (menu)
+        {
+            Engine.Frame();
+            for (int i = 0; i < 1000 && MainMenu.Get.state != MainMenu.State.MENU; i++) Engine.Frame();
+        }
+        Engine.LoadLevelNow(Engine.LevelIndex(level));
+        for (int i = 0; i < 300 && MainMenu.Get.state != MainMenu.State.GAME; i++) Engine.Frame();
+        return MainGame.Get;
+    }
+
+    /// <summary>
+    /// A new run of the program: the Steam stand-in keeps its stats in memory for one run only.
+    /// </summary>
+    static void NewRun()
+    {
+        typeof(Steamworks).GetProperty("SteamInterface").SetValue(null, null);
     }
 
     /// <summary>
@@ -68,77 +116,11 @@ public static partial class World
     }
 
     /// <summary>
-    /// The game's main object with the components the scripts find on it.
-    /// </summary>
-    public static MainGame NewMain()
-    {
-        GameObject go = new GameObject("Main");
-        go.SetActive(false);
-        go.AddComponent<SaveManager>();
-        go.AddComponent<VersioIncrement>();
-        go.AddComponent<LevelLogger>();
-        FillInspector(go.AddComponent<Audio>());
-        go.AddComponent<Achievements>();
-        go.AddComponent<MusicManager>();
-        MainGame main = go.AddComponent<MainGame>();
-        main.SelectedProfile = new Profile();
-        main.highlightMaterial = new Material();
-        FillInspector(main);
-        GameObject input = new GameObject("Input");
-        input.transform.parent = go.transform;
-        input.AddComponent<InputManager>();
-        go.SetActive(true);
-        return main;
-    }
-
-    /// <summary>
-    /// The player with a camera rig and a floor to stand on.
-    /// </summary>
-    public static Player NewPlayer()
-    {
-        GameObject rig = new GameObject("Rig");
-        rig.AddComponent<SmoothFollow>();
-        GameObject cam = new GameObject("Camera");
-        cam.transform.parent = rig.transform;
-        cam.tag = "MainCamera";
-        cam.AddComponent<Camera>();
-        cam.AddComponent<CamEffects>();
-        GameObject floor = new GameObject("Floor");
-        floor.layer = LayerMask.NameToLayer("Floors");
-        floor.AddComponent<BoxCollider>().size = new Vector3(200, 0.1f, 200);
-        floor.transform.position = new Vector3(0, -0.05f, 0);
-
-        GameObject go = new GameObject("Player");
-        go.SetActive(false);
-        go.AddComponent<Animator>();
-        go.AddComponent<CharacterController>();
-        go.AddComponent<PlayerSkills>();
-        go.AddComponent<PlayerInventory>();
-        go.AddComponent<PlayerMovement>();
-        Transform hips = Bone(go.transform, "Hips", new Vector3(0, 1, 0));
-        Transform chest = Bone(hips, "Chest", new Vector3(0, 0.4f, 0));
-        Bone(chest, "Head", new Vector3(0, 0.3f, 0));
-        Transform arm = Bone(chest, "RightLowerArm", new Vector3(0.4f, 0, 0));
-        Bone(arm, "RightHand", new Vector3(0.25f, 0, 0));
-        Player player = go.AddComponent<Player>();
-        FillInspector(player);
-        // The player's runtime references are empty in a scene: only its prefabs are filled.
-        player.TargetObject = player.TargetedObject = player.SelectedItem = player.DraggedItem = null;
-        player.rTargetObj = player.lTargetObj = null;
-        go.SetActive(true);
-        return player;
-    }
-
-    /// <summary>
     /// An enemy as its prefab holds it: animator, agent, EnemyMovement, a humanoid skeleton of
     /// rigidbody bones, and the components that EnemyScript looks up.
     /// </summary>
-    public static EnemyScript NewEnemy(string name, Vector3 pos, MainGame main)
+    public static EnemyScript NewEnemy(string name, Vector3 pos)
     {
-        if (!main.Grabber.GetComponent<PickerUpper>())
-        {
-            main.Grabber.gameObject.AddComponent<PickerUpper>();
-        }
         GameObject go = new GameObject(name);
         go.SetActive(false);
         go.transform.position = pos;
@@ -187,17 +169,16 @@ public static partial class World
     }
 
     /// <summary>
-    /// A level with the player, two loops, two enemies and a mission log of three missions, the
-    /// second with two sub-missions and the third waiting on the second.
+    /// A level with two loops, two enemies and three missions, the second with two sub-missions
+    /// and the third waiting on the second.
     /// </summary>
     public static void BuildSaveLevel()
     {
-        NewPlayer();
         Loop("LoopA", new Vector3(0, 0, 40));
         Loop("LoopB", new Vector3(40, 0, 0));
-        NewEnemy("Jack", new Vector3(0, 0, 0), MainGame.Get);
-        NewEnemy("Bob", new Vector3(10, 0, 0), MainGame.Get);
-        MissionLog log = new GameObject("Missions").AddComponent<MissionLog>();
+        NewEnemy("Jack", new Vector3(0, 0, 0));
+        NewEnemy("Bob", new Vector3(10, 0, 0));
+        MissionLog log = MissionLog.Get;
         Mission one = new Mission { name = "One", active = true };
         Mission two = new Mission { name = "Two", active = true };
         Mission twoA = new Mission { name = "Two-a", active = true };
