@@ -408,6 +408,26 @@ public class EnemyTests
     }
 
     /// <summary>
+    /// An explosion through the main object (an exploding crate) hurts the player and kills the
+    /// guard beside it.
+    /// </summary>
+    [Fact]
+    public void AnExplosionHurtsThePlayerAndKillsTheGuardBesideIt()
+    {
+        World.NewGuardLevel(new Vector3(0, 0, -2));
+        EnemyScript enemy = World.Guard("Jack", new Vector3(1.5f, 0, 0));
+        GameObject crate = new GameObject("Crate");
+        crate.tag = "Exploder";
+        crate.transform.position = new Vector3(0, 0.5f, 0);
+        Engine.Run(50);
+        MainGame.Get.ExplodeObject(crate);
+        Engine.Run(50);
+        Assert.False(crate);
+        Assert.True(Player.Get.Health < 100);
+        Assert.Equal(EnemyScript.State.Dead, enemy.state);
+    }
+
+    /// <summary>
     /// Job 6: a guard notices a shiny item lying in front of it, walks over, picks it up and
     /// pockets it.
     /// </summary>
