@@ -14,8 +14,8 @@ public class GameplayComponentsTests
     [Fact]
     public void FireMarksItsAreaDangerousOncePerFiveUnits()
     {
-        World.Reset();
-        MainGame main = World.NewMain();
+        World.NewLevel(Vector3.zero);
+        MainGame main = MainGame.Get;
         Fire first = new GameObject("Fire1").AddComponent<Fire>();
         GameObject near = new GameObject("Fire2");
         near.transform.position = new Vector3(1, 0, 0);
@@ -36,9 +36,7 @@ public class GameplayComponentsTests
     [Fact]
     public void ResultsReachTheirItemInOrderAndFollowTheUsedState()
     {
-        World.Reset();
-        World.NewMain();
-        World.NewPlayer();
+        World.NewLevel(Vector3.zero);
         GameObject lamp = new GameObject("Lamp");
         lamp.AddComponent<BoxCollider>();
         lamp.AddComponent<Rigidbody>();
@@ -80,12 +78,7 @@ public class GameplayComponentsTests
     public void EnemiesAndMissionsSurviveSaveAndLoad()
     {
         World.Reset();
-        MainGame main = World.NewMain();
-        main.gameObject.AddComponent<SkillEditor>();
-        Object.DontDestroyOnLoad(main.gameObject);
-        Engine.RegisterLevel(0, "Menu");
-        Engine.RegisterLevel(1, "Chapter01_Level02", World.BuildSaveLevel);
-        Engine.LoadLevelNow(1);
+        MainGame main = World.Play("Chapter01_Level02", World.BuildSaveLevel);
         Engine.Run(120);
 
         EnemyScript jack = GameObject.Find("Jack").GetComponent<EnemyScript>();
@@ -105,7 +98,7 @@ public class GameplayComponentsTests
         main.saves.SaveGame(SaveManager.SaveType.SAVE, "test");
 
         // The level comes back as it was built, and the save puts the state back.
-        Engine.LoadLevelNow(1);
+        Engine.LoadLevelNow(Application.loadedLevel);
         Engine.Run(60);
         EnemyScript jack2 = GameObject.Find("Jack").GetComponent<EnemyScript>();
         Assert.Equal(Vector3.zero, jack2.transform.position);

@@ -18,7 +18,7 @@ public class SkillTests
     [Fact]
     public void EveryHundredXpAndASoulGiveALevelAndASkillPoint()
     {
-        World.NewSkillGame(() => World.NewSkillPlayer());
+        World.NewSkillGame();
         PlayerSkills skills = PlayerSkills.Get;
         skills.AddExp(60);
         Engine.Run(5);
@@ -43,7 +43,7 @@ public class SkillTests
     [Fact]
     public void TheSkillTreeSpendsPointsOpensChildrenAndFillsSlots()
     {
-        World.NewSkillGame(() => World.NewSkillPlayer());
+        World.NewSkillGame();
         SkillEditor editor = SkillEditor.Get;
         for (int i = 0; i < 5; i++)
         {
@@ -103,7 +103,7 @@ public class SkillTests
     [Fact]
     public void DeclineRefundsThePointsAndShutsTheOpenedChildAgain()
     {
-        World.NewSkillGame(() => World.NewSkillPlayer());
+        World.NewSkillGame();
         World.Learn("Push", 1);
         int points = SkillEditor.Get.SkillPoints;
         World.Key(KeyCode.C);
@@ -121,7 +121,7 @@ public class SkillTests
     [Fact]
     public void ACastIsRefusedWithoutTargetOrPower()
     {
-        World.NewSkillGame(() => World.NewSkillPlayer());
+        World.NewSkillGame();
         World.Learn("Blind", 1);
         World.Key(KeyCode.Alpha1, 30);
         Assert.True(Shows("NEED A TARGET"));
@@ -140,7 +140,7 @@ public class SkillTests
     [Fact]
     public void AChannelledSkillDrainsPowerUntilDropped()
     {
-        World.NewSkillGame(() => World.NewSkillPlayer());
+        World.NewSkillGame();
         World.Learn("Invisibility", 2);
         Player player = Player.Get;
         World.Key(KeyCode.Alpha1, 20);
@@ -181,7 +181,7 @@ public class SkillTests
     [Fact]
     public void AnAreaSkillReachesWhatLiesAroundThePlayer()
     {
-        World.NewSkillGame(() => World.NewSkillPlayer());
+        World.NewSkillGame();
         World.Learn("Cremation", 2);
         GameObject near = Limb("Arm", new Vector3(1, 0.2f, 2)), far = Limb("Leg", new Vector3(0, 0.2f, 6));
         World.Key(KeyCode.Alpha1, 20);
