@@ -24,9 +24,7 @@ public static partial class World
             System.IO.Directory.Delete(Engine.DataPath, true);
         }
         System.IO.Directory.CreateDirectory(Engine.DataPath);
-        // Straight into the level: loaded after the menu, the level's SkillEditor.Load (which issue 17
-        // takes out) leaves the skill bar without slots.
-        Play("Chapter01_Level02", build, false);
+        Play("Chapter01_Level02", build);
         Engine.Run(60);
     }
 

@@ -44,21 +44,16 @@ public static partial class World
     /// <summary>
     /// Starts the program's levels on the data folder: the Menu level, which builds the main
     /// object, until its menu shows; then the named level as the start builds it, with build
-    /// adding the level's own objects. Runs until the menu hands over to the game. Without the
-    /// menu, the level is loaded before the Menu level's first frame, and the main object starts
-    /// in it as in a game already started.
+    /// adding the level's own objects. Runs until the menu hands over to the game.
     /// </summary>
-    public static MainGame Play(string level, Action build = null, bool menu = true)
+    public static MainGame Play(string level, Action build = null)
     {
         NewRun();
         Program.RegisterLevels();
         Engine.RegisterLevel(Engine.LevelIndex(level), level, () => { Scenes.BuildLevel(); if (build != null) build(); });
         Engine.LoadLevelNow(0);
-        if (menu)
-        {
-            Engine.Frame();
-            for (int i = 0; i < 1000 && MainMenu.Get.state != MainMenu.State.MENU; i++) Engine.Frame();
-        }
+        Engine.Frame();
+        for (int i = 0; i < 1000 && MainMenu.Get.state != MainMenu.State.MENU; i++) Engine.Frame();
         Engine.LoadLevelNow(Engine.LevelIndex(level));
         for (int i = 0; i < 300 && MainMenu.Get.state != MainMenu.State.GAME; i++) Engine.Frame();
         return MainGame.Get;
