@@ -523,13 +523,15 @@ public class EnemyTests
     [Fact]
     public void AConversationPlaysItsLinesWithSubtitlesAndWallsMuffleThem()
     {
-        MainGame main = World.NewGuardLevel(new Vector3(1, 0, -2));
+        MainGame main = World.NewGuardLevel(new Vector3(1, 0, -4));
         List<string> log = World.GuardLog();
         EnemyScript jack = World.Guard("Jack", Vector3.zero, main);
         EnemyScript bob = World.Guard("Bob", new Vector3(3, 0, 0), main);
         new GameObject("Missions").AddComponent<MissionLog>();
         World.Wall(new Vector3(2.5f, 1, -0.5f), new Vector3(0.2f, 3, 1));
         ConversationTrigger talk = new GameObject("Talk").AddComponent<ConversationTrigger>();
+        talk.transform.position = new Vector3(1, 0, -2);
+        talk.gameObject.AddComponent<BoxCollider>().isTrigger = true;
         talk.InvolvedParties.Add(new TriggerPerson { enem = jack });
         talk.InvolvedParties.Add(new TriggerPerson { enem = bob });
         foreach (EnemyScript who in new[] { jack, bob })
@@ -539,8 +541,7 @@ public class EnemyTests
             talk.Lines.Add(new Line { who = who.transform, waypoint = spot, line = new VoiceLine { clip = new AudioClip(), subtitlestr = who.name } });
         }
         Engine.Run(150);
-        // As the physics engine does when the player walks into the trigger's collider.
-        talk.SendMessage("OnTriggerEnter", Player.Get.collider);
+        World.Enter(talk);
         Engine.Run(100);
         Assert.Equal(EnemyScript.State.Talking, jack.state);
         for (int f = 0; f < 300 && !jack.SpeakSource.isPlaying; f++) Engine.Run(1);
@@ -553,5 +554,26 @@ public class EnemyTests
         Assert.Equal(2, log.Count(l => l.StartsWith("Subtitles:")));
         Engine.Run(200);
         Assert.Equal(EnemyScript.State.Normal, bob.state);
+    }
+
+    /// <summary>
+    /// A fragile vase thrown in front of a guard falls, breaks on the floor, and the guard hears
+    /// it: he wonders aloud.
+    /// </summary>
+    [Fact]
+    public void AThrownFragileItemBreaksOnTheFloorAndTheGuardHearsIt()
+    {
+        MainGame main = World.NewGuardLevel(new Vector3(0, 0, -5));
+        EnemyScript jack = World.Guard("Jack", Vector3.zero, main);
+        ItemProperty fragile = World.Prop(Item.PropertyType.Breakable, new PropertyResult { type = Item.ResultType.DisableObject });
+        fragile.value01 = 3;
+        Item vase = World.NewItem("Vase", new Vector3(0, 1.5f, 2), Vector3.one * 0.3f, fragile);
+        Engine.Run(200);
+        vase.rigidbody.velocity = new Vector3(0, 2, 1);
+        for (int f = 0; f < 100 && vase.gameObject.activeSelf; f++) Engine.Run(1);
+        Assert.False(vase.gameObject.activeSelf);
+        Assert.True(vase.transform.position.y < 0.2f);
+        for (int f = 0; f < 300 && !jack.SpeakSource.isPlaying; f++) Engine.Run(1);
+        Assert.Same(jack.voicepack.Wondering[0].clip, jack.SpeakSource.clip);
     }
 }

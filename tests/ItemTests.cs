@@ -166,18 +166,16 @@ public class ItemTests
         Player p = World.NewLevel(Vector3.zero);
         ItemProperty fragile = World.Prop(Item.PropertyType.Breakable, Result(Item.ResultType.DisableObject));
         fragile.value01 = 3;
-        Item vase = World.NewItem("Vase", new Vector3(0, 1, 3), Vector3.one * 0.3f, fragile);
+        Item vase = World.NewItem("Vase", new Vector3(0, 0.2f, 3), Vector3.one * 0.3f, fragile);
         Engine.Run(5);
-        // What the physics engine sends when the vase hits the floor.
-        Collision hit = new Collision(GameObject.Find("Floor").collider, Vector3.down);
+        // Dropped just above the floor, it lands at 2.4; from a metre up, at 4.6.
         vase.rigidbody.velocity = Vector3.down * 2;
-        vase.SendMessage("OnCollisionEnter", hit);
-        Engine.Run(2);
+        Engine.Run(5);
         Assert.True(vase.gameObject.activeSelf);
         Assert.True(vase.CheckType(Item.PropertyType.Breakable));
-        vase.rigidbody.velocity = Vector3.down * 4;
-        vase.SendMessage("OnCollisionEnter", hit);
-        Engine.Run(2);
+        vase.transform.position = new Vector3(0, 1, 3);
+        vase.rigidbody.velocity = Vector3.down * 2;
+        Engine.Run(30);
         Assert.False(vase.gameObject.activeSelf);
         Assert.False(vase.CheckType(Item.PropertyType.Breakable));
         Assert.Equal(0.2f, Time.timeScale, 3);

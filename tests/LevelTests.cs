@@ -332,16 +332,6 @@ public class LevelTests
         Assert.False(CutsceneHandler.Get.cutsceneIsPlaying);
     }
 
-    /// <summary>The player stays in a music area; the physics engine reports it every step.</summary>
-    static void StayIn(MusicArea area, int frames)
-    {
-        for (int i = 0; i < frames; i++)
-        {
-            area.gameObject.SendMessage("OnTriggerStay", Player.Get.collider);
-            Engine.Frame();
-        }
-    }
-
     [Fact]
     public void TheAreaChoosesTheSongEventMusicTakesOverAndTheVolumeFollowsTheOptions()
     {
@@ -364,7 +354,7 @@ public class LevelTests
         MusicManager music = MusicManager.Get;
         MusicArea area = GameObject.Find("Street").GetComponent<MusicArea>();
         main.SelectedProfile.options.a_musicvolume = 0.4f;
-        StayIn(area, 100);
+        Engine.Run(100);
         Assert.Same(area, music.lastArea);
         Assert.Equal("b1s_street.wav", music.lastSong);
         Assert.Equal(0.4f, music.tmpSource.volume);
@@ -378,7 +368,7 @@ public class LevelTests
         Assert.NotSame(areaSource, music.tmpSource);
         Assert.True(music.tmpSource.isPlaying);
         // Standing in the area, its song comes back when the area fires again.
-        StayIn(area, 600);
+        Engine.Run(600);
         Assert.Equal("b1s_street.wav", music.lastSong);
         Assert.Equal(0.4f, music.tmpSource.volume, 2);
 
@@ -386,7 +376,7 @@ public class LevelTests
         Player.Get.Murder(Player.Get.transform.position);
         Engine.Run(1);
         Assert.True(music.tmpSource == null);
-        StayIn(area, 600);
+        Engine.Run(600);
         Assert.Equal("b1s_street.wav", music.lastSong);
         Assert.True(music.tmpSource.isPlaying);
     }
@@ -485,7 +475,7 @@ public class LevelTests
         int throws = 0;
         for (; throws < 20 && boss.mystate != BossScript.MyState.DEAD; throws++)
         {
-            World.Hit(boss, "SaltCan", new Vector3(0, 0, 5));
+            World.Hit(boss, "SaltCan", new Vector3(0, -5, 0));
             Engine.Run(160);
         }
         Assert.True(throws >= 6);
@@ -517,7 +507,7 @@ public class LevelTests
             if (!weather.o_lightning.light) weather.o_lightning.gameObject.AddComponent<Light>();
             weather.Sound_Thunder = new[] { (AudioClip)Resources.Load("Thunder", typeof(AudioClip)) };
             GameObject taxi = Resources.Load("Taxi") as GameObject;
-            if (!taxi.collider) { taxi.AddComponent<BoxCollider>(); taxi.AddComponent<Rigidbody>(); }
+            if (!taxi.collider) { taxi.AddComponent<BoxCollider>(); taxi.AddComponent<Rigidbody>().isKinematic = true; }
             CarSpawner road = new GameObject("Road").AddComponent<CarSpawner>();
             road.cars.Add(taxi);
             road.Origin = new Vector3(-40, 0, -200);
@@ -562,9 +552,8 @@ public class LevelTests
         Engine.Run(60);
         Assert.True(car.GetVelocity() >= 5f);
         EnemyScript jack = GameObject.Find("Jack").GetComponent<EnemyScript>();
-        car.gameObject.SendMessage("OnTriggerEnter", jack.transform.Find("Hips").collider);
-        Engine.Run(2);
-        Assert.True(GameObject.Find("Jack").GetComponent<Ragdoll>().ragdolled);
+        for (int i = 0; i < 600 && !jack.GetComponent<Ragdoll>().ragdolled; i++) Engine.Frame();
+        Assert.True(jack.GetComponent<Ragdoll>().ragdolled);
         Assert.Equal(1f, Achievements.Get.achievementlist.Find(a => a.name == "ACH_SEECAR").val);
 
         // An explosion beside Bob kills him; the timed bomb goes off.
@@ -690,6 +679,8 @@ public class LevelTests
         Assert.DoesNotContain(World.Errors, e => e.Contains("AllocateID"));
 
         Player.Get.SetHealth(50);
+        // Full of mana, the player walks into both zones and uses the health one only.
+        Player.Get.Mana = 100;
         World.Enter(heal);
         Press(KeyCode.F5, 10);
         Press(KeyCode.F9, 300);

@@ -129,11 +129,10 @@ public class PlayerTests
         Assert.InRange(p.Health, 81, 90);
         Assert.True(p.raggy);
         Transform hips = p.transform.Find("Hips");
-        Assert.Equal(Vector3.back * 4, hips.rigidbody.velocity);
+        Assert.Equal(-4f, hips.rigidbody.velocity.z, 3);
         Assert.False(p.GetComponent<PlayerMovement>().enabled);
         Assert.Same(p.Head, Camera.main.transform.parent.GetComponent<SmoothFollow>().target);
-        // The physics engine brings the body to rest; it gets up and play goes on.
-        hips.rigidbody.velocity = Vector3.zero;
+        // It falls and comes to rest on the floor; it gets up and play goes on.
         Engine.Run(100);
         Assert.False(p.raggy);
         Assert.True(p.GetComponent<PlayerMovement>().enabled);

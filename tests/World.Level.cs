@@ -141,13 +141,11 @@ public static partial class World
     }
 
     /// <summary>
-    /// The player walks into a trigger zone. The stand-in has no physics simulation, so the
-    /// message is sent as the physics engine would send it.
+    /// The player's controller walks it into a trigger zone.
     /// </summary>
     public static void Enter(Component zone)
     {
-        Player.Get.transform.position = zone.transform.position;
-        zone.gameObject.SendMessage("OnTriggerEnter", Player.Get.collider);
+        Player.Get.GetComponent<CharacterController>().Move(zone.transform.position - Player.Get.transform.position);
     }
 
     /// <summary>
@@ -194,7 +192,7 @@ public static partial class World
         go.AddComponent<Ragdoll>();
         go.AddComponent<BoxCollider>().isTrigger = true;
         Transform hips = Bone(go.transform, "Hips", new Vector3(0, 1, 0));
-        Bone(hips, "Head", new Vector3(0, 0.7f, 0)).gameObject.AddComponent<Rigidbody>();
+        Bone(hips, "Head", new Vector3(0, 0.7f, 0)).gameObject.AddComponent<Rigidbody>().isKinematic = true;
         Bone(hips, "LeftFoot", new Vector3(-0.1f, -1, 0));
         Bone(hips, "LeftHand", new Vector3(-0.5f, 0.3f, 0));
         Bone(hips, "RightHand", new Vector3(0.5f, 0.3f, 0));
@@ -208,14 +206,13 @@ public static partial class World
     }
 
     /// <summary>
-    /// A thrown object reaches a zone. The stand-in has no physics simulation, so the message is
-    /// sent as the physics engine would send it.
+    /// An object thrown at a zone, a fifth of a second's flight before it.
     /// </summary>
     public static void Hit(Component zone, string name, Vector3 velocity)
     {
         GameObject thrown = new GameObject(name);
-        thrown.transform.position = zone.transform.position;
+        thrown.transform.position = zone.transform.position + Vector3.up * 0.4f - velocity * 0.2f;
+        thrown.AddComponent<BoxCollider>().size = Vector3.one * 0.2f;
         thrown.AddComponent<Rigidbody>().velocity = velocity;
-        zone.gameObject.SendMessage("OnTriggerEnter", thrown.AddComponent<BoxCollider>());
     }
 }

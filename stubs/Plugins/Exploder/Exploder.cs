@@ -1,7 +1,7 @@
 // Stand-in for Exploder, the asset that shatters objects into flying fragments. MainGame moves its
 // one ExploderObject to the blast and calls Explode: every active object tagged "Exploder" whose
-// centre lies within Radius of it is broken apart. No fragments are made here (nothing is drawn
-// and there is no physics simulation), so an exploded object is simply destroyed.
+// centre lies within Radius of it is broken apart. No fragments are made here (nothing is drawn),
+// so an exploded object is simply destroyed.
 using UnityEngine;
 
 public class ExploderObject : MonoBehaviour {

@@ -1,6 +1,7 @@
-// The host's part of the engine stand-in: the scene registry, the frame loop (Start, FixedUpdate,
-// Update, coroutines and invokes, LateUpdate, OnGUI, end of frame, destruction), messages by
-// method name, and the level registry. Public so that the start program and the tests drive it.
+// The host's part of the engine stand-in: the scene registry, the frame loop (Start, FixedUpdate
+// and the physics step, Update, coroutines and invokes, LateUpdate, OnGUI, end of frame,
+// destruction), messages by method name, and the level registry. Public so that the start program
+// and the tests drive it.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -96,6 +97,7 @@ namespace UnityEngine {
                 fixedAccumulator -= Time.fixedDeltaTime;
                 Time.deltaTime = Time.fixedDeltaTime;
                 ForEachActive("FixedUpdate");
+                Physics.Simulate(Time.fixedDeltaTime);
                 ResumeRoutines(r => r.waitingFor is WaitForFixedUpdate);
             }
             Time.deltaTime = dt;

@@ -32,7 +32,7 @@ namespace UnityEngine {
         }
         ParticleSystem[] Tree() { return gameObject == null ? new[] { this } : gameObject.GetComponentsInChildren<ParticleSystem>(true); }
 
-        // Nothing collides without a simulation.
+        // Particles are not simulated: none collides.
         public int safeCollisionEventSize { get { return 0; } }
         public int GetCollisionEvents(GameObject go, CollisionEvent[] collisionEvents) { return 0; }
 

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.CharacterController, ControllerColliderHit and CollisionFlags: Move moves the transform, lands on (or steps up onto) a collider below, and reports what it touches.
+// Stand-in for UnityEngine.CharacterController, ControllerColliderHit and CollisionFlags: Move moves the transform, lands on (or steps up onto) a collider below, and reports what it touches and the triggers it enters or leaves.
 using System;
 using System.Collections.Generic;
 
@@ -62,6 +62,7 @@ namespace UnityEngine {
             float dt = Time.deltaTime;
             vel = dt > 0f ? (transform.position - start) / dt : Vector3.zero;
             ReportContacts(motion, ground);
+            Physics.Triggers(this);
             return flags;
         }
 

@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.Physics, RaycastHit, Collision and ContactPoint: queries test rays, spheres and lines against the world bounds of live colliders.
+// Stand-in for UnityEngine.Physics, RaycastHit, Collision and ContactPoint: queries test rays, spheres and lines against the world bounds of live colliders;
+// the fixed step moves rigidbodies against those bounds and sends the trigger and collision messages.
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -27,22 +28,19 @@ namespace UnityEngine {
     public struct ContactPoint {
         Vector3 m_Point, m_Normal;
         Collider m_This, m_Other;
-        /// <summary>For the start and the tests, which stage collisions.</summary>
-        public ContactPoint(Vector3 point, Vector3 normal, Collider thisCollider, Collider otherCollider) { m_Point = point; m_Normal = normal; m_This = thisCollider; m_Other = otherCollider; }
+        internal ContactPoint(Vector3 point, Vector3 normal, Collider thisCollider, Collider otherCollider) { m_Point = point; m_Normal = normal; m_This = thisCollider; m_Other = otherCollider; }
         public Vector3 point { get { return m_Point; } }
         public Vector3 normal { get { return m_Normal; } }
         public Collider thisCollider { get { return m_This; } }
         public Collider otherCollider { get { return m_Other; } }
     }
 
-    /// <summary>What OnCollisionEnter/Stay/Exit receive. Nothing sends them (no simulation); the tests can.</summary>
+    /// <summary>What OnCollisionEnter receives from the fixed step (Simulate).</summary>
     public class Collision : IEnumerable {
         Collider m_Collider;
         Vector3 m_RelativeVelocity;
         ContactPoint[] m_Contacts;
-        public Collision() { m_Contacts = new ContactPoint[0]; }
-        /// <summary>For the start and the tests, which stage collisions.</summary>
-        public Collision(Collider other, Vector3 relativeVelocity, params ContactPoint[] contacts) { m_Collider = other; m_RelativeVelocity = relativeVelocity; m_Contacts = contacts ?? new ContactPoint[0]; }
+        internal Collision(Collider other, Vector3 relativeVelocity, params ContactPoint[] contacts) { m_Collider = other; m_RelativeVelocity = relativeVelocity; m_Contacts = contacts; }
         public Collider collider { get { return m_Collider; } }
         public Rigidbody rigidbody { get { return m_Collider == null ? null : m_Collider.attachedRigidbody; } }
         /// <summary>The hit rigidbody's transform, else the collider's.</summary>
@@ -121,7 +119,7 @@ namespace UnityEngine {
         public static bool CheckSphere(Vector3 position, float radius) { return CheckSphere(position, radius, DefaultRaycastLayers); }
         public static bool CheckSphere(Vector3 position, float radius, int layerMask) { return OverlapSphere(position, radius, layerMask).Length > 0; }
 
-        // ---- Ignored pairs: kept, and honoured by CharacterController contacts ----
+        // ---- Ignored pairs: kept, and honoured by CharacterController contacts and the fixed step ----
         public static void IgnoreCollision(Collider collider1, Collider collider2) { IgnoreCollision(collider1, collider2, true); }
         public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore) {
             if (collider1 == null || collider2 == null) return;
@@ -140,6 +138,87 @@ namespace UnityEngine {
             return x < y ? ((long)x << 32) | (uint)y : ((long)y << 32) | (uint)x;
         }
         internal static bool Ignored(Collider a, Collider b) { return ignoredPairs.Contains(PairKey(a, b)) || GetIgnoreLayerCollision(a.gameObject.layer, b.gameObject.layer); }
+
+        // ---- the fixed step: rigidbodies move and stop at what they hit; contacts are reported ----
+        static readonly Dictionary<long, Collider[]> triggerPairs = new Dictionary<long, Collider[]>();
+        static HashSet<long> collisionPairs = new HashSet<long>();
+
+        /// <summary>Each awake non-kinematic rigidbody moves by its velocity (plus gravity) unless a solid
+        /// collider of another hierarchy is in the way: there it stops, just short of it, and both get
+        /// OnCollisionEnter when the contact is new. Then the trigger contacts.</summary>
+        internal static void Simulate(float dt) {
+            var bodies = new List<Rigidbody>();
+            foreach (GameObject go in Engine.SceneObjects())
+                if (!go.isAsset && go.activeInHierarchy)
+                    foreach (Component c in go.components) { Rigidbody r = c as Rigidbody; if (r != null && !r.isKinematic && !r.IsSleeping()) bodies.Add(r); }
+            Vector3[] from = bodies.Select(r => r.transform.position).ToArray();
+            List<Collider> solid = LiveColliders(AllLayers).Where(c => !c.isTrigger).ToList();
+            Bounds[] sb = solid.Select(c => c.bounds).ToArray();   // as the step began
+            var hits = new List<KeyValuePair<Rigidbody, ContactPoint>>();
+            for (int i = 0; i < bodies.Count; i++) {
+                Rigidbody r = bodies[i];
+                r.transform.position = from[i];   // not carried along by a parent body's move
+                if (r.useGravity) r.velocity += gravity * dt;
+                Vector3 d = r.velocity * dt;
+                Collider own = r.GetComponents<Collider>().FirstOrDefault(c => c.IsLive && !c.isTrigger), hit = null;
+                float best = d.magnitude;
+                Bounds b = own == null ? new Bounds() : own.bounds;
+                Ray ray = new Ray(b.center, d);
+                Vector3 n = Vector3.zero;
+                for (int j = 0; own != null && best > 0f && j < solid.Count; j++) {
+                    Bounds e = new Bounds(sb[j].center, sb[j].size + b.size);
+                    float t;
+                    if (!b.Intersects(sb[j]) && e.IntersectRay(ray, out t) && t <= best && solid[j].transform.root != r.transform.root && !Ignored(own, solid[j])) { best = t; hit = solid[j]; n = FaceNormal(e, ray.GetPoint(t), ray.direction); }
+                }
+                if (hit == null) { r.transform.position += d; continue; }
+                Vector3 at = ray.GetPoint(best) + n * 1e-3f;
+                r.transform.position += at - b.center;
+                hits.Add(new KeyValuePair<Rigidbody, ContactPoint>(r, new ContactPoint(hit.bounds.ClosestPoint(at), n, own, hit)));
+            }
+            var now = new HashSet<long>();
+            foreach (var h in hits) {
+                Collider own = h.Value.thisCollider, other = h.Value.otherCollider;
+                Vector3 v = h.Key.velocity, rv = v - (other.attachedRigidbody == null ? Vector3.zero : other.attachedRigidbody.velocity);
+                long key = PairKey(own, other);
+                if (now.Add(key) && !collisionPairs.Contains(key)) {
+                    if (own.IsLive && other.IsLive) own.gameObject.SendMessage("OnCollisionEnter", new Collision(other, rv, h.Value), SendMessageOptions.DontRequireReceiver);
+                    if (own.IsLive && other.IsLive) other.gameObject.SendMessage("OnCollisionEnter", new Collision(own, rv, new ContactPoint(h.Value.point, -h.Value.normal, other, own)), SendMessageOptions.DontRequireReceiver);
+                }
+                if (h.Key.velocity == v) h.Key.velocity = Vector3.zero;   // stopped, unless a receiver gave it a new one
+            }
+            collisionPairs = now;
+            Triggers(null);
+        }
+
+        /// <summary>OnTriggerEnter, Stay and Exit, to both objects, for a trigger collider that starts, keeps and
+        /// stops overlapping another collider where one of the two has a Rigidbody or is a
+        /// CharacterController. With only given (CharacterController.Move), that collider's Enter and Exit.</summary>
+        internal static void Triggers(Collider only) {
+            List<Collider> live = LiveColliders(AllLayers), others = only == null ? live : new List<Collider> { only };
+
+            Bounds[] ob = others.Select(c => c.bounds).ToArray();
+            var now = new Dictionary<long, Collider[]>();
+            foreach (Collider t in live.Where(c => c.isTrigger)) {
+                Bounds tb = t.bounds;
+                for (int j = 0; j < others.Count; j++)
+                    if (others[j] != t && tb.Intersects(ob[j]) && (Moves(t) || Moves(others[j])) && !Ignored(t, others[j]))
+                        now[PairKey(t, others[j])] = new[] { t, others[j] };
+            }
+            foreach (var p in triggerPairs.Where(p => !now.ContainsKey(p.Key) && (only == null || p.Value.Contains(only))).ToList()) {
+                triggerPairs.Remove(p.Key);
+                Send(p.Value, "OnTriggerExit");
+            }
+            foreach (var p in now) {
+                bool stay = triggerPairs.ContainsKey(p.Key);
+                triggerPairs[p.Key] = p.Value;
+                if (!stay || only == null) Send(p.Value, stay ? "OnTriggerStay" : "OnTriggerEnter");
+            }
+        }
+        static bool Moves(Collider c) { return c is CharacterController || c.attachedRigidbody != null; }
+        static void Send(Collider[] pair, string message) {
+            for (int i = 0; i < 2; i++)
+                if (pair[0].IsLive && pair[1].IsLive) pair[i].gameObject.SendMessage(message, pair[1 - i], SendMessageOptions.DontRequireReceiver);
+        }
 
         // ---- the shared work ----
         /// <summary>Enabled colliders on active scene objects whose layer is in the mask.</summary>

@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.Rigidbody and its enums: no simulation; forces change the kept velocities as their ForceMode says, Move* set the transform.
+// Stand-in for UnityEngine.Rigidbody and its enums: forces change the kept velocities as their ForceMode says, Move* set the transform; the fixed step
+// (Physics.Simulate) moves an awake non-kinematic body by its velocity, with gravity, until it stops at what it hits.
 using System;
 
 namespace UnityEngine {
