@@ -201,7 +201,10 @@ public static class Scenes {
         go.AddComponent<ItemHandler>();
         go.AddComponent<DrawThrowArc>();
         Transform hips = Bone(go.transform, "Hips", new Vector3(0f, 1f, 0f));
-        hips.gameObject.AddComponent<Rigidbody>();
+        // A ragdoll bone: held by the animation until the body goes limp.
+        hips.gameObject.layer = LayerMask.NameToLayer("Ragdoll");
+        hips.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.3f, 0.3f, 0.2f);
+        hips.gameObject.AddComponent<Rigidbody>().isKinematic = true;
         Transform chest = Bone(hips, "Chest", new Vector3(0f, 0.4f, 0f));
         Bone(chest, "Head", new Vector3(0f, 0.3f, 0f));
         Bone(Bone(chest, "RightLowerArm", new Vector3(0.4f, 0f, 0f)), "RightHand", new Vector3(0.25f, 0f, 0f));
