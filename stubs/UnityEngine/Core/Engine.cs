@@ -33,7 +33,7 @@ namespace UnityEngine {
         public static event Action<string> Logged;
         public static bool EchoLog = true;
 
-        class InvokeEntry { public MonoBehaviour owner; public string method; public float at, repeat; }
+        class InvokeEntry { public MonoBehaviour owner; public string method; public float at; }
 
         // ---- registry ----
         internal static void Register(GameObject go) { scene.Add(go); }
@@ -47,7 +47,7 @@ namespace UnityEngine {
             foreach (GameObject go in scene.ToArray()) if (go.transform.parent == null) go.DestroyNow();
             scene.Clear(); behaviours.Clear(); levelNames.Clear(); levelBuilders.Clear(); routines.Clear(); invokes.Clear(); toDestroy.Clear();
             pendingLevel = -1; pendingAsync = null; fixedAccumulator = 0f; QuitRequested = false; FrameCount = 0;
-            Time.Reset(); Input.ResetAll(); AudioListener.ResetState(); PlayerPrefs.Forget(); Resources.Forget(); Application.loadedLevelIndex = 0; Application.loadedLevelNameValue = "";
+            Time.Reset(); Input.ResetAll(); AudioListener.ResetState(); Resources.Forget(); Application.loadedLevelIndex = 0; Application.loadedLevelNameValue = "";
         }
 
         internal static void Log(string line) {
@@ -58,7 +58,6 @@ namespace UnityEngine {
         // ---- levels ----
         public static void RegisterLevel(int index, string name) { levelNames[index] = name; }
         public static void RegisterLevel(int index, string name, Action builder) { levelNames[index] = name; levelBuilders[name] = builder; }
-        public static void RegisterBuilder(string name, Action builder) { levelBuilders[name] = builder; }
         public static int LevelCount { get { return levelNames.Count; } }
         public static string LevelName(int index) { string n; return levelNames.TryGetValue(index, out n) ? n : null; }
         public static int LevelIndex(string name) { foreach (var p in levelNames) if (p.Value == name) return p.Key; return -1; }
@@ -98,7 +97,6 @@ namespace UnityEngine {
                 Time.deltaTime = Time.fixedDeltaTime;
                 ForEachActive("FixedUpdate");
                 Physics.Simulate(Time.fixedDeltaTime);
-                ResumeRoutines(r => r.waitingFor is WaitForFixedUpdate);
             }
             Time.deltaTime = dt;
             RunStarts();
@@ -244,7 +242,7 @@ namespace UnityEngine {
             if (y is WaitForSeconds) return Time.time >= c.resumeAt;
             if (y is Coroutine) return ((Coroutine)y).done;
             if (y is AsyncOperation) return ((AsyncOperation)y).isDone;
-            return !(y is WaitForEndOfFrame || y is WaitForFixedUpdate);
+            return !(y is WaitForEndOfFrame);
         }
         static void ResumeRoutines(Func<Coroutine, bool> ready) {
             foreach (Coroutine c in routines.ToArray())
@@ -262,16 +260,14 @@ namespace UnityEngine {
         }
 
         // ---- invokes ----
-        internal static void AddInvoke(MonoBehaviour owner, string method, float delay, float repeat) {
-            invokes.Add(new InvokeEntry { owner = owner, method = method, at = Time.time + delay, repeat = repeat });
+        internal static void AddInvoke(MonoBehaviour owner, string method, float delay) {
+            invokes.Add(new InvokeEntry { owner = owner, method = method, at = Time.time + delay });
         }
-        internal static void CancelInvoke(MonoBehaviour owner, string method) { invokes.RemoveAll(i => i.owner == owner && (method == null || i.method == method)); }
-        internal static bool IsInvoking(MonoBehaviour owner, string method) { return invokes.Any(i => i.owner == owner && (method == null || i.method == method)); }
         static void RunInvokes() {
             foreach (InvokeEntry i in invokes.ToArray()) {
                 if (i.owner.destroyed) { invokes.Remove(i); continue; }
                 if (Time.time < i.at || !invokes.Contains(i)) continue;
-                if (i.repeat > 0f) i.at += i.repeat; else invokes.Remove(i);
+                invokes.Remove(i);
                 if (i.owner.gameObject.activeInHierarchy) Call(i.owner, i.method, null, false);
             }
         }

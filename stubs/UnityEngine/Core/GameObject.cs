@@ -37,7 +37,6 @@ namespace UnityEngine {
         public bool activeSelf { get { return activeSelfFlag; } }
         public bool activeInHierarchy { get { return !destroyed && activeSelfFlag && (trans.parent == null || trans.parent.gameObject.activeInHierarchy); } }
         public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
-        public void SetActiveRecursively(bool state) { foreach (Transform t in trans.GetComponentsInChildren<Transform>(true)) t.gameObject.SetActive(state); }
 
         public void SetActive(bool value) {
             if (activeSelfFlag == value) return;
@@ -75,7 +74,6 @@ namespace UnityEngine {
             return c;
         }
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
-        public Component AddComponent(string className) { return AddComponent(Engine.FindType(className)); }
 
         public Component GetComponent(Type type) { return components.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.destroyed); }
         public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
@@ -85,7 +83,6 @@ namespace UnityEngine {
 
         public Component GetComponentInChildren(Type type) { return GetComponentsInChildren(type, false).FirstOrDefault(); }
         public T GetComponentInChildren<T>() { return (T)(object)GetComponentInChildren(typeof(T)); }
-        public Component[] GetComponentsInChildren(Type type) { return GetComponentsInChildren(type, false); }
         public Component[] GetComponentsInChildren(Type type, bool includeInactive) {
             var list = new List<Component>();
             Collect(this, type, includeInactive, list);
@@ -104,11 +101,6 @@ namespace UnityEngine {
             return null;
         }
         public T GetComponentInParent<T>() { return (T)(object)GetComponentInParent(typeof(T)); }
-        public T[] GetComponentsInParent<T>() {
-            var list = new List<Component>();
-            for (Transform t = trans; t != null; t = t.parent) list.AddRange(t.gameObject.GetComponents(typeof(T)));
-            return (T[])(object)Typed(list, typeof(T));
-        }
 
         internal static Component[] Typed(IEnumerable<Component> items, Type type) {
             Component[] src = items.ToArray();
@@ -152,7 +144,6 @@ namespace UnityEngine {
             }
             return Engine.SceneObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
         }
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
         public static GameObject FindGameObjectWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
         public static GameObject[] FindGameObjectsWithTag(string tag) { return Engine.SceneObjects().Where(g => g.tagName == tag && g.activeInHierarchy).ToArray(); }
 
@@ -161,7 +152,7 @@ namespace UnityEngine {
             foreach (Transform child in trans.children.ToArray()) child.gameObject.DestroyNow();
             bool wasActive = activeInHierarchy;
             foreach (Component c in components.ToArray()) c.DestroyComponent(wasActive);
-            if (trans.parent != null) trans.SetParent(null);
+            if (trans.parent != null) trans.SetParent(null, true);
             destroyed = true;
             Engine.Unregister(this);
         }

@@ -12,7 +12,6 @@ namespace UnityEngine {
         readonly int id = ++nextId;
         internal bool destroyed;
         string objName;
-        public HideFlags hideFlags;
 
         public virtual string name { get { return objName ?? ""; } set { objName = value; } }
         public int GetInstanceID() { return id; }
@@ -29,7 +28,6 @@ namespace UnityEngine {
         public static bool operator !=(Object a, Object b) { return !(a == b); }
         public static implicit operator bool(Object o) { return !IsNull(o); }
 
-        public static Object Instantiate(Object original) { return Clone(original, null, null); }
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Clone(original, position, rotation); }
         public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original, null, null); }
 
@@ -85,7 +83,6 @@ namespace UnityEngine {
         }
     }
 
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 4, NotEditable = 8, HideAndDontSave = 13 }
     public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
     public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
     public enum Space { World, Self }

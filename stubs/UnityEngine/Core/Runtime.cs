@@ -13,11 +13,7 @@ namespace UnityEngine {
         public static float realtimeSinceStartup { get; private set; }
         public static float timeSinceLevelLoad { get; internal set; }
         public static float fixedDeltaTime = 0.02f;
-        public static float maximumDeltaTime = 0.3333333f;
         public static float timeScale = 1f;
-        public static int frameCount { get { return Engine.FrameCount; } }
-        public static float smoothDeltaTime { get { return deltaTime; } }
-        public static float fixedTime { get { return time; } }
 
         internal static void Advance(float step) {
             unscaledDeltaTime = step;
@@ -30,8 +26,6 @@ namespace UnityEngine {
         internal static void Reset() { time = deltaTime = unscaledTime = unscaledDeltaTime = realtimeSinceStartup = timeSinceLevelLoad = 0f; timeScale = 1f; fixedDeltaTime = 0.02f; }
     }
 
-    public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, WindowsEditor = 7, LinuxPlayer = 13 }
-
     public static class Application {
         internal static int loadedLevelIndex;
         internal static string loadedLevelNameValue = "";
@@ -41,42 +35,30 @@ namespace UnityEngine {
         public static bool isLoadingLevel { get { return Engine.LoadingLevel; } }
         public static bool isEditor { get { return false; } }
         public static bool isPlaying { get { return true; } }
-        public static bool isWebPlayer { get { return false; } }
         public static int targetFrameRate = -1;
-        public static bool runInBackground;
-        public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
         public static string persistentDataPath { get { return Engine.DataPath; } }
         public static string dataPath { get { return Engine.DataPath; } }
-        public static string unityVersion { get { return "4.6.0f3"; } }
 
         public static void LoadLevel(int index) { Engine.RequestLevel(index, null); }
         public static void LoadLevel(string name) { Engine.RequestLevel(Engine.LevelIndex(name), null); }
         public static AsyncOperation LoadLevelAsync(int index) { var op = new AsyncOperation(); Engine.RequestLevel(index, op); return op; }
         public static AsyncOperation LoadLevelAsync(string name) { return LoadLevelAsync(Engine.LevelIndex(name)); }
         public static void Quit() { Engine.QuitRequested = true; }
-        public static void OpenURL(string url) { Debug.Log("OpenURL " + url); }
-        public static void CaptureScreenshot(string filename) { }
     }
 
     public static class Debug {
         public static bool isDebugBuild { get { return false; } }
         public static void Log(object message) { Engine.Log(message == null ? "Null" : message.ToString()); }
-        public static void Log(object message, Object context) { Log(message); }
         public static void LogWarning(object message) { Engine.Log("Warning: " + message); }
-        public static void LogWarning(object message, Object context) { LogWarning(message); }
         public static void LogError(object message) { Engine.Log("Error: " + message); }
-        public static void LogError(object message, Object context) { LogError(message); }
         public static void LogException(Exception exception) {
             string[] stack = (exception.StackTrace ?? "").Split('\n');
             Engine.Log("Exception: " + exception.GetType().Name + ": " + exception.Message + "\n" + string.Join("\n", stack, 0, Math.Min(2, stack.Length)));
         }
-        public static void LogException(Exception exception, Object context) { LogException(exception); }
         public static void Break() { }
         public static void DrawLine(Vector3 start, Vector3 end) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
     }
 
@@ -92,7 +74,6 @@ namespace UnityEngine {
         public static bool fullScreen;
         public static bool lockCursor;
         public static bool showCursor = true;
-        public static float dpi { get { return 96f; } }
         public static Resolution[] resolutions {
             get { return new[] { R(1024, 768), R(1280, 720), R(1366, 768), R(1600, 900), R(1920, 1080) }; }
         }

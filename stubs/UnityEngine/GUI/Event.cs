@@ -14,7 +14,6 @@ namespace UnityEngine {
         public Vector2 mousePosition, delta;
         public int button;
         public bool shift;
-        public bool isKey { get { return type == EventType.KeyDown || type == EventType.KeyUp; } }
         public bool isMouse { get { return type == EventType.MouseDown || type == EventType.MouseUp || type == EventType.MouseMove || type == EventType.MouseDrag; } }
         public void Use() { type = EventType.Used; }
 

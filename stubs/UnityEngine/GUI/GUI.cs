@@ -93,38 +93,22 @@ namespace UnityEngine {
         }
 
         public static void Label(Rect position, string text) { DoLabel("Label", C(text)); }
-        public static void Label(Rect position, Texture image) { DoLabel("Label", C(image)); }
-        public static void Label(Rect position, GUIContent content) { DoLabel("Label", content); }
         public static void Label(Rect position, string text, GUIStyle style) { DoLabel("Label", C(text)); }
-        public static void Label(Rect position, Texture image, GUIStyle style) { DoLabel("Label", C(image)); }
-        public static void Label(Rect position, GUIContent content, GUIStyle style) { DoLabel("Label", content); }
         public static void Box(Rect position, string text) { DoLabel("Box", C(text)); }
         public static void Box(Rect position, Texture image) { DoLabel("Box", C(image)); }
-        public static void Box(Rect position, GUIContent content) { DoLabel("Box", content); }
         public static void Box(Rect position, string text, GUIStyle style) { DoLabel("Box", C(text)); }
-        public static void Box(Rect position, Texture image, GUIStyle style) { DoLabel("Box", C(image)); }
-        public static void Box(Rect position, GUIContent content, GUIStyle style) { DoLabel("Box", content); }
         public static bool Button(Rect position, string text) { return DoButton("Button", C(text)); }
-        public static bool Button(Rect position, Texture image) { return DoButton("Button", C(image)); }
-        public static bool Button(Rect position, GUIContent content) { return DoButton("Button", content); }
-        public static bool Button(Rect position, string text, GUIStyle style) { return DoButton("Button", C(text)); }
         public static bool Button(Rect position, Texture image, GUIStyle style) { return DoButton("Button", C(image)); }
-        public static bool Button(Rect position, GUIContent content, GUIStyle style) { return DoButton("Button", content); }
 
         /// <summary>Records the title, then calls func(id) at once (in both passes), its layout starting at the rect's corner.</summary>
         public static Rect Window(int id, Rect clientRect, WindowFunction func, string text) { return DoWindow(id, clientRect, func, C(text)); }
-        public static Rect Window(int id, Rect clientRect, WindowFunction func, Texture image) { return DoWindow(id, clientRect, func, C(image)); }
-        public static Rect Window(int id, Rect clientRect, WindowFunction func, GUIContent content) { return DoWindow(id, clientRect, func, content); }
         public static Rect Window(int id, Rect clientRect, WindowFunction func, string text, GUIStyle style) { return DoWindow(id, clientRect, func, C(text)); }
-        public static Rect Window(int id, Rect clientRect, WindowFunction func, Texture image, GUIStyle style) { return DoWindow(id, clientRect, func, C(image)); }
-        public static Rect Window(int id, Rect clientRect, WindowFunction func, GUIContent title, GUIStyle style) { return DoWindow(id, clientRect, func, title); }
         public static void BringWindowToFront(int windowID) { }
         public static void BringWindowToBack(int windowID) { }
 
         public static void DrawTexture(Rect position, Texture image) { }
         public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode) { }
         public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode, bool alphaBlend) { }
-        public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode, bool alphaBlend, float imageAspect) { }
     }
 
     public static class GUIUtility {

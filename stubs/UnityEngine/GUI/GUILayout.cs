@@ -57,49 +57,24 @@ namespace UnityEngine {
         public static GUILayoutOption Height(float height) { return new GUILayoutOption("Height", height); }
         public static GUILayoutOption MinWidth(float width) { return new GUILayoutOption("MinWidth", width); }
         public static GUILayoutOption MaxWidth(float width) { return new GUILayoutOption("MaxWidth", width); }
-        public static GUILayoutOption MinHeight(float height) { return new GUILayoutOption("MinHeight", height); }
         public static GUILayoutOption MaxHeight(float height) { return new GUILayoutOption("MaxHeight", height); }
-        public static GUILayoutOption ExpandWidth(bool expand) { return new GUILayoutOption("ExpandWidth", expand ? 1f : 0f); }
-        public static GUILayoutOption ExpandHeight(bool expand) { return new GUILayoutOption("ExpandHeight", expand ? 1f : 0f); }
 
         public static void Label(string text, params GUILayoutOption[] options) { GUI.DoLabel("Label", L(GUI.C(text), null, options)); }
-        public static void Label(Texture image, params GUILayoutOption[] options) { GUI.DoLabel("Label", L(GUI.C(image), null, options)); }
-        public static void Label(GUIContent content, params GUILayoutOption[] options) { GUI.DoLabel("Label", L(content, null, options)); }
         public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { GUI.DoLabel("Label", L(GUI.C(text), style, options)); }
         public static void Label(Texture image, GUIStyle style, params GUILayoutOption[] options) { GUI.DoLabel("Label", L(GUI.C(image), style, options)); }
-        public static void Label(GUIContent content, GUIStyle style, params GUILayoutOption[] options) { GUI.DoLabel("Label", L(content, style, options)); }
         public static void Box(string text, params GUILayoutOption[] options) { GUI.DoLabel("Box", L(GUI.C(text), null, options)); }
         public static void Box(Texture image, params GUILayoutOption[] options) { GUI.DoLabel("Box", L(GUI.C(image), null, options)); }
-        public static void Box(GUIContent content, params GUILayoutOption[] options) { GUI.DoLabel("Box", L(content, null, options)); }
         public static void Box(string text, GUIStyle style, params GUILayoutOption[] options) { GUI.DoLabel("Box", L(GUI.C(text), style, options)); }
         public static void Box(Texture image, GUIStyle style, params GUILayoutOption[] options) { GUI.DoLabel("Box", L(GUI.C(image), style, options)); }
-        public static void Box(GUIContent content, GUIStyle style, params GUILayoutOption[] options) { GUI.DoLabel("Box", L(content, style, options)); }
         public static bool Button(string text, params GUILayoutOption[] options) { return GUI.DoButton("Button", L(GUI.C(text), null, options)); }
         public static bool Button(Texture image, params GUILayoutOption[] options) { return GUI.DoButton("Button", L(GUI.C(image), null, options)); }
-        public static bool Button(GUIContent content, params GUILayoutOption[] options) { return GUI.DoButton("Button", L(content, null, options)); }
         public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) { return GUI.DoButton("Button", L(GUI.C(text), style, options)); }
-        public static bool Button(Texture image, GUIStyle style, params GUILayoutOption[] options) { return GUI.DoButton("Button", L(GUI.C(image), style, options)); }
-        public static bool Button(GUIContent content, GUIStyle style, params GUILayoutOption[] options) { return GUI.DoButton("Button", L(content, style, options)); }
         public static bool Toggle(bool value, string text, params GUILayoutOption[] options) { return GUI.DoToggle(value, L(GUI.C(text), null, options)); }
-        public static bool Toggle(bool value, Texture image, params GUILayoutOption[] options) { return GUI.DoToggle(value, L(GUI.C(image), null, options)); }
-        public static bool Toggle(bool value, GUIContent content, params GUILayoutOption[] options) { return GUI.DoToggle(value, L(content, null, options)); }
         public static bool Toggle(bool value, string text, GUIStyle style, params GUILayoutOption[] options) { return GUI.DoToggle(value, L(GUI.C(text), style, options)); }
-        public static bool Toggle(bool value, Texture image, GUIStyle style, params GUILayoutOption[] options) { return GUI.DoToggle(value, L(GUI.C(image), style, options)); }
-        public static bool Toggle(bool value, GUIContent content, GUIStyle style, params GUILayoutOption[] options) { return GUI.DoToggle(value, L(content, style, options)); }
-        public static string TextField(string text, params GUILayoutOption[] options) { return GUI.DoText("TextField", L(text, null, options), -1); }
         public static string TextField(string text, int maxLength, params GUILayoutOption[] options) { return GUI.DoText("TextField", L(text, null, options), maxLength); }
-        public static string TextField(string text, GUIStyle style, params GUILayoutOption[] options) { return GUI.DoText("TextField", L(text, style, options), -1); }
-        public static string TextField(string text, int maxLength, GUIStyle style, params GUILayoutOption[] options) { return GUI.DoText("TextField", L(text, style, options), maxLength); }
         public static string TextArea(string text, params GUILayoutOption[] options) { return GUI.DoText("TextArea", L(text, null, options), -1); }
-        public static string TextArea(string text, int maxLength, params GUILayoutOption[] options) { return GUI.DoText("TextArea", L(text, null, options), maxLength); }
-        public static string TextArea(string text, GUIStyle style, params GUILayoutOption[] options) { return GUI.DoText("TextArea", L(text, style, options), -1); }
-        public static string TextArea(string text, int maxLength, GUIStyle style, params GUILayoutOption[] options) { return GUI.DoText("TextArea", L(text, style, options), maxLength); }
         public static float HorizontalSlider(float value, float leftValue, float rightValue, params GUILayoutOption[] options) { return GUI.DoSlider(L(value, null, options), leftValue, rightValue); }
-        public static float HorizontalSlider(float value, float leftValue, float rightValue, GUIStyle slider, GUIStyle thumb, params GUILayoutOption[] options) { return GUI.DoSlider(L(value, null, options), leftValue, rightValue); }
         public static int SelectionGrid(int selected, string[] texts, int xCount, params GUILayoutOption[] options) { return GUI.DoGrid(L(selected, null, options), GUI.C(texts)); }
-        public static int SelectionGrid(int selected, GUIContent[] contents, int xCount, params GUILayoutOption[] options) { return GUI.DoGrid(L(selected, null, options), contents); }
-        public static int SelectionGrid(int selected, string[] texts, int xCount, GUIStyle style, params GUILayoutOption[] options) { return GUI.DoGrid(L(selected, style, options), GUI.C(texts)); }
-        public static int SelectionGrid(int selected, GUIContent[] contents, int xCount, GUIStyle style, params GUILayoutOption[] options) { return GUI.DoGrid(L(selected, style, options), contents); }
 
         // Lays the control out in the current group and hands its value on.
         static GUIContent L(GUIContent content, GUIStyle style, GUILayoutOption[] options) { GUILayoutUtility.Control(content == null ? "" : content.text, style, options); return content; }
@@ -107,36 +82,19 @@ namespace UnityEngine {
 
         /// <summary>Records the title, then calls func(id) at once (in both passes); returns the rect given.</summary>
         public static Rect Window(int id, Rect screenRect, GUI.WindowFunction func, string text, params GUILayoutOption[] options) { return GUI.DoWindow(id, screenRect, func, GUI.C(text)); }
-        public static Rect Window(int id, Rect screenRect, GUI.WindowFunction func, Texture image, params GUILayoutOption[] options) { return GUI.DoWindow(id, screenRect, func, GUI.C(image)); }
-        public static Rect Window(int id, Rect screenRect, GUI.WindowFunction func, GUIContent content, params GUILayoutOption[] options) { return GUI.DoWindow(id, screenRect, func, content); }
         public static Rect Window(int id, Rect screenRect, GUI.WindowFunction func, string text, GUIStyle style, params GUILayoutOption[] options) { return GUI.DoWindow(id, screenRect, func, GUI.C(text)); }
-        public static Rect Window(int id, Rect screenRect, GUI.WindowFunction func, Texture image, GUIStyle style, params GUILayoutOption[] options) { return GUI.DoWindow(id, screenRect, func, GUI.C(image)); }
-        public static Rect Window(int id, Rect screenRect, GUI.WindowFunction func, GUIContent content, GUIStyle style, params GUILayoutOption[] options) { return GUI.DoWindow(id, screenRect, func, content); }
 
         // A group or area given a text shows it as a box, so that text is recorded as one. Groups and areas lay out as GUILayoutUtility says.
         public static void BeginHorizontal(params GUILayoutOption[] options) { GUILayoutUtility.Begin(true, options, Vector2.zero); }
         public static void BeginHorizontal(GUIStyle style, params GUILayoutOption[] options) { GUILayoutUtility.Begin(true, options, Vector2.zero); }
         public static void BeginHorizontal(string text, GUIStyle style, params GUILayoutOption[] options) { GUI.DoLabel("Box", GUI.C(text)); GUILayoutUtility.Begin(true, options, Vector2.zero); }
-        public static void BeginHorizontal(GUIContent content, GUIStyle style, params GUILayoutOption[] options) { GUI.DoLabel("Box", content); GUILayoutUtility.Begin(true, options, Vector2.zero); }
         public static void EndHorizontal() { GUILayoutUtility.End(); }
         public static void BeginVertical(params GUILayoutOption[] options) { GUILayoutUtility.Begin(false, options, Vector2.zero); }
-        public static void BeginVertical(GUIStyle style, params GUILayoutOption[] options) { GUILayoutUtility.Begin(false, options, Vector2.zero); }
-        public static void BeginVertical(string text, GUIStyle style, params GUILayoutOption[] options) { GUI.DoLabel("Box", GUI.C(text)); GUILayoutUtility.Begin(false, options, Vector2.zero); }
-        public static void BeginVertical(GUIContent content, GUIStyle style, params GUILayoutOption[] options) { GUI.DoLabel("Box", content); GUILayoutUtility.Begin(false, options, Vector2.zero); }
         public static void EndVertical() { GUILayoutUtility.End(); }
         public static void BeginArea(Rect screenRect) { GUILayoutUtility.BeginArea(screenRect); }
-        public static void BeginArea(Rect screenRect, string text) { GUI.DoLabel("Box", GUI.C(text)); GUILayoutUtility.BeginArea(screenRect); }
         public static void BeginArea(Rect screenRect, Texture image) { GUILayoutUtility.BeginArea(screenRect); }
-        public static void BeginArea(Rect screenRect, GUIContent content) { GUI.DoLabel("Box", content); GUILayoutUtility.BeginArea(screenRect); }
-        public static void BeginArea(Rect screenRect, GUIStyle style) { GUILayoutUtility.BeginArea(screenRect); }
-        public static void BeginArea(Rect screenRect, string text, GUIStyle style) { GUI.DoLabel("Box", GUI.C(text)); GUILayoutUtility.BeginArea(screenRect); }
-        public static void BeginArea(Rect screenRect, Texture image, GUIStyle style) { GUILayoutUtility.BeginArea(screenRect); }
-        public static void BeginArea(Rect screenRect, GUIContent content, GUIStyle style) { GUI.DoLabel("Box", content); GUILayoutUtility.BeginArea(screenRect); }
         public static void EndArea() { GUILayoutUtility.EndArea(); }
         public static Vector2 BeginScrollView(Vector2 scrollPosition, params GUILayoutOption[] options) { GUILayoutUtility.Begin(false, options, scrollPosition); return scrollPosition; }
-        public static Vector2 BeginScrollView(Vector2 scrollPosition, bool alwaysShowHorizontal, bool alwaysShowVertical, params GUILayoutOption[] options) { GUILayoutUtility.Begin(false, options, scrollPosition); return scrollPosition; }
-        public static Vector2 BeginScrollView(Vector2 scrollPosition, GUIStyle style) { GUILayoutUtility.Begin(false, null, scrollPosition); return scrollPosition; }
-        public static Vector2 BeginScrollView(Vector2 scrollPosition, GUIStyle horizontalScrollbar, GUIStyle verticalScrollbar, params GUILayoutOption[] options) { GUILayoutUtility.Begin(false, options, scrollPosition); return scrollPosition; }
         public static void EndScrollView() { GUILayoutUtility.End(); }
         public static void Space(float pixels) { GUILayoutUtility.Space(pixels); }
         public static void FlexibleSpace() { }

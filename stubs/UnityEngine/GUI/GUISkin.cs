@@ -4,7 +4,6 @@ using System.Linq;
 
 namespace UnityEngine {
     public class GUISkin : Object {
-        public Font font;
         public GUIStyle box = new GUIStyle("box"), label = new GUIStyle("label"), button = new GUIStyle("button"), toggle = new GUIStyle("toggle");
         public GUIStyle window = new GUIStyle("window"), textField = new GUIStyle("textfield"), textArea = new GUIStyle("textarea");
         public GUIStyle horizontalSlider = new GUIStyle("horizontalslider"), horizontalSliderThumb = new GUIStyle("horizontalsliderthumb");

@@ -3,17 +3,13 @@ using System;
 
 namespace UnityEngine {
     public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
     public enum ImagePosition { ImageLeft, ImageAbove, ImageOnly, TextOnly }
-    public enum TextClipping { Overflow, Clip }
 
     [Serializable]
     public class RectOffset {
         public int left, right, top, bottom;
         public RectOffset() { }
         public RectOffset(int left, int right, int top, int bottom) { this.left = left; this.right = right; this.top = top; this.bottom = bottom; }
-        public int horizontal { get { return left + right; } }
-        public int vertical { get { return top + bottom; } }
         internal RectOffset Copy() { return new RectOffset(left, right, top, bottom); }
     }
 
@@ -27,15 +23,12 @@ namespace UnityEngine {
     [Serializable]
     public class GUIStyle {
         public string name = "";
-        public GUIStyleState normal = new GUIStyleState(), hover = new GUIStyleState(), active = new GUIStyleState(), focused = new GUIStyleState();
-        public GUIStyleState onNormal = new GUIStyleState(), onHover = new GUIStyleState(), onActive = new GUIStyleState(), onFocused = new GUIStyleState();
-        public RectOffset border = new RectOffset(), margin = new RectOffset(), padding = new RectOffset(), overflow = new RectOffset();
-        public Font font;
+        public GUIStyleState normal = new GUIStyleState(), hover = new GUIStyleState(), active = new GUIStyleState();
+        public GUIStyleState onNormal = new GUIStyleState(), onHover = new GUIStyleState(), onActive = new GUIStyleState();
+        public RectOffset padding = new RectOffset();
         public int fontSize;
-        public FontStyle fontStyle;
         public TextAnchor alignment;
-        public bool wordWrap, richText = true, stretchWidth = true, stretchHeight;
-        public TextClipping clipping;
+        public bool wordWrap, stretchWidth = true;
         public ImagePosition imagePosition;
         public Vector2 contentOffset;
         public float fixedWidth, fixedHeight;
@@ -44,12 +37,10 @@ namespace UnityEngine {
         public GUIStyle(GUIStyle other) {
             if (other == null) return;
             name = other.name;
-            normal = other.normal.Copy(); hover = other.hover.Copy(); active = other.active.Copy(); focused = other.focused.Copy();
-            onNormal = other.onNormal.Copy(); onHover = other.onHover.Copy(); onActive = other.onActive.Copy(); onFocused = other.onFocused.Copy();
-            border = other.border.Copy(); margin = other.margin.Copy(); padding = other.padding.Copy(); overflow = other.overflow.Copy();
-            font = other.font; fontSize = other.fontSize; fontStyle = other.fontStyle; alignment = other.alignment;
-            wordWrap = other.wordWrap; richText = other.richText; stretchWidth = other.stretchWidth; stretchHeight = other.stretchHeight;
-            clipping = other.clipping; imagePosition = other.imagePosition; contentOffset = other.contentOffset;
+            normal = other.normal.Copy(); hover = other.hover.Copy(); active = other.active.Copy();
+            onNormal = other.onNormal.Copy(); onHover = other.onHover.Copy(); onActive = other.onActive.Copy();
+            padding = other.padding.Copy(); fontSize = other.fontSize; alignment = other.alignment;
+            wordWrap = other.wordWrap; stretchWidth = other.stretchWidth; imagePosition = other.imagePosition; contentOffset = other.contentOffset;
             fixedWidth = other.fixedWidth; fixedHeight = other.fixedHeight;
         }
         internal GUIStyle(string name) { this.name = name; }

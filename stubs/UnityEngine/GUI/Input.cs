@@ -118,15 +118,11 @@ namespace UnityEngine {
         public static bool GetKey(KeyCode key) { return Test(held, key); }
         public static bool GetKeyDown(KeyCode key) { return Test(down, key); }
         public static bool GetKeyUp(KeyCode key) { return Test(up, key); }
-        public static bool GetKey(string name) { return GetKey(Named(name)); }
         public static bool GetKeyDown(string name) { return GetKeyDown(Named(name)); }
-        public static bool GetKeyUp(string name) { return GetKeyUp(Named(name)); }
         public static bool GetMouseButton(int button) { return held.Contains(KeyCode.Mouse0 + button); }
         public static bool GetMouseButtonDown(int button) { return down.Contains(KeyCode.Mouse0 + button); }
         public static bool GetMouseButtonUp(int button) { return up.Contains(KeyCode.Mouse0 + button); }
         public static Vector3 mousePosition { get { return mouse; } }
-        public static bool anyKey { get { return held.Count > 0; } }
-        public static bool anyKeyDown { get { return down.Count > 0; } }
         public static string[] GetJoystickNames() { return new string[0]; }
 
         // Unity's default buttons; the project's own ones come from SetButton. Unknown names are never pressed.
@@ -144,13 +140,10 @@ namespace UnityEngine {
             }
         }
         public static bool GetButton(string name) { return ButtonKeys(name).Any(GetKey); }
-        public static bool GetButtonDown(string name) { return ButtonKeys(name).Any(GetKeyDown); }
-        public static bool GetButtonUp(string name) { return ButtonKeys(name).Any(GetKeyUp); }
 
         /// <summary>Horizontal and Vertical follow the held W/A/S/D and arrow keys plus any value set for them;
-        /// every other axis is the value last set for it. No smoothing: GetAxis equals GetAxisRaw.</summary>
-        public static float GetAxis(string name) { return GetAxisRaw(name); }
-        public static float GetAxisRaw(string name) {
+        /// every other axis is the value last set for it. No smoothing.</summary>
+        public static float GetAxis(string name) {
             float v;
             axes.TryGetValue(name, out v);
             if (string.Equals(name, "Horizontal", StringComparison.OrdinalIgnoreCase)) v += Keys(KeyCode.D, KeyCode.RightArrow) - Keys(KeyCode.A, KeyCode.LeftArrow);

@@ -32,7 +32,6 @@ namespace UnityEngine {
     public struct AnimatorStateInfo {
         internal string stateName;
         internal string layerName;
-        public int nameHash { get { return stateName == null ? 0 : Animator.StringToHash(layerName + "." + stateName); } }
         public float normalizedTime { get; internal set; }
         public float length { get; internal set; }
         public bool loop { get; internal set; }
@@ -113,7 +112,6 @@ namespace UnityEngine {
         public float GetFloat(int id) { float v; return floats.TryGetValue(id, out v) ? v : 0f; }
         public void SetInteger(string name, int value) { ints[StringToHash(name)] = value; }
         public void SetBool(string name, bool value) { bools[StringToHash(name)] = value; }
-        public bool GetBool(string name) { return GetBool(StringToHash(name)); }
         public bool GetBool(int id) { bool v; return bools.TryGetValue(id, out v) && v; }
         public void SetTrigger(string name) { bools[StringToHash(name)] = true; }
         public void ResetTrigger(string name) { bools[StringToHash(name)] = false; }

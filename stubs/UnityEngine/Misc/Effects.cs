@@ -1,4 +1,4 @@
-// Stand-in for ParticleSystem, the Unity 4 cloth components and TerrainData. No particle or cloth is simulated; a particle system's playback time runs on Time.time while it plays, and terrain splat weights are a plain array.
+// Stand-in for ParticleSystem, the Unity 4 cloth components and TerrainData. No particle or cloth is simulated; a particle system's playback time runs on Time.time while it plays, and no terrain splat weight is painted.
 using System;
 
 namespace UnityEngine {
@@ -56,7 +56,6 @@ namespace UnityEngine {
     }
 
     public sealed class TerrainData : Object {
-        float[,,] maps = new float[0, 0, 0];
         SplatPrototype[] splats = new SplatPrototype[0];
         public Vector3 size = new Vector3(1000f, 600f, 1000f);
         public int alphamapResolution = 512;
@@ -66,30 +65,7 @@ namespace UnityEngine {
         public int alphamapLayers { get { return splats.Length; } }
         public SplatPrototype[] splatPrototypes { get { return (SplatPrototype[])splats.Clone(); } set { splats = (SplatPrototype[])value.Clone(); } }
 
-        // Weights per cell [y, x, layer]; cells never set weigh 0. Corners outside the map are
-        // moved to its edge.
-        public float[,,] GetAlphamaps(int x, int y, int width, int height) {
-            var r = new float[height, width, alphamapLayers];
-            for (int j = 0; j < height; j++)
-                for (int i = 0; i < width; i++)
-                    for (int l = 0; l < alphamapLayers; l++) {
-                        int cy = Mathf.Clamp(y + j, 0, alphamapResolution - 1), cx = Mathf.Clamp(x + i, 0, alphamapResolution - 1);
-                        r[j, i, l] = cy < maps.GetLength(0) && cx < maps.GetLength(1) && l < maps.GetLength(2) ? maps[cy, cx, l] : 0f;
-                    }
-            return r;
-        }
-        public void SetAlphamaps(int x, int y, float[,,] map) {
-            if (maps.GetLength(0) != alphamapResolution || maps.GetLength(2) != alphamapLayers) {
-                var grown = new float[alphamapResolution, alphamapResolution, alphamapLayers];
-                for (int j = 0; j < Math.Min(maps.GetLength(0), alphamapResolution); j++)
-                    for (int i = 0; i < Math.Min(maps.GetLength(1), alphamapResolution); i++)
-                        for (int l = 0; l < Math.Min(maps.GetLength(2), alphamapLayers); l++) grown[j, i, l] = maps[j, i, l];
-                maps = grown;
-            }
-            for (int j = 0; j < map.GetLength(0); j++)
-                for (int i = 0; i < map.GetLength(1); i++)
-                    for (int l = 0; l < Math.Min(map.GetLength(2), alphamapLayers); l++)
-                        if (y + j >= 0 && x + i >= 0 && y + j < alphamapResolution && x + i < alphamapResolution) maps[y + j, x + i, l] = map[j, i, l];
-        }
+        /// <summary>Weights per cell [y, x, layer]; nothing paints them, so every cell weighs 0.</summary>
+        public float[,,] GetAlphamaps(int x, int y, int width, int height) { return new float[height, width, alphamapLayers]; }
     }
 }

@@ -6,7 +6,6 @@ using System.Linq;
 namespace UnityEngine {
     public struct BoneWeight {
         public int boneIndex0, boneIndex1, boneIndex2, boneIndex3;
-        public float weight0, weight1, weight2, weight3;
     }
 
     public struct CombineInstance {
@@ -65,8 +64,6 @@ namespace UnityEngine {
 
         // Appends every instance's vertices (moved by its matrix when useMatrices) and its chosen
         // submesh's triangles, as one submesh or one submesh per instance.
-        public void CombineMeshes(CombineInstance[] combine) { CombineMeshes(combine, true, true); }
-        public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes) { CombineMeshes(combine, mergeSubMeshes, true); }
         public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes, bool useMatrices) {
             var v = new List<Vector3>(); var n = new List<Vector3>(); var u = new List<Vector2>(); var t = new List<Vector4>();
             var w = new List<BoneWeight>(); var tris = new List<int[]>();

@@ -1,13 +1,7 @@
-// Stand-in for UnityEngine.Camera and its enums: kept settings, Camera.main, and real perspective/orthographic world-viewport-screen conversions (screen y up).
+// Stand-in for UnityEngine.Camera: kept settings, Camera.main, and real perspective/orthographic world-viewport-screen conversions (screen y up).
 using System.Linq;
 
 namespace UnityEngine {
-    public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
-    [System.Flags]
-    public enum DepthTextureMode { None = 0, Depth = 1, DepthNormals = 2 }
-    public enum RenderingPath { UsePlayerSettings = -1, VertexLit = 0, Forward = 1, DeferredLighting = 2 }
-    public enum TransparencySortMode { Default, Perspective, Orthographic }
-
     public class Camera : Behaviour {
         public float fieldOfView = 60f;
         public float nearClipPlane = 0.3f;
@@ -16,19 +10,9 @@ namespace UnityEngine {
         public float orthographicSize = 5f;
         public float depth;
         public int cullingMask = -1;
-        public int eventMask = -1;
-        public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
-        public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
         /// <summary>Viewport rect: x, y from the bottom-left, in 0..1 of the screen.</summary>
         public Rect rect = new Rect(0f, 0f, 1f, 1f);
         public RenderTexture targetTexture;
-        public DepthTextureMode depthTextureMode;
-        public RenderingPath renderingPath = RenderingPath.UsePlayerSettings;
-        public TransparencySortMode transparencySortMode;
-        public bool hdr;
-        public bool useOcclusionCulling = true;
-        public float[] layerCullDistances = new float[32];
-        public bool layerCullSpherical;
         float? fixedAspect;
 
         /// <summary>Width over height of the pixel rect unless set.</summary>
@@ -36,15 +20,8 @@ namespace UnityEngine {
             get { if (fixedAspect.HasValue) return fixedAspect.Value; Rect p = pixelRect; return p.height > 0f ? p.width / p.height : 1f; }
             set { fixedAspect = value; }
         }
-        public void ResetAspect() { fixedAspect = null; }
 
-        public Rect pixelRect {
-            get { return new Rect(rect.x * Screen.width, rect.y * Screen.height, rect.width * Screen.width, rect.height * Screen.height); }
-            set { rect = new Rect(value.x / Screen.width, value.y / Screen.height, value.width / Screen.width, value.height / Screen.height); }
-        }
-        public float pixelWidth { get { return pixelRect.width; } }
-        public float pixelHeight { get { return pixelRect.height; } }
-        public Vector3 velocity { get { return Vector3.zero; } }
+        public Rect pixelRect { get { return new Rect(rect.x * Screen.width, rect.y * Screen.height, rect.width * Screen.width, rect.height * Screen.height); } }
 
         /// <summary>The first enabled camera on an active object tagged MainCamera.</summary>
         public static Camera main {
@@ -63,18 +40,8 @@ namespace UnityEngine {
                     .SelectMany(g => g.components.OfType<Camera>()).Where(c => !c.destroyed && c.enabled).OrderBy(c => c.depth).ToArray();
             }
         }
-        public static int allCamerasCount { get { return allCameras.Length; } }
-        public static Camera current { get { return main; } }
 
         public void Render() { }
-        public void CopyFrom(Camera other) {
-            fieldOfView = other.fieldOfView; nearClipPlane = other.nearClipPlane; farClipPlane = other.farClipPlane;
-            orthographic = other.orthographic; orthographicSize = other.orthographicSize; depth = other.depth;
-            cullingMask = other.cullingMask; clearFlags = other.clearFlags; backgroundColor = other.backgroundColor;
-            rect = other.rect; targetTexture = other.targetTexture; depthTextureMode = other.depthTextureMode;
-            renderingPath = other.renderingPath; fixedAspect = other.fixedAspect;
-            if (transform != null && other.transform != null) { transform.position = other.transform.position; transform.rotation = other.transform.rotation; }
-        }
 
         // Half the view's height and width at one unit in front of the camera (perspective), or in
         // world units (orthographic).
@@ -115,11 +82,7 @@ namespace UnityEngine {
         // ---- world <-> screen ----
         /// <summary>Pixels from the bottom-left of the screen; z the distance in front of the camera.</summary>
         public Vector3 WorldToScreenPoint(Vector3 position) { return ViewportToScreenPoint(WorldToViewportPoint(position)); }
-        public Vector3 ScreenToWorldPoint(Vector3 position) { return ViewportToWorldPoint(ScreenToViewportPoint(position)); }
         /// <summary>From the near plane through the screen point (pixels, y up).</summary>
         public Ray ScreenPointToRay(Vector3 position) { return ViewportPointToRay(ScreenToViewportPoint(position)); }
-
-        public Matrix4x4 cameraToWorldMatrix { get { return Matrix4x4.TRS(transform.position, transform.rotation, new Vector3(1f, 1f, -1f)); } }
-        public Matrix4x4 worldToCameraMatrix { get { return cameraToWorldMatrix.inverse; } }
     }
 }

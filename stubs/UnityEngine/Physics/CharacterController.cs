@@ -7,11 +7,8 @@ namespace UnityEngine {
     public enum CollisionFlags { None = 0, Sides = 1, CollidedSides = 1, Above = 2, CollidedAbove = 2, Below = 4, CollidedBelow = 4 }
 
     public class ControllerColliderHit {
-        internal CharacterController m_Controller;
         internal Collider m_Collider;
         internal Vector3 m_Point, m_Normal, m_MoveDirection;
-        internal float m_MoveLength;
-        public CharacterController controller { get { return m_Controller; } }
         public Collider collider { get { return m_Collider; } }
         public Rigidbody rigidbody { get { return m_Collider == null ? null : m_Collider.attachedRigidbody; } }
         public GameObject gameObject { get { return m_Collider == null ? null : m_Collider.gameObject; } }
@@ -19,27 +16,21 @@ namespace UnityEngine {
         public Vector3 point { get { return m_Point; } }
         public Vector3 normal { get { return m_Normal; } }
         public Vector3 moveDirection { get { return m_MoveDirection; } }
-        public float moveLength { get { return m_MoveLength; } }
     }
 
     public class CharacterController : Collider {
         public float height = 2f;
         public float radius = 0.5f;
         public Vector3 center = Vector3.zero;
-        public float slopeLimit = 45f;
         public float stepOffset = 0.3f;
         public float skinWidth = 0.08f;
-        public float minMoveDistance = 0.001f;
-        public bool detectCollisions = true;
 
         Vector3 vel;
         bool landed;
-        float fallSpeed;
         CollisionFlags flags;
 
         /// <summary>The last Move's displacement over that frame's deltaTime.</summary>
         public Vector3 velocity { get { return vel; } }
-        public CollisionFlags collisionFlags { get { return flags; } }
         /// <summary>The last Move went down onto a collider, or one lies just below the feet.</summary>
         public bool isGrounded { get { return landed || (IsLive && GroundUnder(Bottom - skinWidth - 0.01f, Bottom + 0.01f) != null); } }
 
@@ -66,13 +57,6 @@ namespace UnityEngine {
             return flags;
         }
 
-        /// <summary>Moves at speed (y ignored) with gravity that builds while not grounded; true when grounded.</summary>
-        public bool SimpleMove(Vector3 speed) {
-            float dt = Time.deltaTime;
-            fallSpeed = isGrounded ? 0f : fallSpeed + Physics.gravity.y * dt;
-            Move(new Vector3(speed.x, Mathf.Min(fallSpeed, -0.01f), speed.z) * dt);
-            return isGrounded;
-        }
 
         // Solid live colliders outside this controller's own hierarchy, not ignored against it.
         List<Collider> Others() {
@@ -113,7 +97,7 @@ namespace UnityEngine {
                     n = b.center - p; n.y = 0f;
                     n = n.sqrMagnitude > 1e-10f ? n.normalized : -new Vector3(motion.x, 0f, motion.z).normalized;
                 }
-                hits.Add(new ControllerColliderHit { m_Controller = this, m_Collider = c, m_Point = p, m_Normal = n, m_MoveDirection = motion.normalized, m_MoveLength = motion.magnitude });
+                hits.Add(new ControllerColliderHit { m_Collider = c, m_Point = p, m_Normal = n, m_MoveDirection = motion.normalized });
             }
             foreach (ControllerColliderHit h in hits)
                 if (!destroyed && gameObject.activeInHierarchy) gameObject.SendMessage("OnControllerColliderHit", h, SendMessageOptions.DontRequireReceiver);

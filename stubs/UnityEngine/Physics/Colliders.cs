@@ -73,8 +73,6 @@ namespace UnityEngine {
     /// <summary>The mesh is not read: the bounds are a unit box through the transform.</summary>
     public class MeshCollider : Collider {
         public Mesh sharedMesh;
-        public bool convex;
-        public bool smoothSphereCollisions;
     }
 
     /// <summary>The terrain is not read: the bounds are a unit box through the transform.</summary>

@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.Physics, RaycastHit, Collision and ContactPoint: queries test rays, spheres and lines against the world bounds of live colliders;
 // the fixed step moves rigidbodies against those bounds and sends the trigger and collision messages.
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -19,10 +18,6 @@ namespace UnityEngine {
         public Transform transform { get { Rigidbody r = rigidbody; return r != null ? r.transform : m_Collider == null ? null : m_Collider.transform; } }
         /// <summary>0 on a mesh collider (the mesh is not read), else -1.</summary>
         public int triangleIndex { get { return m_Triangle; } }
-        public Vector3 barycentricCoordinate { get { return new Vector3(1f, 0f, 0f); } }
-        public Vector2 textureCoord { get { return Vector2.zero; } }
-        public Vector2 textureCoord2 { get { return Vector2.zero; } }
-        public Vector2 lightmapCoord { get { return Vector2.zero; } }
     }
 
     public struct ContactPoint {
@@ -36,7 +31,7 @@ namespace UnityEngine {
     }
 
     /// <summary>What OnCollisionEnter receives from the fixed step (Simulate).</summary>
-    public class Collision : IEnumerable {
+    public class Collision {
         Collider m_Collider;
         Vector3 m_RelativeVelocity;
         ContactPoint[] m_Contacts;
@@ -48,7 +43,6 @@ namespace UnityEngine {
         public GameObject gameObject { get { Transform t = transform; return t == null ? null : t.gameObject; } }
         public Vector3 relativeVelocity { get { return m_RelativeVelocity; } }
         public ContactPoint[] contacts { get { return m_Contacts; } }
-        public IEnumerator GetEnumerator() { return m_Contacts.GetEnumerator(); }
     }
 
     public static class Physics {
@@ -56,11 +50,7 @@ namespace UnityEngine {
         public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
         public const int AllLayers = -1;
         public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
-        public static float bounceThreshold = 2f;
-        public static float sleepVelocity = 0.15f;
-        public static float sleepAngularVelocity = 0.14f;
         public static float maxAngularVelocity = 7f;
-        public static int solverIterationCount = 6;
 
         static readonly HashSet<long> ignoredPairs = new HashSet<long>();
         static readonly int[] ignoredLayers = new int[32];
@@ -72,43 +62,26 @@ namespace UnityEngine {
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo) { return Raycast(origin, direction, out hitInfo, Mathf.Infinity, DefaultRaycastLayers); }
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance) { return Raycast(origin, direction, out hitInfo, distance, DefaultRaycastLayers); }
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance, int layerMask) { return First(Cast(origin, direction, 0f, distance, layerMask), out hitInfo); }
-        public static bool Raycast(Ray ray) { return Raycast(ray.origin, ray.direction); }
-        public static bool Raycast(Ray ray, float distance) { return Raycast(ray.origin, ray.direction, distance); }
         public static bool Raycast(Ray ray, float distance, int layerMask) { return Raycast(ray.origin, ray.direction, distance, layerMask); }
         public static bool Raycast(Ray ray, out RaycastHit hitInfo) { return Raycast(ray.origin, ray.direction, out hitInfo); }
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance) { return Raycast(ray.origin, ray.direction, out hitInfo, distance); }
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance, int layerMask) { return Raycast(ray.origin, ray.direction, out hitInfo, distance, layerMask); }
 
         // ---- RaycastAll: every hit, nearest first ----
-        public static RaycastHit[] RaycastAll(Ray ray) { return RaycastAll(ray.origin, ray.direction, Mathf.Infinity, DefaultRaycastLayers); }
         public static RaycastHit[] RaycastAll(Ray ray, float distance) { return RaycastAll(ray.origin, ray.direction, distance, DefaultRaycastLayers); }
-        public static RaycastHit[] RaycastAll(Ray ray, float distance, int layerMask) { return RaycastAll(ray.origin, ray.direction, distance, layerMask); }
-        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction) { return RaycastAll(origin, direction, Mathf.Infinity, DefaultRaycastLayers); }
-        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float distance) { return RaycastAll(origin, direction, distance, DefaultRaycastLayers); }
         public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float distance, int layerMask) { return Cast(origin, direction, 0f, distance, layerMask).ToArray(); }
 
         // ---- Linecast: a ray from start that ends at end ----
-        public static bool Linecast(Vector3 start, Vector3 end) { return Linecast(start, end, DefaultRaycastLayers); }
         public static bool Linecast(Vector3 start, Vector3 end, int layerMask) { RaycastHit h; return Linecast(start, end, out h, layerMask); }
-        public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo) { return Linecast(start, end, out hitInfo, DefaultRaycastLayers); }
         public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask) { return Raycast(start, end - start, out hitInfo, (end - start).magnitude, layerMask); }
 
         // ---- SphereCast: the ray against the bounds grown by the radius ----
         public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo) { return SphereCast(origin, radius, direction, out hitInfo, Mathf.Infinity, DefaultRaycastLayers); }
         public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float distance) { return SphereCast(origin, radius, direction, out hitInfo, distance, DefaultRaycastLayers); }
         public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float distance, int layerMask) { return First(Cast(origin, direction, radius, distance, layerMask), out hitInfo); }
-        public static bool SphereCast(Ray ray, float radius) { RaycastHit h; return SphereCast(ray.origin, radius, ray.direction, out h); }
-        public static bool SphereCast(Ray ray, float radius, float distance) { RaycastHit h; return SphereCast(ray.origin, radius, ray.direction, out h, distance); }
-        public static bool SphereCast(Ray ray, float radius, float distance, int layerMask) { RaycastHit h; return SphereCast(ray.origin, radius, ray.direction, out h, distance, layerMask); }
-        public static bool SphereCast(Ray ray, float radius, out RaycastHit hitInfo) { return SphereCast(ray.origin, radius, ray.direction, out hitInfo); }
-        public static bool SphereCast(Ray ray, float radius, out RaycastHit hitInfo, float distance) { return SphereCast(ray.origin, radius, ray.direction, out hitInfo, distance); }
         public static bool SphereCast(Ray ray, float radius, out RaycastHit hitInfo, float distance, int layerMask) { return SphereCast(ray.origin, radius, ray.direction, out hitInfo, distance, layerMask); }
         public static RaycastHit[] SphereCastAll(Vector3 origin, float radius, Vector3 direction) { return SphereCastAll(origin, radius, direction, Mathf.Infinity, DefaultRaycastLayers); }
         public static RaycastHit[] SphereCastAll(Vector3 origin, float radius, Vector3 direction, float distance) { return SphereCastAll(origin, radius, direction, distance, DefaultRaycastLayers); }
         public static RaycastHit[] SphereCastAll(Vector3 origin, float radius, Vector3 direction, float distance, int layerMask) { return Cast(origin, direction, radius, distance, layerMask).ToArray(); }
-        public static RaycastHit[] SphereCastAll(Ray ray, float radius) { return SphereCastAll(ray.origin, radius, ray.direction); }
-        public static RaycastHit[] SphereCastAll(Ray ray, float radius, float distance) { return SphereCastAll(ray.origin, radius, ray.direction, distance); }
-        public static RaycastHit[] SphereCastAll(Ray ray, float radius, float distance, int layerMask) { return SphereCastAll(ray.origin, radius, ray.direction, distance, layerMask); }
 
         // ---- Overlaps: colliders whose bounds come within the radius, nearest first ----
         public static Collider[] OverlapSphere(Vector3 position, float radius) { return OverlapSphere(position, radius, AllLayers); }
@@ -116,16 +89,12 @@ namespace UnityEngine {
             return LiveColliders(layerMask).Select(c => new { c, d = c.bounds.SqrDistance(position) }).Where(x => x.d <= radius * radius)
                 .OrderBy(x => x.d).Select(x => x.c).ToArray();
         }
-        public static bool CheckSphere(Vector3 position, float radius) { return CheckSphere(position, radius, DefaultRaycastLayers); }
-        public static bool CheckSphere(Vector3 position, float radius, int layerMask) { return OverlapSphere(position, radius, layerMask).Length > 0; }
 
         // ---- Ignored pairs: kept, and honoured by CharacterController contacts and the fixed step ----
-        public static void IgnoreCollision(Collider collider1, Collider collider2) { IgnoreCollision(collider1, collider2, true); }
         public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore) {
             if (collider1 == null || collider2 == null) return;
             if (ignore) ignoredPairs.Add(PairKey(collider1, collider2)); else ignoredPairs.Remove(PairKey(collider1, collider2));
         }
-        public static bool GetIgnoreCollision(Collider collider1, Collider collider2) { return collider1 != null && collider2 != null && ignoredPairs.Contains(PairKey(collider1, collider2)); }
         public static void IgnoreLayerCollision(int layer1, int layer2) { IgnoreLayerCollision(layer1, layer2, true); }
         public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore) {
             if (layer1 < 0 || layer1 > 31 || layer2 < 0 || layer2 > 31) return;

@@ -16,7 +16,6 @@ namespace UnityEngine {
     public class Rigidbody : Component {
         Vector3 vel, angVel;
         bool sleeping;
-        Vector3? com;
 
         public float mass = 1f;
         public float drag = 0f;
@@ -26,13 +25,7 @@ namespace UnityEngine {
         public RigidbodyConstraints constraints;
         public RigidbodyInterpolation interpolation;
         public CollisionDetectionMode collisionDetectionMode;
-        public bool detectCollisions = true;
         public float maxAngularVelocity = 7f;
-        public float sleepVelocity = 0.15f;
-        public float sleepAngularVelocity = 0.14f;
-        public int solverIterationCount = 6;
-        public Vector3 inertiaTensor = Vector3.one;
-        public Quaternion inertiaTensorRotation = Quaternion.identity;
 
         public Vector3 velocity { get { return vel; } set { vel = value; if (value != Vector3.zero) sleeping = false; } }
         public Vector3 angularVelocity { get { return angVel; } set { angVel = value; if (value != Vector3.zero) sleeping = false; } }
@@ -45,26 +38,6 @@ namespace UnityEngine {
         public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
         public void MovePosition(Vector3 position) { transform.position = position; }
         public void MoveRotation(Quaternion rot) { transform.rotation = rot; }
-
-        /// <summary>Local; unless set, the centre of the attached colliders' bounds.</summary>
-        public Vector3 centerOfMass {
-            get {
-                if (com.HasValue) return com.Value;
-                Collider c = GetComponent<Collider>();
-                return c == null ? Vector3.zero : transform.InverseTransformPoint(c.bounds.center);
-            }
-            set { com = value; }
-        }
-        public Vector3 worldCenterOfMass { get { return transform.TransformPoint(centerOfMass); } }
-        public void ResetCenterOfMass() { com = null; }
-        public void ResetInertiaTensor() { inertiaTensor = Vector3.one; }
-
-        /// <summary>Mass from the density and the volume of the collider bounds.</summary>
-        public void SetDensity(float density) {
-            Collider c = GetComponent<Collider>();
-            Vector3 s = c == null ? Vector3.one : c.bounds.size;
-            mass = density * s.x * s.y * s.z;
-        }
 
         public void Sleep() { sleeping = true; vel = Vector3.zero; angVel = Vector3.zero; }
         public void WakeUp() { sleeping = false; }
