@@ -149,8 +149,8 @@ namespace UnityEngine {
                 Collider own = h.Value.thisCollider, other = h.Value.otherCollider;
                 Vector3 v = h.Key.velocity, rv = v - (other.attachedRigidbody == null ? Vector3.zero : other.attachedRigidbody.velocity);
                 long key = PairKey(own, other);
-                if (now.Add(key) && !collisionPairs.Contains(key)) {
-                    if (own.IsLive && other.IsLive) own.gameObject.SendMessage("OnCollisionEnter", new Collision(other, rv, h.Value), SendMessageOptions.DontRequireReceiver);
+                if (now.Add(key) && !collisionPairs.Contains(key) && own.IsLive && other.IsLive) {
+                    own.gameObject.SendMessage("OnCollisionEnter", new Collision(other, rv, h.Value), SendMessageOptions.DontRequireReceiver);
                     if (own.IsLive && other.IsLive) other.gameObject.SendMessage("OnCollisionEnter", new Collision(own, rv, new ContactPoint(h.Value.point, -h.Value.normal, other, own)), SendMessageOptions.DontRequireReceiver);
                 }
                 if (h.Key.velocity == v) h.Key.velocity = Vector3.zero;   // stopped, unless a receiver gave it a new one
@@ -164,7 +164,6 @@ namespace UnityEngine {
         /// CharacterController. With only given (CharacterController.Move), that collider's Enter and Exit.</summary>
         internal static void Triggers(Collider only) {
             List<Collider> live = LiveColliders(AllLayers), others = only == null ? live : new List<Collider> { only };
-
             Bounds[] ob = others.Select(c => c.bounds).ToArray();
             var now = new Dictionary<long, Collider[]>();
             foreach (Collider t in live.Where(c => c.isTrigger)) {
