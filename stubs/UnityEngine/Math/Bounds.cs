@@ -50,12 +50,6 @@ namespace UnityEngine
             return a0.x <= b1.x && a1.x >= b0.x && a0.y <= b1.y && a1.y >= b0.y && a0.z <= b1.z && a1.z >= b0.z;
         }
 
-        public bool IntersectRay(Ray ray)
-        {
-            float d;
-            return IntersectRay(ray, out d);
-        }
-
         /// <summary>
         /// Slab test. On a hit, distance is how far along the ray it enters the box; when the ray starts
         /// inside the box, that entry point lies behind the origin and distance is negative (or 0).
