@@ -8,13 +8,10 @@ namespace UnityEngine {
 
     public class ControllerColliderHit {
         internal Collider m_Collider;
-        internal Vector3 m_Point, m_Normal, m_MoveDirection;
+        internal Vector3 m_MoveDirection;
         public Collider collider { get { return m_Collider; } }
         public Rigidbody rigidbody { get { return m_Collider == null ? null : m_Collider.attachedRigidbody; } }
-        public GameObject gameObject { get { return m_Collider == null ? null : m_Collider.gameObject; } }
         public Transform transform { get { return m_Collider == null ? null : m_Collider.transform; } }
-        public Vector3 point { get { return m_Point; } }
-        public Vector3 normal { get { return m_Normal; } }
         public Vector3 moveDirection { get { return m_MoveDirection; } }
     }
 
@@ -26,20 +23,16 @@ namespace UnityEngine {
         public float skinWidth = 0.08f;
 
         Vector3 vel;
-        bool landed;
         CollisionFlags flags;
 
         /// <summary>The last Move's displacement over that frame's deltaTime.</summary>
         public Vector3 velocity { get { return vel; } }
-        /// <summary>The last Move went down onto a collider, or one lies just below the feet.</summary>
-        public bool isGrounded { get { return landed || (IsLive && GroundUnder(Bottom - skinWidth - 0.01f, Bottom + 0.01f) != null); } }
 
         internal override Bounds WorldBounds() { return CapsuleBounds(transform, center, radius, height, 1); }
         float Bottom { get { return bounds.min.y; } }
 
         public CollisionFlags Move(Vector3 motion) {
             flags = CollisionFlags.None;
-            landed = false;
             if (!IsLive) return flags;
             Vector3 start = transform.position;
             transform.position = start + motion;
@@ -48,7 +41,7 @@ namespace UnityEngine {
                 float bottom = Bottom, oldBottom = bottom - motion.y;
                 float top;
                 ground = GroundUnder(bottom - 1e-4f, oldBottom + stepOffset + 1e-4f, out top);
-                if (ground != null) { transform.position += Vector3.up * (top - bottom); landed = true; flags |= CollisionFlags.Below; }
+                if (ground != null) { transform.position += Vector3.up * (top - bottom); flags |= CollisionFlags.Below; }
             }
             float dt = Time.deltaTime;
             vel = dt > 0f ? (transform.position - start) / dt : Vector3.zero;
@@ -68,7 +61,6 @@ namespace UnityEngine {
         static bool Overlaps(float aMin, float aMax, float bMin, float bMax) { return aMin < bMax && bMin < aMax; }
 
         // The highest collider under the footprint whose top lies within [from, to].
-        Collider GroundUnder(float from, float to) { float t; return GroundUnder(from, to, out t); }
         Collider GroundUnder(float from, float to, out float top) {
             Bounds b = bounds;
             Collider best = null; top = float.NegativeInfinity;
@@ -89,15 +81,10 @@ namespace UnityEngine {
             foreach (Collider c in Others()) {
                 Bounds cb = c.bounds;
                 if (c != ground && !skin.Intersects(cb)) continue;
-                Vector3 p = cb.ClosestPoint(b.center), n;
-                if (c == ground || cb.max.y <= b.min.y + skinWidth + 1e-3f) { flags |= CollisionFlags.Below; n = Vector3.up; p.y = cb.max.y; }
-                else if (cb.min.y >= b.max.y - skinWidth - 1e-3f) { flags |= CollisionFlags.Above; n = Vector3.down; }
-                else {
-                    flags |= CollisionFlags.Sides;
-                    n = b.center - p; n.y = 0f;
-                    n = n.sqrMagnitude > 1e-10f ? n.normalized : -new Vector3(motion.x, 0f, motion.z).normalized;
-                }
-                hits.Add(new ControllerColliderHit { m_Collider = c, m_Point = p, m_Normal = n, m_MoveDirection = motion.normalized });
+                if (c == ground || cb.max.y <= b.min.y + skinWidth + 1e-3f) flags |= CollisionFlags.Below;
+                else if (cb.min.y >= b.max.y - skinWidth - 1e-3f) flags |= CollisionFlags.Above;
+                else flags |= CollisionFlags.Sides;
+                hits.Add(new ControllerColliderHit { m_Collider = c, m_MoveDirection = motion.normalized });
             }
             foreach (ControllerColliderHit h in hits)
                 if (!destroyed && gameObject.activeInHierarchy) gameObject.SendMessage("OnControllerColliderHit", h, SendMessageOptions.DontRequireReceiver);

@@ -13,10 +13,6 @@ namespace UnityEngine {
 
         public Vector3 ClosestPointOnBounds(Vector3 position) { return bounds.ClosestPoint(position); }
 
-        public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) {
-            return Physics.RayAgainst(this, ray, 0f, maxDistance, out hitInfo);
-        }
-
         // Live on an active object, enabled, in the scene: what queries and contacts consider.
         internal bool IsLive { get { return enabled && !destroyed && gameObject != null && !gameObject.isAsset && gameObject.activeInHierarchy; } }
 
@@ -47,7 +43,6 @@ namespace UnityEngine {
     public class BoxCollider : Collider {
         public Vector3 center = Vector3.zero;
         public Vector3 size = Vector3.one;
-        public Vector3 extents { get { return size * 0.5f; } set { size = value * 2f; } }
         internal override Bounds WorldBounds() { return BoxBounds(transform, center, size); }
     }
 

@@ -35,7 +35,6 @@ namespace UnityEngine {
         }
 
         public Vector3 position { get { return transform.position; } set { transform.position = value; } }
-        public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
         public void MovePosition(Vector3 position) { transform.position = position; }
         public void MoveRotation(Quaternion rot) { transform.rotation = rot; }
 
@@ -76,10 +75,5 @@ namespace UnityEngine {
             sleeping = false;
         }
         public void AddRelativeTorque(Vector3 torque) { AddTorque(transform.TransformDirection(torque)); }
-
-        public Vector3 ClosestPointOnBounds(Vector3 position) {
-            Collider c = GetComponent<Collider>();
-            return c == null ? transform.position : c.ClosestPointOnBounds(position);
-        }
     }
 }
