@@ -1,8 +1,6 @@
 // Stand-in for the Edelweiss Decal System (skinned decals part) that BodyGoreHit uses to put blood
-// splats on a character's skinned mesh. Nothing is drawn, so no mesh is cut: the decals mesh keeps
-// its projectors and the skinned meshes added to it, and DS_SkinnedDecals keeps what it was last
-// updated with. ProjectorRotationUtility computes its rotation for real.
-using System.Collections.Generic;
+// splats on a character's skinned mesh. Nothing is drawn, so no mesh is cut and no decal is built.
+// ProjectorRotationUtility computes its rotation for real.
 using UnityEngine;
 
 namespace Edelweiss.DecalSystem {
@@ -11,50 +9,24 @@ namespace Edelweiss.DecalSystem {
         /// <summary>UV regions of the decal texture; a projector picks one by index.</summary>
         public Rect[] CurrentUvRectangles = { new Rect(0f, 0f, 1f, 1f) };
 
-        internal int projectorCount;
-
         /// <summary>Rebuilds the decals from the mesh's current projectors.</summary>
-        public void UpdateDecalsMeshes(SkinnedDecalsMesh decalsMesh) {
-            projectorCount = decalsMesh == null ? 0 : decalsMesh.projectors.Count;
-        }
+        public void UpdateDecalsMeshes(SkinnedDecalsMesh decalsMesh) { }
     }
 
     /// <summary>One decal: where it is, how it is turned and sized, and its UV regions.</summary>
     public class SkinnedDecalProjector {
-        public Vector3 Position;
-        public Quaternion Rotation;
-        public Vector3 Scale;
-        public float CullingAngle;
-        public float MeshOffset;
-        public int UV1RectangleIndex;
-        public int UV2RectangleIndex;
-
-        public SkinnedDecalProjector(Vector3 position, Quaternion rotation, Vector3 scale, float cullingAngle, float meshOffset, int uv1RectangleIndex, int uv2RectangleIndex) {
-            Position = position;
-            Rotation = rotation;
-            Scale = scale;
-            CullingAngle = cullingAngle;
-            MeshOffset = meshOffset;
-            UV1RectangleIndex = uv1RectangleIndex;
-            UV2RectangleIndex = uv2RectangleIndex;
-        }
+        public SkinnedDecalProjector(Vector3 position, Quaternion rotation, Vector3 scale, float cullingAngle, float meshOffset, int uv1RectangleIndex, int uv2RectangleIndex) { }
     }
 
     /// <summary>The projectors of one DS_SkinnedDecals and the skinned meshes they project on.</summary>
     public class SkinnedDecalsMesh {
-        internal readonly DS_SkinnedDecals decals;
-        internal readonly List<SkinnedDecalProjector> projectors = new List<SkinnedDecalProjector>();
-        internal readonly List<Mesh> meshes = new List<Mesh>();
+        public SkinnedDecalsMesh(DS_SkinnedDecals decals) { }
 
-        public SkinnedDecalsMesh(DS_SkinnedDecals decals) { this.decals = decals; }
-
-        public void AddProjector(SkinnedDecalProjector projector) { projectors.Add(projector); }
-        public void RemoveProjector(SkinnedDecalProjector projector) { projectors.Remove(projector); }
+        public void AddProjector(SkinnedDecalProjector projector) { }
+        public void RemoveProjector(SkinnedDecalProjector projector) { }
 
         /// <summary>Adds a skinned mesh, posed by its bones, for the active projector to cover.</summary>
-        public void Add(Mesh mesh, Transform[] bones, SkinQuality quality, Matrix4x4 worldToLocal, Matrix4x4 localToWorld) {
-            meshes.Add(mesh);
-        }
+        public void Add(Mesh mesh, Transform[] bones, SkinQuality quality, Matrix4x4 worldToLocal, Matrix4x4 localToWorld) { }
 
         /// <summary>Lifts the active projector's triangles off the surface by its MeshOffset.</summary>
         public void OffsetActiveProjectorVertices() { }
