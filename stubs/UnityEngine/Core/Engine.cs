@@ -56,7 +56,6 @@ namespace UnityEngine {
         }
 
         // ---- levels ----
-        public static void RegisterLevel(int index, string name) { levelNames[index] = name; }
         public static void RegisterLevel(int index, string name, Action builder) { levelNames[index] = name; levelBuilders[name] = builder; }
         public static int LevelCount { get { return levelNames.Count; } }
         public static string LevelName(int index) { string n; return levelNames.TryGetValue(index, out n) ? n : null; }
@@ -125,7 +124,6 @@ namespace UnityEngine {
         static void AdvanceLevelLoad() {
             if (pendingLevel < 0) return;
             if (pendingAsync != null && pendingAsync.progressValue < 0.9f) { pendingAsync.progressValue = Mathf.Min(0.9f, pendingAsync.progressValue + 0.3f); return; }
-            if (pendingAsync != null && !pendingAsync.allowSceneActivation) return;
             int index = pendingLevel;
             AsyncOperation op = pendingAsync;
             pendingLevel = -1; pendingAsync = null;

@@ -19,7 +19,6 @@ namespace UnityEngine {
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, false) { }
-        public GameObject(string name, params Type[] types) : this(name, false) { foreach (Type t in types) AddComponent(t); }
         internal GameObject(string name, bool asset) {
             this.name = name;
             isAsset = asset;
@@ -36,7 +35,6 @@ namespace UnityEngine {
 
         public bool activeSelf { get { return activeSelfFlag; } }
         public bool activeInHierarchy { get { return !destroyed && activeSelfFlag && (trans.parent == null || trans.parent.gameObject.activeInHierarchy); } }
-        public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
 
         public void SetActive(bool value) {
             if (activeSelfFlag == value) return;
@@ -67,8 +65,7 @@ namespace UnityEngine {
             c.Attach(this);
             components.Add(c);
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (Type t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-                    if (t != null && GetComponent(t) == null) AddComponent(t);
+                if (GetComponent(req.m_Type0) == null) AddComponent(req.m_Type0);
             Behaviour b = c as Behaviour;
             if (b != null && activeInHierarchy && !isAsset) { b.EnsureAwake(); if (b.enabled && !b.destroyed) b.CallEnable(); }
             return c;
@@ -126,8 +123,6 @@ namespace UnityEngine {
         public void SendMessageUpwards(string methodName, object value, SendMessageOptions options) {
             for (Transform t = trans; t != null; t = t.parent) t.gameObject.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
         }
-        public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-        public void BroadcastMessage(string methodName, object value) { BroadcastMessage(methodName, value, SendMessageOptions.RequireReceiver); }
         public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
         public void BroadcastMessage(string methodName, object value, SendMessageOptions options) {
             if (!activeInHierarchy) return;

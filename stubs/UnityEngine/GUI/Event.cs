@@ -12,17 +12,13 @@ namespace UnityEngine {
         public EventType type;
         public KeyCode keyCode;
         public Vector2 mousePosition, delta;
-        public int button;
-        public bool shift;
         public bool isMouse { get { return type == EventType.MouseDown || type == EventType.MouseUp || type == EventType.MouseMove || type == EventType.MouseDrag; } }
-        public void Use() { type = EventType.Used; }
 
         // Set up for a pass of the frame loop: the mouse in GUI coordinates (origin top left).
         internal static void BeginPass(EventType pass) {
             Vector3 m = Input.mousePosition;
             current_ = new Event {
-                type = pass, mousePosition = new Vector2(m.x, Screen.height - m.y), delta = Input.MouseDelta, keyCode = Input.FirstKeyDown,
-                shift = Input.GetKey(KeyCode.LeftShift) || Input.GetKey(KeyCode.RightShift)
+                type = pass, mousePosition = new Vector2(m.x, Screen.height - m.y), delta = Input.MouseDelta, keyCode = Input.FirstKeyDown
             };
         }
         public override string ToString() { return "Event:" + type; }

@@ -7,13 +7,11 @@ namespace UnityEngine {
     public static class GUI {
         public delegate void WindowFunction(int id);
 
-        public static Color color = Color.white, contentColor = Color.white, backgroundColor = Color.white;
+        public static Color color = Color.white;
         public static bool enabled = true;
         /// <summary>True once a control changed its value (or a button fired) in this pass.</summary>
         public static bool changed;
         public static int depth;
-        public static Matrix4x4 matrix = Matrix4x4.identity;
-        public static string tooltip = "";
         static GUISkin current, builtIn;
         /// <summary>The skin set last; the built-in one while none is set.</summary>
         public static GUISkin skin {
@@ -23,9 +21,8 @@ namespace UnityEngine {
 
         // Before each OnGUI pass, as Unity does before each OnGUI call; skin and depth keep their values.
         internal static void BeginPass() {
-            enabled = true; changed = false; tooltip = "";
-            color = contentColor = backgroundColor = Color.white;
-            matrix = Matrix4x4.identity;
+            enabled = true; changed = false;
+            color = Color.white;
         }
         internal static void ResetAll() { BeginPass(); depth = 0; current = null; }
 
@@ -112,11 +109,6 @@ namespace UnityEngine {
     }
 
     public static class GUIUtility {
-        /// <summary>GUI.matrix turned by angle degrees around the pivot (GUI coordinates).</summary>
-        public static void RotateAroundPivot(float angle, Vector2 pivotPoint) {
-            Vector3 p = new Vector3(pivotPoint.x, pivotPoint.y, 0f);
-            GUI.matrix = Matrix4x4.TRS(p, Quaternion.identity, Vector3.one) * Matrix4x4.TRS(Vector3.zero, Quaternion.Euler(0f, 0f, angle), Vector3.one)
-                * Matrix4x4.TRS(-p, Quaternion.identity, Vector3.one) * GUI.matrix;
-        }
+        public static void RotateAroundPivot(float angle, Vector2 pivotPoint) { }
     }
 }

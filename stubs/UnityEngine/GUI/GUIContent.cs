@@ -7,15 +7,9 @@ namespace UnityEngine {
         public string text = "", tooltip = "";
         public Texture image;
         internal bool imageOnly;   // made from a texture alone: shown as an image even when the texture is missing
-        public GUIContent() { }
         public GUIContent(string text) : this(text, null, "") { }
         public GUIContent(Texture image) : this("", image, "") { }
-        public GUIContent(string text, Texture image) : this(text, image, "") { }
-        public GUIContent(string text, string tooltip) : this(text, null, tooltip) { }
-        public GUIContent(Texture image, string tooltip) : this("", image, tooltip) { }
         public GUIContent(string text, Texture image, string tooltip) { this.text = text ?? ""; this.image = image; this.tooltip = tooltip ?? ""; }
-        public GUIContent(GUIContent src) : this(src.text, src.image, src.tooltip) { }
-        public static GUIContent none { get { return new GUIContent(""); } }
 
         /// <summary>What the recorder shows for it: the text, else for an image its tooltip, its name, or "[image]".</summary>
         internal string Caption {
@@ -28,8 +22,5 @@ namespace UnityEngine {
         public override string ToString() { return text; }
     }
 
-    public class Font : Object {
-        public Font() { }
-        public Font(string name) { this.name = name; }
-    }
+    public class Font : Object { }
 }

@@ -47,8 +47,6 @@ namespace UnityEngine {
 
         /// <summary>A fresh empty style each time, so a caller's changes stay its own.</summary>
         public static GUIStyle none { get { return new GUIStyle("none"); } }
-        /// <summary>A style named in the current skin, as the scripts may pass "box" for a style.</summary>
-        public static implicit operator GUIStyle(string styleName) { return GUI.skin.GetStyle(styleName); }
         public override string ToString() { return "GUIStyle '" + name + "'"; }
     }
 }

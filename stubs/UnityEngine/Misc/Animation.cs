@@ -1,14 +1,11 @@
-// Stand-in for the legacy animation system: Animation, AnimationState, AnimationClip, WrapMode. No pose is sampled; a playing state's time runs on Time.time times its speed, and a clip that does not loop stops (and rewinds) at its end.
+// Stand-in for the legacy animation system: Animation, AnimationState, AnimationClip. No pose is sampled; a playing state's time runs on Time.time times its speed, and stops (and rewinds) at its clip's end.
 using System.Collections.Generic;
 
 namespace UnityEngine {
-    public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
-
     public sealed class AnimationClip : Object {
         // Missing art: a blank clip lasts one second. The length is settable so that the start and
         // the tests can stand in for a clip of known length.
         public float length { get; set; } = 1f;
-        public WrapMode wrapMode;
     }
 
     public sealed class AnimationState {
@@ -16,22 +13,17 @@ namespace UnityEngine {
         readonly string stateName;
         bool playing;
         float timeValue, syncedAt, speedValue = 1f;
-        WrapMode wrap;
 
         internal AnimationState(AnimationClip clip, string name) {
             stateClip = clip; stateName = name;
-            wrap = clip.wrapMode;
         }
 
         internal AnimationClip clip { get { return stateClip; } }
         internal string name { get { return stateName; } }
         internal bool playingNow { get { Sync(); return playing; } }
         public float length { get { return stateClip.length; } }
-        public WrapMode wrapMode { get { return wrap; } set { Sync(); wrap = value; } }
         public float speed { get { return speedValue; } set { Sync(); speedValue = value; } }
         public float time { get { Sync(); return timeValue; } set { Sync(); timeValue = value; } }
-
-        WrapMode Effective { get { return wrap == WrapMode.Default ? WrapMode.Once : wrap; } }
 
         internal void Sync() {
             float now = Time.time;
@@ -40,11 +32,8 @@ namespace UnityEngine {
             if (!playing || elapsed <= 0f) return;
             timeValue += elapsed * speedValue;
             float len = length;
-            WrapMode mode = Effective;
-            if (mode == WrapMode.Loop || mode == WrapMode.PingPong) return;
             bool pastEnd = speedValue >= 0f ? timeValue >= len : timeValue <= 0f;
             if (!pastEnd) return;
-            if (mode == WrapMode.ClampForever) { timeValue = Mathf.Clamp(timeValue, 0f, len); return; }
             playing = false;
             timeValue = 0f;
         }

@@ -25,7 +25,6 @@ namespace UnityEngine {
     }
 
     public struct AnimationInfo {
-        public AnimationClip clip;
         public float weight;
     }
 

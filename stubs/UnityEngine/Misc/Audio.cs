@@ -12,10 +12,6 @@ namespace UnityEngine {
         public AudioClip() { }
 
         public float length { get { return sampleRate > 0 ? (float)sampleCount / sampleRate : 0f; } }
-
-        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool _3D, bool stream) {
-            return new AudioClip { name = name, sampleCount = lengthSamples, sampleRate = frequency };
-        }
     }
 
     public sealed class AudioListener : Behaviour {

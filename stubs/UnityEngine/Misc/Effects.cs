@@ -7,7 +7,6 @@ namespace UnityEngine {
             public Vector3 intersection;
             public Vector3 normal;
             public Vector3 velocity;
-            public Collider collider;
         }
 
         bool playing, paused;
@@ -48,8 +47,7 @@ namespace UnityEngine {
         }
     }
 
-    public class Cloth : Component { }
-    public sealed class InteractiveCloth : Cloth { }
+    public sealed class InteractiveCloth : Component { }
 
     public sealed class SplatPrototype {
         public Texture2D texture;

@@ -12,8 +12,6 @@ namespace UnityEngine {
         public Renderer renderer { get { return GetComponent<Renderer>(); } }
         public AudioSource audio { get { return GetComponent<AudioSource>(); } }
         public Light light { get { return GetComponent<Light>(); } }
-        public Animation animation { get { return GetComponent<Animation>(); } }
-        public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
 
         // The renderer half of CreatePrimitive (the physics part adds the collider): the shape's mesh
         // and a renderer with a blank material.
