@@ -157,7 +157,7 @@ public class EnemyTests
     {
         World.NewGuardLevel(new Vector3(0, 0, 4));
         Player player = Player.Get;
-        GameObject wall = World.Wall(new Vector3(0, 1, 2), new Vector3(4, 3, 0.2f));
+        GameObject wall = World.NewWall(new Vector3(0, 1, 2), new Vector3(4, 3, 0.2f));
         World.Guard("Jack", Vector3.zero);
         System.Func<Vector3, bool> seenAt = at =>
         {
@@ -545,7 +545,7 @@ public class EnemyTests
         List<string> log = World.GuardLog();
         EnemyScript jack = World.Guard("Jack", Vector3.zero);
         EnemyScript bob = World.Guard("Bob", new Vector3(3, 0, 0));
-        World.Wall(new Vector3(2.5f, 1, -0.5f), new Vector3(0.2f, 3, 1));
+        World.NewWall(new Vector3(2.5f, 1, -0.5f), new Vector3(0.2f, 3, 1));
         ConversationTrigger talk = new GameObject("Talk").AddComponent<ConversationTrigger>();
         talk.transform.position = new Vector3(1, 0, -2);
         talk.gameObject.AddComponent<BoxCollider>().isTrigger = true;

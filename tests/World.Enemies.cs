@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// The builders of the enemy tests: a played level, guards as their prefab holds them, patrol
-/// loops, items, walls, a log reader.
+/// loops, items, a log reader.
 /// </summary>
 public static partial class World
 {
@@ -106,18 +106,6 @@ public static partial class World
         fire.transform.position = at;
         fire.AddComponent<BoxCollider>().isTrigger = true;
         return fire.AddComponent<Fire>();
-    }
-
-    /// <summary>
-    /// A wall on the Walls layer between two points on the floor, two units high.
-    /// </summary>
-    public static GameObject Wall(Vector3 center, Vector3 size)
-    {
-        GameObject wall = new GameObject("Wall");
-        wall.layer = LayerMask.NameToLayer("Walls");
-        wall.transform.position = center;
-        wall.AddComponent<BoxCollider>().size = size;
-        return wall;
     }
 
     /// <summary>
