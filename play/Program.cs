@@ -253,6 +253,10 @@ public static class Scenes {
         invis.channeling = true;
         Skill cremation = NewSkill(15, "Cremation", SkillType.Area, TargetType.Both, 30, 4, 1, 1);
         cremation.skillname = "Cremate";
+        Skill objectControl = NewSkill(17, "ObjectControl", SkillType.Target, TargetType.Item, 20, 5, 0, 2, 8);
+        objectControl.channeling = true;
+        Skill heatVision = NewSkill(20, "HeatVision", SkillType.Self, TargetType.Both, 10, 2, 2, 2, 11);
+        heatVision.channeling = true;
         return new List<Skill> {
             NewSkill(1, "Blind", SkillType.Target, TargetType.Enemy, 20, 5, -3, 0),
             NewSkill(2, "Paralyze", SkillType.Target, TargetType.Enemy, 20, 5, -3, 1, 1),
@@ -261,12 +265,18 @@ public static class Scenes {
             NewSkill(5, "ControlLeap", SkillType.Target, TargetType.MCTarget, 10, 2, -2, 1, 4),
             NewSkill(6, "ControlAttack", SkillType.Passive, TargetType.MCSelf, 0, 1, -2, 2, 4),
             NewSkill(16, "ControlPickup", SkillType.Passive, TargetType.MCSelf, 0, 1, -1, 2, 4),
+            NewSkill(21, "ControlUse", SkillType.Passive, TargetType.MCSelf, 0, 1, -1, 3, 4),
+            NewSkill(22, "ControlThrow", SkillType.Passive, TargetType.MCSelf, 0, 1, -2, 3, 4),
             NewSkill(7, "Push", SkillType.Target, TargetType.Both, 10, 2, 0, 0),
             NewSkill(8, "Pull", SkillType.Target, TargetType.Both, 10, 2, 0, 1, 7),
+            objectControl,
+            NewSkill(18, "Blast", SkillType.Target, TargetType.Item, 30, 5, 1, 2, 7),
+            NewSkill(19, "Implode", SkillType.Target, TargetType.Item, 30, 5, 1, 3, 18),
             invis,
             cremation,
             NewSkill(10, "FireSoul", SkillType.Passive, TargetType.Both, 0, 1, 2, 0),
             NewSkill(11, "Burn", SkillType.Target, TargetType.Enemy, 40, 10, 2, 1, 10),
+            heatVision,
             NewSkill(12, "HeatStroke", SkillType.Target, TargetType.Enemy, 30, 5, 3, 0),
             NewSkill(13, "CardiacArrest", SkillType.Target, TargetType.Enemy, 30, 5, 3, 1, 12),
             NewSkill(14, "ChokePoison", SkillType.Target, TargetType.Enemy, 30, 5, 3, 2, 13),

@@ -327,7 +327,7 @@ public partial class EnemyScript : MonoBehaviour
         PieTimer timer = SpawnPieTimer(mytimer, "STUN");
 
         // The stun length is whatever the pie timer counts down, not mytimer directly.
-        while (timer.Timer > 0)
+        while (timer && timer.Timer > 0)
         {
             yield return null;
         }

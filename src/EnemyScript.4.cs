@@ -588,7 +588,7 @@ public partial class EnemyScript : MonoBehaviour
         StopRun();
         nav.TurnTowards((trans.position - transform.position).normalized);
         PieTimer timer = SpawnPieTimer(5, "CONFUSED");
-        while (timer.Timer > 0) 
+        while (timer && timer.Timer > 0) 
         {
             // Near the end of the timer, if home cannot be reached, the enemy stays confused for
             // another 5 seconds.

@@ -350,7 +350,7 @@ public partial class EnemyScript : MonoBehaviour
 			PieTimer timer = SpawnPieTimer(30f, "PANIC");
 
 			float Panicanims = 0;
-			while (timer.Timer > 0)
+			while (timer && timer.Timer > 0)
 			{
 
 				while (!AgentDone())

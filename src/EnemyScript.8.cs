@@ -504,7 +504,7 @@ public partial class EnemyScript : MonoBehaviour {
 		is_detecting = false;
 		PieTimer timer = SpawnPieTimer (seconds, "BLINDED");
 
-		while (timer.Timer > 0) {
+		while (timer && timer.Timer > 0) {
 			// Being knocked into ragdoll ends the blindness early by zeroing the timer.
 			if (ragdoll.ragdolled) { // Awoken?
 				timer.Timer = 0f;

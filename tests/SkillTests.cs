@@ -204,7 +204,7 @@ public class SkillTests
     [Theory]
     [InlineData("Push", 2)]
     [InlineData("Pull", 2)]
-    [InlineData("Blind", 2)]
+    [InlineData("Blind", 1)]
     [InlineData("Paralyze", 2)]
     [InlineData("Rage", 3)]
     [InlineData("Burn", 1)]
@@ -232,7 +232,9 @@ public class SkillTests
                 Assert.Equal(EnemyScript.State.Incapacitated, jack.state);
                 PieTimer timer = Object.FindObjectOfType<PieTimer>();
                 Assert.Equal("BLINDED", timer.Text);
-                Assert.InRange(timer.Timer, 9.5f, 10f);
+                Assert.InRange(timer.Timer, 4.5f, 5f);
+                Engine.Run(260);
+                Assert.Equal(EnemyScript.State.Normal, jack.state);
                 break;
             case "Paralyze":
                 // A second a level.
