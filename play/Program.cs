@@ -112,7 +112,11 @@ public static class Scenes {
         // Three profile slots and the loading screen's tips, as the scene's inspector holds them.
         mainMenu.profiles.AddRange(new[] { new Profile(), new Profile(), new Profile() });
         mainMenu.Tips.AddRange(new[] { "Enemies notice what is out of place.", "Bodies left in sight raise the alarm.", "Save often." });
-        main.AddComponent<Audio>();
+        // The shared cries: a blank line of every type, for any voice.
+        Audio audio = main.AddComponent<Audio>();
+        audio.GenericVoicepack = ScriptableObject.CreateInstance<GenericVoicepack>();
+        foreach (GenericVoiceType t in Enum.GetValues(typeof(GenericVoiceType)))
+            audio.GenericVoicepack.Voices.Add(new GenericVoicepack.GenericVoices { type = t, lines = { new VoiceLine { clip = (AudioClip)Resources.Load("Voice" + t, typeof(AudioClip)) } } });
         main.AddComponent<MusicManager>();
         main.AddComponent<HUD>();
         main.AddComponent<Cursor>();
@@ -140,7 +144,13 @@ public static class Scenes {
         Transform label = Prefab("MissionText", typeof(TextMesh), typeof(MeshRenderer));
         if (label.childCount == 0) Child(label.gameObject, "Dot").AddComponent<MeshRenderer>();
         game.MissionText = label.gameObject;
-        game.FireSpawn = Prefab("FireSpawn", typeof(Fire));
+        // A fire burns and is seen by its trigger; a hard body hit leaves a projected mark; the
+        // telekinetic shield is a mesh whose material the code sets.
+        game.FireSpawn = Prefab("FireSpawn", typeof(Fire), typeof(BoxCollider));
+        game.FireSpawn.collider.isTrigger = true;
+        Prefab("WallHit", typeof(Projector));
+        game.SkinnedBloodDecal = Prefab("SkinnedBloodDecal", typeof(Edelweiss.DecalSystem.DS_SkinnedDecals));
+        game.TelekShieldEffect = Prefab("TelekShieldEffect", typeof(MeshRenderer));
         game.Grabber = Prefab("Grabber", typeof(PickerUpper));
         game.PieTimer = Prefab("PieTimer", typeof(PieTimer), typeof(FollowTargetBoundsCenter)).gameObject;
         game.PieTimer.GetComponent<PieTimer>().RunningClock = true;
@@ -310,10 +320,13 @@ public static class Scenes {
     }
 
     // Art the scene would hold: every empty art field of the object's components gets a blank
-    // placeholder of its type, and the main object's effect prefabs a blank prefab.
+    // placeholder of its type, every empty clip list of Audio one blank clip, and the main
+    // object's effect prefabs a blank prefab.
     static void FillArt(GameObject root) {
         foreach (MonoBehaviour c in root.GetComponentsInChildren<MonoBehaviour>(true))
             foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public)) {
+                List<AudioClip> clips = c is Audio ? f.GetValue(c) as List<AudioClip> : null;
+                if (clips != null && clips.Count == 0) clips.Add((AudioClip)Resources.Load(f.Name, typeof(AudioClip)));
                 bool art = typeof(Texture).IsAssignableFrom(f.FieldType) || typeof(Material).IsAssignableFrom(f.FieldType) || f.FieldType == typeof(GUISkin)
                     || f.FieldType == typeof(Font) || f.FieldType == typeof(AudioClip) || f.FieldType == typeof(AnimationClip)
                     || (c is MainGame && (f.FieldType == typeof(GameObject) || f.FieldType == typeof(Transform)));
