@@ -117,7 +117,7 @@ public class PlayerTests
     }
 
     [Fact]
-    public void DamageKnocksBackIntoARagdollThatGetsUp()
+    public void DamageKnocksBackIntoARagdollThatGetsUpAndASpearRaisesTheShield()
     {
         Player p = World.NewLevel(Vector3.zero);
         World.NewWall(new Vector3(0, 1, -2), new Vector3(4, 3, 0.2f));
@@ -138,6 +138,19 @@ public class PlayerTests
         Assert.True(p.GetComponent<PlayerMovement>().enabled);
         Assert.Same(p.transform, Camera.main.transform.parent.GetComponent<SmoothFollow>().target);
         Assert.False(p.GetGameOver);
+
+        // A spear thrown at the player hurts; the shield holds the player still for five seconds,
+        // then the player walks again.
+        float health = p.Health;
+        Item spear = World.NewItem("Spear", p.transform.position + new Vector3(0, 1.2f, 3), new Vector3(0.1f, 0.1f, 1f));
+        spear.type = Item.ItemType.Pointed;
+        Engine.Run(5);
+        spear.rigidbody.velocity = new Vector3(0, 0, -12);
+        Engine.Run(20);
+        Assert.InRange(p.Health, health - 40, health - 25);
+        Assert.True(Walk(p, 50, KeyCode.W) < 0.1f);
+        Engine.Run(200);
+        Assert.True(Walk(p, 50, KeyCode.W) > 1.5f);
     }
 
     [Fact]

@@ -215,6 +215,7 @@ public class SkillTests
     {
         EnemyScript jack = World.NewSkillGameWithJack();
         EnemyScript bob = World.NewSkillEnemy("Bob", new Vector3(2, 0, 4));
+        List<string> log = World.GuardLog();
         KeyCode key = World.LearnWithParents(name, level);
         Engine.Run(100);
         World.Key(key, 20);
@@ -226,6 +227,8 @@ public class SkillTests
                 // Thrown, away or towards the player, at 20 a level.
                 Assert.True(jack.GetComponent<Ragdoll>().ragdolled);
                 Assert.Equal(name == "Push" ? 40f : -40f, chest.z, 0);
+                // It lands (a body hit sounds).
+                Engine.Run(50);
                 break;
             case "Blind":
                 // Five seconds a level.
@@ -252,6 +255,9 @@ public class SkillTests
             case "Burn":
                 Assert.Equal(EnemyScript.State.Dead, jack.state);
                 Assert.NotNull(jack.transform.Find("Hips").Find("Hips FIRE"));
+                // Bob, beside him, sees the fire and runs from it.
+                Engine.Run(40);
+                Assert.Equal(1, bob.panicvalue);
                 break;
             case "HeatStroke":
             case "CardiacArrest":
@@ -264,6 +270,7 @@ public class SkillTests
                 Assert.True(jack.animatr.GetCurrentAnimatorStateInfo(0).IsName("Choke"));
                 break;
         }
+        Assert.DoesNotContain(log, l => l.StartsWith("Error") || l.StartsWith("Exception"));
     }
 
     [Theory]
@@ -352,6 +359,59 @@ public class SkillTests
         Assert.Equal(EnemyScript.State.Mindcontrol, bob.state);
         Assert.Equal(EnemyScript.State.Normal, jack.state);
         Assert.Same(bob.transform, Camera.main.transform.root.GetComponent<SmoothFollow>().target);
+    }
+
+    [Fact]
+    public void BlastImplodeHeatVisionAndTheMindControlPassivesAreCastFromTheTree()
+    {
+        // Blast and Implode, cast on an item, push and pull what lies around the player.
+        World.NewSkillGame();
+        World.Learn("Push", 3, "Blast", 3, "Implode", 1, "FireSoul", 3, "Burn", 3, "HeatVision", 1);
+        World.NewItem("Crate", new Vector3(0, 1, 4), new Vector3(1, 2, 1));
+        Item rock = World.NewItem("Rock", new Vector3(1, 0.2f, 1), Vector3.one * 0.2f);
+        Engine.Run(100);
+        World.Key(KeyOf("Blast"), 20);
+        Assert.True(Away(rock) > 2f);
+        Engine.Run(300);
+        rock.transform.position = new Vector3(0.6f, 0.2f, 0.6f);
+        World.Key(KeyOf("Implode"), 20);
+        Assert.True(Away(rock) < 0.7f);
+
+        // Heat vision lasts while it is channelled.
+        Engine.Run(100);
+        World.Key(KeyOf("HeatVision"), 20);
+        Assert.True(Player.Get.heatVision);
+        World.Key(KeyCode.X);
+        Assert.False(Player.Get.heatVision);
+
+        // A controlled body may use an item with ControlUse and charge a throw with ControlThrow.
+        World.NewSkillGameWithJack();
+        Knife(new Vector3(0, 1.6f, 5.2f)).Properties.Add(new ItemProperty { type = Item.PropertyType.Usable });
+        World.Learn("Mindcontrol", 3, "ControlPickup", 1, "ControlUse", 1, "ControlThrow", 1);
+        Engine.Run(100);
+        World.Key(KeyCode.Alpha1, 120);
+        Input.SetAxis("Mouse Y", 2f);
+        Engine.Run(1);
+        Input.SetAxis("Mouse Y", 0f);
+        Engine.Run(5);
+        Assert.True(Shows("USE ["));
+        World.Key(KeyCode.E, 60);
+        Input.Hold(KeyCode.Mouse1);
+        Engine.Run(25);
+        Input.Release(KeyCode.Mouse1);
+        Assert.InRange(Player.Get.GetComponent<ItemHandler>().throwStrength, 0.45f, 0.55f);
+    }
+
+    // How far an item lies from the player, on the floor's plane.
+    static float Away(Item item)
+    {
+        Vector3 d = item.transform.position - Player.Get.transform.position;
+        return new Vector2(d.x, d.z).magnitude;
+    }
+
+    static KeyCode KeyOf(string skill)
+    {
+        return KeyCode.Alpha1 + PlayerSkills.Get.Skills.FindIndex(s => s.name == skill);
     }
 
     // A knife lying on a shelf.
