@@ -211,7 +211,10 @@ public class LevelTests
         // Each step was written to the mission log's tutorial page.
         Assert.Contains(MissionLog.Get.manual, m => m.StartsWith("Pickup-POINT AND PRESS [E]"));
 
-        // Enter skips a step at a time.
+        // Enter skips a step at a time; the Electrocution step, played, goes on with Space.
+        for (int i = 0; i < 40 && tutorial.state != NewTutorial.NewTutorialState.Electrocution; i++) Press(KeyCode.Return);
+        Press(KeyCode.Space);
+        Assert.Equal(NewTutorial.NewTutorialState.Health, tutorial.state);
         for (int i = 0; i < 40 && tutorial.state != NewTutorial.NewTutorialState.Exit; i++) Press(KeyCode.Return);
         Assert.Equal(NewTutorial.NewTutorialState.Exit, tutorial.state);
         Press(KeyCode.Space);

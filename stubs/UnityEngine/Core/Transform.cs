@@ -40,9 +40,10 @@ namespace UnityEngine {
         public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
         public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.parentT) if (t == p) return true; return false; }
 
-        // A child by name, or a path of names separated by '/'.
+        // A child by name, or a path of names separated by '/'; the empty path is the transform itself.
         public Transform Find(string name) {
             Transform t = this;
+            if (name == "") return t;
             foreach (string part in name.Split('/')) {
                 Transform next = null;
                 foreach (Transform c in t.children) if (c.name == part) { next = c; break; }
