@@ -130,7 +130,7 @@ namespace UnityEngine {
                 for (int j = 0; own != null && best > 0f && j < solid.Count; j++) {
                     Bounds e = new Bounds(sb[j].center, sb[j].size + b.size);
                     float t;
-                    if (!b.Intersects(sb[j]) && e.IntersectRay(ray, out t) && t <= best && solid[j].transform.root != r.transform.root && !Ignored(own, solid[j])) { best = t; hit = solid[j]; n = FaceNormal(e, ray.GetPoint(t), ray.direction); }
+                    if (e.IntersectRay(ray, out t) && t >= 0f && t <= best && solid[j].transform.root != r.transform.root && !Ignored(own, solid[j])) { best = t; hit = solid[j]; n = FaceNormal(e, ray.GetPoint(t), ray.direction); }
                 }
                 if (hit == null) { r.transform.position += d; continue; }
                 Vector3 at = ray.GetPoint(best) + n * 1e-3f;

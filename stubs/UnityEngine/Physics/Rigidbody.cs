@@ -15,13 +15,14 @@ namespace UnityEngine {
 
     public class Rigidbody : Component {
         Vector3 vel, angVel;
-        bool sleeping;
+        bool sleeping, kinematic;
 
         public float mass = 1f;
         public float drag = 0f;
         public float angularDrag = 0.05f;
         public bool useGravity = true;
-        public bool isKinematic;
+        /// <summary>Switched off, it wakes the body.</summary>
+        public bool isKinematic { get { return kinematic; } set { if (kinematic && !value) sleeping = false; kinematic = value; } }
         public RigidbodyConstraints constraints;
         public RigidbodyInterpolation interpolation;
         public CollisionDetectionMode collisionDetectionMode;
