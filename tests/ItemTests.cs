@@ -112,10 +112,10 @@ public class ItemTests
         Input.Release(KeyCode.S);
         Engine.Run(50);
         Assert.True(p.transform.position.z < -1.5f);
-        // The agent the drag gives it walks it after the player (on the level, not in height: the
-        // stand-in's agent has no navmesh to stay on).
+        // The agent the drag gives it walks it after the player, on the floor.
         Vector3 gap = crate.transform.position - p.transform.position;
         Assert.True(new Vector2(gap.x, gap.z).magnitude < 1.5f);
+        Assert.Equal(0.15f, crate.transform.position.y, 2);
         Press(KeyCode.X);
         Assert.Null(p.DraggedItem);
         Assert.False(crate.dragged);

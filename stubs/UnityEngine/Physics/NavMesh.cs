@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.NavMeshAgent, NavMeshObstacle, NavMesh, NavMeshPath and NavMeshHit: no mesh; every point is on it, paths are straight, agents walk straight.
+// Stand-in for UnityEngine.NavMeshAgent, NavMeshObstacle, NavMesh, NavMeshPath and NavMeshHit: no mesh; the queries take every point to be on it and paths
+// straight; agents walk straight, on the static colliders under them.
 using System.Collections.Generic;
 
 namespace UnityEngine {
@@ -72,8 +73,16 @@ namespace UnityEngine {
         // Where the agent stands on the (imagined) mesh.
         Vector3 MeshPos { get { return (updatePosition || !simPos.HasValue ? transform.position : simPos.Value) - Offset; } }
 
+        // The point on the mesh under p: the top of the first static solid collider (no rigidbody, not a
+        // trigger: what a mesh is baked from) below it, else p itself.
+        static Vector3 OnMesh(Vector3 p) {
+            foreach (RaycastHit h in Physics.RaycastAll(p, Vector3.down, Mathf.Infinity, Physics.AllLayers))
+                if (!h.collider.isTrigger && h.rigidbody == null) return h.point;
+            return p;
+        }
+
         public Vector3 destination { get { return hasPathFlag ? dest : MeshPos; } set { SetDestination(value); } }
-        public bool SetDestination(Vector3 target) { dest = target; hasPathFlag = true; return true; }
+        public bool SetDestination(Vector3 target) { dest = OnMesh(target); hasPathFlag = true; return true; }
         public bool hasPath { get { return hasPathFlag; } }
         public bool pathPending { get { return false; } }
         public bool isOnOffMeshLink { get { return false; } }
@@ -88,8 +97,9 @@ namespace UnityEngine {
         public void Resume() { stopped = false; }
         public bool Raycast(Vector3 targetPosition, out NavMeshHit hit) { return NavMesh.Raycast(MeshPos, targetPosition, out hit, walkableMask); }
 
-        /// <summary>Walks straight towards the destination at speed, stopping within stoppingDistance,
-        /// and turns (if updateRotation) towards the way it walks at angularSpeed.</summary>
+        /// <summary>Walks straight towards the destination at speed, stopping within stoppingDistance, on
+        /// the mesh under it (its height that of the mesh plus baseOffset), and turns (if updateRotation)
+        /// towards the way it walks at angularSpeed.</summary>
         internal void Step(float dt) {
             if (!Live) return;
             if (updatePosition || !simPos.HasValue) simPos = transform.position;
@@ -99,7 +109,7 @@ namespace UnityEngine {
             if (step <= 1e-6f) { vel = Vector3.zero; return; }
             Vector3 dir = to / dist, move = dir * step;
             vel = move / dt;
-            simPos = simPos.Value + move;
+            simPos = OnMesh(simPos.Value + move) + Offset;
             if (updatePosition) transform.position = simPos.Value;
             Vector3 flat = new Vector3(dir.x, 0f, dir.z);
             if (updateRotation && flat.sqrMagnitude > 1e-8f) {
