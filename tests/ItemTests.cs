@@ -77,8 +77,12 @@ public class ItemTests
         Assert.False(vase.rigidbody.isKinematic);
         Assert.True(vase.collider.enabled);
 
+        // It falls to the floor; slowly, as while it is in the player's box each move of the player
+        // sets its velocity to the push, sideways and here none (Player.OnControllerColliderHit).
+        Engine.Run(300);
+        Assert.Equal(0.15f, vase.transform.position.y, 2);
+
         // Picked up again, charged with the right mouse button and thrown where the camera looks.
-        Engine.Run(60);
         vase.transform.position = Camera.main.transform.position + Camera.main.transform.forward * 0.45f;
         Engine.Run(5);
         Press(KeyCode.E, 30);
@@ -108,10 +112,10 @@ public class ItemTests
         Input.Release(KeyCode.S);
         Engine.Run(50);
         Assert.True(p.transform.position.z < -1.5f);
-        // The agent the drag gives it walks it after the player (on the level, not in height: the
-        // stand-in's agent has no navmesh to stay on).
+        // The agent the drag gives it walks it after the player, on the floor.
         Vector3 gap = crate.transform.position - p.transform.position;
         Assert.True(new Vector2(gap.x, gap.z).magnitude < 1.5f);
+        Assert.Equal(0.15f, crate.transform.position.y, 2);
         Press(KeyCode.X);
         Assert.Null(p.DraggedItem);
         Assert.False(crate.dragged);
