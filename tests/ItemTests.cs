@@ -77,9 +77,8 @@ public class ItemTests
         Assert.False(vase.rigidbody.isKinematic);
         Assert.True(vase.collider.enabled);
 
-        // It falls to the floor; slowly, as while it is in the player's box each move of the player
-        // sets its velocity to the push, sideways and here none (Player.OnControllerColliderHit).
-        Engine.Run(300);
+        // It falls to the floor.
+        Engine.Run(60);
         Assert.Equal(0.15f, vase.transform.position.y, 2);
 
         // Picked up again, charged with the right mouse button and thrown where the camera looks.

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.CharacterController, ControllerColliderHit and CollisionFlags: Move moves the transform, lands on (or steps up onto) a collider below, and reports what it touches and the triggers it enters or leaves.
+// Stand-in for UnityEngine.CharacterController, ControllerColliderHit and CollisionFlags: Move moves the transform, lands on (or steps up onto) a collider below, and reports what it moves into and the triggers it enters or leaves.
 using System;
 using System.Collections.Generic;
 
@@ -73,14 +73,15 @@ namespace UnityEngine {
             return best;
         }
 
-        // Sends OnControllerColliderHit for each collider touched after the move and sets the flags.
+        // Sends OnControllerColliderHit for the ground and each collider touched after the move that the
+        // controller did not overlap before it, and sets the flags.
         void ReportContacts(Vector3 motion, Collider ground) {
             Bounds b = bounds;
-            Bounds skin = new Bounds(b.center, b.size + Vector3.one * 2f * skinWidth);
+            Bounds skin = new Bounds(b.center, b.size + Vector3.one * 2f * skinWidth), before = new Bounds(b.center - motion, b.size);
             var hits = new List<ControllerColliderHit>();
             foreach (Collider c in Others()) {
                 Bounds cb = c.bounds;
-                if (c != ground && !skin.Intersects(cb)) continue;
+                if (c != ground && (!skin.Intersects(cb) || before.Intersects(cb))) continue;
                 if (c == ground || cb.max.y <= b.min.y + skinWidth + 1e-3f) flags |= CollisionFlags.Below;
                 else if (cb.min.y >= b.max.y - skinWidth - 1e-3f) flags |= CollisionFlags.Above;
                 else flags |= CollisionFlags.Sides;
