@@ -388,8 +388,16 @@ public class EnemyTests
             case "fall": break; // Standing 8 above the floor, it falls.
             case "fire": enemy.SendMessage("Fire", source.transform); break; // As a Fire that reaches it.
             case "electricity": enemy.head.SendMessageUpwards("Electrified", source.transform); break; // As a live wire.
-            case "impaling": // As a pointed item that sticks in it, into a wall behind.
-                enemy.head.SendMessageUpwards("PointedDeath");
+            case "impaling": // A spear thrown into it sticks and stays in it; pinned to a wall behind, it dies.
+                Item spear = World.NewItem("Spear", new Vector3(0, 1.4f, -2), new Vector3(0.05f, 0.05f, 1));
+                spear.type = Item.ItemType.Pointed;
+                Engine.Run(2);
+                spear.rigidbody.velocity = Vector3.forward * 12;
+                Engine.Run(10);
+                Assert.Equal(Item.StuckType.FREE, spear.isStuck);
+                Vector3 stuck = spear.transform.position;
+                Engine.Run(50);
+                Assert.True(Vector3.Distance(stuck, spear.transform.position) < 0.01f);
                 enemy.head.SendMessageUpwards("DieRagdoll");
                 break;
             case "explosion": enemy.SendMessage("Explode", source.transform); break; // As an ExplosionEffect in reach.

@@ -392,4 +392,54 @@ public class SkillTests
         Assert.False(Player.Get.MindContrlling);
         Assert.Equal(EnemyScript.State.Normal, jack.state);
     }
+
+    /// <summary>
+    /// Telekinesis (ObjectControl): the item hangs from a spring to a controller that rises above
+    /// the player, then follows the keys: up, to the right and away from the camera.
+    /// </summary>
+    [Fact]
+    public void ObjectControlLiftsTheItemAndTheKeysMoveIt()
+    {
+        World.NewSkillGame();
+        KeyCode key = World.LearnWithParents("ObjectControl", 3);
+        Engine.Run(100);
+        Input.SetAxis("Mouse Y", 2);
+        Engine.Run(1);
+        Input.SetAxis("Mouse Y", 0);
+        Transform cam = Camera.main.transform;
+        Item box = World.Usable("Box", cam.position + cam.forward * 3, Item.PropertyType.Pickup);
+        Engine.Run(10);
+        Vector3 lying = box.transform.position;
+        World.Key(key, 60);
+        Vector3 held = Hanging(box, 120);
+        Assert.True(held.y > lying.y + 0.2f, "held at " + held);
+
+        Input.SetAxis("UpDown", 1);
+        Engine.Run(50);
+        Input.SetAxis("UpDown", 0);
+        Vector3 raised = Hanging(box, 120);
+        Assert.True(raised.y - held.y > 0.5f, "raised to " + raised);
+        Input.Hold(KeyCode.D);
+        Engine.Run(50);
+        Input.Release(KeyCode.D);
+        Vector3 right = Hanging(box, 120);
+        Assert.True(right.x - raised.x > 0.5f, "moved right to " + right);
+        Input.Hold(KeyCode.W);
+        Engine.Run(50);
+        Input.Release(KeyCode.W);
+        Vector3 away = Hanging(box, 120);
+        Assert.True(away.z - right.z > 1f, "pushed away to " + away);
+    }
+
+    // Where an item swinging on its spring hangs: its mean place over the frames.
+    static Vector3 Hanging(Item item, int frames)
+    {
+        Vector3 sum = Vector3.zero;
+        for (int i = 0; i < frames; i++)
+        {
+            Engine.Run(1);
+            sum += item.transform.position;
+        }
+        return sum / frames;
+    }
 }

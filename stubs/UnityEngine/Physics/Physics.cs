@@ -105,14 +105,26 @@ namespace UnityEngine {
         static readonly Dictionary<long, Collider[]> triggerPairs = new Dictionary<long, Collider[]>();
         static HashSet<long> collisionPairs = new HashSet<long>();
 
-        /// <summary>Each awake non-kinematic rigidbody moves by its velocity (plus gravity) unless a solid
-        /// collider of another hierarchy is in the way: there it stops, just short of it, and both get
-        /// OnCollisionEnter when the contact is new. Then the trigger contacts.</summary>
+        /// <summary>Each awake non-kinematic rigidbody moves by its velocity (plus gravity, plus the pull of a
+        /// SpringJoint) unless a solid collider of another hierarchy is in the way: there it stops, just short
+        /// of it, and both get OnCollisionEnter when the contact is new. A FixedJoint's
+        /// body is put back at its pose relative to the connected body. Then the trigger contacts.</summary>
         internal static void Simulate(float dt) {
             var bodies = new List<Rigidbody>();
+            var joints = new List<Joint>();
             foreach (GameObject go in Engine.SceneObjects())
                 if (!go.isAsset && go.activeInHierarchy)
-                    foreach (Component c in go.components) { Rigidbody r = c as Rigidbody; if (r != null && !r.isKinematic && !r.IsSleeping()) bodies.Add(r); }
+                    foreach (Component c in go.components) {
+                        Rigidbody r = c as Rigidbody;
+                        if (r == null || r.isKinematic) continue;
+                        Joint jt = r.GetComponents<Joint>().FirstOrDefault(o => o is FixedJoint || o is SpringJoint);
+                        if (jt != null) jt.Join();
+                        // A sleeping body wakes when its joint pulls it away from where it lies.
+                        if (r.IsSleeping() && (jt == null || (jt.HeldPosition - r.transform.position).sqrMagnitude < 1e-8f)) continue;
+                        r.WakeUp();
+                        bodies.Add(r);
+                        joints.Add(jt);
+                    }
             Vector3[] from = bodies.Select(r => r.transform.position).ToArray();
             List<Collider> solid = LiveColliders(AllLayers).Where(c => !c.isTrigger).ToList();
             Bounds[] sb = solid.Select(c => c.bounds).ToArray();   // as the step began
@@ -120,7 +132,10 @@ namespace UnityEngine {
             for (int i = 0; i < bodies.Count; i++) {
                 Rigidbody r = bodies[i];
                 r.transform.position = from[i];   // not carried along by a parent body's move
+                if (joints[i] is FixedJoint) continue;   // placed by its joint below
                 if (r.useGravity) r.velocity += gravity * dt;
+                SpringJoint s = joints[i] as SpringJoint;
+                if (s != null) r.velocity += (s.spring * (s.HeldPosition - from[i]) - s.damper * (r.velocity - Velocity(s.connectedBody))) / r.mass * dt;
                 Vector3 d = r.velocity * dt;
                 Collider own = r.GetComponents<Collider>().FirstOrDefault(c => c.IsLive && !c.isTrigger), hit = null;
                 float best = d.magnitude;
@@ -137,6 +152,12 @@ namespace UnityEngine {
                 r.transform.position += at - b.center;
                 hits.Add(new KeyValuePair<Rigidbody, ContactPoint>(r, new ContactPoint(hit.bounds.ClosestPoint(at), n, own, hit)));
             }
+            for (int i = 0; i < bodies.Count; i++)
+                if (joints[i] is FixedJoint) {
+                    bodies[i].transform.position = joints[i].HeldPosition;
+                    bodies[i].transform.rotation = joints[i].HeldRotation;
+                    bodies[i].velocity = Velocity(joints[i].connectedBody);
+                }
             var now = new HashSet<long>();
             foreach (var h in hits) {
                 Collider own = h.Value.thisCollider, other = h.Value.otherCollider;
@@ -175,6 +196,7 @@ namespace UnityEngine {
                 if (!stay || only == null) Send(p.Value, stay ? "OnTriggerStay" : "OnTriggerEnter");
             }
         }
+        static Vector3 Velocity(Rigidbody r) { return r == null ? Vector3.zero : r.velocity; }
         static bool Moves(Collider c) { return c is CharacterController || c.attachedRigidbody != null; }
         static void Send(Collider[] pair, string message) {
             for (int i = 0; i < 2; i++)
