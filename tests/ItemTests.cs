@@ -179,6 +179,18 @@ public class ItemTests
         Assert.False(vase.gameObject.activeSelf);
         Assert.False(vase.CheckType(Item.PropertyType.Breakable));
         Assert.Equal(0.2f, Time.timeScale, 3);
+
+        // In the slow motion that follows, a cup set down just above the floor lands once: its
+        // impact is weighed when the contact begins, not again every few steps while it rests.
+        ItemProperty cupFragile = World.Prop(Item.PropertyType.Breakable, Result(Item.ResultType.DisableObject));
+        cupFragile.value01 = 3;
+        Item cup = World.NewItem("Cup", new Vector3(-2, 0.16f, 4), Vector3.one * 0.3f, cupFragile);
+        Engine.Run(1);
+        cup.rigidbody.velocity = Vector3.down * 0.1f;
+        int weighed = World.Log.Count(l => l == "did not break :(");
+        Engine.Run(60);
+        Assert.Equal(0.2f, Time.timeScale, 3);
+        Assert.Equal(weighed + 1, World.Log.Count(l => l == "did not break :("));
     }
 
     [Fact]

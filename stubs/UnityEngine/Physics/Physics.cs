@@ -103,11 +103,11 @@ namespace UnityEngine {
 
         // ---- the fixed step: rigidbodies move and stop at what they hit; contacts are reported ----
         static readonly Dictionary<long, Collider[]> triggerPairs = new Dictionary<long, Collider[]>();
-        static HashSet<long> collisionPairs = new HashSet<long>();
+        static Dictionary<long, Collider[]> collisionPairs = new Dictionary<long, Collider[]>();
 
         /// <summary>Each awake non-kinematic rigidbody moves by its velocity (plus gravity, plus the pull of a
         /// SpringJoint) unless a solid collider of another hierarchy is in the way: there it stops, just short
-        /// of it, and both get OnCollisionEnter when the contact is new. A FixedJoint's
+        /// of it, and both get OnCollisionEnter when the contact begins; it lasts while they touch. A FixedJoint's
         /// body is put back at its pose relative to the connected body. Then the trigger contacts.</summary>
         internal static void Simulate(float dt) {
             var bodies = new List<Rigidbody>();
@@ -158,12 +158,15 @@ namespace UnityEngine {
                     bodies[i].transform.rotation = joints[i].HeldRotation;
                     bodies[i].velocity = Velocity(joints[i].connectedBody);
                 }
-            var now = new HashSet<long>();
+            // A contact lasts while the two still touch (within twice the gap a stopped body is left at).
+            var now = collisionPairs.Where(p => p.Value[0].IsLive && p.Value[1].IsLive && Touch(p.Value[0].bounds, p.Value[1].bounds))
+                .ToDictionary(p => p.Key, p => p.Value);
             foreach (var h in hits) {
                 Collider own = h.Value.thisCollider, other = h.Value.otherCollider;
                 Vector3 v = h.Key.velocity, rv = v - (other.attachedRigidbody == null ? Vector3.zero : other.attachedRigidbody.velocity);
                 long key = PairKey(own, other);
-                if (now.Add(key) && !collisionPairs.Contains(key) && own.IsLive && other.IsLive) {
+                if (!now.ContainsKey(key) && own.IsLive && other.IsLive) {
+                    now[key] = new[] { own, other };
                     own.gameObject.SendMessage("OnCollisionEnter", new Collision(other, rv, h.Value), SendMessageOptions.DontRequireReceiver);
                     if (own.IsLive && other.IsLive) other.gameObject.SendMessage("OnCollisionEnter", new Collision(own, rv, new ContactPoint(h.Value.point, -h.Value.normal, other, own)), SendMessageOptions.DontRequireReceiver);
                 }
@@ -196,6 +199,7 @@ namespace UnityEngine {
                 if (!stay || only == null) Send(p.Value, stay ? "OnTriggerStay" : "OnTriggerEnter");
             }
         }
+        static bool Touch(Bounds a, Bounds b) { a.size += Vector3.one * 4e-3f; return a.Intersects(b); }
         static Vector3 Velocity(Rigidbody r) { return r == null ? Vector3.zero : r.velocity; }
         static bool Moves(Collider c) { return c is CharacterController || c.attachedRigidbody != null; }
         static void Send(Collider[] pair, string message) {
