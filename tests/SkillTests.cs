@@ -470,36 +470,27 @@ public class SkillTests
         Item box = World.Usable("Box", cam.position + cam.forward * 3, Item.PropertyType.Pickup);
         Engine.Run(10);
         Vector3 lying = box.transform.position;
-        World.Key(key, 60);
-        Vector3 held = Hanging(box, 120);
+        World.Key(key, 180);
+        Vector3 held = box.transform.position;
         Assert.True(held.y > lying.y + 0.2f, "held at " + held);
 
         Input.SetAxis("UpDown", 1);
         Engine.Run(50);
         Input.SetAxis("UpDown", 0);
-        Vector3 raised = Hanging(box, 120);
+        Engine.Run(50);
+        Vector3 raised = box.transform.position;
         Assert.True(raised.y - held.y > 0.5f, "raised to " + raised);
         Input.Hold(KeyCode.D);
         Engine.Run(50);
         Input.Release(KeyCode.D);
-        Vector3 right = Hanging(box, 120);
+        Engine.Run(50);
+        Vector3 right = box.transform.position;
         Assert.True(right.x - raised.x > 0.5f, "moved right to " + right);
         Input.Hold(KeyCode.W);
         Engine.Run(50);
         Input.Release(KeyCode.W);
-        Vector3 away = Hanging(box, 120);
+        Engine.Run(50);
+        Vector3 away = box.transform.position;
         Assert.True(away.z - right.z > 1f, "pushed away to " + away);
-    }
-
-    // Where an item swinging on its spring hangs: its mean place over the frames.
-    static Vector3 Hanging(Item item, int frames)
-    {
-        Vector3 sum = Vector3.zero;
-        for (int i = 0; i < frames; i++)
-        {
-            Engine.Run(1);
-            sum += item.transform.position;
-        }
-        return sum / frames;
     }
 }

@@ -106,7 +106,7 @@ namespace UnityEngine {
         static Dictionary<long, Collider[]> collisionPairs = new Dictionary<long, Collider[]>();
 
         /// <summary>Each awake non-kinematic rigidbody moves by its velocity (plus gravity, plus the pull of a
-        /// SpringJoint) unless a solid collider of another hierarchy is in the way: there it stops, just short
+        /// SpringJoint, less its drag) unless a solid collider of another hierarchy is in the way: there it stops, just short
         /// of it, and both get OnCollisionEnter when the contact begins; it lasts while they touch. A FixedJoint's
         /// body is put back at its pose relative to the connected body. Then the trigger contacts.</summary>
         internal static void Simulate(float dt) {
@@ -136,6 +136,7 @@ namespace UnityEngine {
                 if (r.useGravity) r.velocity += gravity * dt;
                 SpringJoint s = joints[i] as SpringJoint;
                 if (s != null) r.velocity += (s.spring * (s.HeldPosition - from[i]) - s.damper * (r.velocity - Velocity(s.connectedBody))) / r.mass * dt;
+                r.velocity *= Mathf.Clamp01(1f - r.drag * dt);
                 Vector3 d = r.velocity * dt;
                 Collider own = r.GetComponents<Collider>().FirstOrDefault(c => c.IsLive && !c.isTrigger), hit = null;
                 float best = d.magnitude;
