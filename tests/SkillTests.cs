@@ -258,6 +258,10 @@ public class SkillTests
                 // Bob, beside him, sees the fire and runs from it.
                 Engine.Run(40);
                 Assert.Equal(1, bob.panicvalue);
+                // He runs on the floor and lives.
+                Engine.Run(40);
+                Assert.Equal(0f, bob.transform.position.y, 1);
+                Assert.NotEqual(EnemyScript.State.Dead, bob.state);
                 break;
             case "HeatStroke":
             case "CardiacArrest":
@@ -376,6 +380,10 @@ public class SkillTests
         rock.transform.position = new Vector3(0.6f, 0.2f, 0.6f);
         World.Key(KeyOf("Implode"), 20);
         Assert.True(Away(rock) < 0.7f);
+        // The player, standing, does not hold the rock beside him: Blast throws it again.
+        Engine.Run(300);
+        World.Key(KeyOf("Blast"), 20);
+        Assert.True(Away(rock) > 2f);
 
         // Heat vision lasts while it is channelled.
         Engine.Run(100);

@@ -45,7 +45,7 @@ namespace UnityEngine {
             }
             float dt = Time.deltaTime;
             vel = dt > 0f ? (transform.position - start) / dt : Vector3.zero;
-            ReportContacts(motion, ground);
+            ReportContacts(motion, transform.position - start, ground);
             Physics.Triggers(this);
             return flags;
         }
@@ -57,6 +57,11 @@ namespace UnityEngine {
             foreach (Collider c in Physics.LiveColliders(Physics.AllLayers))
                 if (c != this && !c.isTrigger && !c.transform.IsChildOf(transform) && !Physics.Ignored(this, c)) list.Add(c);
             return list;
+        }
+        // How far apart two boxes are along the axis that parts them most.
+        static float Gap(Bounds a, Bounds c) {
+            Vector3 d = a.min - c.max, e = c.min - a.max;
+            return Mathf.Max(Mathf.Max(d.x, e.x), Mathf.Max(Mathf.Max(d.y, e.y), Mathf.Max(d.z, e.z)));
         }
         static bool Overlaps(float aMin, float aMax, float bMin, float bMax) { return aMin < bMax && bMin < aMax; }
 
@@ -73,15 +78,16 @@ namespace UnityEngine {
             return best;
         }
 
-        // Sends OnControllerColliderHit for the ground and each collider touched after the move that the
-        // controller did not overlap before it, and sets the flags.
-        void ReportContacts(Vector3 motion, Collider ground) {
+        // Sends OnControllerColliderHit for the ground and each collider that the move (the displacement
+        // it made) brought the controller up to, nearer than before, without its overlapping it before,
+        // and sets the flags.
+        void ReportContacts(Vector3 motion, Vector3 moved, Collider ground) {
             Bounds b = bounds;
-            Bounds skin = new Bounds(b.center, b.size + Vector3.one * 2f * skinWidth), before = new Bounds(b.center - motion, b.size);
+            Bounds skin = new Bounds(b.center, b.size + Vector3.one * 2f * skinWidth), before = new Bounds(b.center - moved, b.size);
             var hits = new List<ControllerColliderHit>();
             foreach (Collider c in Others()) {
                 Bounds cb = c.bounds;
-                if (c != ground && (!skin.Intersects(cb) || before.Intersects(cb))) continue;
+                if (c != ground && (!skin.Intersects(cb) || before.Intersects(cb) || Gap(b, cb) >= Gap(before, cb) - 1e-5f)) continue;
                 if (c == ground || cb.max.y <= b.min.y + skinWidth + 1e-3f) flags |= CollisionFlags.Below;
                 else if (cb.min.y >= b.max.y - skinWidth - 1e-3f) flags |= CollisionFlags.Above;
                 else flags |= CollisionFlags.Sides;

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.NavMeshAgent, NavMeshObstacle, NavMesh, NavMeshPath and NavMeshHit: no mesh; the queries take every point to be on it and paths
-// straight; agents walk straight, on the static colliders under them.
+// straight; agents walk straight, on the static colliders under them (at the nearest top).
 using System.Collections.Generic;
 
 namespace UnityEngine {
@@ -73,12 +73,18 @@ namespace UnityEngine {
         // Where the agent stands on the (imagined) mesh.
         Vector3 MeshPos { get { return (updatePosition || !simPos.HasValue ? transform.position : simPos.Value) - Offset; } }
 
-        // The point on the mesh under p: the top of the first static solid collider (no rigidbody, not a
-        // trigger: what a mesh is baked from) below it, else p itself.
+        // The point on the mesh nearest p: over p, the top of the static solid collider (no rigidbody, not
+        // a trigger: what a mesh is baked from) nearest p's height, whether p is above or sunk below it;
+        // else p itself.
         static Vector3 OnMesh(Vector3 p) {
-            foreach (RaycastHit h in Physics.RaycastAll(p, Vector3.down, Mathf.Infinity, Physics.AllLayers))
-                if (!h.collider.isTrigger && h.rigidbody == null) return h.point;
-            return p;
+            Vector3 best = p;
+            float gap = Mathf.Infinity;
+            foreach (Collider c in Physics.LiveColliders(Physics.AllLayers)) {
+                Bounds b = c.bounds;
+                if (c.isTrigger || c.attachedRigidbody != null || p.x < b.min.x || p.x > b.max.x || p.z < b.min.z || p.z > b.max.z) continue;
+                if (Mathf.Abs(b.max.y - p.y) < gap) { gap = Mathf.Abs(b.max.y - p.y); best = new Vector3(p.x, b.max.y, p.z); }
+            }
+            return best;
         }
 
         public Vector3 destination { get { return hasPathFlag ? dest : MeshPos; } set { SetDestination(value); } }
