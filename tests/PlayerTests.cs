@@ -138,6 +138,8 @@ public class PlayerTests
         Assert.True(p.GetComponent<PlayerMovement>().enabled);
         Assert.Same(p.transform, Camera.main.transform.parent.GetComponent<SmoothFollow>().target);
         Assert.False(p.GetGameOver);
+        // Standing again, the head is back at its height above the feet.
+        Assert.Equal(1.7f, p.Head.position.y - p.transform.position.y, 2);
 
         // A spear thrown at the player hurts; the shield holds the player still for five seconds,
         // then the player walks again.

@@ -60,7 +60,7 @@ namespace UnityEngine {
             if (this is MonoBehaviour) Engine.Call((MonoBehaviour)this, "Awake", null, false);
             Engine.Track(this);
         }
-        internal void CallEnable() { if (enableCalled) return; enableCalled = true; if (this is MonoBehaviour) Engine.Call((MonoBehaviour)this, "OnEnable", null, false); }
+        internal virtual void CallEnable() { if (enableCalled) return; enableCalled = true; if (this is MonoBehaviour) Engine.Call((MonoBehaviour)this, "OnEnable", null, false); }
         internal void CallDisable() { if (!enableCalled) return; enableCalled = false; if (this is MonoBehaviour) Engine.Call((MonoBehaviour)this, "OnDisable", null, false); }
 
         internal override void DestroyComponent(bool wasActive) {

@@ -1,4 +1,4 @@
-// Stand-in for Mecanim: Animator, its state info, runtime and override controllers, IK goals, target matching and the humanoid bone list. No pose is computed; parameters, weights and IK goals keep what is set, and each layer's state runs on Time.time so that waits on normalizedTime and transitions end.
+// Stand-in for Mecanim: Animator, its state info, runtime and override controllers, IK goals, target matching and the humanoid bone list. No pose is computed; parameters, weights and IK goals keep what is set, and each layer's state runs on Time.time so that waits on normalizedTime and transitions end. Enabled again (after a ragdoll), it puts the transforms under it back to the local pose they had when it first ran, as the engine poses them from its clips.
 using System.Collections.Generic;
 using System.Text;
 
@@ -66,6 +66,7 @@ namespace UnityEngine {
         class Layer { public string current = null; public float currentStart; public string next; public float nextStart, transitionEnd; public float weight; }
         class Match { public Vector3 position; public Quaternion rotation; public MatchTargetWeightMask mask; public float targetTime; public string state; }
         class Goal { public Vector3? position; public Quaternion? rotation; public float positionWeight, rotationWeight; }
+        class Bone { public Transform t; public Vector3 position; public Quaternion rotation; }
 
         Dictionary<int, float> floats = new Dictionary<int, float>();
         Dictionary<int, int> ints = new Dictionary<int, int>();
@@ -73,6 +74,7 @@ namespace UnityEngine {
         Dictionary<int, Layer> layers = new Dictionary<int, Layer>();
         Dictionary<AvatarIKGoal, Goal> goals = new Dictionary<AvatarIKGoal, Goal>();
         Match match;
+        List<Bone> pose;
         float clock, clockAt, speedValue = 1f;
         Vector3 lookAtPosition;
         float lookAtWeight;
@@ -89,8 +91,20 @@ namespace UnityEngine {
             layers = new Dictionary<int, Layer>();
             goals = new Dictionary<AvatarIKGoal, Goal>();
             match = null;
+            pose = null;
             clock = 0f; clockAt = Time.time;
             lock (live) live.Add(this);
+        }
+
+        // ---- the pose: the transforms under it as they were when it first ran, put back when it is enabled again ----
+        void RecordPose() {
+            pose = new List<Bone>();
+            foreach (Transform t in GetComponentsInChildren<Transform>(true)) if (t != transform) pose.Add(new Bone { t = t, position = t.localPosition, rotation = t.localRotation });
+        }
+        internal override void CallEnable() {
+            if (!enableCalled && pose != null)
+                foreach (Bone b in pose) if (b.t && b.t.IsChildOf(transform)) { b.t.localPosition = b.position; b.t.localRotation = b.rotation; }
+            base.CallEnable();
         }
 
         // ---- hashes and parameters ----
@@ -268,6 +282,7 @@ namespace UnityEngine {
             lock (live) { live.RemoveAll(a => a.destroyed); all = live.ToArray(); }
             foreach (Animator a in all) {
                 if (a.destroyed || !a.enabled || a.gameObject == null || !a.gameObject.activeInHierarchy || a.gameObject.isAsset) continue;
+                if (a.pose == null) a.RecordPose();
                 a.CheckMatch();
                 foreach (Component c in a.gameObject.GetComponents(typeof(MonoBehaviour)))
                     if (!c.destroyed && ((MonoBehaviour)c).enabled && ((MonoBehaviour)c).started) Engine.Call((MonoBehaviour)c, "OnAnimatorMove", null, false);
