@@ -216,7 +216,10 @@ public static class Scenes {
         hips.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.3f, 0.3f, 0.2f);
         hips.gameObject.AddComponent<Rigidbody>().isKinematic = true;
         Transform chest = Bone(hips, "Chest", new Vector3(0f, 0.4f, 0f));
-        Bone(chest, "Head", new Vector3(0f, 0.3f, 0f));
+        Transform head = Bone(chest, "Head", new Vector3(0f, 0.3f, 0f));
+        head.gameObject.layer = LayerMask.NameToLayer("Ragdoll");
+        head.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.2f, 0.25f, 0.25f);
+        head.gameObject.AddComponent<Rigidbody>().isKinematic = true;
         Bone(Bone(chest, "RightLowerArm", new Vector3(0.4f, 0f, 0f)), "RightHand", new Vector3(0.25f, 0f, 0f));
         Player player = go.AddComponent<Player>();
         player.FloorLayer = 1 << LayerMask.NameToLayer("Floors");

@@ -117,6 +117,26 @@ public class PlayerTests
     }
 
     [Fact]
+    public void AHardLandingWithALifelineLeftHurtsAndRaisesTheShield()
+    {
+        Player p = World.NewLevel(Vector3.zero);
+        p.Lifelines = 1;
+        World.NewWall(new Vector3(0, 2, 0), new Vector3(2, 4, 2));
+        p.transform.position = new Vector3(0, 4, 0);
+        Engine.Run(20);
+        List<string> log = World.GuardLog();
+        // Walking off the edge of a 4 m wall top: the landing costs 25 to 40 health once, and the
+        // shield holds the player still; then the player walks again.
+        Walk(p, 80, KeyCode.W);
+        Assert.Equal(0, p.transform.position.y, 2);
+        Assert.InRange(p.Health, 60, 75);
+        Assert.True(Walk(p, 50, KeyCode.W) < 0.1f);
+        Engine.Run(200);
+        Assert.True(Walk(p, 50, KeyCode.W) > 1.5f);
+        Assert.DoesNotContain(log, l => l.StartsWith("Error") || l.StartsWith("Exception"));
+    }
+
+    [Fact]
     public void DamageKnocksBackIntoARagdollThatGetsUpAndASpearRaisesTheShield()
     {
         Player p = World.NewLevel(Vector3.zero);
