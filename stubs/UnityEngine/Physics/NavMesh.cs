@@ -115,7 +115,7 @@ namespace UnityEngine {
             if (step <= 1e-6f) { vel = Vector3.zero; return; }
             Vector3 dir = to / dist, move = dir * step;
             vel = move / dt;
-            simPos = OnMesh(simPos.Value + move) + Offset;
+            simPos = OnMesh(MeshPos + move) + Offset;
             if (updatePosition) transform.position = simPos.Value;
             Vector3 flat = new Vector3(dir.x, 0f, dir.z);
             if (updateRotation && flat.sqrMagnitude > 1e-8f) {
