@@ -21,15 +21,19 @@ public class AmbientSource : MonoBehaviour {
 	}
 	
 	void  OnTriggerEnter (Collider other) {
-		if (fading == false)	
-			if (Player.Get && other.transform == Player.Get.transform)
-				StartCoroutine(Fade(true));	
+		if (Player.Get && other.transform == Player.Get.transform) {
+			if (fading)
+				StopAllCoroutines();
+			StartCoroutine(Fade(true));
+		}
 	}
 	
 	void  OnTriggerExit (Collider other) {
-		if (fading == false)	
-			if (Player.Get && other.transform == Player.Get.transform)
-				StartCoroutine(Fade(false));
+		if (Player.Get && other.transform == Player.Get.transform) {
+			if (fading)
+				StopAllCoroutines();
+			StartCoroutine(Fade(false));
+		}
 	}
 	
 	
