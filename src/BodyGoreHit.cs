@@ -32,6 +32,10 @@ public class BodyGoreHit : MonoBehaviour
     // -----------------
     void Start()
     {
+        if (m_Decals)
+        {
+            return;
+        }
 
         // With no prefab assigned, the game's shared skinned blood decal is used.
         if (!decalsPrefab)
