@@ -179,7 +179,7 @@ public class CamEffects : MonoBehaviour {
 	
 	// Red Screen
 	public void RedScreen(float time) {
-		StartCoroutine(RedRum(time));
+		StartCoroutine("RedRum", time);
 	}
 	
 	IEnumerator RedRum(float time) {
@@ -242,9 +242,8 @@ public class CamEffects : MonoBehaviour {
 			Destroy(gameObject.GetComponent<MotionBlur>());
 		}
 		
-		gameObject.AddComponent<MotionBlur>();
 		MotionBlur mb;
-		mb = gameObject.GetComponent<MotionBlur>();
+		mb = gameObject.AddComponent<MotionBlur>();
 		
 		mb.enabled = true;
 		mb.blurAmount = blurAmount;
