@@ -102,6 +102,7 @@ public class CarSpawner : MonoBehaviour {
 		
 		if(CurrentCar) {
 			Destroy(CurrentCar);
+			CurrentCar = null;
 		}
 		
 		// With the defaults 10 and 10, the wait is between 0 and 20 seconds.
