@@ -20,6 +20,7 @@ public class CharacterIK : MonoBehaviour {
 	public void LookAt(float time, Vector3 position) {
 		lTimer = Time.time+time;
 		LookAtPosition = position;
+		newTarget = position;
 	}
 	void OnAnimatorIK(int layer) {
 		if(GetComponent<Animator>()) {
