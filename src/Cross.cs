@@ -104,7 +104,10 @@ public class Cross : MonoBehaviour
 				this.CrossMesh.light.intensity = 0.25f + this.manaTimer * 0.25f;
 				// Pitch rises as the player closes in: cdist 1 gives 2.5, cdist 2.5 gives 1.75.
 				this.CrossMesh.audio.pitch = (6f - this.cdist) * 0.5f;
-				this.RadiusIndicator.renderer.material.SetColor("_TintColor", Color.Lerp(Color.black, Color.red, param));
+				if (this.RadiusIndicator)
+				{
+					this.RadiusIndicator.renderer.material.SetColor("_TintColor", Color.Lerp(Color.black, Color.red, param));
+				}
 				this.myrend.material.SetColor("_GlowColor", Color.Lerp(Color.black, Color.red, param));
 				this.myrend.material.SetFloat("_GlowStrength", 5f);
 				// manaTimer swings between about 0 and 1, faster when closer, e.g. at cdist 1 it
@@ -145,7 +148,10 @@ public class Cross : MonoBehaviour
 			{
 				this.myrend.material.SetColor("_GlowColor", Color.Lerp(Color.red, Color.black, Time.deltaTime * 10f));
 				this.CrossMesh.light.intensity -= Time.deltaTime;
-				this.RadiusIndicator.renderer.material.SetColor("_TintColor", Color.Lerp(Color.red, Color.white, Time.deltaTime * 10f));
+				if (this.RadiusIndicator)
+				{
+					this.RadiusIndicator.renderer.material.SetColor("_TintColor", Color.Lerp(Color.red, Color.white, Time.deltaTime * 10f));
+				}
 				// Light dims by 1 per second; the mesh is destroyed at zero, e.g. from 0.5 after
 				// 0.5 s.
 				if (this.CrossMesh.light.intensity <= 0f)
@@ -158,7 +164,7 @@ public class Cross : MonoBehaviour
 				this.myrend.material.SetColor("_GlowColor", Color.black);
 			}
 			// Tint alpha fades by 0.25 per second and stops at 0.1 or below.
-			if (this.RadiusIndicator.renderer.material.GetColor("_TintColor").a > 0.1f)
+			if (this.RadiusIndicator && this.RadiusIndicator.renderer.material.GetColor("_TintColor").a > 0.1f)
 			{
 				this.RadiusIndicator.renderer.material.SetColor("_TintColor", this.RadiusIndicator.renderer.material.GetColor("_TintColor") - Color.white * Time.deltaTime * 0.25f);
 			}
