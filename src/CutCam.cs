@@ -114,6 +114,11 @@ public class CutCam : MonoBehaviour
 				HUD.Get.HudEnabled = true;
 				base.transform.camera.enabled = false;
 				MainGame.Get.CutsceneRunning = false;
+				if (this.gamespeed < 1f)
+				{
+					Time.timeScale = 1f;
+					Time.fixedDeltaTime = 0.02f;
+				}
 				Player.Get.CinematicZoom = false;
 				Player.Get.GetComponent<PlayerMovement>().StopMovement(false);
 				if (base.GetComponent<Animation>())
