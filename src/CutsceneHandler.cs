@@ -37,6 +37,8 @@ public class CutsceneHandler : MonoBehaviour
 
 	private AVProWindowsMediaGUIDisplay avdisplay;
 
+	private Color avdisplaycolor;
+
 	public bool fadeout = true;
 
 	private static CutsceneHandler _instance = null;
@@ -75,7 +77,8 @@ public class CutsceneHandler : MonoBehaviour
 
 	/// <summary>
 	/// Each line is "frame|text"; lines without '|' are skipped, text after a second '|' is
-	/// dropped, and an unparsable frame becomes 0. Subtitles are appended to the list.
+	/// dropped, and an unparsable frame becomes 0. Subtitles are appended to the list, which LoadCutscene
+	/// empties first.
 	/// </summary>
 	private void ReadSubtitles()
 	{
@@ -168,6 +171,10 @@ public class CutsceneHandler : MonoBehaviour
 			if (this.avdisplay == null)
 			{
 				this.avdisplay = this.avplayer.GetComponent<AVProWindowsMediaGUIDisplay>();
+				if (this.avdisplay != null)
+				{
+					this.avdisplaycolor = this.avdisplay._color;
+				}
 			}
 			else
 			{
@@ -249,6 +256,12 @@ public class CutsceneHandler : MonoBehaviour
 					name.ToLower(),
 					".subs"
 				}));
+			}
+			this.Subtitles.Clear();
+			this.cursub = 0;
+			if (this.avdisplay != null)
+			{
+				this.avdisplay._color = this.avdisplaycolor;
 			}
 			// A missing subtitle file only logs a warning; the movie still plays.
 			if (this.subtitlefile.Exists)
