@@ -6,6 +6,21 @@ public class Destroy : MonoBehaviour {
 	private float _time;
 	public float timer = 5;
 	public bool destroy = true;
+	private bool _faded;
+	private Renderer[] _renderers;
+	private Material[][] _materials;
+	private Projector _projector;
+	private Material _projectorMaterial;
+
+	void Awake()
+	{
+		_renderers = GetComponentsInChildren<Renderer>(true);
+		_materials = new Material[_renderers.Length][];
+		for(int i = 0; i < _renderers.Length; i++)
+			_materials[i] = _renderers[i].sharedMaterials;
+		_projector = GetComponentInChildren<Projector>();
+		if(_projector) _projectorMaterial = _projector.material;
+	}
 
     /// <summary>
     /// Restarts the countdown every time the object is enabled, so pooled objects can be reused.
@@ -13,6 +28,13 @@ public class Destroy : MonoBehaviour {
     public void OnEnable()
     {
         _time = timer;
+        if(_faded)
+        {
+            _faded = false;
+            for(int i = 0; i < _renderers.Length; i++)
+                if(_renderers[i]) _renderers[i].sharedMaterials = _materials[i];
+            if(_projector) _projector.material = _projectorMaterial;
+        }
     }
     void Update()
 	{
@@ -46,6 +68,7 @@ public class Destroy : MonoBehaviour {
 	/// </summary>
 	IEnumerator FadeOut()
 	{
+		_faded = true;
 		Projector projector = gameObject.GetComponentInChildren<Projector>();
 		if(projector) {
 			// Copies the projector material so the fade does not change other projectors that
