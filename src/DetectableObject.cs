@@ -107,7 +107,7 @@ public class DetectableObject : MonoBehaviour {
 				navblock = MainGame.Get.SetNavBlock(transform, 2 , 5);
 			break;
 		case DetectType.SUPERNATURAL:
-			icon.localScale = Vector3.one;
+			if(icon) icon.localScale = Vector3.one;
 			if(MainGame.Get)
 			 {
 				EnemyScript enemy = other.transform.root.transform.GetComponent<EnemyScript>();
@@ -118,8 +118,8 @@ public class DetectableObject : MonoBehaviour {
 			 }
 			break;
 		case DetectType.DEATH:
-			 icon.localScale = Vector3.one;
-			if(icon.renderer.enabled && audio) audio.Play();
+			 if(icon) icon.localScale = Vector3.one;
+			if(icon && icon.renderer.enabled && audio) audio.Play();
 			if(MainGame.Get) MainGame.Get.Death(transform, 5, false);
 			break;
 		}

@@ -61,7 +61,8 @@ public partial class EnemyScript : MonoBehaviour
             SetPanicValue(5);
             return;
         }
-        trans.GetComponent<DetectableObject>().icon.SendMessage("FadeIn");
+        Transform icon = trans.GetComponent<DetectableObject>().icon;
+        if (icon) icon.SendMessage("FadeIn");
         Debug.DrawRay(head.position, targetPos, Color.yellow, 1);
         // helpDead marks the body sequence as running and is also checked in the early return
         // above, so only one DetectingDeath runs per enemy.
