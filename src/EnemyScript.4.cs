@@ -179,9 +179,13 @@ public partial class EnemyScript : MonoBehaviour
             stimer -= Time.deltaTime;
             backuptimer += Time.deltaTime;
 
-            // The approach is capped at 20 seconds. Getting within 0.75 units horizontally also
-            // ends the sequence here, back in Normal state, without first aid or removal.
-            if (backuptimer > 20 || Vector3.Distance((Vector3)Extend.xz(posi),(Vector3)Extend.xz(transform.position)) < 0.75f)
+            // The approach is capped at 20 seconds. Getting within 0.75 units horizontally ends
+            // the approach and moves on to first aid.
+            if (Vector3.Distance((Vector3)Extend.xz(posi),(Vector3)Extend.xz(transform.position)) < 0.75f)
+            {
+                break;
+            }
+            if (backuptimer > 20)
             {
                 SetBillboard(BillboardEnum.None);
                 SetState(State.Normal);
