@@ -751,9 +751,8 @@ public partial class EnemyScript : MonoBehaviour
         if(MainGame.Get.MenuStack.Count >0)
         { return; }
 
-        // The check requires 10 × MCAttack mana, but 10 / MCAttack is spent; the two match only
-        // when MCAttack is 1.
-        if (Player.Get.Mana < (10) * PlayerSkills.Get.MCAttack)
+        // The check requires the same 10 / MCAttack mana that a swing spends.
+        if (Player.Get.Mana < (10) / PlayerSkills.Get.MCAttack)
         {
             Player.Get.SetScreenText("NOT ENOUGH MANA!");
             return;
