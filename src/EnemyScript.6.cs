@@ -786,7 +786,7 @@ public partial class EnemyScript : MonoBehaviour
 			// and, for temporary sources, destroys the source.
 			while (source.isPlaying && CalculateSoundPaths())
 			{
-				if (MainGame.Get.CutsceneRunning)
+				if (MainGame.Get.CutsceneRunning && !list[rand].cutsceneline)
 				{
 					source.Pause();
 				}
