@@ -512,6 +512,7 @@ public partial class EnemyScript : MonoBehaviour
                         nav.Continue();
 
                     isSlipping = true;
+                    slipTimer = 0;
                     StartCoroutine(Slippery());
                 }
                 else
