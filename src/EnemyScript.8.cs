@@ -282,9 +282,9 @@ public partial class EnemyScript : MonoBehaviour {
 	IEnumerator ChokePoisonSeq() {
 		Debug.Log ("Okay he is dead.");
 		PlayAnimation("Choke");
-		// The wait only holds while a transition is in progress. Once the state has settled, the
-		// loop exits at once whatever the normalized time is.
-		while (animatr.IsInTransition(0) && (animatr.GetCurrentAnimatorStateInfo(0).normalizedTime < 0.6f))
+		// The wait holds while a transition is in progress and until 60% of the state has
+		// played.
+		while (animatr.IsInTransition(0) || (animatr.GetCurrentAnimatorStateInfo(0).normalizedTime < 0.6f))
 			yield return null;
 
 		ragdoll.EnableRagdoll();
@@ -408,7 +408,7 @@ public partial class EnemyScript : MonoBehaviour {
 		// The enemy is held in "Burn" for at most 10 seconds, checked every 0.15 s. The hold ends
 		// early once the enemy is dead or incapacitated.
 		while (state != State.Dead && state != State.Incapacitated && animatr && leaveAfter > Time.time) {
-			AnimatorStateInfo info = animatr.GetNextAnimatorStateInfo(0);
+			AnimatorStateInfo info = animatr.IsInTransition(0) ? animatr.GetNextAnimatorStateInfo(0) : animatr.GetCurrentAnimatorStateInfo(0);
 			if (!info.IsName("Burn")) {
 				animatr.CrossFade("Burn", 0.05f);
 			}
