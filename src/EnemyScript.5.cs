@@ -300,6 +300,7 @@ public partial class EnemyScript : MonoBehaviour
             breakAnim = true;
             GetComponent<AudioSource>().Stop();
             SpeakSource.Stop();
+            Transform heldExt = !exting ? null : rightHand.childCount > 0 ? rightHand.GetChild(0) : lastUsedItem ? lastUsedItem.transform : null;
             EmptyHands();
             // Drops carried items as loot before colliders are destroyed.
             OpenInventory();
@@ -337,16 +338,16 @@ public partial class EnemyScript : MonoBehaviour
                 }
             }
 
-            // A held extinguisher gets its colliders back and is registered again, so it can be
-            // picked up.
-            if (exting && rightHand.childCount > 0)
+            // An extinguisher held or being fetched gets its colliders back and is registered again,
+            // so it can be picked up.
+            if (heldExt)
             {
-                Collider[] coll = rightHand.GetChild(0).GetComponents<Collider>();
+                Collider[] coll = heldExt.GetComponents<Collider>();
                 foreach (Collider c in coll)
                 {
                     c.enabled = true;
                 }
-                MainGame.Get.Extinguishers.Add(rightHand.GetChild(0).gameObject);
+                MainGame.Get.Extinguishers.Add(heldExt.gameObject);
             }
 
             Collider[] collidders = gameObject.GetComponents<Collider>();

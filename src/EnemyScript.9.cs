@@ -202,14 +202,14 @@ public partial class EnemyScript : MonoBehaviour
 		// Interrupted??
 		if (state == State.Dead || !animatr || state == State.Mindcontrol || burning || electrified)
 		{
-			QuitExtinguishing();
+			QuitExtinguishing(ext);
 			yield break;
 		}
 
 		yield return new WaitForSeconds(0.2f);
 		if (state == State.Dead || !animatr)
 		{
-			QuitExtinguishing();
+			QuitExtinguishing(ext);
 			yield break;
 		}
 
@@ -221,7 +221,8 @@ public partial class EnemyScript : MonoBehaviour
 		// Interrupted??
 		if (state == State.Dead || !animatr || state == State.Mindcontrol || burning || electrified)
 		{
-			QuitExtinguishing();
+			if (ext.parent == grabber.transform) grabber.RemoveReference();
+			QuitExtinguishing(ext);
 			yield break;
 		}
 		// An empty grabber means the pickup failed; the extinguisher is put back in the list
