@@ -191,7 +191,7 @@ public partial class EnemyScript : MonoBehaviour
     /// </summary>
     private void PullByArm()
     {
-        Speak(voicepack.Busted, false, true);
+        if (voicepack) Speak(voicepack.Busted, false, true);
         nav.Stop();
         Player.Get.LifeLine();
         Instantiate(MainGame.Get.DevilsArm, transform.position + Vector3.up * 0.1f, Quaternion.identity);
@@ -776,7 +776,7 @@ public partial class EnemyScript : MonoBehaviour
             breakSit = true;
             breakAnim = true;
             startedInvestigation = true;
-            Speak(voicepack.Wondering);
+            if (voicepack) Speak(voicepack.Wondering);
             SpawnNotifyIcon();
             SetState(State.Investigate);
             StartCoroutine(Investigate(point));

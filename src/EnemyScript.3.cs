@@ -140,7 +140,7 @@ public partial class EnemyScript : MonoBehaviour
                     if (!burning && !electrified)
                     {
                         nav.SetDestination(Player.Get.transform.position);
-                        Speak(voicepack.Busted, false, false);
+                        if (voicepack) Speak(voicepack.Busted, false, false);
                         SetState(State.Aggressive);
                         breakSit = true;
                         breakAnim = true;
@@ -699,7 +699,7 @@ public partial class EnemyScript : MonoBehaviour
 
         if (dot > 0.95f)
         {
-            Speak(voicepack.Wondering, false, false);
+            if (voicepack) Speak(voicepack.Wondering, false, false);
             Debug.Log("anim head hit");
 
             animatr.CrossFade("Head Hit", 0.2f);
@@ -731,7 +731,7 @@ public partial class EnemyScript : MonoBehaviour
         if (dot > scareDot && sawPlayer)
         {
             SetSuspicionValue(1);
-            Speak(voicepack.Busted, false, false);
+            if (voicepack) Speak(voicepack.Busted, false, false);
             SetState(State.Normal);
         }
         else
@@ -912,7 +912,7 @@ public partial class EnemyScript : MonoBehaviour
         }
 
         greetingTimer = Time.time + rand;
-        Speak(voicepack.MeetPlayer, false, false);
+        if (voicepack) Speak(voicepack.MeetPlayer, false, false);
         LookAt(3f, Player.Get.transform);
     }
 

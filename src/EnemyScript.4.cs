@@ -253,7 +253,7 @@ public partial class EnemyScript : MonoBehaviour
                     // The state is assigned directly, not through SetState, and it stays
                     // Aggressive, so ReturnHome at the end is skipped.
                     state = State.Aggressive;
-                    Speak(voicepack.Busted, false, false);
+                    if (voicepack) Speak(voicepack.Busted, false, false);
                     MainGame.Get.SpawnBillboard(Player.Get.Head.position);
                     // Zeroing the time ends the loop on the next check, but the body is still
                     // removed below.
@@ -406,13 +406,13 @@ public partial class EnemyScript : MonoBehaviour
         if (isPlayer)
         {
             SetSuspicionValue(5);
-            Speak(voicepack.Busted, false, false);
+            if (voicepack) Speak(voicepack.Busted, false, false);
         }
         else
         {
             if (!BusyStates())
             {
-                Speak(voicepack.Findbody, false, false);
+                if (voicepack) Speak(voicepack.Findbody, false, false);
                 nav.SetDestination(es.transform.position);
             }
         }
@@ -424,14 +424,14 @@ public partial class EnemyScript : MonoBehaviour
         {
             Debug.Log("Spotted player breaking a protected object.");
             SetSuspicionValue(5);
-            Speak(voicepack.Busted, false, false);
+            if (voicepack) Speak(voicepack.Busted, false, false);
         }
         else
         {
             if (!BusyStates())
             {
                 Debug.Log("Spotted protected object breaking.");
-                Speak(voicepack.Wondering, false, false);
+                if (voicepack) Speak(voicepack.Wondering, false, false);
                 nav.SetDestination(trans.position);
             }
         }
@@ -439,7 +439,7 @@ public partial class EnemyScript : MonoBehaviour
     void BreakObject(Transform trans)
     {
         LookAt(2, trans);
-        Speak(voicepack.Wondering, false, false);
+        if (voicepack) Speak(voicepack.Wondering, false, false);
     }
 
     /// <summary>
@@ -550,7 +550,7 @@ public partial class EnemyScript : MonoBehaviour
                 StartCoroutine(RunAwayFromDanger(t));
                 SetBillboard(BillboardEnum.Hostile);
                 MainGame.Get.WorldText("DANGER!", t.position + Vector3.up, 3, 1, Color.red);
-                Speak(voicepack.Wondering, false, false);
+                if (voicepack) Speak(voicepack.Wondering, false, false);
                 Audio.Get.HudSound(Audio.Get.HudSnd_Supernatural);
                 // Only non-fire dangers are throttled, to one reaction every 5 seconds.
                 dangerTimer = Time.time + 5;

@@ -233,7 +233,7 @@ public partial class EnemyScript : MonoBehaviour
 			}
 			else
 			{
-				StartCoroutine(PanicRoutine());
+				StartCoroutine("PanicRoutine");
 			}
 
 		}

@@ -650,7 +650,7 @@ public partial class EnemyScript : MonoBehaviour
         }
         SpeakSource.Stop();
         animatr.SetBool("Loop", false);
-        Speak(voicepack.Wondering, false, false);
+        if (voicepack) Speak(voicepack.Wondering, false, false);
         Debug.Log("FadeOut");
         animatr.CrossFade("SlipEnd", 0.2f);
 

@@ -398,8 +398,8 @@ public partial class EnemyScript : MonoBehaviour
 		}
 		ragdoll = GetComponent<Ragdoll>();
 		
-		GetComponent<Hackable>().infillMode = LimbHacker.Infill.Sloppy;
-		if(GetComponent<Hackable>().severables.Contains(animatr.GetBoneTransform(HumanBodyBones.Chest)))
+		if(GetComponent<Hackable>()) GetComponent<Hackable>().infillMode = LimbHacker.Infill.Sloppy;
+		if(GetComponent<Hackable>() && GetComponent<Hackable>().severables.Contains(animatr.GetBoneTransform(HumanBodyBones.Chest)))
 		{
 			GetComponent<Hackable>().severables.Remove(animatr.GetBoneTransform(HumanBodyBones.Chest));
 		}
@@ -733,8 +733,8 @@ public partial class EnemyScript : MonoBehaviour
 					{
 						// The routine is stopped and started again so the panic sequence restarts
 						// each time the enemy faces a nearby player.
-						StopCoroutine(PanicRoutine());
-						StartCoroutine(PanicRoutine());
+						StopCoroutine("PanicRoutine");
+						StartCoroutine("PanicRoutine");
 					}
 				}
 			break;
@@ -787,7 +787,7 @@ public partial class EnemyScript : MonoBehaviour
 						speakRandomizer = Time.time + UnityEngine.Random.Range(4, 10);
 						if (Audio.Get)
 						{
-							Speak(voicepack.MeetPlayer, false, false);
+							if (voicepack) Speak(voicepack.MeetPlayer, false, false);
 						}
 					}
 				}
@@ -812,7 +812,7 @@ public partial class EnemyScript : MonoBehaviour
 			if(detectedTimer < 0)
 			{
 				SetBillboard(BillboardEnum.None);
-				Speak(voicepack.Wondering,false,false);
+				if(voicepack != null) Speak(voicepack.Wondering,false,false);
 				detected = false;
 				detectedTimer = 1;
 			}
