@@ -62,9 +62,8 @@ public class EnemySelector : MonoBehaviour {
 				t.renderer.enabled = false;
 		}
 		
-		// The index is not range-checked; a selection left over from a child list that has since
-		// shrunk throws here.
-		if(hairTrans[iHair] != null)
+		// A selection left over from a child list that has since shrunk shows nothing in that slot.
+		if(iHair < hairTrans.Count && hairTrans[iHair] != null)
 			hairTrans[iHair].renderer.enabled = true;	
 		
 		foreach(Transform t in headTrans){
@@ -72,7 +71,7 @@ public class EnemySelector : MonoBehaviour {
 				t.renderer.enabled = false;
 		}
 		
-		if(headTrans[iHead] != null)
+		if(iHead < headTrans.Count && headTrans[iHead] != null)
 			headTrans[iHead].renderer.enabled = true;
 		
 		foreach(Transform t in jacketTrans){
@@ -80,7 +79,7 @@ public class EnemySelector : MonoBehaviour {
 				t.renderer.enabled = false;
 		}
 
-		if(jacketTrans[iJacket] != null)
+		if(iJacket < jacketTrans.Count && jacketTrans[iJacket] != null)
 			jacketTrans[iJacket].renderer.enabled = true;
 		
 		foreach(Transform t in shirtTrans){
@@ -88,7 +87,7 @@ public class EnemySelector : MonoBehaviour {
 				t.renderer.enabled = false;
 		}
 
-		if(shirtTrans[iShirt] != null)
+		if(iShirt < shirtTrans.Count && shirtTrans[iShirt] != null)
 			shirtTrans[iShirt].renderer.enabled = true;
 		
 		foreach(Transform t in pantsTrans){
@@ -96,7 +95,7 @@ public class EnemySelector : MonoBehaviour {
 				t.renderer.enabled = false;
 		}
 
-		if(pantsTrans[iPants] != null)
+		if(iPants < pantsTrans.Count && pantsTrans[iPants] != null)
 			pantsTrans[iPants].renderer.enabled = true;
 		
 		foreach(Transform t in shoesTrans){
@@ -104,7 +103,7 @@ public class EnemySelector : MonoBehaviour {
 				t.renderer.enabled = false;
 		}
 
-		if(shoesTrans[iShoes] != null)
+		if(iShoes < shoesTrans.Count && shoesTrans[iShoes] != null)
 			shoesTrans[iShoes].renderer.enabled = true;
 		
 		SetShaderRecursive(GetComponentsInChildren<Transform>());
@@ -222,14 +221,16 @@ public class EnemySelector : MonoBehaviour {
 			foreach(var bone in tempBones)
 				bones.Add(bone);
 			
-			// A renderer without a main texture adds no packer rect, so later meshes would read
-			// the wrong rect.
+			// A renderer without a main texture adds a plain placeholder, so every renderer keeps
+			// its own packer rect.
 			if(((Renderer)renderer).material.mainTexture != null)
 				textures.Add(renderers[i].renderer.material.mainTexture as Texture2D);
+			else
+				textures.Add(Texture2D.whiteTexture);
 			var ci = new CombineInstance();
 			ci.mesh = renderer.sharedMesh;
 			verts[i] = ci.mesh.vertexCount;
-			ci.transform = renderer.transform.localToWorldMatrix;
+			ci.transform = transform.worldToLocalMatrix * renderer.transform.localToWorldMatrix;
 			combine.Add(ci);
 			
 			Object.DestroyImmediate(renderer.gameObject);
@@ -240,7 +241,7 @@ public class EnemySelector : MonoBehaviour {
 		{
 			// Bind poses are built from the bones where they stand now, so the merge should run in
 			// the pose the meshes were skinned in.
-			bindPoseList.Add(bones[i].worldToLocalMatrix * transform.worldToLocalMatrix);
+			bindPoseList.Add(bones[i].worldToLocalMatrix * transform.localToWorldMatrix);
 		}
 		
 		// Build the mesh using the combine instances
@@ -249,7 +250,7 @@ public class EnemySelector : MonoBehaviour {
 		meshRenderer.sharedMesh.CombineMeshes(combine.ToArray(), true, true);
 		
 		var texture = new Texture2D(128, 128);
-		// Rects come back in the order of the texture array, one per renderer that had a texture.
+		// Rects come back in the order of the texture array, one per renderer.
 		Rect[] packer = texture.PackTextures(textures.ToArray(),0);
 		Vector2[] oldUV = meshRenderer.sharedMesh.uv;
 		Vector2[] uv = new Vector2[oldUV.Length];
@@ -258,17 +259,17 @@ public class EnemySelector : MonoBehaviour {
 		var offset = 0;
 		for (var i = 0; i < uv.Length; i++)
 		{
-			// Scales the old UV into that renderer's rect, e.g. a rect 0.5..1 in x maps u 0.5 to
-			// 0.75.
-			uv[i].x = Mathf.Lerp(packer[texIndex].xMin, packer[texIndex].xMax, oldUV[i].x);
-			uv[i].y = Mathf.Lerp(packer[texIndex].yMin, packer[texIndex].yMax, oldUV[i].y);			
-			// Moves to the next rect after the current mesh's vertices; the switch happens after
+			// Moves to the next rect after the current mesh's vertices; the switch happens before
 			// the boundary vertex is written.
 			if (i >= (verts[texIndex] + offset))
 			{
 				offset += verts[texIndex];
 				texIndex++;
 			}
+			// Scales the old UV into that renderer's rect, e.g. a rect 0.5..1 in x maps u 0.5 to
+			// 0.75.
+			uv[i].x = Mathf.Lerp(packer[texIndex].xMin, packer[texIndex].xMax, oldUV[i].x);
+			uv[i].y = Mathf.Lerp(packer[texIndex].yMin, packer[texIndex].yMax, oldUV[i].y);			
 		}
 		
 		var material = new Material(Shader.Find("Diffuse"));

@@ -54,8 +54,10 @@ namespace UnityEngine {
 
     public sealed class Texture2D : Texture {
         Color[] pixels;
+        static Texture2D white;
 
         public Texture2D() : this(1, 1) { }
+        public static Texture2D whiteTexture { get { return white ?? (white = new Texture2D()); } }
         public Texture2D(int width, int height) : this(width, height, TextureFormat.ARGB32, true) { }
         public Texture2D(int width, int height, TextureFormat format, bool mipmap) {
             Resize(width, height);
