@@ -14,6 +14,7 @@ public class GUIPickup {
 		endTime = Time.time + duration;
 		startTime = Time.time;
 		message = msg;
+		XOffset = xOff;
 		scrollTime = scroll;
 	}
 

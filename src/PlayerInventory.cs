@@ -393,7 +393,7 @@ public class PlayerInventory : MonoBehaviour
 	/// </summary>
 	public void AddNotification(Item item, string msg, float duration = 2.4f, float fade = 0.2f)
 	{
-		addedItems.Add( new GUIPickup(item, duration, msg, fade ) );
+		addedItems.Add( new GUIPickup(item, duration, msg, scroll: fade ) );
 	}
 	
 	public void DrawNotification(GUIPickup pui, GUIStyle style)
