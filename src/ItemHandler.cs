@@ -79,6 +79,7 @@ public class ItemHandler : MonoBehaviour
                         if (distIT > 4)
                         {
                             Drop();
+                            return;
                         }
 						float curveOffset = 1f;
 						Collider col = Player.Get.DraggedItem.collider;
