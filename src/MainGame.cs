@@ -553,10 +553,10 @@ public partial class MainGame : MonoBehaviour {
 
                 if (es.MyPanicList.Contains(trans.gameObject)) continue;
 
-                // Compares absolute heights, not the signed difference. A death more than 2 units
-                // above the enemy, measured by |y|, only raises panic and leaves the enemy unable
-                // to react. Below this, the enemy handles the death normally.
-                if (Mathf.Abs(trans.position.y) - Mathf.Abs(es.transform.position.y) > 2f) {
+                // Compares the signed height difference. A death more than 2 units above the
+                // enemy only raises panic and leaves the enemy unable to react. Below this, the
+                // enemy handles the death normally.
+                if (trans.position.y - es.transform.position.y > 2f) {
                     Debug.Log("Death detected  too high ");
                     es.SetPanicValue(5);
                     unabletoreactList.Add(es.gameObject);
@@ -578,7 +578,7 @@ public partial class MainGame : MonoBehaviour {
 
                 // Same height rule as Death. Witnesses more than 2 units below the victim only get
                 // panic and never run the murder check.
-                if (Mathf.Abs(es.transform.position.y) - Mathf.Abs(other.transform.position.y) > 2f) {
+                if (es.transform.position.y - other.transform.position.y > 2f) {
                     unabletoreactList.Add(other.gameObject);
                     other.SetPanicValue(5);
                     continue;
@@ -1016,8 +1016,8 @@ public partial class MainGame : MonoBehaviour {
     {
         ExploderObjectInstance.transform.position = pos;
         ExploderObjectInstance.Explode();
-        // The effect spawns at this object's position, not at pos. radius and gore are unused.
-        Instantiate(Get.ExplosionEffect, this.gameObject.transform.position, Quaternion.identity);
+        // The effect spawns at pos. radius and gore are unused.
+        Instantiate(Get.ExplosionEffect, pos, Quaternion.identity);
     }
 
     public void ExplodeObject(GameObject gameObject)
