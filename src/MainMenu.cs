@@ -945,7 +945,7 @@ public class MainMenu : MonoBehaviour
         GUILayout.Space(200);
         // load is also true on the pass after a joystick confirm. Limiting it to Repaint keeps the
         // Layout pass from issuing a second load.
-        if (GUILayout.Button(HUD.Get.Accept, GUILayout.Width(20), GUILayout.Height(20)) || (load && Event.current.type == EventType.Repaint))
+        if ((GUILayout.Button(HUD.Get.Accept, GUILayout.Width(20), GUILayout.Height(20)) || (load && Event.current.type == EventType.Repaint)) && saveSelection >= 0 && saveSelection < SaveGames.Count)
         {
             MainGame.Get.saves.LoadGame(SaveGames[saveSelection].Name + "_" + SaveGames[saveSelection].Level);
         }
@@ -1981,7 +1981,7 @@ public class MainMenu : MonoBehaviour
             {
                 // (int) truncates the axis, so only full stick deflection (±1) steps the
                 // resolution.
-                MainGame.Get.SelectedProfile.options.g_resolution += (int)Input.GetAxis("JoyAxisX");
+                MainGame.Get.SelectedProfile.options.g_resolution = Mathf.Max(0, Mathf.Min(MainGame.Get.SelectedProfile.options.g_resolution + (int)Input.GetAxis("JoyAxisX"), Screen.resolutions.Length - 1));
                 nextButtonChange = 0;
             }
         }
