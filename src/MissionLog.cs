@@ -887,6 +887,7 @@ public class MissionLog : MonoBehaviour
 						{
 							selectedMission = Missio;
 							showNarrations = false;
+							showManual = false;
 						}
 						GUI.color = Color.white;
 						style.normal.background = null;
