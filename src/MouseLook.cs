@@ -317,8 +317,7 @@ public class MouseLook : MonoBehaviour
 	
 	
 	/// <summary>
-	/// Same as ZoomTimed with a fixed 2 second duration, except PlayerMovement is not checked for
-	/// null first.
+	/// Same as ZoomTimed with a fixed 2 second duration.
 	/// </summary>
 	public void Zoom (Transform target, float speed = 5)
 	{
@@ -328,7 +327,10 @@ public class MouseLook : MonoBehaviour
 		}
 		
 		MainGame.Get.AddMenu(this);
-		Player.Get.GetComponent<PlayerMovement>().StopMovement(true);
+		if (Player.Get.GetComponent<PlayerMovement>())
+		{
+			Player.Get.GetComponent<PlayerMovement>().StopMovement(true);
+		}
 		Player.Get.CinematicZoom = true;
 		zoomTarget = target;
 		
@@ -474,6 +476,15 @@ public class MouseLook : MonoBehaviour
 		}
 	}
 	
+	private void ShowPlayer ()
+	{
+		SkinnedMeshRenderer[] rends = GetComponentsInChildren<SkinnedMeshRenderer>();
+		foreach (SkinnedMeshRenderer rend in rends)
+		{
+			rend.renderer.enabled = true;
+		}
+	}
+	
 	/// <summary>
 	/// Scroll or trigger steps currentZoom between FPP and Zoom_8. The trigger repeats at most
 	/// every 0.1 seconds while it is held past 0.8. The distance actually used comes from
@@ -503,6 +514,10 @@ public class MouseLook : MonoBehaviour
 					currentZoom++;
 				}
 			}
+		}
+		if (collisionZoom != ZoomStates.FPP)
+		{
+			ShowPlayer();
 		}
 		switch (collisionZoom)
 		{
