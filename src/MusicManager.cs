@@ -15,6 +15,7 @@ public class MusicManager : MonoBehaviour {
 	public bool fading=false;
 	public bool changeRunning=false;
 	float nextChange=0;
+	private AudioSource crossfadeSource;
 	//Singleton
 	private static MusicManager _instance=null;
 	public static MusicManager Get{
@@ -128,6 +129,7 @@ public class MusicManager : MonoBehaviour {
 							if (lastSong!=null && lastSong.Contains(area.clipname) && lastArea && tmpSource && tmpSource.isPlaying&&lastArea.clipname.Contains(area.clipname)){
 								lastArea = area;
 								Debug.Log ("Last area fucked up");
+								changeRunning = false;
 								return;
 							}
 					   
@@ -145,6 +147,9 @@ public void ChangeSong(string song,bool areadisable = false) {
                         
         // Any fade or crossfade in progress is cut off before the old source is destroyed.
         StopAllCoroutines();
+        if (crossfadeSource) Destroy(crossfadeSource);
+        changeRunning = false;
+        fading = false;
         Destroy(tmpSource);
         DisableChanging = areadisable;
         tmpSource = gameObject.AddComponent<AudioSource>();
@@ -229,6 +234,7 @@ public void ChangeSong(string song,bool areadisable = false) {
             else
             {
                 AudioSource oldSource = tmpSource;
+                crossfadeSource = oldSource;
             
                 tmpSource = gameObject.AddComponent<AudioSource>();
 				tmpSource.volume = 0;
