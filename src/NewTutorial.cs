@@ -721,7 +721,7 @@ public class NewTutorial : MonoBehaviour
 		}
 		// Space is latched here and used in OnGUI by ConfirmText, because key-down is only true
 		// for one Update frame.
-		if (Input.GetKeyDown(KeyCode.Space) || Input.GetKey(KeyCode.JoystickButton0))
+		if (Input.GetKeyDown(KeyCode.Space) || Input.GetKeyDown(KeyCode.JoystickButton0))
 		{
 			this.spacePressed = true;
 		}
