@@ -211,10 +211,19 @@ public class PlayerInventory : MonoBehaviour
 							
 						if(JoystickDraggedItem != Items[selectedInt] && JoystickDraggedItem.CheckType(Item.PropertyType.Combinable) && Items[selectedInt].CheckType(Item.PropertyType.Combinable))
 						{
-							// SelectedItem receives the held item as the mother; it is assumed to
-							// match Items[selectedInt].
-							CombineItems(SelectedItem, JoystickDraggedItem);
-							Audio.Get.HudSound( Audio.Get.HudSnd_Correct );
+							// A parent-only item must be the mother in CombineItems, so the argument
+							// order depends on which side has the flag.
+							Item target = Items[selectedInt];
+							if(JoystickDraggedItem.combineParentOnly && target.combineParentOnly)
+							{
+								Audio.Get.HudSound( Audio.Get.HudSnd_Incorrect );
+							} else {
+								Item mother = JoystickDraggedItem.combineParentOnly ? JoystickDraggedItem : target;
+								Item child = (mother == target) ? JoystickDraggedItem : target;
+								CombineItems(mother, child);
+								if(Items.Contains(child))
+									Audio.Get.HudSound( Audio.Get.HudSnd_Incorrect );
+							}
 						} else {
 							Audio.Get.HudSound( Audio.Get.HudSnd_Incorrect );
 						}
