@@ -166,7 +166,7 @@ public class AnimationSave : MonoBehaviour {
 	public void AllocateID(bool instantiated = false)
 	{
         Vector3 test = transform.position + Vector3.one * 500;
-        id = (int)(test.x * test.y * test.z);
+        id = unchecked((int)(long)((test.x * test.y * test.z) % 4294967296f));
         
 		AnimationSave SaveObj = MainGame.Get.saves.Animations.Find (o=>o.id == id && o != this);
 

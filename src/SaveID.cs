@@ -14,7 +14,7 @@ public class SaveID : MonoBehaviour
 	{		
 		var pos = transform.position + Vector3.one * 500;
 
-		ID = (int)(pos.x * pos.y * pos.z);
+		ID = unchecked((int)(long)((pos.x * pos.y * pos.z) % 4294967296f));
 
 		
 		SaveID sid = MainGame.Get.saves.SaveIDs.Find(o => o.ID == ID && o != this);
