@@ -261,6 +261,7 @@ public class SaveManager : MonoBehaviour
         try
         {
             achievementsFile = Application.persistentDataPath + "/Achievements.ach";
+            if (!File.Exists(achievementsFile)) { return; }
             Stream stream = File.Open(achievementsFile, FileMode.Open);
             BinaryFormatter bFormatter = new BinaryFormatter();
             bFormatter.Binder = new VersionDeserializationBinder();
@@ -322,7 +323,7 @@ public class SaveManager : MonoBehaviour
             Debug.Log(info.Length+ "Files found");
 
             foreach (FileInfo file in info) {
-                if (file.Name.Contains("SaveData_"))
+                if (file.Extension == ".sav")
                 {
                     file.Delete();
                     Debug.Log("Deleted Save Data:" + file);
@@ -628,7 +629,8 @@ public class SaveManager : MonoBehaviour
         Debug.Log("Deleting.." + profile.name + " data");
         string[] fpathes = Directory.GetFiles(path);
         List<string> files = fpathes.ToList();
-        files.RemoveAll(o => !Path.GetFileName(o).Contains(profile.name));
+        files.RemoveAll(o => !(Path.GetFileName(o).StartsWith(profile.name + "_") && Path.GetFileName(o).EndsWith(".sav"))
+            && Path.GetFileName(o) != "Options_" + profile.name + ".opt" && Path.GetFileName(o) != "Skills_" + profile.name + ".xml");
         foreach (string file in files)
         {
             File.Delete(file);
