@@ -35,5 +35,6 @@ public class SkinnedCullingTest : MonoBehaviour
     private void OnWillRenderObject()
     {
         beingrendered = true;
+        stopRendering = 0.5f;
     }
 }
