@@ -126,7 +126,7 @@ public class SkinnedMeshCombiner : MonoBehaviour
         // current pose.
         for (int boneIndex = 0; boneIndex < boneslist.Count; boneIndex++)
         {
-            bindPoses.Add(boneslist[boneIndex].worldToLocalMatrix * transform.worldToLocalMatrix);
+            bindPoses.Add(boneslist[boneIndex].worldToLocalMatrix * transform.localToWorldMatrix);
         }
 
         meshComponent.sharedMesh.bindposes = bindPoses.ToArray();
