@@ -67,16 +67,16 @@ public class SoundEmit : MonoBehaviour
 
         if (MainGame.Get && source.volume != MainGame.Get.SelectedProfile.options.a_sfxvolume)
         {
-            source.volume = startVolume;
+            source.volume = MainGame.Get.SelectedProfile.options.a_sfxvolume;
         }
 
         if (playerEnabled && source && source.isPlaying && MainGame.Get)
         {
             Collider[] hitColliders = null;
 
-            // The hearing radius scales with the current volume: range 5 at volume 0.6 reaches 3
+            // The hearing radius scales with the emitter's own volume: range 5 at volume 0.6 reaches 3
             // units. Roots without a SoundPlayed method are ignored.
-            hitColliders = Physics.OverlapSphere(transform.position, range * audio.volume, MainGame.Get.EnemyHearMask);
+            hitColliders = Physics.OverlapSphere(transform.position, range * startVolume, MainGame.Get.EnemyHearMask);
 
             foreach (Collider c in hitColliders)
             {
