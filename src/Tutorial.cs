@@ -39,9 +39,8 @@ public class TutorialTask
                 return !this.target.GetComponent<Item>().CheckLocked();
 
             case TaskType.CHECKENABLE:
-                // Returns true whenever target is assigned; the object's active state is not
-                // looked at.
-                if (this.target != null && this.target.gameObject)
+                // Returns true once the target is assigned and its object is active.
+                if (this.target != null && this.target.gameObject.activeInHierarchy)
                     return true;
                 else
                     return false;
