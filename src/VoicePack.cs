@@ -46,8 +46,8 @@ public class VoiceLine
 
         set
         {
-            // The setter calls itself, so any assignment recurses until the stack overflows.
-            this.translatedstr = value;
+            // Setting stores the raw key, the same as the subtitle setter.
+            this.subtitlestr = value;
         }
     }
 
