@@ -20,7 +20,8 @@ public class WaterObject : MonoBehaviour
         {
             // A hard impact, relative speed above 5, makes a copy of this object, and the copy can
             // spawn more copies.
-            Instantiate(this.transform, this.transform.position, this.transform.rotation);
+            Transform copy = (Transform)Instantiate(this.transform, this.transform.position, this.transform.rotation);
+            Physics.IgnoreCollision(copy.collider, collider);
         }
     }
 }

@@ -84,6 +84,7 @@ namespace UnityEngine {
         }
 
         // ---- Ignored pairs: kept, and honoured by CharacterController contacts and the fixed step ----
+        public static void IgnoreCollision(Collider collider1, Collider collider2) { IgnoreCollision(collider1, collider2, true); }
         public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore) {
             if (collider1 == null || collider2 == null) return;
             if (ignore) ignoredPairs.Add(PairKey(collider1, collider2)); else ignoredPairs.Remove(PairKey(collider1, collider2));
