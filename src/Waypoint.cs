@@ -69,6 +69,7 @@ public class Waypoint : MonoBehaviour {
 					enem.Sit(action);
 					break;
 				case WaypointAction.Type.NEXT:
+					StartCoroutine(Next(enem, action));
 					break;
 				case WaypointAction.Type.USE:
 					StartCoroutine(Use(enem, action));
@@ -153,8 +154,8 @@ public class Waypoint : MonoBehaviour {
 						action.obj01.parent = action.obj02.transform;
 						action.obj01.localPosition = Vector3.zero;
 						action.obj01.rotation = Quaternion.identity;
-						action.ActionDone = true;
 					}
+					action.ActionDone = true;
 					break;
 				case WaypointAction.Type.STATE:
 					enem.SetState((EnemyScript.State)action.val01);
@@ -370,7 +371,7 @@ public class Waypoint : MonoBehaviour {
 		yield return new WaitForSeconds(0.25f);		
 		if(action.obj01){
 			// With boolVal1, an item that is already used is not used again.
-			if(!action.boolVal1 || !action.obj01.GetComponent<Item>().is_used)
+			if(!action.boolVal1 || !action.obj01.GetComponentInChildren<Item>().is_used)
 				if(useWith)
 					action.obj01.SendMessage("UseEnemyWith", enem, SendMessageOptions.DontRequireReceiver);
 				else
