@@ -17,6 +17,9 @@ public class Weather : MonoBehaviour {
 	public static Weather Get{
 		get{ return _instance; }
 	}
+	void Awake(){
+		_instance = this;
+	}
 	
 	/// <summary>
 	/// The scene always starts in a storm, whatever the inspector says. The object follows the
