@@ -76,6 +76,11 @@ public class LevelTests
         Click("NARRATIONS");
         Assert.True(Shows("The story of One"));
         Assert.True(Shows("The story of Two"));
+        // From the tutorial, a mission's button shows that mission again.
+        log.Missions[2].largeDescription = "Three in full";
+        Click("TUTORIAL");
+        Click("THREE");
+        Assert.True(Shows("Three in full"));
         Click("CONTINUE");
         Assert.False(log.missionLogEnabled);
     }
@@ -280,6 +285,7 @@ public class LevelTests
             cam.AddComponent<Camera>().enabled = false;
             CutCam cut = cam.AddComponent<CutCam>();
             cut.enableTime = 5;
+            cut.gamespeed = 0.5f;
             Trigger zone = World.NewTrigger("CutZone", Trigger.TriggerType.SendMessage, new Vector3(0, 0, 10));
             zone.target = cam.transform;
             zone.message = "EnableObject";
@@ -305,10 +311,14 @@ public class LevelTests
         Assert.True(cam2.camera.enabled);
         Assert.False(HUD.Get.HudEnabled);
         Assert.True(main.CutsceneRunning);
+        Assert.Equal(0.5f, Time.timeScale);
         Press(KeyCode.Escape);
         Assert.False(cam2.activeSelf);
         Assert.True(HUD.Get.HudEnabled);
         Assert.Empty(main.MenuStack);
+        // Its slow motion ends with it.
+        Assert.Equal(1f, Time.timeScale);
+        Assert.Equal(0.02f, Time.fixedDeltaTime);
 
         // Saved and loaded again, the level does not replay its start movie.
         Press(KeyCode.F5, 10);
@@ -364,6 +374,14 @@ public class LevelTests
         Engine.Run(600);
         Assert.Equal("b1s_street.wav", music.lastSong);
         Assert.True(music.tmpSource.isPlaying);
+
+        // A next area with the same song keeps it playing; the one after, with its own song, changes it.
+        World.Enter(World.NewMusicArea("Alley", "b1s_street.wav", new Vector3(0, 0, 40)));
+        Engine.Run(10);
+        Assert.Equal("Alley", music.lastArea.name);
+        World.Enter(World.NewMusicArea("Harbor", "b1s_harbor.wav", new Vector3(0, 0, 80)));
+        Engine.Run(10);
+        Assert.Equal("b1s_harbor.wav", music.lastSong);
     }
 
     [Fact]

@@ -46,6 +46,17 @@ public static partial class World
         return trigger;
     }
 
+    /// <summary>A music area of the level: a box trigger that plays its song.</summary>
+    public static MusicArea NewMusicArea(string name, string clip, Vector3 at)
+    {
+        GameObject go = new GameObject(name);
+        go.transform.position = at;
+        go.AddComponent<BoxCollider>().isTrigger = true;
+        MusicArea area = go.AddComponent<MusicArea>();
+        area.clipname = clip;
+        return area;
+    }
+
     /// <summary>
     /// The player's controller walks it into a trigger zone.
     /// </summary>
