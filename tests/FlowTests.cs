@@ -73,6 +73,12 @@ public class FlowTests
         Pause();
         Pause();
         Assert.Equal(MainMenu.State.GAME, MainMenu.Get.state);
+        // Accept in the load window with no save listed loads nothing.
+        Pause();
+        World.Click("LOAD");
+        World.Click("Accept");
+        Assert.Empty(World.Errors);
+        Assert.Equal(MainMenu.State.MENU, MainMenu.Get.state);
     }
 
     [Fact]

@@ -13,6 +13,8 @@ public class FrontEndTests
     public void StartUpWritesTheConfigAndShowsTheProfileWindowAndVersion()
     {
         World.StartMenu();
+        // No saved achievements yet is no error.
+        Assert.Empty(World.Errors);
         Assert.True(File.Exists(Path.Combine(World.Data, "Config.xml")));
         Assert.True(File.Exists(Path.Combine(World.Data, "ProfileData.pro")));
         Assert.Equal(MainMenu.State.MENU, MainMenu.Get.state);
@@ -55,18 +57,21 @@ public class FrontEndTests
         Assert.DoesNotContain(Object.FindObjectsOfType<TextMesh>(), t => t.name == "TEXT_CONTINUE");
 
         World.Click("PROFILES");
-        World.NewProfile("Carol");
+        // A name that begins another's.
+        World.NewProfile("Ali");
         World.Click("PROFILES");
-        // The delete button beside Carol, then Accept in the confirm window.
-        GUIControl carol = World.Control("Button", "Carol");
-        World.Click((carol.Index + 1).ToString());
+        // The delete button beside Ali, then Accept in the confirm window.
+        GUIControl ali = World.Control("Button", "Ali");
+        World.Click((ali.Index + 1).ToString());
         Assert.NotNull(World.Control("Label", "ARE YOU SURE?"));
         World.Click("Accept", 100);
-        Assert.Null(World.Control("Button", "Carol"));
+        Assert.Null(World.Control("Button", "Ali"));
+        Assert.False(File.Exists(Path.Combine(World.Data, "Options_Ali.opt")));
+        Assert.True(File.Exists(Path.Combine(World.Data, "Options_Alice.opt")));
 
         World.StartMenu(false);
         Assert.NotNull(World.Control("Button", "Alice"));
-        Assert.Null(World.Control("Button", "Carol"));
+        Assert.Null(World.Control("Button", "Ali"));
     }
 
     [Fact]

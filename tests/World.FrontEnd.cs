@@ -13,8 +13,8 @@ public static partial class World
     // Starts the program's Menu level on the data folder and lets the logo and intro pass.
     public static void StartMenu(bool fresh = true)
     {
-        Engine.Reset();
-        Engine.EchoLog = false;
+        // Also clears World.Errors.
+        Reset();
         Data = Path.Combine(Path.GetTempPath(), "front-end-tests");
         if (fresh && Directory.Exists(Data)) Directory.Delete(Data, true);
         Directory.CreateDirectory(Data);
