@@ -141,6 +141,7 @@ public class ItemTests
         bone.transform.position += Vector3.forward * 5;
         Engine.Run(2);
         Assert.Null(p.DraggedItem);
+        Assert.DoesNotContain(World.Errors, e => e.Contains("NullReferenceException"));
     }
 
     static PropertyResult Result(Item.ResultType type, Transform target = null, string function = null)

@@ -75,6 +75,9 @@ public class PlayerTests
     {
         World.NewLevel(Vector3.zero);
         MouseLook look = Camera.main.transform.parent.GetComponent<MouseLook>();
+        // The character's mesh, where the rig hides it in first person.
+        SkinnedMeshRenderer mesh = new GameObject("Mesh").AddComponent<SkinnedMeshRenderer>();
+        mesh.transform.parent = look.transform;
         Input.SetAxis("Mouse ScrollWheel", -1);
         Engine.Run(3);
         Input.SetAxis("Mouse ScrollWheel", 0);
@@ -90,6 +93,17 @@ public class PlayerTests
         Engine.Run(3);
         Input.SetAxis("Mouse ScrollWheel", 0);
         Assert.Equal(MouseLook.ZoomStates.Zoom_2, look.currentZoom);
+        // In first person the mesh is hidden, and shown again back out in third person.
+        Input.SetAxis("Mouse ScrollWheel", 1);
+        Engine.Run(3);
+        Input.SetAxis("Mouse ScrollWheel", 0);
+        Engine.Run(30);
+        Assert.False(mesh.enabled);
+        Input.SetAxis("Mouse ScrollWheel", -1);
+        Engine.Run(3);
+        Input.SetAxis("Mouse ScrollWheel", 0);
+        Engine.Run(30);
+        Assert.True(mesh.enabled);
     }
 
     [Fact]
