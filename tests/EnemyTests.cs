@@ -32,6 +32,10 @@ public class EnemyTests
         chair.position = new Vector3(2, 0, 8);
         Item lamp = World.Usable("Lamp", new Vector3(6, 1, 6));
         List<WaypointAction> first = loop.Waypoints[0].actions, second = loop.Waypoints[1].actions;
+        // A NEXT action (the enemy is already there) and a PARENTING action with nothing to parent
+        // finish at once.
+        first.Add(new WaypointAction { type = WaypointAction.Type.NEXT });
+        first.Add(new WaypointAction { type = WaypointAction.Type.PARENTING });
         first.Add(new WaypointAction { type = WaypointAction.Type.IDLE, val01 = 1 });
         first.Add(new WaypointAction { type = WaypointAction.Type.ANIMATION, name = "Wave", animation = new AnimationClip() });
         first.Add(new WaypointAction { type = WaypointAction.Type.SIT, obj01 = chair, val01 = 2 });
@@ -504,6 +508,29 @@ public class EnemyTests
         Engine.Run(600);
         Assert.Equal(EnemyScript.State.Normal, enemy.state);
         Assert.Null(extinguisher.transform.parent);
+        Assert.Contains(extinguisher.gameObject, main.Extinguishers);
+    }
+
+    /// <summary>
+    /// A guard set on fire or killed while fetching the extinguisher, or killed while holding it,
+    /// gives it back for others.
+    /// </summary>
+    [Theory]
+    [InlineData("burnt fetching it")]
+    [InlineData("killed fetching it")]
+    [InlineData("killed holding it")]
+    public void AGuardStoppedWithTheExtinguisherGivesItBack(string how)
+    {
+        MainGame main = Level();
+        EnemyScript enemy = World.Guard("Jack", Vector3.zero);
+        Item extinguisher = World.Usable("Extinguisher", new Vector3(-3, 0.3f, -1), Item.PropertyType.Extinguisher);
+        Fire fire = World.Flame(new Vector3(0, 0, 3));
+        bool fetching = how.EndsWith("fetching it");
+        Engine.Run(1);
+        for (int f = 0; f < 600 && !(fetching ? extinguisher.BeingPicked : extinguisher.transform.parent == enemy.rightHand); f++) Engine.Run(1);
+        Assert.DoesNotContain(extinguisher.gameObject, main.Extinguishers);
+        if (how.StartsWith("burnt")) enemy.SendMessage("Fire", fire.transform); else KillAndLayDown(enemy);
+        Engine.Run(20);
         Assert.Contains(extinguisher.gameObject, main.Extinguishers);
     }
 
