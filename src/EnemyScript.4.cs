@@ -61,7 +61,8 @@ public partial class EnemyScript : MonoBehaviour
             SetPanicValue(5);
             return;
         }
-        trans.GetComponent<DetectableObject>().icon.SendMessage("FadeIn");
+        Transform icon = trans.GetComponent<DetectableObject>().icon;
+        if (icon) icon.SendMessage("FadeIn");
         Debug.DrawRay(head.position, targetPos, Color.yellow, 1);
         // helpDead marks the body sequence as running and is also checked in the early return
         // above, so only one DetectingDeath runs per enemy.
@@ -178,9 +179,13 @@ public partial class EnemyScript : MonoBehaviour
             stimer -= Time.deltaTime;
             backuptimer += Time.deltaTime;
 
-            // The approach is capped at 20 seconds. Getting within 0.75 units horizontally also
-            // ends the sequence here, back in Normal state, without first aid or removal.
-            if (backuptimer > 20 || Vector3.Distance((Vector3)Extend.xz(posi),(Vector3)Extend.xz(transform.position)) < 0.75f)
+            // The approach is capped at 20 seconds. Getting within 0.75 units horizontally ends
+            // the approach and moves on to first aid.
+            if (Vector3.Distance((Vector3)Extend.xz(posi),(Vector3)Extend.xz(transform.position)) < 0.75f)
+            {
+                break;
+            }
+            if (backuptimer > 20)
             {
                 SetBillboard(BillboardEnum.None);
                 SetState(State.Normal);
@@ -248,7 +253,7 @@ public partial class EnemyScript : MonoBehaviour
                     // The state is assigned directly, not through SetState, and it stays
                     // Aggressive, so ReturnHome at the end is skipped.
                     state = State.Aggressive;
-                    Speak(voicepack.Busted, false, false);
+                    if (voicepack) Speak(voicepack.Busted, false, false);
                     MainGame.Get.SpawnBillboard(Player.Get.Head.position);
                     // Zeroing the time ends the loop on the next check, but the body is still
                     // removed below.
@@ -401,13 +406,13 @@ public partial class EnemyScript : MonoBehaviour
         if (isPlayer)
         {
             SetSuspicionValue(5);
-            Speak(voicepack.Busted, false, false);
+            if (voicepack) Speak(voicepack.Busted, false, false);
         }
         else
         {
             if (!BusyStates())
             {
-                Speak(voicepack.Findbody, false, false);
+                if (voicepack) Speak(voicepack.Findbody, false, false);
                 nav.SetDestination(es.transform.position);
             }
         }
@@ -419,14 +424,14 @@ public partial class EnemyScript : MonoBehaviour
         {
             Debug.Log("Spotted player breaking a protected object.");
             SetSuspicionValue(5);
-            Speak(voicepack.Busted, false, false);
+            if (voicepack) Speak(voicepack.Busted, false, false);
         }
         else
         {
             if (!BusyStates())
             {
                 Debug.Log("Spotted protected object breaking.");
-                Speak(voicepack.Wondering, false, false);
+                if (voicepack) Speak(voicepack.Wondering, false, false);
                 nav.SetDestination(trans.position);
             }
         }
@@ -434,7 +439,7 @@ public partial class EnemyScript : MonoBehaviour
     void BreakObject(Transform trans)
     {
         LookAt(2, trans);
-        Speak(voicepack.Wondering, false, false);
+        if (voicepack) Speak(voicepack.Wondering, false, false);
     }
 
     /// <summary>
@@ -545,7 +550,7 @@ public partial class EnemyScript : MonoBehaviour
                 StartCoroutine(RunAwayFromDanger(t));
                 SetBillboard(BillboardEnum.Hostile);
                 MainGame.Get.WorldText("DANGER!", t.position + Vector3.up, 3, 1, Color.red);
-                Speak(voicepack.Wondering, false, false);
+                if (voicepack) Speak(voicepack.Wondering, false, false);
                 Audio.Get.HudSound(Audio.Get.HudSnd_Supernatural);
                 // Only non-fire dangers are throttled, to one reaction every 5 seconds.
                 dangerTimer = Time.time + 5;

@@ -300,6 +300,7 @@ public partial class EnemyScript : MonoBehaviour
             breakAnim = true;
             GetComponent<AudioSource>().Stop();
             SpeakSource.Stop();
+            Transform heldExt = !exting ? null : rightHand.childCount > 0 ? rightHand.GetChild(0) : lastUsedItem ? lastUsedItem.transform : null;
             EmptyHands();
             // Drops carried items as loot before colliders are destroyed.
             OpenInventory();
@@ -337,16 +338,16 @@ public partial class EnemyScript : MonoBehaviour
                 }
             }
 
-            // A held extinguisher gets its colliders back and is registered again, so it can be
-            // picked up.
-            if (exting && rightHand.childCount > 0)
+            // An extinguisher held or being fetched gets its colliders back and is registered again,
+            // so it can be picked up.
+            if (heldExt)
             {
-                Collider[] coll = rightHand.GetChild(0).GetComponents<Collider>();
+                Collider[] coll = heldExt.GetComponents<Collider>();
                 foreach (Collider c in coll)
                 {
                     c.enabled = true;
                 }
-                MainGame.Get.Extinguishers.Add(rightHand.GetChild(0).gameObject);
+                MainGame.Get.Extinguishers.Add(heldExt.gameObject);
             }
 
             Collider[] collidders = gameObject.GetComponents<Collider>();
@@ -751,9 +752,8 @@ public partial class EnemyScript : MonoBehaviour
         if(MainGame.Get.MenuStack.Count >0)
         { return; }
 
-        // The check requires 10 × MCAttack mana, but 10 / MCAttack is spent; the two match only
-        // when MCAttack is 1.
-        if (Player.Get.Mana < (10) * PlayerSkills.Get.MCAttack)
+        // The check requires the same 10 / MCAttack mana that a swing spends.
+        if (Player.Get.Mana < (10) / PlayerSkills.Get.MCAttack)
         {
             Player.Get.SetScreenText("NOT ENOUGH MANA!");
             return;
