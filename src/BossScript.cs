@@ -169,18 +169,18 @@ public class BossScript : MonoBehaviour
 			turned = false;
 			// In MID mode the launch velocity is ten times the offset to the player, so fireballs
 			// thrown from farther away fly faster.
-			GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(Fireball, GetComponent<Animator>().GetBoneTransform(HumanBodyBones.RightHand).position, Quaternion.identity);
-			gameObject.rigidbody.velocity = (Player.Get.transform.position - base.transform.position) * 10f;
+			GameObject fireball = (GameObject)UnityEngine.Object.Instantiate(Fireball, GetComponent<Animator>().GetBoneTransform(HumanBodyBones.RightHand).position, Quaternion.identity);
+			fireball.rigidbody.velocity = (Player.Get.transform.position - base.transform.position) * 10f;
 		}
 		else if (mystate > MyState.JUMP)
 		{
-			GameObject gameObject2 = (GameObject)UnityEngine.Object.Instantiate(Fireball, GetComponent<Animator>().GetBoneTransform(HumanBodyBones.RightHand).position, Quaternion.identity);
+			UnityEngine.Object.Instantiate(Fireball, GetComponent<Animator>().GetBoneTransform(HumanBodyBones.RightHand).position, Quaternion.identity);
 			if (Health < 50)
 			{
-				GameObject gameObject3 = (GameObject)UnityEngine.Object.Instantiate(Fireball, GetComponent<Animator>().GetBoneTransform(HumanBodyBones.RightHand).position, Quaternion.identity);
-				gameObject3.GetComponent<EffectSettings>().MoveSpeed = 2.5f;
-				gameObject3.GetComponent<EffectSettings>().IsHomingMove = true;
-				gameObject3.GetComponent<EffectSettings>().Target = Player.Get.Head.gameObject;
+				GameObject homingFireball = (GameObject)UnityEngine.Object.Instantiate(Fireball, GetComponent<Animator>().GetBoneTransform(HumanBodyBones.RightHand).position, Quaternion.identity);
+				homingFireball.GetComponent<EffectSettings>().MoveSpeed = 2.5f;
+				homingFireball.GetComponent<EffectSettings>().IsHomingMove = true;
+				homingFireball.GetComponent<EffectSettings>().Target = Player.Get.Head.gameObject;
 			}
 		}
 		else if (mystate == MyState.SHOOT && !shotdone)
@@ -494,8 +494,8 @@ public class BossScript : MonoBehaviour
 		}
 		else
 		{
-			GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(EscapeEffectsEND, base.transform.position, Quaternion.identity);
-			gameObject.SetActive(true);
+			GameObject endEffects = (GameObject)UnityEngine.Object.Instantiate(EscapeEffectsEND, base.transform.position, Quaternion.identity);
+			endEffects.SetActive(true);
 			if ((bool)MissionLog.Get && MissionToComplete > -1)
 			{
 				MissionLog.Get.MissionDone(MissionToComplete, -1, false);
@@ -755,58 +755,57 @@ public class BossScript : MonoBehaviour
 		}
 		// The ray starts one unit above the pivot and points down, so floor directly under the
 		// feet is hit even when the pivot sits slightly below the surface.
-		RaycastHit[] array = Physics.RaycastAll(new Ray(base.transform.position + base.transform.up, -base.transform.up * 2f), Player.Get.FloorLayer);
-		if (array.Length <= 0)
+		RaycastHit[] hits = Physics.RaycastAll(new Ray(base.transform.position + base.transform.up, -base.transform.up * 2f), Player.Get.FloorLayer);
+		if (hits.Length <= 0)
 		{
 			return;
 		}
-		RaycastHit? raycastHit = null;
-		RaycastHit[] array2 = array;
-		foreach (RaycastHit raycastHit2 in array2)
+		RaycastHit? highestHit = null;
+		foreach (RaycastHit hit in hits)
 		{
-			MeshCollider meshCollider = raycastHit2.collider as MeshCollider;
+			MeshCollider meshCollider = hit.collider as MeshCollider;
 			if (!(meshCollider == null) && !(meshCollider.sharedMesh == null))
 			{
 				// Of all mesh colliders hit, the one with the highest hit point wins, so a rug
 				// over the floor decides the step sound rather than the floor beneath it.
-				if (raycastHit.HasValue)
+				if (highestHit.HasValue)
 				{
-					if (!(raycastHit2.point.y > raycastHit.Value.point.y))
+					if (!(hit.point.y > highestHit.Value.point.y))
 					{
 						continue;
 					}
-					raycastHit = raycastHit2;
+					highestHit = hit;
 				}
 				else
 				{
-					raycastHit = raycastHit2;
+					highestHit = hit;
 				}
 			}
 		}
-		if (!raycastHit.HasValue)
+		if (!highestHit.HasValue)
 		{
 			return;
 		}
-		MeshCollider meshCollider2 = raycastHit.Value.collider as MeshCollider;
-		Mesh sharedMesh = meshCollider2.sharedMesh;
-		int num = 0;
-		for (int k = 0; k < sharedMesh.subMeshCount; k++)
+		MeshCollider floorCollider = highestHit.Value.collider as MeshCollider;
+		Mesh sharedMesh = floorCollider.sharedMesh;
+		int submeshStart = 0;
+		for (int submesh = 0; submesh < sharedMesh.subMeshCount; submesh++)
 		{
 			// triangleIndex counts triangles across the whole mesh while GetTriangles returns
 			// three indices per triangle; multiplying by 3 puts both in index units. Example:
 			// triangle 40 is index 120, which falls in submesh 1 if submesh 0 holds 90 indices and
 			// submesh 1 holds another 90.
-			int num2 = raycastHit.Value.triangleIndex * 3;
-			if (num <= num2 && num2 < num + sharedMesh.GetTriangles(k).Length)
+			int hitIndex = highestHit.Value.triangleIndex * 3;
+			if (submeshStart <= hitIndex && hitIndex < submeshStart + sharedMesh.GetTriangles(submesh).Length)
 			{
 				// The submesh number doubles as the material slot, so the renderer needs at least
 				// as many shared materials as the mesh has submeshes.
-				stepSource.clip = Audio.Get.getStepSound(raycastHit.Value.collider.renderer.sharedMaterials[k]);
+				stepSource.clip = Audio.Get.getStepSound(highestHit.Value.collider.renderer.sharedMaterials[submesh]);
 				stepSource.volume = MainGame.Get.SelectedProfile.options.a_sfxvolume;
 				stepSource.Play();
 				break;
 			}
-			num += sharedMesh.GetTriangles(k).Length;
+			submeshStart += sharedMesh.GetTriangles(submesh).Length;
 		}
 	}
 
@@ -974,29 +973,29 @@ public class BossScript : MonoBehaviour
 		// the origin, so the product's sign does not flip. Example: position (0, 0, 0) becomes 500
 		// * 500 * 500 = 125,000,000. Positions far from the origin can overflow int, and different
 		// positions can give the same product.
-		Vector3 vector = base.transform.position + Vector3.one * 500f;
-		id = (int)(vector.x * vector.y * vector.z);
-		BossScript bs = MainGame.Get.saves.Bosses.Find((BossScript o) => o.id == id && o != this);
-		int num = 0;
-		if (!bs)
+		Vector3 offsetPosition = base.transform.position + Vector3.one * 500f;
+		id = (int)(offsetPosition.x * offsetPosition.y * offsetPosition.z);
+		BossScript clash = MainGame.Get.saves.Bosses.Find((BossScript o) => o.id == id && o != this);
+		int tries = 0;
+		if (!clash)
 		{
 			return;
 		}
 		// Collisions are settled by stepping the id of one of the clashing bosses, picked by name
 		// hash, at most 50 times; reaching the cap is only logged, and duplicates can remain.
-		while (50 > num && MainGame.Get.saves.Bosses.Exists((BossScript o) => o != null && o.id == bs.id && o != bs))
+		while (50 > tries && MainGame.Get.saves.Bosses.Exists((BossScript o) => o != null && o.id == clash.id && o != clash))
 		{
-			BossScript bs2 = MainGame.Get.saves.Bosses.Find((BossScript o) => o.id == bs.id && o != bs);
-			if (bs.name.GetHashCode() < bs2.name.GetHashCode())
+			BossScript other = MainGame.Get.saves.Bosses.Find((BossScript o) => o.id == clash.id && o != clash);
+			if (clash.name.GetHashCode() < other.name.GetHashCode())
 			{
-				bs = bs2;
-				num++;
+				clash = other;
+				tries++;
 				continue;
 			}
-			bs.id++;
-			num++;
+			clash.id++;
+			tries++;
 		}
-		if (50 <= num)
+		if (50 <= tries)
 		{
 			Debug.LogError("Error Generating ID >.< " + base.gameObject.name + " " + id);
 		}
@@ -1004,36 +1003,36 @@ public class BossScript : MonoBehaviour
 
 	public void InfoText()
 	{
-		GUIStyle gUIStyle = ((MainGame.Get.DefaultStyle != null) ? new GUIStyle(MainGame.Get.DefaultStyle) : new GUIStyle());
-		gUIStyle.fontSize = 12;
-		gUIStyle.wordWrap = true;
-		gUIStyle.normal.textColor = Color.yellow;
+		GUIStyle style = ((MainGame.Get.DefaultStyle != null) ? new GUIStyle(MainGame.Get.DefaultStyle) : new GUIStyle());
+		style.fontSize = 12;
+		style.wordWrap = true;
+		style.normal.textColor = Color.yellow;
 		GUILayout.BeginHorizontal();
-		GUIH.LabelShd(myname.ToUpper(), gUIStyle);
-		gUIStyle.normal.textColor = Color.cyan;
+		GUIH.LabelShd(myname.ToUpper(), style);
+		style.normal.textColor = Color.cyan;
 		GUILayout.FlexibleSpace();
-		GUIH.LabelShd(state.ToString().ToUpper(), gUIStyle);
-		gUIStyle.fontSize = 10;
-		gUIStyle.normal.textColor = Color.white;
+		GUIH.LabelShd(state.ToString().ToUpper(), style);
+		style.fontSize = 10;
+		style.normal.textColor = Color.white;
 		GUILayout.EndHorizontal();
-		gUIStyle.alignment = TextAnchor.MiddleRight;
-		gUIStyle.fontSize = 12;
+		style.alignment = TextAnchor.MiddleRight;
+		style.fontSize = 12;
 		// The font size is set to 1 just before the divider label, so the earlier 12 has no
 		// effect.
-		gUIStyle.fontSize = 1;
+		style.fontSize = 1;
 		GUIH.LabelShd("--------------------------------------------------------");
-		gUIStyle.alignment = TextAnchor.UpperLeft;
-		gUIStyle.fontSize = 10;
-		gUIStyle.stretchWidth = true;
-		gUIStyle.normal.background = null;
+		style.alignment = TextAnchor.UpperLeft;
+		style.fontSize = 10;
+		style.stretchWidth = true;
+		style.normal.background = null;
 		GUI.color = Color.white;
 		GUILayout.BeginHorizontal();
 		GUILayout.BeginHorizontal(GUILayout.Width(230f));
-		GUIH.LabelShd(description.ToUpper(), gUIStyle);
+		GUIH.LabelShd(description.ToUpper(), style);
 		GUILayout.EndHorizontal();
-		gUIStyle.alignment = TextAnchor.UpperCenter;
-		gUIStyle.normal.textColor = Color.yellow;
-		gUIStyle.fontSize = 12;
+		style.alignment = TextAnchor.UpperCenter;
+		style.normal.textColor = Color.yellow;
+		style.fontSize = 12;
 		GUILayout.BeginVertical(GUILayout.MaxWidth(50f), GUILayout.MinWidth(50f));
 		GUILayout.EndVertical();
 		GUILayout.FlexibleSpace();
