@@ -46,7 +46,7 @@ public class BossScript : MonoBehaviour
 
 	private float shieldreturn = 12f;
 
-	private float timer = 10f;
+	private float nextActionTime = 10f;
 
 	public string myname = "ISAAC GILLMORE";
 
@@ -109,7 +109,7 @@ public class BossScript : MonoBehaviour
 
 	private bool shotdone;
 
-	private float TriggerTimer;
+	private float nextTriggerTime;
 
 	private bool dying;
 
@@ -129,7 +129,7 @@ public class BossScript : MonoBehaviour
 
 	public int MissionToComplete = -1;
 
-	private float tmpHealth = 100f;
+	private float shownHealth = 100f;
 
 	private void Awake()
 	{
@@ -155,7 +155,7 @@ public class BossScript : MonoBehaviour
 		anim = GetComponent<Animator>();
 		head = GetComponent<Animator>().GetBoneTransform(HumanBodyBones.Head);
 		SpeakSource = base.gameObject.AddComponent<AudioSource>();
-		timer = Time.time + 5f;
+		nextActionTime = Time.time + 5f;
 		if (bossState == BossState.END)
 		{
 			anim.Play("Idle");
@@ -281,9 +281,9 @@ public class BossScript : MonoBehaviour
 	{
 		// Only one trigger contact is handled per second, so a single thrown object touching
 		// several colliders counts once.
-		if (!(Time.time < TriggerTimer))
+		if (!(Time.time < nextTriggerTime))
 		{
-			TriggerTimer = Time.time + 1f;
+			nextTriggerTime = Time.time + 1f;
 			Debug.Log("Boss triggered");
 			if (Shielded && (bool)col)
 			{
@@ -441,14 +441,14 @@ public class BossScript : MonoBehaviour
 			HealthBar.tmpTimer = 100f;
 			// The bar only updates while the displayed value is above real health, easing 5 times
 			// per second of frame time. It never rises after healing.
-			if (Health < tmpHealth - 0.1f)
+			if (Health < shownHealth - 0.1f)
 			{
 				if (!HealthBar.gameObject.activeSelf)
 				{
 					HealthBar.gameObject.SetActive(true);
 				}
-				tmpHealth = Mathf.Lerp(tmpHealth, Health, Time.deltaTime * 5f);
-				HealthBar.Timer = tmpHealth;
+				shownHealth = Mathf.Lerp(shownHealth, Health, Time.deltaTime * 5f);
+				HealthBar.Timer = shownHealth;
 			}
 		}
 	}
@@ -589,13 +589,13 @@ public class BossScript : MonoBehaviour
 			case MyState.WAITING:
 				break;
 			case MyState.SHOOT:
-				// timer was set 5 s after Start, so the jump sequence begins no earlier than that
+				// nextActionTime was set 5 s after Start, so the jump sequence begins no earlier than that
 				// and then waits 19 s more.
-				if (Time.time > timer)
+				if (Time.time > nextActionTime)
 				{
 					MusicManager.Get.ChangeSong("b1s_TakingThehit", true);
 					mystate = MyState.WAITFORJUMP;
-					timer = Time.time + 19f;
+					nextActionTime = Time.time + 19f;
 					if ((bool)myCam)
 					{
 						myCam.SetActive(true);
@@ -610,7 +610,7 @@ public class BossScript : MonoBehaviour
 					anim.Play("Magic");
 					started = true;
 				}
-				if (Time.time > timer)
+				if (Time.time > nextActionTime)
 				{
 					started = false;
 					mystate = MyState.JUMP;
@@ -623,7 +623,7 @@ public class BossScript : MonoBehaviour
 					started = true;
 					Debug.Log("Jump");
 					StartCoroutine("JumpToPlayer");
-					timer = Time.time + 5f;
+					nextActionTime = Time.time + 5f;
 				}
 				break;
 			case MyState.FIGHTING:
@@ -665,7 +665,7 @@ public class BossScript : MonoBehaviour
 				{
 					anim.SetLayerWeight(3, 0f);
 				}
-				if (Time.time > timer && !Player.Get.invisible)
+				if (Time.time > nextActionTime && !Player.Get.invisible)
 				{
 					// A throw is only started from WalkRun, and the next throw comes 8 or 9 s
 					// later, because the int Random.Range excludes its upper bound. Two rolls in
@@ -676,7 +676,7 @@ public class BossScript : MonoBehaviour
 						{
 							anim.CrossFade("Throw", 0.5f);
 						}
-						timer = Time.time + (float)UnityEngine.Random.Range(8, 10);
+						nextActionTime = Time.time + (float)UnityEngine.Random.Range(8, 10);
 						if (UnityEngine.Random.Range(0, 6) > 3)
 						{
 							move.speed = 1.5f;
