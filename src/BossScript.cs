@@ -134,7 +134,7 @@ public class BossScript : MonoBehaviour
 	private void Awake()
 	{
 		HealthBar = GetComponentInChildren<PieTimer>();
-		if ((bool)HealthBar)
+		if (HealthBar)
 		{
 			HealthBar.tmpTimer = 100f;
 		}
@@ -142,11 +142,11 @@ public class BossScript : MonoBehaviour
 
 	private void Start()
 	{
-		if ((bool)UpVersion)
+		if (UpVersion)
 		{
 			UpVersion.transform.parent = null;
 		}
-		if ((bool)DownVersion)
+		if (DownVersion)
 		{
 			DownVersion.transform.parent = null;
 		}
@@ -208,20 +208,20 @@ public class BossScript : MonoBehaviour
 
 	public void SaltDie()
 	{
-		if ((bool)anim)
+		if (anim)
 		{
 			if (bossState == BossState.MID)
 			{
 				dying = true;
 				anim.Play("IsacThroatEnd");
 				MidDeath();
-				if ((bool)enemyref)
+				if (enemyref)
 				{
 					enemyref.GetComponent<EnemyScript>().BreakAnim();
 					enemyref.GetComponent<EnemyScript>().NextWaypoint();
 				}
 				Audio.Get.HudSound(Audio.Get.HudSnd_CinematicBoom);
-				if ((bool)Audio.Get.GenericVoicepack)
+				if (Audio.Get.GenericVoicepack)
 				{
 					StartCoroutine(PlaySound(Audio.Get.GetVoice(GenericVoiceType.Hit, Gender.Male), 1f, true, false));
 				}
@@ -230,7 +230,7 @@ public class BossScript : MonoBehaviour
 			{
 				Audio.Get.HudSound(Audio.Get.HudSnd_CinematicBoom);
 				RealHit((Player.Get.transform.position - base.transform.position).normalized * 10f);
-				if ((bool)Audio.Get.GenericVoicepack)
+				if (Audio.Get.GenericVoicepack)
 				{
 					StartCoroutine(PlaySound(Audio.Get.GetVoice(GenericVoiceType.Hit, Gender.Male), 1f, true, false));
 				}
@@ -256,7 +256,7 @@ public class BossScript : MonoBehaviour
 
 	public void Knockback(Transform target)
 	{
-		if ((bool)anim)
+		if (anim)
 		{
 			anim.SetLayerWeight(3, 1f);
 		}
@@ -285,10 +285,10 @@ public class BossScript : MonoBehaviour
 		{
 			nextTriggerTime = Time.time + 1f;
 			Debug.Log("Boss triggered");
-			if (Shielded && (bool)col)
+			if (Shielded && col)
 			{
 				Debug.Log("Shielded&&col");
-				if ((bool)col.rigidbody && col.rigidbody.velocity.magnitude > 1f)
+				if (col.rigidbody && col.rigidbody.velocity.magnitude > 1f)
 				{
 					// Salt objects kill through the shield only in scenes whose name contains
 					// "04"; elsewhere they bounce off like any other object.
@@ -312,9 +312,9 @@ public class BossScript : MonoBehaviour
 			else
 			{
 				Debug.Log("NON Shielded&&col");
-				if ((bool)col.rigidbody)
+				if (col.rigidbody)
 				{
-					if ((bool)col.rigidbody && col.rigidbody.velocity.magnitude > 1f)
+					if (col.rigidbody && col.rigidbody.velocity.magnitude > 1f)
 					{
 						Debug.Log("enough velocity");
 						// Half the object's velocity becomes the ragdoll impulse if this hit is
@@ -360,7 +360,7 @@ public class BossScript : MonoBehaviour
 		if (!Shield)
 		{
 			GameObject sphere = UnityEngine.Object.Instantiate(ShieldSphere, head.transform.position, Quaternion.identity) as GameObject;
-			if ((bool)sphere)
+			if (sphere)
 			{
 				sphere.transform.parent = base.transform;
 			}
@@ -370,7 +370,7 @@ public class BossScript : MonoBehaviour
 	private void Crounch()
 	{
 		Debug.Log("Crounch()");
-		if ((bool)anim)
+		if (anim)
 		{
 			anim.SetTrigger("Crounch");
 			StartCoroutine(PlaySound(voicepack.Findbody, 1f, true, true));
@@ -403,7 +403,7 @@ public class BossScript : MonoBehaviour
 			MusicManager.Get.ChangeSong("effect_killmusic.wav", false);
 			dying = true;
 			Player.Get.SlowMotion();
-			if ((bool)DeathCam)
+			if (DeathCam)
 			{
 				DeathCam.SetActive(true);
 			}
@@ -422,7 +422,7 @@ public class BossScript : MonoBehaviour
 			MusicManager.Get.ChangeSong("effect_killmusic.wav", false);
 			dying = true;
 			Player.Get.SlowMotion();
-			if ((bool)DeathCam)
+			if (DeathCam)
 			{
 				DeathCam.SetActive(true);
 			}
@@ -455,7 +455,7 @@ public class BossScript : MonoBehaviour
 
 	private void EndCut()
 	{
-		if ((bool)DeathCam)
+		if (DeathCam)
 		{
 			DeathCam.SetActive(true);
 		}
@@ -466,7 +466,7 @@ public class BossScript : MonoBehaviour
 		Player.Get.SlowMotion();
 		StartCoroutine(PlaySound(voicepack.Busted, 1f, true, false));
 		Audio.Get.HudSound(Audio.Get.HudSnd_Death);
-		if ((bool)DeathCam)
+		if (DeathCam)
 		{
 			DeathCam.SetActive(true);
 		}
@@ -484,7 +484,7 @@ public class BossScript : MonoBehaviour
 			EscapeEffects.SetActive(true);
 			EscapeEffects.transform.parent = null;
 			EscapeEffects.transform.rotation = Quaternion.Euler(new Vector3(0f, 90f, 0f));
-			if ((bool)MissionLog.Get && MissionToComplete > -1)
+			if (MissionLog.Get && MissionToComplete > -1)
 			{
 				MissionLog.Get.DMissionDone(10f, MissionToComplete, -1);
 			}
@@ -496,7 +496,7 @@ public class BossScript : MonoBehaviour
 		{
 			GameObject endEffects = (GameObject)UnityEngine.Object.Instantiate(EscapeEffectsEND, base.transform.position, Quaternion.identity);
 			endEffects.SetActive(true);
-			if ((bool)MissionLog.Get && MissionToComplete > -1)
+			if (MissionLog.Get && MissionToComplete > -1)
 			{
 				MissionLog.Get.MissionDone(MissionToComplete, -1, false);
 			}
@@ -528,7 +528,7 @@ public class BossScript : MonoBehaviour
 		{
 			move = GetComponent<EnemyMovement>();
 		}
-		if ((bool)Player.Get && nextCheck < Time.time)
+		if (Player.Get && nextCheck < Time.time)
 		{
 			nextCheck = Time.time + 0.1f;
 			distToPlayer = Vector3.Distance(Player.Get.transform.position, base.transform.position);
@@ -538,7 +538,7 @@ public class BossScript : MonoBehaviour
 		case BossState.MID:
 			// MID chatter is held back for the first 60 s of play time and then repeats with a 10
 			// s gap after each line.
-			if ((bool)SpeakSource && !SpeakSource.isPlaying && Time.time > 60f && Time.time > nextTalk)
+			if (SpeakSource && !SpeakSource.isPlaying && Time.time > 60f && Time.time > nextTalk)
 			{
 				StartCoroutine(PlaySound(voicepack.MeetPlayer, 1f, true, false, 10f));
 			}
@@ -549,7 +549,7 @@ public class BossScript : MonoBehaviour
 			if (!Shielded)
 			{
 				shieldreturn -= Time.deltaTime;
-				if ((bool)anim)
+				if (anim)
 				{
 					// Shield layer weight fades out during the last second before the shield comes
 					// back.
@@ -596,7 +596,7 @@ public class BossScript : MonoBehaviour
 					MusicManager.Get.ChangeSong("b1s_TakingThehit", true);
 					mystate = MyState.WAITFORJUMP;
 					nextActionTime = Time.time + 19f;
-					if ((bool)myCam)
+					if (myCam)
 					{
 						myCam.SetActive(true);
 					}
@@ -639,7 +639,7 @@ public class BossScript : MonoBehaviour
 				{
 					DownVersion.SetActive(true);
 				}
-				if ((bool)SpeakSource && !SpeakSource.isPlaying && Time.time > nextTalk)
+				if (SpeakSource && !SpeakSource.isPlaying && Time.time > nextTalk)
 				{
 					StartCoroutine(PlaySound(voicepack.MeetPlayer, 1f, true, false));
 				}
@@ -661,7 +661,7 @@ public class BossScript : MonoBehaviour
 				{
 					shieldreturn -= Time.deltaTime;
 				}
-				else if ((bool)anim)
+				else if (anim)
 				{
 					anim.SetLayerWeight(3, 0f);
 				}
@@ -672,11 +672,11 @@ public class BossScript : MonoBehaviour
 					// six set the faster speed.
 					if (anim.GetCurrentAnimatorStateInfo(0).IsName("WalkRun"))
 					{
-						if ((bool)anim)
+						if (anim)
 						{
 							anim.CrossFade("Throw", 0.5f);
 						}
-						nextActionTime = Time.time + (float)UnityEngine.Random.Range(8, 10);
+						nextActionTime = Time.time + UnityEngine.Random.Range(8, 10);
 						if (UnityEngine.Random.Range(0, 6) > 3)
 						{
 							move.speed = 1.5f;
@@ -815,17 +815,16 @@ public class BossScript : MonoBehaviour
 		{
 			SpeakSource = base.gameObject.AddComponent<AudioSource>();
 		}
-		AudioSource speakSource = SpeakSource;
 		// All voice lines share one source, so starting a line cuts off whatever is currently
 		// playing.
-		speakSource.Stop();
-		speakSource.volume = vol;
-		speakSource.loop = loop;
-		speakSource.clip = clip;
-		speakSource.Play();
-		speakSource.maxDistance = 15f;
-		speakSource.rolloffMode = AudioRolloffMode.Linear;
-		return speakSource;
+		SpeakSource.Stop();
+		SpeakSource.volume = vol;
+		SpeakSource.loop = loop;
+		SpeakSource.clip = clip;
+		SpeakSource.Play();
+		SpeakSource.maxDistance = 15f;
+		SpeakSource.rolloffMode = AudioRolloffMode.Linear;
+		return SpeakSource;
 	}
 
 	private IEnumerator PlaySound(List<VoiceLine> list, float vol, bool speak, bool loop, float delay = 5f)
@@ -951,13 +950,13 @@ public class BossScript : MonoBehaviour
 		}
 		// The saved state is cast back without a range check, so it must be a valid MyState value.
 		mystate = (MyState)bd.myState;
-		if ((bool)nav)
+		if (nav)
 		{
 			nav.enabled = false;
 		}
 		base.transform.position = new Vector3(bd.x, bd.y, bd.z);
 		base.transform.rotation = new Quaternion(bd.qx, bd.qy, bd.qz, bd.qw);
-		if ((bool)nav)
+		if (nav)
 		{
 			nav.enabled = true;
 		}
