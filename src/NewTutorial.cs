@@ -83,14 +83,11 @@ public class NewTutorial : MonoBehaviour
 			}
 			// The true argument includes inactive objects; without it the hidden groups could
 			// never be found.
-			Transform[] componentsInChildren = base.transform.GetComponentsInChildren<Transform>(true);
-			Transform[] array = componentsInChildren;
-			for (int j = 0; j < array.Length; j++)
+			foreach (Transform child in base.transform.GetComponentsInChildren<Transform>(true))
 			{
-				Transform transform = array[j];
-				if (transform.name.Contains(objname))
+				if (child.name.Contains(objname))
 				{
-					transform.gameObject.SetActive(true);
+					child.gameObject.SetActive(true);
 				}
 			}
 			this.init = true;
@@ -108,12 +105,11 @@ public class NewTutorial : MonoBehaviour
 		// A cached enemy is kept until TutorialUpdate clears it on a state change.
 		if (this.CurrentEnemy == null)
 		{
-			EnemyScript[] array = UnityEngine.Object.FindObjectsOfType<EnemyScript>();
-			foreach (EnemyScript enemyScript in array)
+			foreach (EnemyScript enemy in UnityEngine.Object.FindObjectsOfType<EnemyScript>())
 			{
-				if (enemyScript.transform.name.Contains(name))
+				if (enemy.transform.name.Contains(name))
 				{
-					this.CurrentEnemy = enemyScript.gameObject;
+					this.CurrentEnemy = enemy.gameObject;
 					result = true;
 					return result;
 				}
@@ -135,11 +131,8 @@ public class NewTutorial : MonoBehaviour
 		bool result;
 		if (this.CurrentItem == null)
 		{
-			Item[] componentsInChildren = base.transform.GetComponentsInChildren<Item>();
-			Item[] array = componentsInChildren;
-			for (int i = 0; i < array.Length; i++)
+			foreach (Item item in base.transform.GetComponentsInChildren<Item>())
 			{
-				Item item = array[i];
 				if (item.transform.name.Contains(name))
 				{
 					this.CurrentItem = item;
@@ -173,14 +166,14 @@ public class NewTutorial : MonoBehaviour
 		GUIH.LabelShd("PRESS");
 		GUILayout.Space(10f);
 		GUILayout.EndVertical();
-		GUIStyle gUIStyle = new GUIStyle();
-		gUIStyle.normal.background = HUD.Get.KeyboardBG;
-		gUIStyle.onNormal.background = HUD.Get.KeyboardBG;
-		gUIStyle.onActive.background = HUD.Get.KeyboardBG;
-		gUIStyle.alignment = TextAnchor.MiddleCenter;
-		gUIStyle.contentOffset = new Vector2(-2f, 0f);
+		GUIStyle keyStyle = new GUIStyle();
+		keyStyle.normal.background = HUD.Get.KeyboardBG;
+		keyStyle.onNormal.background = HUD.Get.KeyboardBG;
+		keyStyle.onActive.background = HUD.Get.KeyboardBG;
+		keyStyle.alignment = TextAnchor.MiddleCenter;
+		keyStyle.contentOffset = new Vector2(-2f, 0f);
 		string contents = "SPACE";
-		GUILayout.Box(contents, gUIStyle, new GUILayoutOption[]
+		GUILayout.Box(contents, keyStyle, new GUILayoutOption[]
 		{
 			GUILayout.Width(65f),
 			GUILayout.Height(30f)
@@ -222,11 +215,11 @@ public class NewTutorial : MonoBehaviour
 	/// </summary>
 	private void Text(string text, Rect rect)
 	{
-		GUIStyle gUIStyle = (!(null != MainGame.Get.DefaultStyle)) ? new GUIStyle() : new GUIStyle(MainGame.Get.DefaultStyle);
-		gUIStyle.fontSize = 16;
-		gUIStyle.normal.textColor = Color.white;
-		gUIStyle.alignment = TextAnchor.UpperCenter;
-		GUIH.LabelShd(rect, text, gUIStyle);
+		GUIStyle style = (!(null != MainGame.Get.DefaultStyle)) ? new GUIStyle() : new GUIStyle(MainGame.Get.DefaultStyle);
+		style.fontSize = 16;
+		style.normal.textColor = Color.white;
+		style.alignment = TextAnchor.UpperCenter;
+		GUIH.LabelShd(rect, text, style);
 		if (!this.textstate)
 		{
 			this.textstate = true;
@@ -239,12 +232,12 @@ public class NewTutorial : MonoBehaviour
 	/// </summary>
 	private void Text(string text)
 	{
-		GUIStyle gUIStyle = (!(null != MainGame.Get.DefaultStyle)) ? new GUIStyle() : new GUIStyle(MainGame.Get.DefaultStyle);
+		GUIStyle style = (!(null != MainGame.Get.DefaultStyle)) ? new GUIStyle() : new GUIStyle(MainGame.Get.DefaultStyle);
 		Rect rect = new Rect((float)(Screen.width / 2 - 300), (float)(Screen.height / 2 - 200), 600f, 400f);
-		gUIStyle.fontSize = 16;
-		gUIStyle.normal.textColor = Color.white;
-		gUIStyle.alignment = TextAnchor.UpperCenter;
-		GUIH.LabelShd(rect, text, gUIStyle);
+		style.fontSize = 16;
+		style.normal.textColor = Color.white;
+		style.alignment = TextAnchor.UpperCenter;
+		GUIH.LabelShd(rect, text, style);
 	}
 	/// <summary>
 	/// Runs once per OnGUI event. On a state change the per-state setup runs on the first
@@ -293,11 +286,11 @@ public class NewTutorial : MonoBehaviour
 			// turns them on.
 			if (this.state != NewTutorial.NewTutorialState.Exit && Application.loadedLevelName.Contains("Tutorial"))
 			{
-				foreach (Skill current in SkillEditor.Get.skills)
+				foreach (Skill skill in SkillEditor.Get.skills)
 				{
-					if (current.name.ToLower().Contains("fuelfire") || current.name.ToLower().Contains("mindcontrol"))
+					if (skill.name.ToLower().Contains("fuelfire") || skill.name.ToLower().Contains("mindcontrol"))
 					{
-						current.disabled = true;
+						skill.disabled = true;
 					}
 				}
 			}
@@ -310,11 +303,11 @@ public class NewTutorial : MonoBehaviour
 			if (this.ConfirmText())
 			{
 				this.state += 1;
-				foreach (Skill current2 in SkillEditor.Get.skills)
+				foreach (Skill skill in SkillEditor.Get.skills)
 				{
-					if (current2.name.ToLower().Contains("fuelfire") || current2.name.ToLower().Contains("mindcontrol"))
+					if (skill.name.ToLower().Contains("fuelfire") || skill.name.ToLower().Contains("mindcontrol"))
 					{
-						current2.disabled = true;
+						skill.disabled = true;
 					}
 				}
 			}
@@ -502,18 +495,12 @@ public class NewTutorial : MonoBehaviour
 			if (this.SetCurrentItem("WaterSwitcher") && this.CurrentItem.type == Item.ItemType.Electrified)
 			{
 				this.state += 1;
-				Electricity[] array = UnityEngine.Object.FindObjectsOfType<Electricity>();
-				Electricity[] array2 = array;
-				for (int i = 0; i < array2.Length; i++)
+				foreach (Electricity electricity in UnityEngine.Object.FindObjectsOfType<Electricity>())
 				{
-					Electricity electricity = array2[i];
 					electricity.gameObject.SetActive(false);
 				}
-				Liquid[] array3 = UnityEngine.Object.FindObjectsOfType<Liquid>();
-				Liquid[] array4 = array3;
-				for (int j = 0; j < array4.Length; j++)
+				foreach (Liquid liquid in UnityEngine.Object.FindObjectsOfType<Liquid>())
 				{
-					Liquid liquid = array4[j];
 					liquid.gameObject.SetActive(false);
 				}
 			}
@@ -525,19 +512,13 @@ public class NewTutorial : MonoBehaviour
 			if (this.EnableChild(string.Empty) && this.ConfirmText())
 			{
 				this.state += 1;
-				Electricity[] array5 = UnityEngine.Object.FindObjectsOfType<Electricity>();
-				Electricity[] array6 = array5;
-				for (int k = 0; k < array6.Length; k++)
+				foreach (Electricity electricity in UnityEngine.Object.FindObjectsOfType<Electricity>())
 				{
-					Electricity electricity2 = array6[k];
-					electricity2.gameObject.SetActive(false);
+					electricity.gameObject.SetActive(false);
 				}
-				Liquid[] array7 = UnityEngine.Object.FindObjectsOfType<Liquid>();
-				Liquid[] array8 = array7;
-				for (int l = 0; l < array8.Length; l++)
+				foreach (Liquid liquid in UnityEngine.Object.FindObjectsOfType<Liquid>())
 				{
-					Liquid liquid2 = array8[l];
-					liquid2.gameObject.SetActive(false);
+					liquid.gameObject.SetActive(false);
 				}
 			}
 			break;
@@ -549,19 +530,13 @@ public class NewTutorial : MonoBehaviour
 			if (this.EnableChild("Health") && Player.Get.Health < 100f)
 			{
 				this.state += 1;
-				Electricity[] array9 = UnityEngine.Object.FindObjectsOfType<Electricity>();
-				Electricity[] array10 = array9;
-				for (int m = 0; m < array10.Length; m++)
+				foreach (Electricity electricity in UnityEngine.Object.FindObjectsOfType<Electricity>())
 				{
-					Electricity electricity3 = array10[m];
-					electricity3.gameObject.SetActive(false);
+					electricity.gameObject.SetActive(false);
 				}
-				Liquid[] array11 = UnityEngine.Object.FindObjectsOfType<Liquid>();
-				Liquid[] array12 = array11;
-				for (int n = 0; n < array12.Length; n++)
+				foreach (Liquid liquid in UnityEngine.Object.FindObjectsOfType<Liquid>())
 				{
-					Liquid liquid3 = array12[n];
-					liquid3.gameObject.SetActive(false);
+					liquid.gameObject.SetActive(false);
 				}
 			}
 			break;
@@ -669,14 +644,14 @@ public class NewTutorial : MonoBehaviour
 				// are then unlocked and skill state is reset for the first level.
 				if (!this.CurrentEnemy.GetComponent<EnemyScript>())
 				{
-					foreach (Skill current in SkillEditor.Get.skills)
+					foreach (Skill skill in SkillEditor.Get.skills)
 					{
-						if (current.name.ToLower().Contains("fuelfire") || current.name.ToLower().Contains("mindcontrol"))
+						if (skill.name.ToLower().Contains("fuelfire") || skill.name.ToLower().Contains("mindcontrol"))
 						{
-							UnityEngine.Debug.Log("Skill:" + current.name);
-							current.pids.Clear();
-							current.enabled = true;
-							current.disabled = false;
+							UnityEngine.Debug.Log("Skill:" + skill.name);
+							skill.pids.Clear();
+							skill.enabled = true;
+							skill.disabled = false;
 						}
 					}
 					SkillEditor.Get.Reset();
@@ -747,36 +722,33 @@ public class NewTutorial : MonoBehaviour
 	}
 	private void TutorialProgress()
 	{
-		GUIStyle gUIStyle = new GUIStyle();
-		gUIStyle.fontSize = 12;
-		gUIStyle.alignment = TextAnchor.MiddleRight;
-		gUIStyle.normal.textColor = Color.white;
+		GUIStyle style = new GUIStyle();
+		style.fontSize = 12;
+		style.alignment = TextAnchor.MiddleRight;
+		style.normal.textColor = Color.white;
 		GUILayout.BeginArea(new Rect((float)(Screen.width - 225), 125f, 200f, (float)(Screen.height - 300)));
-		GUILayout.Label("TUTORIAL PROGRESS", gUIStyle, new GUILayoutOption[0]);
-		gUIStyle.fontSize = 8;
-		GUILayout.Label("PRESS [ENTER] TO SKIP", gUIStyle, new GUILayoutOption[0]);
-		gUIStyle.fontSize = 12;
+		GUILayout.Label("TUTORIAL PROGRESS", style, new GUILayoutOption[0]);
+		style.fontSize = 8;
+		GUILayout.Label("PRESS [ENTER] TO SKIP", style, new GUILayoutOption[0]);
+		style.fontSize = 12;
 		GUILayout.EndArea();
-		int num = 0;
-		NewTutorial.NewTutorialState[] array = (NewTutorial.NewTutorialState[])Enum.GetValues(typeof(NewTutorial.NewTutorialState));
-		NewTutorial.NewTutorialState[] array2 = array;
-		for (int i = 0; i < array2.Length; i++)
+		int row = 0;
+		foreach (NewTutorial.NewTutorialState step in (NewTutorial.NewTutorialState[])Enum.GetValues(typeof(NewTutorial.NewTutorialState)))
 		{
-			NewTutorial.NewTutorialState newTutorialState = array2[i];
-			if (this.state == newTutorialState)
+			if (this.state == step)
 			{
-				gUIStyle.normal.textColor = new Color(0.75f, 0.75f, 0.75f, 1f);
+				style.normal.textColor = new Color(0.75f, 0.75f, 0.75f, 1f);
 			}
 			else
 			{
-				gUIStyle.normal.textColor = new Color(0.5f, 0.5f, 0.5f, 0.5f);
+				style.normal.textColor = new Color(0.5f, 0.5f, 0.5f, 0.5f);
 			}
 			// Lists the current and remaining steps, 15 pixels apart; hidden for the event in
 			// which the state just changed.
-			if (this.state <= newTutorialState && newTutorialState != NewTutorial.NewTutorialState.None && this.state == this.lastState)
+			if (this.state <= step && step != NewTutorial.NewTutorialState.None && this.state == this.lastState)
 			{
-				GUI.Label(new Rect((float)(Screen.width - 225), (float)(130 + 15 * num), 200f, 50f), newTutorialState.ToString(), gUIStyle);
-				num++;
+				GUI.Label(new Rect((float)(Screen.width - 225), (float)(130 + 15 * row), 200f, 50f), step.ToString(), style);
+				row++;
 			}
 		}
 	}
