@@ -68,10 +68,9 @@ public class NewTutorial : MonoBehaviour
 	/// </summary>
 	public bool EnableChild(string objname)
 	{
-		bool result;
 		if (this.init || base.transform.FindChild(objname).gameObject.activeSelf)
 		{
-			result = true;
+			return true;
 		}
 		else
 		{
@@ -91,9 +90,8 @@ public class NewTutorial : MonoBehaviour
 				}
 			}
 			this.init = true;
-			result = false;
+			return false;
 		}
-		return result;
 	}
 	/// <summary>
 	/// Caches the first EnemyScript in the scene whose name contains the given text; returns false
@@ -101,7 +99,6 @@ public class NewTutorial : MonoBehaviour
 	/// </summary>
 	public bool SetCurrentEnemy(string name)
 	{
-		bool result;
 		// A cached enemy is kept until TutorialUpdate clears it on a state change.
 		if (this.CurrentEnemy == null)
 		{
@@ -110,17 +107,15 @@ public class NewTutorial : MonoBehaviour
 				if (enemy.transform.name.Contains(name))
 				{
 					this.CurrentEnemy = enemy.gameObject;
-					result = true;
-					return result;
+					return true;
 				}
 			}
-			result = false;
+			return false;
 		}
 		else
 		{
-			result = true;
+			return true;
 		}
-		return result;
 	}
 	/// <summary>
 	/// Like SetCurrentEnemy, but searches only active Item components under this object, so items
@@ -128,7 +123,6 @@ public class NewTutorial : MonoBehaviour
 	/// </summary>
 	public bool SetCurrentItem(string name)
 	{
-		bool result;
 		if (this.CurrentItem == null)
 		{
 			foreach (Item item in base.transform.GetComponentsInChildren<Item>())
@@ -136,17 +130,15 @@ public class NewTutorial : MonoBehaviour
 				if (item.transform.name.Contains(name))
 				{
 					this.CurrentItem = item;
-					result = true;
-					return result;
+					return true;
 				}
 			}
-			result = false;
+			return false;
 		}
 		else
 		{
-			result = true;
+			return true;
 		}
-		return result;
 	}
 	/// <summary>
 	/// Draws the "PRESS SPACE TO CONTINUE" prompt, fading in at 0.5 alpha per second (2 seconds to
@@ -195,19 +187,17 @@ public class NewTutorial : MonoBehaviour
 	private bool ConfirmText()
 	{
 		this.askingConfirm = true;
-		bool result;
 		if (this.spacePressed && Event.current.type == EventType.Repaint)
 		{
 			this.alpha = 0f;
 			this.spacePressed = false;
 			this.askingConfirm = false;
-			result = true;
+			return true;
 		}
 		else
 		{
-			result = false;
+			return false;
 		}
-		return result;
 	}
 	/// <summary>
 	/// Draws step text and records it once per state in the mission log (viewable with [Q]);
