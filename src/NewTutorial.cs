@@ -146,14 +146,14 @@ public class NewTutorial : MonoBehaviour
 	/// </summary>
 	private void DrawConfirmText()
 	{
-		GUILayout.BeginArea(new Rect((float)(Screen.width / 2 - 130), (float)(Screen.height / 2 - 100), 300f, 75f));
+		GUILayout.BeginArea(new Rect(Screen.width / 2 - 130, Screen.height / 2 - 100, 300f, 75f));
 		if (this.askingConfirm && this.alpha < 1f)
 		{
 			this.alpha += Time.deltaTime * 0.5f;
 		}
 		GUI.color = new Color(1f, 1f, 1f, this.alpha);
-		GUILayout.BeginHorizontal(new GUILayoutOption[0]);
-		GUILayout.BeginVertical(new GUILayoutOption[0]);
+		GUILayout.BeginHorizontal();
+		GUILayout.BeginVertical();
 		GUILayout.Space(5f);
 		GUIH.LabelShd("PRESS");
 		GUILayout.Space(10f);
@@ -171,7 +171,7 @@ public class NewTutorial : MonoBehaviour
 			GUILayout.Height(30f)
 		});
 		GUILayout.Space(10f);
-		GUILayout.BeginVertical(new GUILayoutOption[0]);
+		GUILayout.BeginVertical();
 		GUILayout.Space(5f);
 		GUIH.LabelShd("TO CONTINUE");
 		GUILayout.Space(10f);
@@ -205,7 +205,7 @@ public class NewTutorial : MonoBehaviour
 	/// </summary>
 	private void Text(string text, Rect rect)
 	{
-		GUIStyle style = (!(null != MainGame.Get.DefaultStyle)) ? new GUIStyle() : new GUIStyle(MainGame.Get.DefaultStyle);
+		GUIStyle style = (MainGame.Get.DefaultStyle != null) ? new GUIStyle(MainGame.Get.DefaultStyle) : new GUIStyle();
 		style.fontSize = 16;
 		style.normal.textColor = Color.white;
 		style.alignment = TextAnchor.UpperCenter;
@@ -222,8 +222,8 @@ public class NewTutorial : MonoBehaviour
 	/// </summary>
 	private void Text(string text)
 	{
-		GUIStyle style = (!(null != MainGame.Get.DefaultStyle)) ? new GUIStyle() : new GUIStyle(MainGame.Get.DefaultStyle);
-		Rect rect = new Rect((float)(Screen.width / 2 - 300), (float)(Screen.height / 2 - 200), 600f, 400f);
+		GUIStyle style = (MainGame.Get.DefaultStyle != null) ? new GUIStyle(MainGame.Get.DefaultStyle) : new GUIStyle();
+		Rect rect = new Rect(Screen.width / 2 - 300, Screen.height / 2 - 200, 600f, 400f);
 		style.fontSize = 16;
 		style.normal.textColor = Color.white;
 		style.alignment = TextAnchor.UpperCenter;
@@ -286,7 +286,7 @@ public class NewTutorial : MonoBehaviour
 			}
 		}
 		// Default text area: 600x400 centered, e.g. 1920x1080 gives x=660, y=340.
-		this.textRect = new Rect((float)(Screen.width / 2 - 300), (float)(Screen.height / 2 - 200), 600f, 400f);
+		this.textRect = new Rect(Screen.width / 2 - 300, Screen.height / 2 - 200, 600f, 400f);
 		switch (this.state)
 		{
 		case NewTutorial.NewTutorialState.None:
@@ -326,13 +326,13 @@ public class NewTutorial : MonoBehaviour
 			MainGame.Get.input.GetButtonImage("USE");
 			if (Event.current.type != EventType.Repaint)
 			{
-				GUILayout.BeginArea(new Rect(20f, (float)(Screen.height - 175), 200f, 75f));
+				GUILayout.BeginArea(new Rect(20f, Screen.height - 175, 200f, 75f));
 				GUILayout.Space(10f);
 				GUIH.LabelShd("PICKUP");
 				GUILayout.Space(10f);
 				GUILayout.EndArea();
-				GUILayout.BeginArea(new Rect(150f, (float)(Screen.height - 175), 200f, 150f));
-				GUILayout.BeginHorizontal(new GUILayoutOption[0]);
+				GUILayout.BeginArea(new Rect(150f, Screen.height - 175, 200f, 150f));
+				GUILayout.BeginHorizontal();
 				MainGame.Get.input.GetButtonImage("Interact1");
 				GUILayout.EndHorizontal();
 				GUILayout.EndArea();
@@ -369,7 +369,7 @@ public class NewTutorial : MonoBehaviour
 			HUD.Get.cursorVisible = true;
 			Time.timeScale = 1f;
 			// Moved near the top so the text does not cover the open inventory.
-			this.textRect = new Rect((float)(Screen.width / 2 - 300), 100f, 600f, 400f);
+			this.textRect = new Rect(Screen.width / 2 - 300, 100f, 600f, 400f);
 			this.Text("HERE YOU CAN COMBINE, EQUIP, INSPECT ITEMS. \n TRY COMBINING THE ITEMS BY DRAGGING.");
 			if (this.ConfirmText())
 			{
@@ -379,7 +379,7 @@ public class NewTutorial : MonoBehaviour
 			break;
 		case NewTutorial.NewTutorialState.Combine:
 			Time.timeScale = 1f;
-			this.textRect = new Rect((float)(Screen.width / 2 - 300), 50f, 600f, 400f);
+			this.textRect = new Rect(Screen.width / 2 - 300, 50f, 600f, 400f);
 			this.Text("PICKUP [E] AND HOLSTER [G] THE DONUTS AND THE PILLS. \n THEN OPEN THE INVENTORY AND DRAG THE PILLS TO THE DONUTS.", this.textRect);
 			if (this.EnableChild("Combine") && Player.Get.SelectedItem && Player.Get.SelectedItem.GetComponent<Item>().CombinedItems.Count > 0)
 			{
@@ -428,7 +428,7 @@ public class NewTutorial : MonoBehaviour
 			break;
 		case NewTutorial.NewTutorialState.Throw:
 			Time.timeScale = 1f;
-			this.textRect = new Rect((float)(Screen.width / 2 - 400), 50f, 800f, 400f);
+			this.textRect = new Rect(Screen.width / 2 - 400, 50f, 800f, 400f);
 			this.Text("PRESS AND HOLD [RMOUSE] TO POWER YOUR THROW \n LET GO [RMOUSE] TO THROW AND HIT THE SWITCH", this.textRect);
 			Player.Get.ThrowingEnabled = true;
 			if (this.EnableChild("TutorialThrow") && this.SetCurrentItem("ThrowSwitcher") && this.CurrentItem && this.CurrentItem.CheckUsed())
@@ -438,7 +438,7 @@ public class NewTutorial : MonoBehaviour
 			break;
 		case NewTutorial.NewTutorialState.Break:
 			Time.timeScale = 1f;
-			this.textRect = new Rect((float)(Screen.width / 2 - 400), 50f, 800f, 400f);
+			this.textRect = new Rect(Screen.width / 2 - 400, 50f, 800f, 400f);
 			this.Text("BREAKABLE ITEMS CAN BE BROKEN DIFFERENT WAYS", this.textRect);
 			Player.Get.ThrowingEnabled = true;
 			if (this.ConfirmText())
@@ -563,18 +563,18 @@ public class NewTutorial : MonoBehaviour
 			HUD.Get.healthbars = true;
 			HUD.Get.skillbars = true;
 			HUD.Get.manabar = true;
-			GUILayout.BeginArea(new Rect(20f, (float)(Screen.height - 175), 200f, 75f));
+			GUILayout.BeginArea(new Rect(20f, Screen.height - 175, 200f, 75f));
 			GUILayout.Space(10f);
 			GUIH.LabelShd("USE SKILLS ");
 			GUILayout.Space(10f);
 			GUILayout.EndArea();
-			GUILayout.BeginArea(new Rect(150f, (float)(Screen.height - 175), 200f, 150f));
-			GUILayout.BeginHorizontal(new GUILayoutOption[0]);
+			GUILayout.BeginArea(new Rect(150f, Screen.height - 175, 200f, 150f));
+			GUILayout.BeginHorizontal();
 			MainGame.Get.input.GetButtonImage("Skill1");
 			MainGame.Get.input.GetButtonImage("Skill2");
 			MainGame.Get.input.GetButtonImage("Skill3");
 			GUILayout.EndHorizontal();
-			GUILayout.BeginHorizontal(new GUILayoutOption[0]);
+			GUILayout.BeginHorizontal();
 			MainGame.Get.input.GetButtonImage("Skill4");
 			MainGame.Get.input.GetButtonImage("Skill5");
 			MainGame.Get.input.GetButtonImage("Skill6");
@@ -716,10 +716,10 @@ public class NewTutorial : MonoBehaviour
 		style.fontSize = 12;
 		style.alignment = TextAnchor.MiddleRight;
 		style.normal.textColor = Color.white;
-		GUILayout.BeginArea(new Rect((float)(Screen.width - 225), 125f, 200f, (float)(Screen.height - 300)));
-		GUILayout.Label("TUTORIAL PROGRESS", style, new GUILayoutOption[0]);
+		GUILayout.BeginArea(new Rect(Screen.width - 225, 125f, 200f, Screen.height - 300));
+		GUILayout.Label("TUTORIAL PROGRESS", style);
 		style.fontSize = 8;
-		GUILayout.Label("PRESS [ENTER] TO SKIP", style, new GUILayoutOption[0]);
+		GUILayout.Label("PRESS [ENTER] TO SKIP", style);
 		style.fontSize = 12;
 		GUILayout.EndArea();
 		int row = 0;
@@ -737,7 +737,7 @@ public class NewTutorial : MonoBehaviour
 			// which the state just changed.
 			if (this.state <= step && step != NewTutorial.NewTutorialState.None && this.state == this.lastState)
 			{
-				GUI.Label(new Rect((float)(Screen.width - 225), (float)(130 + 15 * row), 200f, 50f), step.ToString(), style);
+				GUI.Label(new Rect(Screen.width - 225, 130 + 15 * row, 200f, 50f), step.ToString(), style);
 				row++;
 			}
 		}
