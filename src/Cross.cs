@@ -11,9 +11,9 @@ public class Cross : MonoBehaviour
 
 	private float cdist;
 
-	private float manaTimer;
+	private float pulse;
 
-	private bool rise;
+	private bool falling;
 
 	private Transform CrossMesh;
 
@@ -100,33 +100,32 @@ public class Cross : MonoBehaviour
 			}
 			if (this.CrossMesh.light)
 			{
-				float param = this.manaTimer;
-				this.CrossMesh.light.intensity = 0.25f + this.manaTimer * 0.25f;
+				this.CrossMesh.light.intensity = 0.25f + this.pulse * 0.25f;
 				// Pitch rises as the player closes in: cdist 1 gives 2.5, cdist 2.5 gives 1.75.
 				this.CrossMesh.audio.pitch = (6f - this.cdist) * 0.5f;
 				if (this.RadiusIndicator)
 				{
-					this.RadiusIndicator.renderer.material.SetColor("_TintColor", Color.Lerp(Color.black, Color.red, param));
+					this.RadiusIndicator.renderer.material.SetColor("_TintColor", Color.Lerp(Color.black, Color.red, this.pulse));
 				}
-				this.myrend.material.SetColor("_GlowColor", Color.Lerp(Color.black, Color.red, param));
+				this.myrend.material.SetColor("_GlowColor", Color.Lerp(Color.black, Color.red, this.pulse));
 				this.myrend.material.SetFloat("_GlowStrength", 5f);
-				// manaTimer swings between about 0 and 1, faster when closer, e.g. at cdist 1 it
+				// pulse swings between about 0 and 1, faster when closer, e.g. at cdist 1 it
 				// rises at 8/s and falls at 6/s.
-				if (!this.rise)
+				if (!this.falling)
 				{
-					this.manaTimer += Time.deltaTime * ((5f - this.cdist) * 2f);
-					if (this.manaTimer > 1f)
+					this.pulse += Time.deltaTime * ((5f - this.cdist) * 2f);
+					if (this.pulse > 1f)
 					{
-						this.rise = true;
+						this.falling = true;
 						return;
 					}
 				}
 				else
 				{
-					this.manaTimer -= Time.deltaTime * ((5f - this.cdist) * 1.5f);
-					if (this.manaTimer < 0f)
+					this.pulse -= Time.deltaTime * ((5f - this.cdist) * 1.5f);
+					if (this.pulse < 0f)
 					{
-						this.rise = false;
+						this.falling = false;
 					}
 				}
 			}
