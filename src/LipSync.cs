@@ -20,7 +20,7 @@ public class LipSync : MonoBehaviour
     public float frqLow = 100;
     [HideInInspector]
     public float frqHigh = 150;
-    private float y0 = 0f;
+    private float mouthOpen = 0f;
     public float multiplier = 0.75f;
     public TextAsset subs;
     int cursub = 0;
@@ -37,10 +37,10 @@ public class LipSync : MonoBehaviour
     {
         if (animator != null)
         {
-            y0 = Mathf.Lerp(y0, MovingAverage(BandVol(frqLow, frqHigh)) * 75f, Time.deltaTime * 15f);
+            mouthOpen = Mathf.Lerp(mouthOpen, MovingAverage(BandVol(frqLow, frqHigh)) * 75f, Time.deltaTime * 15f);
             if (!SpeakSource.isPlaying)
-                y0 = 0;
-            animator.SetLayerWeight(FacialLayer, Mathf.Clamp01(y0 * multiplier));
+                mouthOpen = 0;
+            animator.SetLayerWeight(FacialLayer, Mathf.Clamp01(mouthOpen * multiplier));
         }
     }
 
@@ -51,15 +51,15 @@ public class LipSync : MonoBehaviour
         SpeakSource.GetSpectrumData(freqData, 0, FFTWindow.BlackmanHarris);
         // Bin index is frequency * nSamples / fMax, e.g. 100 Hz gives 100*256/44000 = 0.58,
         // floored to bin 0; 150 Hz also lands in bin 0, so the default band reads one bin.
-        int n1 = (int)Mathf.Floor(fLow * nSamples / fMax);
-        int n2 = (int)Mathf.Floor(fHigh * nSamples / fMax);
+        int firstBin = (int)Mathf.Floor(fLow * nSamples / fMax);
+        int lastBin = (int)Mathf.Floor(fHigh * nSamples / fMax);
         float sum = 0;
-        for (int i = n1; i <= n2; i++)
+        for (int i = firstBin; i <= lastBin; i++)
         {
             sum += freqData[i];
         }
-        // fHigh is clamped to at least fLow, so n2 >= n1 and the divisor is at least 1.
-        return sum / (n2 - n1 + 1);
+        // fHigh is clamped to at least fLow, so lastBin >= firstBin and the divisor is at least 1.
+        return sum / (lastBin - firstBin + 1);
     }
 
     float MovingAverage(float sample)
