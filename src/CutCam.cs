@@ -182,10 +182,10 @@ public class CutCam : MonoBehaviour
 				// Screen starts black and clears over the first second (alpha 1 - timer), then 100
 				// px bars are drawn top and bottom.
 				GUI.color = new Color(1f, 1f, 1f, 1f - Mathf.Clamp01(this.timer));
-				GUI.DrawTexture(new Rect(0f, 0f, (float)Screen.width, (float)Screen.height), HUD.Get.Black);
+				GUI.DrawTexture(new Rect(0f, 0f, Screen.width, Screen.height), HUD.Get.Black);
 				GUI.color = Color.white;
-				GUI.DrawTexture(new Rect(0f, 0f, (float)Screen.width, 100f), HUD.Get.Black);
-				GUI.DrawTexture(new Rect(0f, (float)(Screen.height - 100), (float)Screen.width, 100f), HUD.Get.Black);
+				GUI.DrawTexture(new Rect(0f, 0f, Screen.width, 100f), HUD.Get.Black);
+				GUI.DrawTexture(new Rect(0f, Screen.height - 100, Screen.width, 100f), HUD.Get.Black);
 				// CutsceneRunning is set again on every GUI pass while the camera is on.
 				MainGame.Get.CutsceneRunning = true;
 			}
@@ -197,7 +197,7 @@ public class CutCam : MonoBehaviour
 				}
 				// Alpha 1.2 - fadeOut stays fully black until fadeOut passes 0.2.
 				GUI.color = new Color(1f, 1f, 1f, 1.2f - Mathf.Clamp01(this.fadeOut));
-				GUI.DrawTexture(new Rect(0f, 0f, (float)Screen.width, (float)Screen.height), HUD.Get.Black);
+				GUI.DrawTexture(new Rect(0f, 0f, Screen.width, Screen.height), HUD.Get.Black);
 				GUI.color = Color.white;
 			}
 		}
