@@ -453,9 +453,9 @@ public partial class EnemyScript : MonoBehaviour
         if (rend.enabled && animatr != null && state != State.Normal)
         {
 
-            y0 = Mathf.Lerp(y0, MovingAverage(BandVol(frqLow, frqHigh)) * 75, Time.deltaTime * 15);
-            if (!SpeakSource.isPlaying) y0 = 0;
-            animatr.SetLayerWeight(2, Mathf.Clamp01(y0 * facialmultiplier));
+            mouthOpen = Mathf.Lerp(mouthOpen, MovingAverage(BandVol(frqLow, frqHigh)) * 75, Time.deltaTime * 15);
+            if (!SpeakSource.isPlaying) mouthOpen = 0;
+            animatr.SetLayerWeight(2, Mathf.Clamp01(mouthOpen * facialmultiplier));
         }
     }
 
@@ -490,9 +490,9 @@ public partial class EnemyScript : MonoBehaviour
         {
             return;
         }
-        // While a tmpTimer statement is showing the icon is left as it is, including removal
+        // While a pieTimer statement is showing the icon is left as it is, including removal
         // requests.
-        if (tmpTimer != null)
+        if (pieTimer != null)
         {
             return; //Don't switch icons mid statement 
         }
@@ -820,8 +820,8 @@ public partial class EnemyScript : MonoBehaviour
         if (BusyStates() || burning || electrified) { startedInvestigation = false; yield break; } //duh
 
         // Waits for any showing statement to finish, since SetBillboard refuses to switch while
-        // tmpTimer exists.
-        while(tmpTimer && tmpTimer.Timer>0)
+        // pieTimer exists.
+        while(pieTimer && pieTimer.Timer>0)
         {
             yield return null;
         }
@@ -845,7 +845,7 @@ public partial class EnemyScript : MonoBehaviour
         if (state == State.Dead) return;
         if (state == State.Panic && stat != State.Normal && stat != State.Incapacitated) return;
         if (state == State.Sitting && stat != State.Sitting) breakSit = true;
-        if (lastState == State.Investigate && tmpTimer) Destroy(tmpTimer.gameObject);
+        if (lastState == State.Investigate && pieTimer) Destroy(pieTimer.gameObject);
         // Entering Distracted restarts the distraction at 15.
         if (stat == State.Distracted) endDistract = 15;
 

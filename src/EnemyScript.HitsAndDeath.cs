@@ -304,8 +304,8 @@ public partial class EnemyScript : MonoBehaviour
             EmptyHands();
             // Drops carried items as loot before colliders are destroyed.
             OpenInventory();
-            if (tmpTimer)
-            { GameObject.Destroy(tmpTimer); }
+            if (pieTimer)
+            { GameObject.Destroy(pieTimer); }
 
             if (Player.Get.mindControlled == this)
             {

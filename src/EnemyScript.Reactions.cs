@@ -10,15 +10,15 @@ public partial class EnemyScript : MonoBehaviour
     /// </summary>
     PieTimer SpawnPieTimer(float mytimer, string text)
     {
-        if (tmpTimer)
-            Destroy(tmpTimer.gameObject);
+        if (pieTimer)
+            Destroy(pieTimer.gameObject);
 
         GameObject pieT = Instantiate(MainGame.Get.PieTimer, head.transform.position, Quaternion.identity) as GameObject;
-        tmpTimer = pieT.GetComponent<PieTimer>();
-        tmpTimer.Timer = mytimer;
-        tmpTimer.Text = text;
+        pieTimer = pieT.GetComponent<PieTimer>();
+        pieTimer.Timer = mytimer;
+        pieTimer.Text = text;
         pieT.GetComponent<FollowTargetBoundsCenter>().target = head;
-        return tmpTimer;
+        return pieTimer;
     }
 
     /// <summary>

@@ -319,9 +319,9 @@ public partial class EnemyScript : MonoBehaviour
         SetBillboard(BillboardEnum.None);
 
         yield return new WaitForSeconds(0.1f);
-        if (tmpTimer)
+        if (pieTimer)
         {
-            Destroy(tmpTimer.gameObject);
+            Destroy(pieTimer.gameObject);
         }
 
         PieTimer timer = SpawnPieTimer(mytimer, "STUN");

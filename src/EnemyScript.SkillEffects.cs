@@ -246,7 +246,7 @@ public partial class EnemyScript : MonoBehaviour {
 	
 	public void ChokePoison() {
 		Achievements.Get.SetAchievement( "ACH_POISON" );
-		y0 = 1.0f;
+		mouthOpen = 1.0f;
 		SetBillboard(BillboardEnum.Hostile);
 		Speak(Audio.Get.GetVoice(GenericVoiceType.Hit, gender));
 		ComeToMe();

@@ -223,7 +223,7 @@ public partial class EnemyScript : MonoBehaviour
 	//soundpass
 	private float[] filter;
 	private float filterSum;
-	private float y0;
+	private float mouthOpen;
 	int posFilter;
 	int qSamples;
 	
@@ -247,7 +247,7 @@ public partial class EnemyScript : MonoBehaviour
 	private Transform itemTrans;
 	private bool startedInvestigation;
 	private GameObject NotifyIcon;
-	private PieTimer tmpTimer;
+	private PieTimer pieTimer;
 	
 	private float rRotWeight;
 	
