@@ -87,22 +87,22 @@ public partial class EnemyScript : MonoBehaviour
             {
 				var mc = target.Value.collider as MeshCollider;
                 var mesh = mc.sharedMesh;
-                int triIndex = 0;
+                int submeshStart = 0;
                 // triangleIndex counts triangles across the whole mesh, so it is scaled to an
                 // index offset and matched against each submesh's index range in turn; the
                 // matching submesh index picks the renderer material. Example: submeshes of 30 and
                 // 60 indices, triangleIndex 12 gives offset 36, which falls in submesh 1.
                 for (int i = 0; i < mesh.subMeshCount; i++)
                 {
-                    int i3 = target.Value.triangleIndex * 3;
-                    if (triIndex <= i3 && i3 < triIndex + mesh.GetTriangles(i).Length)
+                    int hitIndex = target.Value.triangleIndex * 3;
+                    if (submeshStart <= hitIndex && hitIndex < submeshStart + mesh.GetTriangles(i).Length)
                     {
                         stepSource.clip = Audio.Get.getStepSound(target.Value.collider.renderer.sharedMaterials[i]);
                         stepSource.volume = MainGame.Get.SelectedProfile.options.a_sfxvolume;
                         stepSource.Play();
                         break;
                     }
-                    triIndex += mesh.GetTriangles(i).Length;
+                    submeshStart += mesh.GetTriangles(i).Length;
                 }
             }
 		}

@@ -31,7 +31,7 @@ public partial class EnemyScript : MonoBehaviour
         overrideController.runtimeAnimatorController = animatr.runtimeAnimatorController;
         overrideController[clipOverrides.clipNamed] = clipOverrides.overrideWith;
 
-        RuntimeAnimatorController tmpController = animatr.runtimeAnimatorController;
+        RuntimeAnimatorController originalController = animatr.runtimeAnimatorController;
         animatr.runtimeAnimatorController = overrideController;
         animatr.CrossFade("OverrideState", 0.1f);
         animatr.SetBool("Loop", loop);
@@ -106,7 +106,7 @@ public partial class EnemyScript : MonoBehaviour
         if (state != 0 && animatr)
         {
             animatr.SetBool("Loop", false);
-            animatr.runtimeAnimatorController = tmpController;
+            animatr.runtimeAnimatorController = originalController;
         }
 
         yield return new WaitForSeconds(1f);
@@ -155,7 +155,7 @@ public partial class EnemyScript : MonoBehaviour
         overrideController.runtimeAnimatorController = animatr.runtimeAnimatorController;
         overrideController[clipOverrides.clipNamed] = clipOverrides.overrideWith;
 
-        RuntimeAnimatorController tmpController = animatr.runtimeAnimatorController;
+        RuntimeAnimatorController originalController = animatr.runtimeAnimatorController;
         animatr.runtimeAnimatorController = overrideController;
         animatr.CrossFade("OverrideState", 0.5f);
         animatr.SetBool("Loop", loop);
@@ -182,7 +182,7 @@ public partial class EnemyScript : MonoBehaviour
         if (state != 0)
         {
             animatr.SetBool("Loop", false);
-            animatr.runtimeAnimatorController = tmpController;
+            animatr.runtimeAnimatorController = originalController;
         }
         overrideanim = false;
     }

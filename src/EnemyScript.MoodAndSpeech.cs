@@ -300,7 +300,7 @@ public partial class EnemyScript : MonoBehaviour
 		SetState(State.Panic);
 
 		SpawnNotifyIcon(false);
-		Vector3 tmpPos = transform.position;
+		Vector3 homePos = transform.position;
 
 		Debug.Log("RUN AWAY GOD DAMNIT!:");
 		Debug.Log("STATE:" + state);
@@ -394,7 +394,7 @@ public partial class EnemyScript : MonoBehaviour
 				if (timer.Timer < 0.2f)
 				{
 					NavMeshPath panic = new NavMeshPath();
-					NavMesh.CalculatePath(transform.position, tmpPos, -1, panic);
+					NavMesh.CalculatePath(transform.position, homePos, -1, panic);
 
 					if (panic.status != NavMeshPathStatus.PathComplete)
 					{
@@ -411,7 +411,7 @@ public partial class EnemyScript : MonoBehaviour
 			}
 		}
 		Debug.Log("TIME TO RETURN");
-		nav.SetDestination(tmpPos);
+		nav.SetDestination(homePos);
 		// State is assigned directly here, bypassing SetState, and panic is reset so later
 		// SetPanicValue calls count up again from zero.
 		state = State.Normal;
@@ -603,14 +603,14 @@ public partial class EnemyScript : MonoBehaviour
 			{
 				float dist = Vector3.Distance(head.position, enem.head.position);
 				// The count is walls hit plus one. Each wall multiplies the distance by 1 +
-				// num/0.25, e.g. one wall gives num=2, so a distance of 3 becomes 3*9=27, far
-				// beyond a typical hear radius.
-				int num = Physics.RaycastAll(head.position, (enem.head.position - head.position).normalized, dist, MainGame.Get.WallsMask).Length + 1;
-				if (num > 1)
+				// wallsPlusOne/0.25, e.g. one wall gives wallsPlusOne=2, so a distance of 3
+				// becomes 3*9=27, far beyond a typical hear radius.
+				int wallsPlusOne = Physics.RaycastAll(head.position, (enem.head.position - head.position).normalized, dist, MainGame.Get.WallsMask).Length + 1;
+				if (wallsPlusOne > 1)
 				{
-					dist *= 1 + (num / 0.25f);
+					dist *= 1 + (wallsPlusOne / 0.25f);
 				}
-				Debug.Log("ScreamCall hits " + num + " HearRadius" + hearRadius);
+				Debug.Log("ScreamCall hits " + wallsPlusOne + " HearRadius" + hearRadius);
 				if (dist <= hearRadius)
 				{
 					// The marked point is 1.5 units from this character toward the listener, not

@@ -40,11 +40,11 @@ public partial class EnemyScript : MonoBehaviour
 
         if (ang > detectionAngle * 2)
             return;
-        Vector3 tmpPos = trans.position;
+        Vector3 bodyPos = trans.position;
         Vector3 targetPos = trans.position - (transform.position - trans.position).normalized * 0.25f;  
         // The start is raised 0.3 units so the line does not clip the floor under a body lying on
         // the ground.
-        bool see = !Physics.Linecast(tmpPos + Vector3.up * 0.3f, head.position, (int)MainGame.Get.WallsMask);
+        bool see = !Physics.Linecast(bodyPos + Vector3.up * 0.3f, head.position, (int)MainGame.Get.WallsMask);
         Debug.Log("Deathhh");
         if (!see)
         {
@@ -68,7 +68,7 @@ public partial class EnemyScript : MonoBehaviour
         // above, so only one DetectingDeath runs per enemy.
         if (!helpDead)
         {
-            StartCoroutine(DetectingDeath(trans, new Vector3(tmpPos.x, transform.position.y, tmpPos.z)));
+            StartCoroutine(DetectingDeath(trans, new Vector3(bodyPos.x, transform.position.y, bodyPos.z)));
             helpDead = true;
         }
 
@@ -566,7 +566,7 @@ public partial class EnemyScript : MonoBehaviour
         BreakAnim();
         SetState(State.Distracted);
         endDistract = Time.time + 10;
-        Vector3 tmpPos = transform.position;
+        Vector3 homePos = transform.position;
         Debug.Log("RUN AWAY GOD DAMNIT!:");
         Debug.Log("STATE:" + state);
         Speak(Audio.Get.GetVoice(GenericVoiceType.Panic, gender), false);
@@ -599,9 +599,9 @@ public partial class EnemyScript : MonoBehaviour
             // another 5 seconds.
             if (timer.Timer < 0.2f)
             {
-                NavMeshPath path2 = new NavMeshPath();
-                NavMesh.CalculatePath(transform.position, tmpPos, -1, path2);
-                if (path2.status != NavMeshPathStatus.PathComplete)
+                NavMeshPath homePath = new NavMeshPath();
+                NavMesh.CalculatePath(transform.position, homePos, -1, homePath);
+                if (homePath.status != NavMeshPathStatus.PathComplete)
                 {
                     SetBillboard(BillboardEnum.Confused);
                     SetState(State.Distracted);
@@ -616,7 +616,7 @@ public partial class EnemyScript : MonoBehaviour
             yield return null;
         }
         Debug.Log("TIME TO RETURN");
-        nav.SetDestination(tmpPos);
+        nav.SetDestination(homePos);
         yield return new WaitForSeconds(1f);
         while (!AgentDone())
             yield return null;

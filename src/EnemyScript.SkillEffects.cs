@@ -293,14 +293,14 @@ public partial class EnemyScript : MonoBehaviour {
 	public void CardiacArrest(float skillLevel) {
 		SetState(State.Distracted);
 		nav.Stop();
-		// Success is uniform in [skillLevel, 10), and a value below 6 means the enemy survives.
+		// roll is uniform in [skillLevel, 10), and a value below 6 means the enemy survives.
 		// With skillLevel 3, survival is 3/7, about 43%. With skillLevel 6 or more it never is.
-		float Success = Random.Range(skillLevel, 10);
-		StartCoroutine( Cardiac(Success) );
+		float roll = Random.Range(skillLevel, 10);
+		StartCoroutine( Cardiac(roll) );
 	}
 
-	IEnumerator Cardiac(float random) {
-		if (random < 6) {
+	IEnumerator Cardiac(float roll) {
+		if (roll < 6) {
 			Debug.Log("Did not die");
 			animatr.SetInteger("OutsideAnim", 2);
 			// OutsideAnim is pulsed for 0.1 s and then cleared, so the animator fires the reaction
@@ -458,8 +458,8 @@ public partial class EnemyScript : MonoBehaviour {
 		// strokeChance is uniform in [skillLevel, 10), and a value below 5 is the non-lethal
 		// branch. With skillLevel 2, that branch has a 3/8 chance. Higher skill makes death more
 		// likely, and a skillLevel of 5 or more always kills.
-		float Success = Random.Range(skillLevel, 10);
-		StartCoroutine( HeatStrokeRoutine(Success) );
+		float roll = Random.Range(skillLevel, 10);
+		StartCoroutine( HeatStrokeRoutine(roll) );
 	}
 	
 	IEnumerator HeatStrokeRoutine(float strokeChance) {
@@ -578,9 +578,9 @@ public partial class EnemyScript : MonoBehaviour {
 
 		// Only colliders on the "EnemyBase" layer (the characters' own colliders) within range are
 		// found. range is the skill level itself, used as a distance.
-		LayerMask Enemy = 1 << LayerMask.NameToLayer("EnemyBase");
+		LayerMask enemyLayer = 1 << LayerMask.NameToLayer("EnemyBase");
 
-		Collider[] hitColls = Physics.OverlapSphere(transform.position, range, Enemy.value);
+		Collider[] hitColls = Physics.OverlapSphere(transform.position, range, enemyLayer.value);
 		
 		animatr.SetInteger("OutsideAnim", 3);
 		yield return new WaitForSeconds(0.25f);
