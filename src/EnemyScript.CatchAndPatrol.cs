@@ -504,7 +504,7 @@ public partial class EnemyScript : MonoBehaviour
         if (board == BillboardEnum.Confused)
         {
             billboard = Instantiate(MainGame.Get.ConfusedIcon, head.position + Vector3.up * 0.4f, Quaternion.identity) as Transform;
-            billboard.SendMessage("SetupBill", (float)3, SendMessageOptions.DontRequireReceiver);
+            billboard.SendMessage("SetupBill", 3f, SendMessageOptions.DontRequireReceiver);
             FollowTargetBoundsCenter followtarg = billboard.gameObject.AddComponent<FollowTargetBoundsCenter>();
             followtarg.target = head;
             followtarg.worldOffset = Vector3.up * 0.4f;
@@ -512,7 +512,7 @@ public partial class EnemyScript : MonoBehaviour
         else if (board == BillboardEnum.Hostile)
         {
             billboard = Instantiate(MainGame.Get.DetectionIcon, head.position + Vector3.up * 0.4f, Quaternion.identity) as Transform;
-            billboard.SendMessage("SetupBill", (float)3, SendMessageOptions.DontRequireReceiver);
+            billboard.SendMessage("SetupBill", 3f, SendMessageOptions.DontRequireReceiver);
             FollowTargetBoundsCenter followtarg = billboard.gameObject.AddComponent<FollowTargetBoundsCenter>();
             followtarg.target = head;
             followtarg.worldOffset = Vector3.up * 0.4f;
@@ -521,7 +521,7 @@ public partial class EnemyScript : MonoBehaviour
         else if (board == BillboardEnum.Madness)
         {
             billboard = Instantiate(MainGame.Get.MadnessIcon, head.position + Vector3.up * 0.4f, Quaternion.identity) as Transform;
-            billboard.SendMessage("SetupBill", (float)3, SendMessageOptions.DontRequireReceiver);
+            billboard.SendMessage("SetupBill", 3f, SendMessageOptions.DontRequireReceiver);
             FollowTargetBoundsCenter followtarg = billboard.gameObject.AddComponent<FollowTargetBoundsCenter>();
             followtarg.target = head;
             followtarg.worldOffset = Vector3.up * 0.4f;

@@ -79,7 +79,7 @@ public partial class EnemyScript : MonoBehaviour
         // The capsule is off while the character is pinned to the waypoint, so it cannot be pushed
         // out of the pose; it is turned back on right after the hold loop.
         GetComponent<CapsuleCollider>().enabled = false;
-        while ((bool)animatr && clipOverrides.overrideWith && timer >= 0 && !breakAnim)
+        while (animatr && clipOverrides.overrideWith && timer >= 0 && !breakAnim)
         {
             
             // timer stops at 0 instead of going negative, so a looping action with no val02 holds

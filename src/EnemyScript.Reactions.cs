@@ -44,7 +44,7 @@ public partial class EnemyScript : MonoBehaviour
         Vector3 targetPos = trans.position - (transform.position - trans.position).normalized * 0.25f;  
         // The start is raised 0.3 units so the line does not clip the floor under a body lying on
         // the ground.
-        bool see = !Physics.Linecast(bodyPos + Vector3.up * 0.3f, head.position, (int)MainGame.Get.WallsMask);
+        bool see = !Physics.Linecast(bodyPos + Vector3.up * 0.3f, head.position, MainGame.Get.WallsMask);
         Debug.Log("Deathhh");
         if (!see)
         {
@@ -125,7 +125,7 @@ public partial class EnemyScript : MonoBehaviour
 
         // Sight is checked again after the pause. A body now behind a wall sends the enemy back to
         // Normal.
-        if (Physics.Linecast(collider.bounds.center, trans.position + Vector3.up * 0.2f, (int)MainGame.Get.WallsMask))
+        if (Physics.Linecast(collider.bounds.center, trans.position + Vector3.up * 0.2f, MainGame.Get.WallsMask))
         {
             helpDead = false;
             SetBillboard(BillboardEnum.None);
@@ -160,7 +160,7 @@ public partial class EnemyScript : MonoBehaviour
                 yield break;
             }
             // While the body is visible, the destination follows it in case it is moved.
-            if (!Physics.Linecast(collider.bounds.center, trans.position + Vector3.up *0.2f, (int)MainGame.Get.WallsMask))
+            if (!Physics.Linecast(collider.bounds.center, trans.position + Vector3.up *0.2f, MainGame.Get.WallsMask))
             {
                 posi = trans.position;
                 nav.SetDestination(trans.position);
@@ -369,7 +369,7 @@ public partial class EnemyScript : MonoBehaviour
     /// </summary>
     public void Supernatural(Vector3 pos)
     {
-        if (BusyStates() || (bool)Player.Get && Player.Get.MindContrlling)
+        if (BusyStates() || Player.Get && Player.Get.MindContrlling)
             return;
         if (state == State.Tutorial)
             return;
@@ -380,7 +380,7 @@ public partial class EnemyScript : MonoBehaviour
         {
             return;
         }
-        bool see = !Physics.Linecast(pos, head.position, (int)MainGame.Get.WallsMask);
+        bool see = !Physics.Linecast(pos, head.position, MainGame.Get.WallsMask);
         if (!see)
             return;
         // susTimer allows at most one record per second, and the first second after level load is
@@ -399,7 +399,7 @@ public partial class EnemyScript : MonoBehaviour
     }
     void MurderCheck(EnemyScript es)
     {
-        if (Physics.Linecast(hips.transform.position + Vector3.up * 0.2f, es.hips.transform.position + Vector3.up * 0.2f, (int)MainGame.Get.WallsMask))
+        if (Physics.Linecast(hips.transform.position + Vector3.up * 0.2f, es.hips.transform.position + Vector3.up * 0.2f, MainGame.Get.WallsMask))
         {
             return;
         }
@@ -460,7 +460,7 @@ public partial class EnemyScript : MonoBehaviour
             return;
 
         Vector3 dangerPos = t.position;
-        bool detect = !Physics.Linecast(dangerPos, head.position, (int)MainGame.Get.WallsMask);
+        bool detect = !Physics.Linecast(dangerPos, head.position, MainGame.Get.WallsMask);
         if (!detect)
             return;
 

@@ -266,7 +266,7 @@ public partial class EnemyScript : MonoBehaviour {
 		
 		// A wall within 1 unit in front picks the "ChokeBack" variant, so the animation does not
 		// clip through it.
-		if (Physics.Raycast(backcheck,1.0f,(int)MainGame.Get.EnemyRaycastMask)) {
+		if (Physics.Raycast(backcheck,1.0f,MainGame.Get.EnemyRaycastMask)) {
 			PlayAnimation("ChokeBack");
 		}
 		else {
