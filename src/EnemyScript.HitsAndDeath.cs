@@ -866,11 +866,10 @@ public partial class EnemyScript : MonoBehaviour
     {
         if (!trans.GetComponent<Item>())
         {
-            Transform toAdd = trans;
-            Item item = toAdd.gameObject.AddComponent<Item>();
-            if (toAdd.collider)
+            Item item = trans.gameObject.AddComponent<Item>();
+            if (trans.collider)
             {
-                toAdd.collider.enabled = true;
+                trans.collider.enabled = true;
             }
             item.itemName = "Dead body";
             item.description = "Dead body. Some reactions can be unpredictable to something like this";
@@ -884,15 +883,15 @@ public partial class EnemyScript : MonoBehaviour
             item.AddProperty(prop);
             item.DoNotLetInsideInventory = true;
             item.rigidbody.isKinematic = false;
-            SoundEmit snd = toAdd.gameObject.AddComponent<SoundEmit>();
+            SoundEmit snd = trans.gameObject.AddComponent<SoundEmit>();
             snd.clips = new List<AudioClip>(Audio.Get.DefaultBodyhits);
             snd.loop = false;
-            toAdd.gameObject.AddComponent<RagdollObject>();
+            trans.gameObject.AddComponent<RagdollObject>();
             // Puts the bone back on the Enemy layer after Die() moved bones to Ragdoll.
-            toAdd.gameObject.layer = LayerMask.NameToLayer("Enemy");
+            trans.gameObject.layer = LayerMask.NameToLayer("Enemy");
             // A trigger sphere of 0.5 m radius around the bone, added next to its existing
             // collider.
-            SphereCollider sph = toAdd.gameObject.gameObject.AddComponent<SphereCollider>();
+            SphereCollider sph = trans.gameObject.gameObject.AddComponent<SphereCollider>();
             sph.isTrigger = true;
             sph.center = Vector3.zero;
             sph.radius = 0.5f;

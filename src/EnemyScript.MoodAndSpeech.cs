@@ -131,8 +131,7 @@ public partial class EnemyScript : MonoBehaviour
 		// Returns a signed angle in degrees on the ground plane, from -180 to 180; the sign gives
 		// which side the target is on.
 		float directDot = Vector3.Dot(direction, perp) > 0 ? 1 : -1;
-		float dotProduct = directDot * angle;
-		return dotProduct;
+		return directDot * angle;
 	}
 
 	public bool AgentDone()

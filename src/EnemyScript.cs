@@ -598,11 +598,9 @@ public partial class EnemyScript : MonoBehaviour
 	
 	public void Explode(Transform t)
 	{
-		// direction2 is kept as the flat direction away from the blast. The launch direction is
-		// then tilted upward by adding Vector3.up, for example (1,0,0) becomes about
-		// (0.71,0.71,0).
+		// The direction away from the blast is tilted upward by adding Vector3.up, for example
+		// (1,0,0) becomes about (0.71,0.71,0).
 		Vector3 direction = (transform.position - t.position).normalized;
-		Vector3 direction2 = direction;
 		direction = (direction + Vector3.up).normalized;
 		
 		
