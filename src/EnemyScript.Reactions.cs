@@ -731,11 +731,10 @@ public partial class EnemyScript : MonoBehaviour
     /// </summary>
     IEnumerator SitSeq(WaypointAction action)
     {
-        EnemyScript enem = this;
         action.ActionDone = false;
-        while (!enem.AgentDone())
+        while (!AgentDone())
         {
-            if (enem.state == State.Talking)
+            if (state == State.Talking)
             {
                 sitting = false;
                 yield break;
@@ -794,7 +793,7 @@ public partial class EnemyScript : MonoBehaviour
         yield return new WaitForSeconds(.1f);
         if (pathisgood)
         {
-            enem.nav.SetDestination(pos);
+            nav.SetDestination(pos);
             Debug.Log("GOING TO POS");
         }
         else
@@ -802,7 +801,7 @@ public partial class EnemyScript : MonoBehaviour
             action.ActionDone = true;
             yield break;
         }
-        while (!enem.AgentDone() || Vector2.Distance(Extend.xz(transform.position), Extend.xz(pos)) > 1)
+        while (!AgentDone() || Vector2.Distance(Extend.xz(transform.position), Extend.xz(pos)) > 1)
         {
             yield return null;
         }
@@ -811,20 +810,20 @@ public partial class EnemyScript : MonoBehaviour
         {
 
             action.ActionDone = true;
-            if (enem.nav)
+            if (nav)
             {
-                enem.nav.Continue();
+                nav.Continue();
             }
             yield break;
         }
         breakSit = false;
 
-        enem.nav.Stop();
+        nav.Stop();
 
-        enem.SetState(State.Sitting);
-        if (enem.animatr)
-            enem.animatr.SetTrigger("Sit");
-        while (enem.animatr != null && enem.animatr.IsInTransition(0))
+        SetState(State.Sitting);
+        if (animatr)
+            animatr.SetTrigger("Sit");
+        while (animatr != null && animatr.IsInTransition(0))
             yield return null;
 
         // The CharacterController is off while seated so it does not collide with the chair during
@@ -851,7 +850,7 @@ public partial class EnemyScript : MonoBehaviour
         yield return new WaitForSeconds(.1f);
         float sTimer = action.val01;
         lookBase = action.obj01;
-        while (enem.animatr && !breakSit && sTimer >= 0)
+        while (animatr && !breakSit && sTimer >= 0)
         {
             // A val01 of zero or less never counts down, so the enemy sits until breakSit is set.
             if (action.val01 > 0)
@@ -860,29 +859,29 @@ public partial class EnemyScript : MonoBehaviour
             }
             yield return new WaitForSeconds(0.1f);
         }
-        if (enem.animatr)
-            enem.animatr.SetTrigger("GetUp");
+        if (animatr)
+            animatr.SetTrigger("GetUp");
         yield return new WaitForSeconds(0.1f);
         nav.nav.enabled = true;
-        while (enem.animatr != null && enem.animatr.GetCurrentAnimatorStateInfo(0).IsName("GetUp"))
+        while (animatr != null && animatr.GetCurrentAnimatorStateInfo(0).IsName("GetUp"))
             yield return null;
-        if (enem.animatr)
-            enem.animatr.ResetTrigger("GetUp");
+        if (animatr)
+            animatr.ResetTrigger("GetUp");
         if (GetComponent<CharacterController>())
         {
             GetComponent<CharacterController>().enabled = true;
         }
-        if (enem.nav && state != State.Dead)
+        if (nav && state != State.Dead)
         {
-            enem.nav.Continue();
+            nav.Continue();
             // The previous destination is set again so the route resumes after standing.
-            enem.nav.SetDestination(enem.nav.nav.destination);     
+            nav.SetDestination(nav.nav.destination);     
         }
-        if (enem.state == State.Sitting)
+        if (state == State.Sitting)
         {
-            enem.SetState(State.Normal);
+            SetState(State.Normal);
         }
-        if (enem.animatr)
+        if (animatr)
         {
             animatr.SetFloat("ChairDir", 0);
             animatr.SetFloat("Direction", 0);
