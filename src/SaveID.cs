@@ -17,26 +17,26 @@ public class SaveID : MonoBehaviour
 		ID = unchecked((int)(long)((pos.x * pos.y * pos.z) % 4294967296f));
 
 		
-		SaveID sid = MainGame.Get.saves.SaveIDs.Find(o => o.ID == ID && o != this);
+		SaveID clash = MainGame.Get.saves.SaveIDs.Find(o => o.ID == ID && o != this);
 
 		
 		int i = 0;
 		
-		if(sid)
+		if(clash)
 		{
-			while(i < 50 && MainGame.Get.saves.SaveIDs.Exists(o => o.ID == sid.ID && o != sid))
+			while(i < 50 && MainGame.Get.saves.SaveIDs.Exists(o => o.ID == clash.ID && o != clash))
 			{
-				SaveID sid2	= MainGame.Get.saves.SaveIDs.Find(o => o.ID == sid.ID && o != sid);
+				SaveID other	= MainGame.Get.saves.SaveIDs.Find(o => o.ID == clash.ID && o != clash);
 
-				if(sid.name.GetHashCode() >= sid2.name.GetHashCode())
+				if(clash.name.GetHashCode() >= other.name.GetHashCode())
 				{
-					int oldID = sid.ID;
-					sid.ID++;
-					sid.UpdateRefs(oldID);
+					int oldID = clash.ID;
+					clash.ID++;
+					clash.UpdateRefs(oldID);
 				} 
 				else
 				{
-					sid = sid2;
+					clash = other;
 				}
 
 				++i;
