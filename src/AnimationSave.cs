@@ -26,10 +26,10 @@ public class AnimData : System.Runtime.Serialization.ISerializable {
 
 		foreach (SerializationEntry entry in info)
 		{
-			FieldInfo info2 = fieldinfolist.Find(o=>o.Name == entry.Name);
-			if (info2 != null)
+			FieldInfo field = fieldinfolist.Find(o=>o.Name == entry.Name);
+			if (field != null)
 			{
-				info2.SetValue(this, entry.Value);	
+				field.SetValue(this, entry.Value);	
 			}
 		}
 
@@ -38,9 +38,9 @@ public class AnimData : System.Runtime.Serialization.ISerializable {
     public void GetObjectData(SerializationInfo info, StreamingContext ctxt)
     {
         // Use the AddValue method to specify serialized values.
-		FieldInfo[] list = GetType().GetFields();
+		FieldInfo[] fields = GetType().GetFields();
 		
-		foreach (FieldInfo f in list)
+		foreach (FieldInfo f in fields)
 		{
 			info.AddValue(f.Name, f.GetValue(this));	
 		}
@@ -165,22 +165,22 @@ public class AnimationSave : MonoBehaviour {
 	#region ID Generation		
 	public void AllocateID(bool instantiated = false)
 	{
-        Vector3 test = transform.position + Vector3.one * 500;
-        id = unchecked((int)(long)((test.x * test.y * test.z) % 4294967296f));
+        Vector3 pos = transform.position + Vector3.one * 500;
+        id = unchecked((int)(long)((pos.x * pos.y * pos.z) % 4294967296f));
         
-		AnimationSave SaveObj = MainGame.Get.saves.Animations.Find (o=>o.id == id && o != this);
+		AnimationSave clash = MainGame.Get.saves.Animations.Find (o=>o.id == id && o != this);
 
         int tracker = 0;
-        if (SaveObj)
+        if (clash)
         {
-            while (50 > tracker && MainGame.Get.saves.Animations.Exists(o => o && o.id == SaveObj.id && o != SaveObj))
+            while (50 > tracker && MainGame.Get.saves.Animations.Exists(o => o && o.id == clash.id && o != clash))
             {
-				AnimationSave Tempobj = MainGame.Get.saves.Animations.Find(o => o.id == SaveObj.id && o != SaveObj);
+				AnimationSave other = MainGame.Get.saves.Animations.Find(o => o.id == clash.id && o != clash);
 				
-        		if ((SaveObj.name.GetHashCode() >= Tempobj.name.GetHashCode()))
-                    SaveObj.id++;				
+        		if ((clash.name.GetHashCode() >= other.name.GetHashCode()))
+                    clash.id++;				
         		else
-                    SaveObj = Tempobj;
+                    clash = other;
 		
 				tracker++;    
 			}
