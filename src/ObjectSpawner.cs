@@ -23,11 +23,11 @@ public class ObjectSpawner : MonoBehaviour
 	}
 	private void Spawn()
 	{
-		Transform transform = UnityEngine.Object.Instantiate(this.obj, base.transform.position, Quaternion.identity) as Transform;
+		Transform spawned = UnityEngine.Object.Instantiate(this.obj, base.transform.position, Quaternion.identity) as Transform;
 		// Random spin of 10 radians per second around a random axis; needs a Rigidbody on the
 		// prefab.
-		transform.rigidbody.angularVelocity = UnityEngine.Random.onUnitSphere * 10f;
-		transform.gameObject.AddComponent<Destroy>();
+		spawned.rigidbody.angularVelocity = UnityEngine.Random.onUnitSphere * 10f;
+		spawned.gameObject.AddComponent<Destroy>();
 		this.spawn = false;
 		this.nextDrop = Time.time + this.interval;
 	}
