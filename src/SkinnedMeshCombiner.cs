@@ -108,11 +108,11 @@ public class SkinnedMeshCombiner : MonoBehaviour
 
         // Submeshes are set in append order to keep the pairing with the materials array.
         combinedMesh.subMeshCount = submeshTrianglesList.Count;
-        int i2 = 0;
+        int submesh = 0;
         foreach (var triangles in submeshTrianglesList)
         {
-            combinedMesh.SetTriangles(triangles, i2);
-            i2++;
+            combinedMesh.SetTriangles(triangles, submesh);
+            submesh++;
         }
 
         SkinnedMeshRenderer meshComponent = gameObject.AddComponent<SkinnedMeshRenderer>();
