@@ -147,7 +147,7 @@ public class CarSpawner : MonoBehaviour {
 				// Casts 30 units ahead along the route, and braking is decided again every
 				// interval. An enemy or the player ahead brakes the car unless the player is
 				// invisible.
-				RaycastHit[] hits = Physics.SphereCastAll(CurrentCar.collider.bounds.center, SphereRadius, dir, 30 , (int)EnemyAndPlayerLayer);
+				RaycastHit[] hits = Physics.SphereCastAll(CurrentCar.collider.bounds.center, SphereRadius, dir, 30 , EnemyAndPlayerLayer);
 					breaking = false;
 					foreach(RaycastHit hit in hits) {
 						if(hit.transform.root.GetComponent<EnemyScript>() || hit.transform.root.GetComponent<Player>()) {

@@ -56,7 +56,7 @@ public class Credits : MonoBehaviour
 	/// </summary>
 	public void DoSomethingWithTheData(JsonData[] ssObjects)
 	{
-		for (int i = 0; i < (int)ssObjects.Length; i++)
+		for (int i = 0; i < ssObjects.Length; i++)
 		{
 			Credits.Credit nc = new Credit();
 			if (ssObjects[i].Keys.Contains("Category"))

@@ -91,7 +91,7 @@ public class CutsceneHandler : MonoBehaviour
 				{
 					'\n'
 				});
-				for (int i = 0; i < (int)lines.Length; i++)
+				for (int i = 0; i < lines.Length; i++)
 				{
 					string line = lines[i];
 					string[] split = line.Split(new char[]
