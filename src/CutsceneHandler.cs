@@ -290,7 +290,7 @@ public class CutsceneHandler : MonoBehaviour
 		{
 			// Editor-only frame readout for choosing subtitle frames.
 			GUI.depth = -1;
-			GUILayout.Label("Cutscene frame: " + this.avplayer.MovieInstance.DisplayFrame, new GUILayoutOption[0]);
+			GUILayout.Label("Cutscene frame: " + this.avplayer.MovieInstance.DisplayFrame);
 			GUI.depth = 0;
 		}
 	}
