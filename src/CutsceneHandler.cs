@@ -118,7 +118,7 @@ public class CutsceneHandler : MonoBehaviour
 	{
 		// At most one subtitle per update, in list order; cursub only advances, so the file must
 		// be sorted by frame.
-		if (this.Subtitles.Count > this.cursub && (long)this.avplayer.MovieInstance.DisplayFrame >= (long)this.Subtitles[this.cursub].frame)
+		if (this.Subtitles.Count > this.cursub && this.avplayer.MovieInstance.DisplayFrame >= this.Subtitles[this.cursub].frame)
 		{
 			MainGame.Get.Subtitles(this.Subtitles[this.cursub++].text, 185f, true);
 		}
@@ -166,7 +166,7 @@ public class CutsceneHandler : MonoBehaviour
 	{
 		// Fading starts within the last 60 frames. Real time is used because timeScale is near
 		// zero; the first qualifying frame only fetches the display.
-		if (this.avplayer.MovieInstance != null && (long)this.avplayer.MovieInstance.DisplayFrame > (long)((ulong)(this.avplayer.MovieInstance.DurationFrames - 60u)))
+		if (this.avplayer.MovieInstance != null && this.avplayer.MovieInstance.DisplayFrame > this.avplayer.MovieInstance.DurationFrames - 60u)
 		{
 			if (this.avdisplay == null)
 			{
