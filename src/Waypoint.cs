@@ -186,7 +186,7 @@ public class Waypoint : MonoBehaviour {
 				case WaypointAction.Type.ADDITEMPROPERTY:
 					// Adds a new ItemProperty built from iProperty rather than iProperty itself.
 					if(action.obj01 != null && action.iProperty != null){
-						Item item = action.obj01.GetComponent<Item>() as Item;
+						Item item = action.obj01.GetComponent<Item>();
 						if(item != null){
 							item.AddProperty(new ItemProperty(action.iProperty));
 						}
@@ -415,8 +415,8 @@ public class Waypoint : MonoBehaviour {
 		while(timer > 0.0f){
 			if(action.useItem != null && action.useItem.CheckUsed()){
 				Debug.Log("Detected object usage.");
-				foreach(WaypointAction a1 in extraActions){
-					ChooseAction(enem, a1);
+				foreach(WaypointAction extra in extraActions){
+					ChooseAction(enem, extra);
 				}
 				break;
 			}
@@ -433,8 +433,8 @@ public class Waypoint : MonoBehaviour {
 		float timer = 1.0f;
 		while(timer > 0.0f){
 			if(action.useItem != null && action.useItem.CheckMarked()){
-				foreach(WaypointAction a1 in extraActions){
-					ChooseAction(enem, a1);
+				foreach(WaypointAction extra in extraActions){
+					ChooseAction(enem, extra);
 				}
 				break;
 			}
