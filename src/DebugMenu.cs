@@ -30,7 +30,7 @@ public class DebugMenu : MonoBehaviour {
 	private bool showActiveRigids;
 
 	private Vector2 scrollv = Vector2.zero;
-	private string list = string.Empty;
+	private string dynamicBodyNames = string.Empty;
 	
 	private bool updatingCounts = false;
 
@@ -64,7 +64,7 @@ public class DebugMenu : MonoBehaviour {
 			// The dynamic list is rebuilt from the rigidbody array taken earlier, so objects
 			// destroyed since that query may still appear in it.
 			yield return new WaitForEndOfFrame();
-			list = string.Empty;
+			dynamicBodyNames = string.Empty;
 			sRBcount = 0;
 			for (int i = 0; i < rbs.Length; i++) {
 				// Only non-kinematic bodies that are awake count as dynamic; sleeping ones are
@@ -73,7 +73,7 @@ public class DebugMenu : MonoBehaviour {
 					if (rbs[i].gameObject.name.Contains("Jnt")) {
 						Debug.LogError(rbs[i].transform.name + " " + rbs[i].transform.position);
 					}
-					list += rbs[i].gameObject.name + "\n";
+					dynamicBodyNames += rbs[i].gameObject.name + "\n";
 					sRBcount++;
 				}
 			}
@@ -199,7 +199,7 @@ public class DebugMenu : MonoBehaviour {
 			if (showActiveRigids)
 			{
 				scrollv = GUILayout.BeginScrollView (scrollv);
-				GUILayout.TextArea (list);
+				GUILayout.TextArea (dynamicBodyNames);
 				GUILayout.EndScrollView();
 			}
 			GUILayout.EndArea ();
