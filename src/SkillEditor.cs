@@ -29,7 +29,7 @@ public class SkillEditor : MonoBehaviour {
 	Skill ToolTipSkill = new Skill();
 	
 	public int SkillPoints = 0;
-	List<Skill> tmpSkills = new List<Skill>();
+	List<Skill> slottedSkills = new List<Skill>();
 	
 	int addedPoints = 0;
 	[NonSerialized]
@@ -146,7 +146,7 @@ public class SkillEditor : MonoBehaviour {
 			HUD.Get.HudEnabled = false;
 
 			if(Player.Get)
-				tmpSkills = Player.Get.pSkills.Skills;
+				slottedSkills = Player.Get.pSkills.Skills;
 			if(Camera.main.GetComponent<BlurEffect>())
 			{
 				blur = Camera.main.GetComponent<BlurEffect>();
@@ -161,12 +161,12 @@ public class SkillEditor : MonoBehaviour {
 				editorEnabled = false;
 				Time.timeScale = 1;
 				
-				tmpSkills.Clear();
+				slottedSkills.Clear();
 				
 				foreach(SkillSlot s in slots)
 				{
 					if(s.skill != null)
-					tmpSkills.Add(s.skill);
+					slottedSkills.Add(s.skill);
 				}
 				
 				addedPoints = 0;
@@ -175,7 +175,7 @@ public class SkillEditor : MonoBehaviour {
 				HUD.Get.HudEnabled = true;
 
 				if(Player.Get)
-					tmpSkills = Player.Get.pSkills.Skills;
+					slottedSkills = Player.Get.pSkills.Skills;
 
 				if(Camera.main.GetComponent<BlurEffect>())
 				{
@@ -356,13 +356,13 @@ public class SkillEditor : MonoBehaviour {
 		if(GUI.Button (new Rect(Screen.width-100, Screen.height-45, 70, 25), "Accept")|| (joyaccept && Event.current.type == EventType.Repaint))
 		{
 			joyaccept = false;
-			tmpSkills.Clear();
+			slottedSkills.Clear();
 			
 			
 			foreach(SkillSlot s in slots)
 			{
 				if(s.skill != null)
-				tmpSkills.Add(s.skill);
+				slottedSkills.Add(s.skill);
 			}
 			
 			Toggle();
@@ -523,14 +523,14 @@ public class SkillEditor : MonoBehaviour {
 									}
 									if(skill.AddLevel())
 									{
-											foreach(Skill sk2 in skills)
+											foreach(Skill child in skills)
 											{
-												foreach(ParentSkill pars in sk2.pids)
+												foreach(ParentSkill pars in child.pids)
 												{
 													if(skill.id == pars.id)
 													{
-														if(!sk2.enabled)
-															sk2.OpenSkill();
+														if(!child.enabled)
+															child.OpenSkill();
 													}
 												}
 											}
@@ -725,7 +725,7 @@ public class SkillEditor : MonoBehaviour {
 				// memory.
 				root.RemoveAll();
 			//slots
-			if(tmpSkills.Count == 0){
+			if(slottedSkills.Count == 0){
 				for (int i = 0; i < 6; i++)
 				{
 					XmlElement slot = doc.CreateElement("slot");
@@ -734,13 +734,13 @@ public class SkillEditor : MonoBehaviour {
 				}
 			}
 			
-			// Slot order in the file is the order of tmpSkills, which Load uses to rebuild the
+			// Slot order in the file is the order of slottedSkills, which Load uses to rebuild the
 			// slots.
-			foreach(Skill slot in tmpSkills)
+			foreach(Skill slot in slottedSkills)
 			{
-				XmlElement slot2 = doc.CreateElement("slot");
-				slot2.InnerText = slot.id.ToString();
-				root.AppendChild(slot2);
+				XmlElement slotElement = doc.CreateElement("slot");
+				slotElement.InnerText = slot.id.ToString();
+				root.AppendChild(slotElement);
 			}
 			//points
 			XmlElement points = doc.CreateElement("points");
@@ -874,6 +874,6 @@ public class SkillEditor : MonoBehaviour {
 		slots = null;
 		selectedSkill = null;
 		ToolTipSkill = null;
-		tmpSkills = null;
+		slottedSkills = null;
 	}
 }
