@@ -78,7 +78,7 @@ public class SkillEditor : MonoBehaviour {
 		
 		// Icons scale with screen height against a 1080 reference. At 1080 rows the size is 150 *
 		// 1.5 = 225; at 720 rows it is 150 * 0.667 * 1.5 = 150.
-		float scaler = (float)(Screen.height);
+		float scaler = Screen.height;
 		scaler /= 1080;
 		scaledIconSize = IconSize * (scaler * 1.5f);
 		
@@ -783,8 +783,7 @@ public class SkillEditor : MonoBehaviour {
     {
         Vector2 dir = targetPos - relativePos;
         float rad = Mathf.Atan2(dir.y, dir.x);
-        float angle = rad * Mathf.Rad2Deg;
-        return angle; 
+        return rad * Mathf.Rad2Deg;
     }
 	
 	public SkillData SaveSkills(){
