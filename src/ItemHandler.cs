@@ -100,9 +100,9 @@ public class ItemHandler : MonoBehaviour
 						Vector3 itmLerp = Vector3.Lerp (itemPos, new Vector3 (offP.x, itemPos.y, offP.z), Time.deltaTime * 5f);
 						// The y component is zeroed so the item turns only around the vertical
 						// axis to face the dragger.
-						Vector3 AA = new Vector3 (arrowPos.x - itemPos.x, 0, arrowPos.z - itemPos.z);
-						Quaternion rrr = Quaternion.LookRotation (AA);
-						Quaternion itmRot = Quaternion.Slerp (Player.Get.DraggedItem.transform.rotation, rrr, Time.deltaTime * 7);
+						Vector3 toArrow = new Vector3 (arrowPos.x - itemPos.x, 0, arrowPos.z - itemPos.z);
+						Quaternion faceArrow = Quaternion.LookRotation (toArrow);
+						Quaternion itmRot = Quaternion.Slerp (Player.Get.DraggedItem.transform.rotation, faceArrow, Time.deltaTime * 7);
 						Player.Get.DraggedItem.rigidbody.MovePosition (itmLerp);
 						Player.Get.DraggedItem.rigidbody.MoveRotation (itmRot);
 						
@@ -340,8 +340,8 @@ public class ItemHandler : MonoBehaviour
 			
 			
 			Vector2 dotpoint = Camera.main.WorldToScreenPoint (Player.Get.SelectedItem.position);
-			Rect Rect = new Rect ((float)dotpoint.x + 15, Screen.height - ((float)dotpoint.y) - 35, 120, 100);
-			GUILayout.BeginArea (Rect);
+			Rect labelRect = new Rect (dotpoint.x + 15, Screen.height - dotpoint.y - 35, 120, 100);
+			GUILayout.BeginArea (labelRect);
 			GUIStyle style = MainGame.Get.DefaultStyle != null ? new GUIStyle (MainGame.Get.DefaultStyle) : new GUIStyle ();
 			style.fontSize = 20;
 			style.normal.textColor = Color.white;
@@ -417,12 +417,12 @@ public class ItemHandler : MonoBehaviour
 				dotpoint = Camera.main.WorldToScreenPoint(Player.Get.TargetedObject.transform.position);
 			}
 
-			int nmr = 0;
+			int hotkeySlot = 0;
 			List<ItemProperty> lastUsables = new List<ItemProperty>();
 			// The menu is suppressed for the first 2 seconds of play and of each level.
 			if(!Player.Get.TargetBehindGlass && Time.time > 2 && Time.timeSinceLevelLoad > 2){
-				Rect Rect = new Rect ((float)dotpoint.x - 375, Screen.height - ((float)dotpoint.y) - 35, 350, 300);
-	            GUILayout.BeginArea  (Rect);
+				Rect menuRect = new Rect (dotpoint.x - 375, Screen.height - dotpoint.y - 35, 350, 300);
+	            GUILayout.BeginArea  (menuRect);
                 int lastUsableCount = 0;
 	            foreach(ItemProperty prop in TargetedItem.Properties)
 				{
@@ -431,18 +431,18 @@ public class ItemHandler : MonoBehaviour
 						string Key = string.Empty;
 						// Hotkeys are assigned in order to usable properties only, up to five.
 						// Later entries get an empty key.
-						if (nmr == 0)
+						if (hotkeySlot == 0)
 							Key = "Interact1";
-						else if (nmr == 1)
+						else if (hotkeySlot == 1)
 							Key = "Interact2";
-						else if (nmr == 2)
+						else if (hotkeySlot == 2)
 							Key = "Interact3";
-						else if (nmr == 3)
+						else if (hotkeySlot == 3)
 							Key = "Interact4";
-						else if (nmr == 4)
+						else if (hotkeySlot == 4)
 							Key = "Interact5";
 
-						// The too-far message depends on the hotkey slot, and nmr counts only
+						// The too-far message depends on the hotkey slot, and hotkeySlot counts only
 						// usable entries shown so far.
 						if (Player.Get.TargetedObjectDist > 2 && MainGame.Get.input.GetButtonDown(Key))
                         {
@@ -474,7 +474,7 @@ public class ItemHandler : MonoBehaviour
 						hotkey.alignment = TextAnchor.MiddleRight;
 						if(HUD.Check())
 							GUIH.LabelShd ( GetTypeName (prop.type).ToUpper () + " [" + MainGame.Get.input.GetKey(Key).ToString() + "]", hotkey);
-						nmr++;
+						hotkeySlot++;
 					}
 	           }
                
@@ -684,38 +684,38 @@ public class ItemHandler : MonoBehaviour
         Audio.Get.HudSound(Audio.Get.HudSnd_Pickup);
         // The item is cached because Player.Get.SelectedItem is cleared below and can change
         // during the yields.
-        Transform tmpItem = Player.Get.SelectedItem;
+        Transform thrownItem = Player.Get.SelectedItem;
 		Animator anim = GetComponent<Animator> ();
 		anim.SetBool ("Throw", true);
 		GetComponent<PlayerMovement> ().StopMovement (true);
         // Every exit path re-enables movement and clears strength so the player is never left
         // frozen.
-        if (tmpItem == null)
+        if (thrownItem == null)
         {
             throwStrength = 0;
             GetComponent<PlayerMovement>().StopMovement(false);
             yield break;
         }
-        int TmpLayer = tmpItem.gameObject.layer;
+        int previousLayer = thrownItem.gameObject.layer;
         // The item goes onto ThrowLayer for one frame plus 0.25 s, then returns to the layer saved
-        // in TmpLayer.
-        MyTools.SetLayerRecursiverly(tmpItem.gameObject, "ThrowLayer");
+        // in previousLayer.
+        MyTools.SetLayerRecursiverly(thrownItem.gameObject, "ThrowLayer");
         
         // Release waits one frame after the layer change and the throw animation flag are set.
         yield return null;
-        if (tmpItem == null)
+        if (thrownItem == null)
         {
             throwStrength = 0;
             GetComponent<PlayerMovement>().StopMovement(false);
             yield break;
         }
-		if(tmpItem && tmpItem.collider)
+		if(thrownItem && thrownItem.collider)
         {
-			tmpItem.parent    = null;
-			tmpItem.rigidbody.isKinematic = false;
+			thrownItem.parent    = null;
+			thrownItem.rigidbody.isKinematic = false;
             // Launch velocity comes from DrawThrowArc.startingVelocity, not from throwStrength
             // directly.
-            tmpItem.rigidbody.velocity = GetComponent<DrawThrowArc>().startingVelocity;
+            thrownItem.rigidbody.velocity = GetComponent<DrawThrowArc>().startingVelocity;
 			Player.Get.SelectedItem    = null;
 		}
         
@@ -723,12 +723,12 @@ public class ItemHandler : MonoBehaviour
         GetComponent<PlayerMovement>().StopMovement(false); 
 
         yield return new WaitForSeconds(0.25F);
-        if (tmpItem != null)
+        if (thrownItem != null)
         {
-            MyTools.SetLayerRecursiverly(tmpItem.gameObject, LayerMask.LayerToName(TmpLayer));
+            MyTools.SetLayerRecursiverly(thrownItem.gameObject, LayerMask.LayerToName(previousLayer));
         }
 
-        foreach (Item itm in tmpItem.GetComponent<Item>().CombinedItems)
+        foreach (Item itm in thrownItem.GetComponent<Item>().CombinedItems)
         {
             itm.gameObject.layer = LayerMask.NameToLayer("TransparentFX");
         }
