@@ -194,7 +194,6 @@ public class ItemHandler : MonoBehaviour
 				}
 			}
 			if (Player.Get.MindContrlling) {
-				bool carry = true;
 			
 				// The item is attached to the controlled body's finger bone only when it is not
 				// already under that root, so it is reparented once rather than every frame.
@@ -238,7 +237,6 @@ public class ItemHandler : MonoBehaviour
                     }
 					if (!Player.Get.SelectedItem)
 						return;
-					Vector3 SelectLocalPos = Player.Get.SelectedItem.transform.position;
 					if (Player.Get.SelectedItem.GetComponent<Item> ().keyhash > 0) {
 					}
 					// A solid wall or Default collider within 0.2 m keeps shrinking posi, swinging
@@ -263,9 +261,8 @@ public class ItemHandler : MonoBehaviour
 					Vector3 r = Vector3.zero;
 					Vector3 newPos;
 					if (Player.Get.MindContrlling) {
-						// 0.0174532924 converts degrees to radians. The item sits on a 0.35 m
-						// circle around the carrier, offset by its facing.
-						float angleRadians = 0.0174532924f * Player.Get.mindControlled.transform.eulerAngles.y;
+						// The item sits on a 0.35 m circle around the carrier, offset by its facing.
+						float angleRadians = Mathf.Deg2Rad * Player.Get.mindControlled.transform.eulerAngles.y;
 						r.x = _radius * Mathf.Cos (posi - angleRadians);
 						r.z = _radius * Mathf.Sin (posi - angleRadians);
 						
@@ -273,7 +270,7 @@ public class ItemHandler : MonoBehaviour
 						// pivot.
 						newPos = Player.Get.mindControlled.transform.position + Vector3.up + r + Vector3.up * (0.1f + Mathf.Sin (Time.time) * 0.1f);
 					} else {
-						float angleRadians = 0.0174532924f * Player.Get.transform.eulerAngles.y;
+						float angleRadians = Mathf.Deg2Rad * Player.Get.transform.eulerAngles.y;
 						r.x = _radius * Mathf.Cos (posi - angleRadians);
 						r.z = _radius * Mathf.Sin (posi - angleRadians);
 						newPos = Player.Get.transform.position + Vector3.up + r + Vector3.up * (0.1f + Mathf.Sin (Time.time) * 0.1f);
@@ -418,7 +415,6 @@ public class ItemHandler : MonoBehaviour
 			}
 
 			int hotkeySlot = 0;
-			List<ItemProperty> lastUsables = new List<ItemProperty>();
 			// The menu is suppressed for the first 2 seconds of play and of each level.
 			if(!Player.Get.TargetBehindGlass && Time.time > 2 && Time.timeSinceLevelLoad > 2){
 				Rect menuRect = new Rect (dotpoint.x - 375, Screen.height - dotpoint.y - 35, 350, 300);
@@ -573,7 +569,7 @@ public class ItemHandler : MonoBehaviour
 			return false;
 		case Item.PropertyType.Locked:
 			// A lock opens if its key transform is in the inventory or currently selected.
-			foreach(Item itm in (Player.Get.GetComponent<PlayerInventory>() as PlayerInventory).Items)
+			foreach(Item itm in Player.Get.GetComponent<PlayerInventory>().Items)
 			{
 					if(prop!=null && prop.transform != null && prop.transform == itm.transform)
 						return true;
