@@ -433,19 +433,19 @@ public class Item : MonoBehaviour
                     // result is skipped.
                     if (f.FieldType == typeof(ItemProperty))
                     {
-                        foreach (FieldInfo f2 in propFields)
+                        foreach (FieldInfo nestedField in propFields)
                         {
-                            StoreVars(f2, p, r, true);
+                            StoreVars(nestedField, p, r, true);
                         }
-                        foreach (PropertyResult r2 in r.prop.Results)
+                        foreach (PropertyResult nestedResult in r.prop.Results)
                         {
                             // Uses IndexOf, so when two results in the nested list are equal, both
                             // record the index of the first one.
-                            int ind = r.prop.Results.IndexOf(r2);
-                            foreach (FieldInfo f2 in resFields)
+                            int ind = r.prop.Results.IndexOf(nestedResult);
+                            foreach (FieldInfo nestedField in resFields)
                             {
-                                if (f2.FieldType == typeof(ItemProperty)) { continue; }
-                                StoreVars(f2, p, r, true, ind);
+                                if (nestedField.FieldType == typeof(ItemProperty)) { continue; }
+                                StoreVars(nestedField, p, r, true, ind);
                             }
                         }
                     }
@@ -2143,7 +2143,7 @@ public class Item : MonoBehaviour
             if (p.type == PropertyType.Door)
             {
                 openDir = (int)p.value01;
-                GetComponent<DoorTorque>().dirInt = (int)openDir;
+                GetComponent<DoorTorque>().dirInt = openDir;
             }
         }
     }
@@ -2458,13 +2458,13 @@ public class Item : MonoBehaviour
                     }
                 }
             }
-            Transform trans = Instantiate(MainGame.Get.BloodSplash, bones[0].transform.position, Quaternion.identity) as Transform;
-            trans.parent = bones[0].transform;
-            trans.localScale = Vector3.one;
-            trans.localPosition = Vector3.zero;
-            Transform trans2 = Instantiate(MainGame.Get.GoreMeat, bones[0].transform.position, Quaternion.identity) as Transform;
-            trans2.parent = bones[0].transform.parent;
-            trans2.localPosition = Vector3.zero;
+            Transform bloodSplash = Instantiate(MainGame.Get.BloodSplash, bones[0].transform.position, Quaternion.identity) as Transform;
+            bloodSplash.parent = bones[0].transform;
+            bloodSplash.localScale = Vector3.one;
+            bloodSplash.localPosition = Vector3.zero;
+            Transform goreMeat = Instantiate(MainGame.Get.GoreMeat, bones[0].transform.position, Quaternion.identity) as Transform;
+            goreMeat.parent = bones[0].transform.parent;
+            goreMeat.localPosition = Vector3.zero;
         }
 
         if (bones.Count > 2)
