@@ -4083,14 +4083,13 @@ public class Item : MonoBehaviour
                 }
                 else
                     knockForce = rigidbody.mass * rigidbody.velocity.magnitude;
-                float force = knockForce;
-                Debug.Log("Pointed force: " + force + " vs " + MainGame.Get.pointedDeathThreshold + " pointedDeathThreshold");
+                Debug.Log("Pointed force: " + knockForce + " vs " + MainGame.Get.pointedDeathThreshold + " pointedDeathThreshold");
                 Debug.Log("Relative force magnitude: " + other.relativeVelocity.magnitude + " vs " + MainGame.Get.pointedDeathThreshold + " pointedDeathThreshold");
 
                 if (!Attached && MainGame.Get)
                 {
                     // The relative-speed test scales with timeScale.
-                    if (force > MainGame.Get.pointedDeathThreshold || other.relativeVelocity.magnitude > MainGame.Get.pointedDeathThreshold * Time.timeScale)
+                    if (knockForce > MainGame.Get.pointedDeathThreshold || other.relativeVelocity.magnitude > MainGame.Get.pointedDeathThreshold * Time.timeScale)
                     {
                         Stuck(other.transform, other);
                         Debug.Log("Pointed with the velocity of " + rigidbody.velocity.magnitude + " and size of" + collider.bounds.size.magnitude);
