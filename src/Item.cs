@@ -359,7 +359,7 @@ public class Item : MonoBehaviour
         // below handles them.
         id = unchecked((int)(long)((pos.x * pos.y * pos.z) % 4294967296f));
         Item sameID = MainGame.Get.saves.Items.Find(o => o.id == id && o != this);
-        int currID = 0;
+        int passes = 0;
 
         // Only runs when another registered item already holds this ID. When the loop ends, the
         // colliding entries have been made distinct.
@@ -367,23 +367,23 @@ public class Item : MonoBehaviour
         {
             // The loop is capped at 50 passes. Reaching the cap is reported by the error log
             // below.
-            while (currID < 50 && MainGame.Get.saves.Items.Exists(o => o && o.id == sameID.id && o != sameID))
+            while (passes < 50 && MainGame.Get.saves.Items.Exists(o => o && o.id == sameID.id && o != sameID))
             {
-                currID++;
-                Item same4ID = MainGame.Get.saves.Items.Find(o => o.id == sameID.id && o != sameID);
+                passes++;
+                Item other = MainGame.Get.saves.Items.Find(o => o.id == sameID.id && o != sameID);
                 // Ties are broken by the name hash. The item with the larger or equal hash bumps
                 // its ID, otherwise the other one becomes the candidate.
-                if (sameID.name.GetHashCode() >= same4ID.name.GetHashCode())
+                if (sameID.name.GetHashCode() >= other.name.GetHashCode())
                 {
                     sameID.id++;
                 }
                 else
-                    sameID = same4ID;
+                    sameID = other;
             }
 
         }
 
-        if (currID >= 50) { Debug.LogError("Error Generating ID >.< " + gameObject.name + " " + id); }
+        if (passes >= 50) { Debug.LogError("Error Generating ID >.< " + gameObject.name + " " + id); }
 		// Spawned items are not in the registry yet, so they step their own ID upward until it is
 		// free and then register themselves.
 		if(instantiated)
