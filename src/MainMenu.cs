@@ -284,8 +284,7 @@ public class MainMenu : MonoBehaviour
                     {
                         continue;
                     }
-                    SaveInfo tmp = new SaveInfo(split[1], split[2], File.GetLastWriteTime(path));
-                    SaveGames.Add(tmp);
+                    SaveGames.Add(new SaveInfo(split[1], split[2], File.GetLastWriteTime(path)));
                 }
             }
         }
@@ -1066,7 +1065,7 @@ public class MainMenu : MonoBehaviour
                         MainGame.Get.saves.DeleteSave(MainGame.Get.SelectedProfile.name + "_" + SaveGames[saveindex].Name + "_" + SaveGames[saveindex].Level);
                     }
                 }
-                SaveInfo tmp = new SaveInfo(saveName, levelName, DateTime.Now);
+                SaveInfo info = new SaveInfo(saveName, levelName, DateTime.Now);
 
                 //Add save file info
                 if (SaveGames.Count <= saveindex)
@@ -1075,7 +1074,7 @@ public class MainMenu : MonoBehaviour
                 }
                 else
                 {
-                    SaveGames[saveindex] = tmp;
+                    SaveGames[saveindex] = info;
                 }
 
                 Debug.Log("Saving game.");
@@ -1498,10 +1497,10 @@ public class MainMenu : MonoBehaviour
                         string[] subtitle = line.Split('|');
                         if (subtitle.Length > 1)
                         {
-                            CutSubtitle tmp = new CutSubtitle();
-                            int.TryParse(subtitle[0], out tmp.frame);
-                            tmp.text = subtitle[1];
-                            Subtitles.Add(tmp);
+                            CutSubtitle cue = new CutSubtitle();
+                            int.TryParse(subtitle[0], out cue.frame);
+                            cue.text = subtitle[1];
+                            Subtitles.Add(cue);
                         }
                     }
                 }
@@ -1829,10 +1828,10 @@ public class MainMenu : MonoBehaviour
         }
 
         //Lightshafts
-        LightShafts[] tmp = UnityEngine.Object.FindObjectsOfType<LightShafts>();
-        if (tmp.Length > 0)
+        LightShafts[] shafts = UnityEngine.Object.FindObjectsOfType<LightShafts>();
+        if (shafts.Length > 0)
         {
-            foreach (LightShafts l in tmp)
+            foreach (LightShafts l in shafts)
             {
                 l.enabled = MainGame.Get.SelectedProfile.options.g_lightshafts;
             }
@@ -2328,7 +2327,7 @@ public class MainMenu : MonoBehaviour
                         profileNaming = true;
                     }
                 }
-                Rect tmp = new Rect(GUILayoutUtility.GetLastRect().x + GUILayoutUtility.GetLastRect().width, GUILayoutUtility.GetLastRect().y - 10, 10, 10);
+                Rect deleteRect = new Rect(GUILayoutUtility.GetLastRect().x + GUILayoutUtility.GetLastRect().width, GUILayoutUtility.GetLastRect().y - 10, 10, 10);
                 // && binds tighter than ||. Delete is disabled for the profile in play, and always
                 // for slots still named "New Profile".
                 if (MainGame.Get.GameHasStarted && profile == MainGame.Get.SelectedProfile || profile.name == "New Profile")
@@ -2336,7 +2335,7 @@ public class MainMenu : MonoBehaviour
                     GUI.enabled = false;
                 }
 
-                if (GUI.Button(tmp, HUD.Get.Decline, style))
+                if (GUI.Button(deleteRect, HUD.Get.Decline, style))
                 {
                     // The profile is copied to a local variable so the delayed confirm action
                     // deletes this profile, not the last one the loop reached.
