@@ -74,10 +74,10 @@ public static class Program {
 
     // A 3D menu text: the mouse moves to its point on screen and clicks.
     public static bool Click3D(string caption) {
-        TextMesh text = UnityEngine.Object.FindObjectsOfType<TextMesh>().FirstOrDefault(t =>
+        TextMesh label = UnityEngine.Object.FindObjectsOfType<TextMesh>().FirstOrDefault(t =>
             string.Equals(t.text, caption, StringComparison.OrdinalIgnoreCase) || string.Equals(t.name, caption, StringComparison.OrdinalIgnoreCase));
-        if (text == null || Camera.main == null) return false;
-        Input.SetMousePosition(Camera.main.WorldToScreenPoint(text.transform.position));
+        if (label == null || Camera.main == null) return false;
+        Input.SetMousePosition(Camera.main.WorldToScreenPoint(label.transform.position));
         Engine.Frame();
         Input.PressMouse(0);
         return true;
