@@ -51,9 +51,7 @@ public class Mindcontrol : MonoBehaviour
 		// Signs the unsigned angle by which side of the forward axis the target lies, giving -180
 		// to 180.
 		float direction = Vector3.Dot(diffVector, cross) > 0 ? 1.0f : -1.0f;
-		float turnAngle = direction*angleX;
-
-		return turnAngle;
+		return direction*angleX;
 	}
 
 	void OnAnimatorMove ()
