@@ -67,7 +67,7 @@ public class PlayerMovement : MonoBehaviour
 			animator.SetLayerWeight(1, 0.0f);
 		
 		RaycastHit hit;
-		if(Physics.Raycast(transform.position+Vector3.up*0.5f, Vector3.down, out hit, 3, (int)Player.Get.FloorLayer))
+		if(Physics.Raycast(transform.position+Vector3.up*0.5f, Vector3.down, out hit, 3, Player.Get.FloorLayer))
 			debugPoint = hit.point;
 		else
 			debugPoint = transform.position;
@@ -201,7 +201,7 @@ public class PlayerMovement : MonoBehaviour
 		// horizontal direction.
 		if(Vector2.Angle(Camera.main.transform.forward.xz(), transform.forward.xz()) < 70)
 		{
-			if(v > 0 && Physics.SphereCast(new Ray(transform.collider.bounds.center, transform.forward), 0.1f, out hit, 0.2f, (int)MainGame.Get.WallsMask))
+			if(v > 0 && Physics.SphereCast(new Ray(transform.collider.bounds.center, transform.forward), 0.1f, out hit, 0.2f, MainGame.Get.WallsMask))
 			{hits++;
 			// Forward input is cancelled only after more than 20 consecutive frames of contact, so
 			// a brief touch does not stop the character.
@@ -257,8 +257,8 @@ public class PlayerMovement : MonoBehaviour
 		float val = animator.GetFloat(SpeedHash) *2;
 		float valStrafe = animator.GetFloat(StrafeHash)* 2;
 
-		Vector3 mousePos = Camera.main.transform.position + Camera.main.transform.forward * 10;
-		Vector3 dir = mousePos - transform.position;
+		Vector3 lookPoint = Camera.main.transform.position + Camera.main.transform.forward * 10;
+		Vector3 dir = lookPoint - transform.position;
 		dir.y = 0;
 		dir.Normalize();
     
@@ -382,17 +382,15 @@ public class PlayerMovement : MonoBehaviour
 			return 0;
 
 
-		Vector3 mousePos = Camera.main.transform.position + Camera.main.transform.forward*10;
+		Vector3 lookPoint = Camera.main.transform.position + Camera.main.transform.forward*10;
 		
 		Vector3 axis = Vector3.Cross(transform.up, transform.forward);
-		Vector3 dir = new Vector3(mousePos.x, transform.position.y + Vector3.up.y, mousePos.z) - (transform.position + Vector3.up);
+		Vector3 dir = new Vector3(lookPoint.x, transform.position.y + Vector3.up.y, lookPoint.z) - (transform.position + Vector3.up);
 		float angle = Vector3.Angle(dir, transform.forward);
 		// The cross product gives the side axis, and its sign tells a left turn from a right turn.
 		float angleDir = (Vector3.Dot(dir, axis) > 0) ? 1.0f : -1.0f;
 
-		float turnangle = angleDir * angle;
-
-		return turnangle;
+		return angleDir * angle;
 		
 	}
 	
