@@ -391,13 +391,13 @@ public partial class MainGame : MonoBehaviour {
 
             #region LeftText
 
-            GUIStyle s2 = (Get.DefaultStyle != null) ? new GUIStyle(Get.DefaultStyle) : new GUIStyle();
-            s2.fontSize = 26;
-            s2.normal.textColor = Color.white;
-            s2.normal.background = (Texture2D)null;
+            GUIStyle leftTextStyle = (Get.DefaultStyle != null) ? new GUIStyle(Get.DefaultStyle) : new GUIStyle();
+            leftTextStyle.fontSize = 26;
+            leftTextStyle.normal.textColor = Color.white;
+            leftTextStyle.normal.background = null;
             // With leftpos running 0 to 1.25 the label slides in from the right edge. Example: at
             // 1 it sits 320 px from the edge.
-            if (leftTexts != null) GUI.Label(new Rect(Screen.width - 320 * leftpos, 120, 300, 30), leftTexts, s2);
+            if (leftTexts != null) GUI.Label(new Rect(Screen.width - 320 * leftpos, 120, 300, 30), leftTexts, leftTextStyle);
 
             #endregion
 
@@ -405,7 +405,7 @@ public partial class MainGame : MonoBehaviour {
                 if (Application.isEditor && Steamworks.SteamInterface.IsAvailable) {
                     GUI.Label(new Rect(0, Screen.height - 50, 300, 30), "Steam: Working " + Steamworks.SteamInterface.Friends.GetPersonaName());
                 } else if (!Steamworks.SteamInterface.IsAvailable) {
-                    GUI.Label(new Rect(0, Screen.height - 20, 200, 20), "Steam: NotWorking", s2);
+                    GUI.Label(new Rect(0, Screen.height - 20, 200, 20), "Steam: NotWorking", leftTextStyle);
 
                 }
             }
@@ -587,7 +587,7 @@ public partial class MainGame : MonoBehaviour {
                     Debug.DrawLine(es.transform.position, other.head.position, Color.red);
                     // Sent by message, so enemies without a MurderCheck receiver are skipped
                     // silently.
-                    other.SendMessage("MurderCheck", (object)es, SendMessageOptions.DontRequireReceiver);
+                    other.SendMessage("MurderCheck", es, SendMessageOptions.DontRequireReceiver);
                 }
             }
         }
@@ -852,8 +852,7 @@ public partial class MainGame : MonoBehaviour {
 
         float timer = 0f;
         // First faces the camera fully, then eases toward a yaw-only facing.
-        Quaternion rotation2 = Quaternion.LookRotation(ob.transform.position - Camera.main.transform.position);
-        ob.transform.rotation = rotation2;
+        ob.transform.rotation = Quaternion.LookRotation(ob.transform.position - Camera.main.transform.position);
 
         // Ends early when the object is destroyed elsewhere.
         while (timer < time && ob)
@@ -968,21 +967,21 @@ public partial class MainGame : MonoBehaviour {
         }
         foreach (PhoneAnswer answer in EasterAnswers)
         {
-            int num = 0;
+            int answerNumber = 0;
             // Easter numbers are stored as strings. Entries that do not parse as an int are
             // ignored instead of throwing.
-            if (int.TryParse(answer.number, out num))
+            if (int.TryParse(answer.number, out answerNumber))
             {
-                Debug.Log(num + " vs " + number);
+                Debug.Log(answerNumber + " vs " + number);
                 // A number with an empty reply list is skipped, so the random index never runs on
                 // an empty list.
-                if (num == number && answer.reply.Count > 0)
+                if (answerNumber == number && answer.reply.Count > 0)
                 {
                     // Random.Range on floats is inclusive, and rounding makes the first and last
                     // reply half as likely as the others. Example: with 3 replies the range is
                     // 0..2, so index 0 needs a draw below 0.5, index 1 needs 0.5..1.5 and index 2
                     // needs 1.5 or more. With a single reply the index is always 0.
-                    int rnd = Mathf.RoundToInt(UnityEngine.Random.Range(0f, (float)(answer.reply.Count - 1)));
+                    int rnd = Mathf.RoundToInt(UnityEngine.Random.Range(0f, answer.reply.Count - 1));
                     VoiceLine line = answer.reply[rnd];
                     StartCoroutine(EasterEgger(line, 10f));
                     // The achievement depends on the reply's position in the list. Index 0 grants
@@ -1020,26 +1019,26 @@ public partial class MainGame : MonoBehaviour {
         Instantiate(Get.ExplosionEffect, pos, Quaternion.identity);
     }
 
-    public void ExplodeObject(GameObject gameObject)
+    public void ExplodeObject(GameObject target)
     {
         // The exploder is reactivated because it may have been deactivated after an earlier
         // explosion.
         ExploderUtils.SetActive(ExploderObjectInstance.gameObject, true);
-        ExploderObjectInstance.transform.position = ExploderUtils.GetCentroid(gameObject);
+        ExploderObjectInstance.transform.position = ExploderUtils.GetCentroid(target);
         ExploderObjectInstance.Radius = 1f;
         ExploderObjectInstance.Explode();
-        Instantiate(Get.ExplosionEffect, gameObject.transform.position, Quaternion.identity);
+        Instantiate(Get.ExplosionEffect, target.transform.position, Quaternion.identity);
     }
 
-    public void ExplodeObject(GameObject gameObject, bool explosionEffect)
+    public void ExplodeObject(GameObject target, bool explosionEffect)
     {
         ExploderUtils.SetActive(ExploderObjectInstance.gameObject, true);
-        ExploderObjectInstance.transform.position = ExploderUtils.GetCentroid(gameObject);
+        ExploderObjectInstance.transform.position = ExploderUtils.GetCentroid(target);
         ExploderObjectInstance.Radius = 1f;
         ExploderObjectInstance.Explode();
         if (explosionEffect)
         {
-            Instantiate(Get.ExplosionEffect, gameObject.transform.position, Quaternion.identity);
+            Instantiate(Get.ExplosionEffect, target.transform.position, Quaternion.identity);
         }
     }
     #region BurnLight Distance BUG
