@@ -110,10 +110,10 @@ public class MissionLog : MonoBehaviour
 		StartCoroutine(DelayedMission(delay, mission, subMission));
 	}
 
-	IEnumerator DelayedMission(float delay, int Mission, int subMission)
+	IEnumerator DelayedMission(float delay, int mission, int subMission)
 	{
 		yield return new WaitForSeconds(delay);
-		MissionDone(Mission, subMission, false);
+		MissionDone(mission, subMission, false);
 	}
 
 	/// <summary>
@@ -209,13 +209,13 @@ public class MissionLog : MonoBehaviour
 	/// <summary>
 	/// A mission with no sub-missions counts as complete at once.
 	/// </summary>
-	bool checkSubmissions(Mission missio)
+	bool checkSubmissions(Mission mission)
 	{
-		if (missio.subMissions.Count == 0)
+		if (mission.subMissions.Count == 0)
 		{
 			return true;
 		}
-		foreach (Mission a in missio.subMissions)
+		foreach (Mission a in mission.subMissions)
 		{
 			if (!a.done)
 			{
@@ -639,7 +639,7 @@ public class MissionLog : MonoBehaviour
 	/// shows. Each loop ends early when Escape clears flashScreen or something removes this menu
 	/// from the stack.
 	/// </summary>
-	IEnumerator WhiteFlash(Texture2D txt, Texture2D bg, float t, int xp, AudioClip clip, string bonusName)
+	IEnumerator WhiteFlash(Texture2D icon, Texture2D bg, float t, int xp, AudioClip clip, string bonusName)
 	{
 		flashScreen = true;
 		float waitfor = 2.0f;
@@ -654,12 +654,12 @@ public class MissionLog : MonoBehaviour
 		Time.timeScale = 0.00001f;
 		Audio.Get.HudSound(clip);
 		HUD.Get.HudEnabled = false;
-		if (txt == null)
+		if (icon == null)
 		{
 			Debug.Log("NULL!");
 			Debug.Break();
 		}
-		flash = txt;
+		flash = icon;
 		flashbg = bg;
 		float fade = 0f;
 		while (fade < 0.2f && flashScreen && MainGame.Get.MenuStack.Contains(this))
@@ -687,8 +687,7 @@ public class MissionLog : MonoBehaviour
 		if (PlayerSkills.Get && xp != 0)
 		{
 			PlayerSkills.Get.AddExp(xp);
-			string _text = bonusName  + " \n " + xp + "XP";
-			MainGame.Get.LeftText(_text);
+			MainGame.Get.LeftText(bonusName  + " \n " + xp + "XP");
 		}
 		// The menu entry stays while the log is open, so closing the splash does not free the
 		// log's place on the stack.
@@ -726,16 +725,16 @@ public class MissionLog : MonoBehaviour
 	{
 		if (Player.Get && Player.Get.MindContrlling) return;
 		GUILayout.BeginArea(new Rect(5, 100, 300, Screen.height));
-		foreach (Mission Missio in this.Missions)
+		foreach (Mission mission in this.Missions)
 		{
 			if (selectedMission == null && !showNarrations)
 			{
-				selectedMission = Missio;
+				selectedMission = mission;
 			}
 			// TrackedMissions is a bitmask with bit i for mission i in list order; the default -1
 			// sets every bit, so all missions count as tracked.
-			bool tracked = ((this.TrackedMissions & 1 << this.Missions.IndexOf(Missio)) == 1 << this.Missions.IndexOf(Missio));
-			if (Missio.active)
+			bool tracked = ((this.TrackedMissions & 1 << this.Missions.IndexOf(mission)) == 1 << this.Missions.IndexOf(mission));
+			if (mission.active)
 			{
 				if (tracked)
 				{
@@ -743,14 +742,14 @@ public class MissionLog : MonoBehaviour
 				} else {
 					GUI.color = Color.white * 0.25f;
 				}
-				if (selectedMission == Missio)
+				if (selectedMission == mission)
 				{
 					GUI.color = Color.white;
 				}
-				GUIH.LabelShd("  " + Missio.name.ToUpper());
-				if (selectedMission == Missio)
+				GUIH.LabelShd("  " + mission.name.ToUpper());
+				if (selectedMission == mission)
 				{
-					foreach (Mission sub in Missio.subMissions)
+					foreach (Mission sub in mission.subMissions)
 					{
 						if (sub.done)
 						{
@@ -769,7 +768,7 @@ public class MissionLog : MonoBehaviour
 						{
 							style.normal.textColor = Color.white * 0.7f;
 						}
-						if (selectedMission == Missio)
+						if (selectedMission == mission)
 						{
 							style.normal.textColor = style.normal.textColor + Color.white * 0.15f;
 						}
@@ -824,12 +823,11 @@ public class MissionLog : MonoBehaviour
 		Debug.Log(updateDesc);
 		if (!string.IsNullOrEmpty(updateDesc))
 		{
-			Mission mission2 = Missions[mission - 1];
-			mission2.largeDescription = mission2.largeDescription + "\n\n" + updateDesc;
+			Missions[mission - 1].largeDescription += "\n\n" + updateDesc;
 		}
-		foreach (Mission mission3 in Missions[mission - 1].subMissions)
+		foreach (Mission sub in Missions[mission - 1].subMissions)
 		{
-			if (!mission3.done)
+			if (!sub.done)
 			{
 				complete = false;
 			}
@@ -862,21 +860,21 @@ public class MissionLog : MonoBehaviour
 
 				GUILayout.Space(20);
 				style.fontSize = 16;
-				foreach (Mission Missio in this.Missions)
+				foreach (Mission mission in this.Missions)
 				{
 					if (selectedMission == null && !showNarrations)
 					{
-						selectedMission = Missio;
+						selectedMission = mission;
 					}
-					if (Missio.active && !Missio.done)
+					if (mission.active && !mission.done)
 					{
-						string name = Missio.name;
+						string name = mission.name;
 						if (name.Length  > 20)
 						{
 							name = name.Remove(20);
 							name += "...";
 						}
-						if (selectedMission == Missio)
+						if (selectedMission == mission)
 						{
 							style.normal.background = HUD.Get.Black;
 							GUI.color = Color.white;
@@ -885,7 +883,7 @@ public class MissionLog : MonoBehaviour
 						}
 						if (GUILayout.Button(name.ToString().ToUpper(), style, GUILayout.Width(250)))
 						{
-							selectedMission = Missio;
+							selectedMission = mission;
 							showNarrations = false;
 							showManual = false;
 						}
@@ -1001,40 +999,40 @@ public class MissionLog : MonoBehaviour
 	{
 		foreach (string narration in narrations)
 		{
-			GUIStyle lblStyle1 = new GUIStyle();
-			lblStyle1.normal.background = null;
-			lblStyle1.alignment = TextAnchor.UpperLeft;
-			lblStyle1.normal.textColor = Color.white;
-			lblStyle1.wordWrap = true;
-			lblStyle1.fontSize = 10;
-			lblStyle1.padding.right = 5;
-			GUILayout.Label(narration, lblStyle1, GUILayout.Width(325));
+			GUIStyle narrationStyle = new GUIStyle();
+			narrationStyle.normal.background = null;
+			narrationStyle.alignment = TextAnchor.UpperLeft;
+			narrationStyle.normal.textColor = Color.white;
+			narrationStyle.wordWrap = true;
+			narrationStyle.fontSize = 10;
+			narrationStyle.padding.right = 5;
+			GUILayout.Label(narration, narrationStyle, GUILayout.Width(325));
 			GUILayout.Label(string.Empty, GUILayout.Height(25));
 		}
 	}
 
 	void ManualWindow()
 	{
-		foreach (string narration in manual)
+		foreach (string entry in manual)
 		{
 			// Tutorial entries are written as "title-body": the part before the first dash is
 			// shown in upper case and the next part, with line breaks removed, in grey. Text after
 			// a second dash is dropped.
-			string[] nParts = narration.Split('-');
+			string[] nParts = entry.Split('-');
 
-			GUIStyle lblStyle1 = new GUIStyle();
-			lblStyle1.normal.background = null;
-			lblStyle1.alignment = TextAnchor.UpperLeft;
-			lblStyle1.normal.textColor = Color.white;
-			lblStyle1.wordWrap = true;
-			lblStyle1.fontSize = 10;
-			lblStyle1.padding.right = 5;
-			GUILayout.Label(nParts[0].ToString().ToUpper(), lblStyle1, GUILayout.Width(325));
-			lblStyle1.normal.textColor = Color.white * 0.5f;
+			GUIStyle entryStyle = new GUIStyle();
+			entryStyle.normal.background = null;
+			entryStyle.alignment = TextAnchor.UpperLeft;
+			entryStyle.normal.textColor = Color.white;
+			entryStyle.wordWrap = true;
+			entryStyle.fontSize = 10;
+			entryStyle.padding.right = 5;
+			GUILayout.Label(nParts[0].ToString().ToUpper(), entryStyle, GUILayout.Width(325));
+			entryStyle.normal.textColor = Color.white * 0.5f;
 			if (nParts.Length > 1)
 			{
 				string n = nParts[1].Replace("\n", string.Empty);
-				GUILayout.Label(n.ToString(), lblStyle1, GUILayout.Width(325));
+				GUILayout.Label(n.ToString(), entryStyle, GUILayout.Width(325));
 			}
 			GUILayout.Label(string.Empty, GUILayout.Height(25));
 		}
@@ -1054,18 +1052,18 @@ public class MissionLog : MonoBehaviour
 		if (tooltipicon != null)
 		{
 			GUI.color = Color.white * 0.75f;
-			GUIStyle style1 = new GUIStyle();
-			style1.normal.background = HUD.Get.Black;
-			GUI.Box(rect, string.Empty, style1);
+			GUIStyle tooltipStyle = new GUIStyle();
+			tooltipStyle.normal.background = HUD.Get.Black;
+			GUI.Box(rect, string.Empty, tooltipStyle);
 			GUI.Box(new Rect(MousePos.x + 5, MousePos.y + 5, 75, 75), tooltipicon.texture);
 			GUI.color = Color.white;
 			GUI.Label(new Rect(MousePos.x + 75, MousePos.y, 100, 20), tooltipicon.name.ToString());
-			style1.normal.background = null;
-			style1.alignment = TextAnchor.UpperLeft;
-			style1.normal.textColor = Color.white;
-			style1.wordWrap = true;
-			style1.fontSize = 10;
-			GUI.Label(new Rect(MousePos.x + 80, MousePos.y + 15, 195, 75), string.Empty + tooltipicon.description, style1);
+			tooltipStyle.normal.background = null;
+			tooltipStyle.alignment = TextAnchor.UpperLeft;
+			tooltipStyle.normal.textColor = Color.white;
+			tooltipStyle.wordWrap = true;
+			tooltipStyle.fontSize = 10;
+			GUI.Label(new Rect(MousePos.x + 80, MousePos.y + 15, 195, 75), string.Empty + tooltipicon.description, tooltipStyle);
 		}
 		this.tooltipicon = null;
 	}
@@ -1100,14 +1098,14 @@ public class MissionLog : MonoBehaviour
 			GUILayout.BeginHorizontal();
 
 			GUILayout.BeginVertical();
-			GUIStyle style2 = new GUIStyle(MainGame.Get.MenuSkin.GetStyle("Button"));
-			style2.alignment = TextAnchor.MiddleCenter;
-			style2.fontSize = 30;
-			style2.normal.textColor = Color.red;
-			GUILayout.Label("LEVEL COMPLETE!", style2);
-			style2.fontSize = 16;
-			style2.normal.textColor = Color.white;
-			GUILayout.Label(Application.loadedLevelName.Replace("_", " ").ToUpper(), style2);
+			GUIStyle titleStyle = new GUIStyle(MainGame.Get.MenuSkin.GetStyle("Button"));
+			titleStyle.alignment = TextAnchor.MiddleCenter;
+			titleStyle.fontSize = 30;
+			titleStyle.normal.textColor = Color.red;
+			GUILayout.Label("LEVEL COMPLETE!", titleStyle);
+			titleStyle.fontSize = 16;
+			titleStyle.normal.textColor = Color.white;
+			GUILayout.Label(Application.loadedLevelName.Replace("_", " ").ToUpper(), titleStyle);
 			GUILayout.Space(5);
 			MainGame.Get.logger.DrawStatistics();
 			GUILayout.EndVertical();
