@@ -845,7 +845,6 @@ public class Player : MonoBehaviour
         else
         {
             Vector3 force=(transform.position - t.position).normalized;
-            Vector3 fbase = force;
             force = (force + Vector3.up).normalized;
             SetRagdoll();
             AddRagdollForce(force * 4);
@@ -897,7 +896,7 @@ public class Player : MonoBehaviour
         }
         else
         {
-            if (Physics.Raycast(new Ray(Head.position, -transform.forward), 3f, (int)MainGame.Get.WallsMask))
+            if (Physics.Raycast(new Ray(Head.position, -transform.forward), 3f, MainGame.Get.WallsMask))
             {
                 SetRagdoll();
                 ragdoll.SetVelocity(-transform.forward * 4,hips);
@@ -1012,24 +1011,24 @@ public class Player : MonoBehaviour
     /// </summary>
     Transform AddPointForce(Vector3 point, Vector3 force)
     {
-        float shortestD=0;
-        float curD = 100;
-        Rigidbody target=null;
+        float dist=0;
+        float shortestD = 100;
+        Rigidbody nearest=null;
         var rbodies = GetComponentsInChildren<Rigidbody>();
         foreach (var rb in rbodies)
         {
-            shortestD = Vector3.Distance(point, rb.collider.bounds.center);
-            if (curD > shortestD)
+            dist = Vector3.Distance(point, rb.collider.bounds.center);
+            if (shortestD > dist)
             {
-                target = rb;
-                curD = shortestD;
+                nearest = rb;
+                shortestD = dist;
             }
 
         }
-        if (target)
+        if (nearest)
         {
-            target.AddForce(force);
-            return target.transform;
+            nearest.AddForce(force);
+            return nearest.transform;
         }
         return null;
     }
@@ -1228,16 +1227,16 @@ public class Player : MonoBehaviour
             {
                 GUI.color = new Color(1, 1, 1, 0.25f * dalpha);
             }
-            Vector2 pos = new Vector2(Screen.width / 2 - topIconSize - 10 * i, 24 - i * 2);
+            Vector2 leftBarPos = new Vector2(Screen.width / 2 - topIconSize - 10 * i, 24 - i * 2);
             if (Detected)
             {
-                GUI.DrawTexture(new Rect(pos.x, pos.y, 24, 48 + i * 5), HUD.Get.DetectionBar_L);
+                GUI.DrawTexture(new Rect(leftBarPos.x, leftBarPos.y, 24, 48 + i * 5), HUD.Get.DetectionBar_L);
             }
 
-            Vector2 pos2 = new Vector2(Screen.width / 2 + topIconSize / 2 + 16 + 10 * i, 24 - i * 2);
+            Vector2 rightBarPos = new Vector2(Screen.width / 2 + topIconSize / 2 + 16 + 10 * i, 24 - i * 2);
             if (Detected)
             {
-                GUI.DrawTexture(new Rect(pos2.x, pos2.y, 24, 48 + i * 5), HUD.Get.DetectionBar_R);
+                GUI.DrawTexture(new Rect(rightBarPos.x, rightBarPos.y, 24, 48 + i * 5), HUD.Get.DetectionBar_R);
             }
 
         }
@@ -1489,7 +1488,7 @@ public class Player : MonoBehaviour
         if (body == null || body.isKinematic)
             return;
 
-        if ((bool)body.transform.root.GetComponent<EnemyScript>())
+        if (body.transform.root.GetComponent<EnemyScript>())
         {
             return;
         }
@@ -1526,10 +1525,8 @@ public class Player : MonoBehaviour
     /// </summary>
     bool CheckForDoors(ControllerColliderHit hit)
     {
-        if ((bool)hit.collider.transform.GetComponent<Item>() && hit.collider.transform.GetComponent<Item>().type == global::Item.ItemType.Door && (hit.collider.transform.GetComponent<Item>().openDir==0))
+        if (hit.collider.transform.GetComponent<Item>() && hit.collider.transform.GetComponent<Item>().type == global::Item.ItemType.Door && (hit.collider.transform.GetComponent<Item>().openDir==0))
         {
-            Vector3 pushDir = new Vector3(hit.moveDirection.x, 0, hit.moveDirection.z);
-          
             if (!grabAnim)
             {
                 StartCoroutine(GrabAnim(hit));
@@ -1897,37 +1894,37 @@ public class Player : MonoBehaviour
                 Tricycle.gameObject.layer = LayerMask.NameToLayer("Default");
                 if (lhand)
                 {
-                    FixedJoint fx = lhand.gameObject.AddComponent<FixedJoint>();
-                    fx.anchor = tri.lhandpos.position;
-                    fx.connectedBody = tri.rigidbody;
-                    fx.breakForce = 15f;
-                    fx.breakTorque = 15f;
-                    FixedJoint fx2 = lhand.parent.gameObject.AddComponent<FixedJoint>();
-                    fx2.connectedBody = lhand.rigidbody;
-                    fx2.anchor = lhand.position;
-                    FixedJoint fx3 = Tricycle.gameObject.AddComponent<FixedJoint>();
-                    fx3.anchor = tri.lhandpos.position;
-                    fx3.connectedBody = lhand.rigidbody;
-                    fx3.breakForce = 15f;
-                    fx3.breakTorque = 15f;
+                    FixedJoint handToBike = lhand.gameObject.AddComponent<FixedJoint>();
+                    handToBike.anchor = tri.lhandpos.position;
+                    handToBike.connectedBody = tri.rigidbody;
+                    handToBike.breakForce = 15f;
+                    handToBike.breakTorque = 15f;
+                    FixedJoint armToHand = lhand.parent.gameObject.AddComponent<FixedJoint>();
+                    armToHand.connectedBody = lhand.rigidbody;
+                    armToHand.anchor = lhand.position;
+                    FixedJoint bikeToHand = Tricycle.gameObject.AddComponent<FixedJoint>();
+                    bikeToHand.anchor = tri.lhandpos.position;
+                    bikeToHand.connectedBody = lhand.rigidbody;
+                    bikeToHand.breakForce = 15f;
+                    bikeToHand.breakTorque = 15f;
                 }
 
                 Transform rhand = playerAnimator.GetBoneTransform(HumanBodyBones.RightHand);
                 if (rhand)
                 {
-                    FixedJoint fx = rhand.gameObject.AddComponent<FixedJoint>();
-                    fx.anchor = tri.rhandpos.position;
-                    fx.connectedBody = tri.rigidbody;
-                    fx.breakForce = 15f;
-                    fx.breakTorque = 15f;
-                    FixedJoint fx2 = rhand.parent.gameObject.AddComponent<FixedJoint>();
-                    fx2.connectedBody = rhand.rigidbody;
-                    fx2.anchor = rhand.position;
-                    FixedJoint fx3 = Tricycle.gameObject.AddComponent<FixedJoint>();
-                    fx3.anchor = tri.rhandpos.position;
-                    fx3.connectedBody = rhand.rigidbody;
-                    fx3.breakForce = 15f;
-                    fx3.breakTorque = 15f;
+                    FixedJoint handToBike = rhand.gameObject.AddComponent<FixedJoint>();
+                    handToBike.anchor = tri.rhandpos.position;
+                    handToBike.connectedBody = tri.rigidbody;
+                    handToBike.breakForce = 15f;
+                    handToBike.breakTorque = 15f;
+                    FixedJoint armToHand = rhand.parent.gameObject.AddComponent<FixedJoint>();
+                    armToHand.connectedBody = rhand.rigidbody;
+                    armToHand.anchor = rhand.position;
+                    FixedJoint bikeToHand = Tricycle.gameObject.AddComponent<FixedJoint>();
+                    bikeToHand.anchor = tri.rhandpos.position;
+                    bikeToHand.connectedBody = rhand.rigidbody;
+                    bikeToHand.breakForce = 15f;
+                    bikeToHand.breakTorque = 15f;
                 }
             }
             if (Tricycle.rigidbody)
@@ -1942,7 +1939,7 @@ public class Player : MonoBehaviour
     /// <summary>
     /// Switches between animated and physics bodies. Rigidbodies with a Strap keep their kinematic
     /// state. The character controller is turned off while ragdolled, so it does not fight the
-    /// bones. The force computed here is never used.
+    /// bones.
     /// </summary>
     public void SetRagdoll(bool on = true)
     {
@@ -1958,17 +1955,11 @@ public class Player : MonoBehaviour
                 p.isKinematic = !on;
             }
         }
-        Vector3 force;
         CharacterController c = gameObject.GetComponent<CharacterController>();
         if (c)
         {
             
-            force = c.velocity * 50;
             c.enabled = !on;
-        }
-        else
-        {
-            force = transform.forward * 50;
         }
         cycling = false;
     }    
@@ -2039,7 +2030,6 @@ public class Player : MonoBehaviour
         }
         float jdist = Vector3.Distance(jumpTarget.transform.position, transform.position);
         float sdist = Vector3.Distance(startTarget.transform.position, transform.position);
-        bool climbup = false;
         Audio.Get.HudSound(Audio.Get.HudSnd_Ladder);
         Destroy(GetComponent<PlayerMovement>());
 
@@ -2048,7 +2038,6 @@ public class Player : MonoBehaviour
         animator.applyRootMotion = true;
         float exitTimer = 3;
         animator.SetFloat("Speed", 1);
-        Vector3 moveDirection = Vector3.zero;
 
         while (Vector2.Distance((transform.position).xz(), (obj.transform.position).xz()) > 0.1f && exitTimer > 0)
         {
@@ -2116,16 +2105,16 @@ public class Player : MonoBehaviour
     }
     public void UseAnim(Vector3 pos)
     {
-        GameObject dobj = new GameObject("Effect");
-        dobj.transform.position = GetComponent<Animator>().GetBoneTransform(HumanBodyBones.RightHand).position;
-        dobj.AddComponent<Detonator>().size = 2;
-        dobj.GetComponent<DetonatorHeatwave>().zOffset = 0;
-        GameObject dobj2 = new GameObject("Effect");
-        dobj2.transform.position = pos;
-        dobj2.AddComponent<Detonator>().size = 2;
-        dobj2.GetComponent<DetonatorHeatwave>().zOffset = 0;
-        dobj.AddComponent<Destroy>();
-        dobj2.AddComponent<Destroy>();
+        GameObject handBlast = new GameObject("Effect");
+        handBlast.transform.position = GetComponent<Animator>().GetBoneTransform(HumanBodyBones.RightHand).position;
+        handBlast.AddComponent<Detonator>().size = 2;
+        handBlast.GetComponent<DetonatorHeatwave>().zOffset = 0;
+        GameObject targetBlast = new GameObject("Effect");
+        targetBlast.transform.position = pos;
+        targetBlast.AddComponent<Detonator>().size = 2;
+        targetBlast.GetComponent<DetonatorHeatwave>().zOffset = 0;
+        handBlast.AddComponent<Destroy>();
+        targetBlast.AddComponent<Destroy>();
         StartCoroutine(GrabAnim(pos));
     }
 
