@@ -694,7 +694,7 @@ public class PlayerSkills : MonoBehaviour
 			
 		Rect pos = new Rect((Screen.width/2 - 162.2f),Screen.height-60,50,50);
 		int width = 55;
-		Rect pos2 = new Rect(pos);
+		Rect slotRect = new Rect(pos);
 		
 		
 		if(!HUD.Check())
@@ -745,33 +745,33 @@ public class PlayerSkills : MonoBehaviour
 					else
 						GUI.color = Color.white;
 				}
-				GUI.DrawTexture(pos2,skill.Icon,ScaleMode.StretchToFill,true);
+				GUI.DrawTexture(slotRect,skill.Icon,ScaleMode.StretchToFill,true);
 				if(crossDisable)
 				{
 					GUI.color = Color.red*0.5f;
-					GUI.DrawTexture(pos2, HUD.Get.Decline, ScaleMode.StretchToFill,true);
+					GUI.DrawTexture(slotRect, HUD.Get.Decline, ScaleMode.StretchToFill,true);
 					GUI.color = unusableSkillColor;
 				}
 				
-				skill.DrawSkillDots(pos2,skill.mySize);
+				skill.DrawSkillDots(slotRect,skill.mySize);
 				if(skill.cooldownState < 1)
 				{
-					GUIStyle lbse = MainGame.Get.DefaultStyle != null ? new GUIStyle(MainGame.Get.DefaultStyle) : new GUIStyle();
-					lbse.fontSize = 30;
-					lbse.alignment = TextAnchor.MiddleCenter;
-					lbse.normal.textColor = Color.white;
+					GUIStyle countStyle = MainGame.Get.DefaultStyle != null ? new GUIStyle(MainGame.Get.DefaultStyle) : new GUIStyle();
+					countStyle.fontSize = 30;
+					countStyle.alignment = TextAnchor.MiddleCenter;
+					countStyle.normal.textColor = Color.white;
 					GUI.color = Color.white*0.75f;
 					// Seconds left: with cooldown 10 and state 0.3, it shows 7.
 					float count = skill.cooldown - (skill.cooldown*skill.cooldownState);
 					if(count < skill.cooldown)
-						GUI.Label(pos2,count.ToString("F0"),lbse);
+						GUI.Label(slotRect,count.ToString("F0"),countStyle);
 					GUI.color = Color.white*0.35f;
 					if(skill.cooldownState > 0)
-						pos2.height *= 1-skill.cooldownState;
+						slotRect.height *= 1-skill.cooldownState;
 					else
-						pos2.height = 0;
-					GUI.DrawTexture(pos2, HUD.Get.Red, ScaleMode.StretchToFill,true);
-					pos2.height = pos.height;
+						slotRect.height = 0;
+					GUI.DrawTexture(slotRect, HUD.Get.Red, ScaleMode.StretchToFill,true);
+					slotRect.height = pos.height;
 				}
 				
 				
@@ -779,19 +779,19 @@ public class PlayerSkills : MonoBehaviour
 					if(JoySelectedSlot == index)
 					{	
 						GUI.color = Color.white*0.5f;
-						GUI.DrawTexture(pos2, HUD.Get.Red, ScaleMode.StretchToFill,true);
+						GUI.DrawTexture(slotRect, HUD.Get.Red, ScaleMode.StretchToFill,true);
 						GUI.color = Color.white;
 					}
 				
-				GUIStyle lbs10 = MainGame.Get.DefaultStyle != null ? new GUIStyle(MainGame.Get.DefaultStyle) : new GUIStyle();
-				lbs10.fontSize = 15;
-				lbs10.alignment = TextAnchor.UpperLeft;
+				GUIStyle slotNumberStyle = MainGame.Get.DefaultStyle != null ? new GUIStyle(MainGame.Get.DefaultStyle) : new GUIStyle();
+				slotNumberStyle.fontSize = 15;
+				slotNumberStyle.alignment = TextAnchor.UpperLeft;
 				GUI.color = Color.white*0.5f;
-				GUI.Label(pos2," " + index,lbs10);
+				GUI.Label(slotRect," " + index,slotNumberStyle);
 				
 				index ++;
 				GUI.color = Color.white;
-				pos2.x+=width;
+				slotRect.x+=width;
 			}
 		}
 		else
@@ -812,18 +812,18 @@ public class PlayerSkills : MonoBehaviour
 							GUI.color = Color.white;
 					}
 					
-					GUI.DrawTexture(pos2,HUD.Get.SlotText,ScaleMode.StretchToFill,true);
-					GUI.DrawTexture(pos2,skill.Icon,ScaleMode.StretchToFill,true);
+					GUI.DrawTexture(slotRect,HUD.Get.SlotText,ScaleMode.StretchToFill,true);
+					GUI.DrawTexture(slotRect,skill.Icon,ScaleMode.StretchToFill,true);
 					if(skill.cooldownState < 1)
 					{
-						pos2.height *= skill.cooldownState;
+						slotRect.height *= skill.cooldownState;
 						
-						GUI.DrawTexture(pos2, HUD.Get.SlotFocus, ScaleMode.StretchToFill,true);
-						pos2.height = pos.height;
+						GUI.DrawTexture(slotRect, HUD.Get.SlotFocus, ScaleMode.StretchToFill,true);
+						slotRect.height = pos.height;
 					}
 		
-					skill.DrawSkillDots(pos2,skill.mySize);
-					pos2.x+=width;
+					skill.DrawSkillDots(slotRect,skill.mySize);
+					slotRect.x+=width;
 				}
 			}
 		}
