@@ -95,8 +95,6 @@ public class PlayerInventory : MonoBehaviour
 			}
 		}
 		
-		float widthdiff = ((float)Screen.height)/1080.0f;
-		
 		//some content update functions
 		PUList.ForEach( delegate( GUIPickup o){
 			o.Update();
@@ -344,7 +342,7 @@ public class PlayerInventory : MonoBehaviour
 			puipos.width = 256;
 			puipos.height = 86;
 			
-			GUIStyle br = (MainGame.Get.DefaultStyle != null) ? new GUIStyle(MainGame.Get.DefaultStyle): new GUIStyle();
+			GUIStyle notificationStyle = (MainGame.Get.DefaultStyle != null) ? new GUIStyle(MainGame.Get.DefaultStyle): new GUIStyle();
 					
 			for(int i = 0; i<PUList.Count; i++)
 			{
@@ -356,7 +354,7 @@ public class PlayerInventory : MonoBehaviour
 				GUI.color = Color.white;
 				
 				if(MainGame.Get)
-				DrawNotification( PUList[i], br );
+				DrawNotification( PUList[i], notificationStyle );
 				
 				GUILayout.EndArea();
 				puipos.y += 74;
@@ -373,18 +371,16 @@ public class PlayerInventory : MonoBehaviour
 			
 			Event e = Event.current;
 			Vector2 size = new Vector2(60, 60);
-			Vector2 pos = Vector2.zero;
-			pos = e.mousePosition;
 			
-			Rect Listen= new Rect(e.mousePosition.x - (size.x * 0.5f), e.mousePosition.y - (size.y * 0.5f), size.x, size.y);
-			Texture2D thetol = DraggedItem.icon;
+			Rect iconRect= new Rect(e.mousePosition.x - (size.x * 0.5f), e.mousePosition.y - (size.y * 0.5f), size.x, size.y);
+			Texture2D icon = DraggedItem.icon;
 			if(DraggedItem.keycol != Color.black)
 			GUI.color = DraggedItem.keycol;
 			
-			if(thetol)
-				GUI.DrawTexture( Listen, thetol );
+			if(icon)
+				GUI.DrawTexture( iconRect, icon );
 			else
-				GUI.DrawTexture( Listen, MainGame.Get.Hud_MissingIcon );
+				GUI.DrawTexture( iconRect, MainGame.Get.Hud_MissingIcon );
 				
 			
 			GUI.color = Color.white;
@@ -477,11 +473,11 @@ public class PlayerInventory : MonoBehaviour
 			
 			Audio.Get.HudSound( Audio.Get.HudSnd_Holster );
 			
-			GameObject Controller 			= new GameObject("PICKUP");
-			Controller.AddComponent<Light>();
-			Controller.light.shadows 		= LightShadows.Hard;
-			Controller.light.intensity 		= 0.35f;
-			Controller.transform.position 	= item.transform.position + Vector3.up * 0.25f;
+			GameObject pickupLight 			= new GameObject("PICKUP");
+			pickupLight.AddComponent<Light>();
+			pickupLight.light.shadows 		= LightShadows.Hard;
+			pickupLight.light.intensity 		= 0.35f;
+			pickupLight.transform.position 	= item.transform.position + Vector3.up * 0.25f;
 					
 			float time = Time.time + 0.35f;
 			
@@ -503,14 +499,14 @@ public class PlayerInventory : MonoBehaviour
 			
 			// The light fades at 3 intensity per second, so 0.35 goes to zero in about 0.12
 			// seconds.
-			while(Controller.light.intensity > 0)
+			while(pickupLight.light.intensity > 0)
 			{
-				Controller.light.intensity -= Time.deltaTime * 3;
+				pickupLight.light.intensity -= Time.deltaTime * 3;
 				yield return null;
 			}
 			
 			
-			Destroy(Controller);
+			Destroy(pickupLight);
 		}
 	}
 	
@@ -524,20 +520,20 @@ public class PlayerInventory : MonoBehaviour
 			
 		Debug.Log( "REMOVE ITAMY INVENTORI" );
 		
-		GameObject Controller 			= new GameObject("PICKUP");
-		Controller.AddComponent<Light>();
-		Controller.light.shadows 		= LightShadows.Hard;
-		Controller.light.intensity 		= 0.35f;
+		GameObject pickupLight 			= new GameObject("PICKUP");
+		pickupLight.AddComponent<Light>();
+		pickupLight.light.shadows 		= LightShadows.Hard;
+		pickupLight.light.intensity 		= 0.35f;
 		if(item)
-		Controller.transform.position 	= item.transform.position + Vector3.up * 0.25f;
+		pickupLight.transform.position 	= item.transform.position + Vector3.up * 0.25f;
 		
 		Audio.Get.HudSound( Audio.Get.HudSnd_Holster );
 		
 		SelectedItem = null;
 		
-		while(Controller.light.intensity > 0)
+		while(pickupLight.light.intensity > 0)
 		{
-			Controller.light.intensity -= Time.deltaTime * 3;
+			pickupLight.light.intensity -= Time.deltaTime * 3;
 			yield return null;
 		}
 		
@@ -559,7 +555,7 @@ public class PlayerInventory : MonoBehaviour
 			if(Player.Get.pickupTransRight)
 				item.transform.position = Player.Get.pickupTransRight.position;
 			
-			Destroy(Controller);
+			Destroy(pickupLight);
 			
 			foreach(ItemProperty prop in item.Properties)
 			{
@@ -624,25 +620,25 @@ public class PlayerInventory : MonoBehaviour
 		}
 			
 		Event e 			= Event.current;
-		GUIStyle puplayers = new GUIStyle( MainGame.Get.MenuSkin.GetStyle("Button") );
+		GUIStyle style = new GUIStyle( MainGame.Get.MenuSkin.GetStyle("Button") );
 		
 		//fixed
 		GUILayout.FlexibleSpace();
 
 		//button style
 		GUI.color = Color.red;
-		puplayers.fontSize = 36;
-		puplayers.alignment = TextAnchor.MiddleCenter;
-		GUILayout.Label( "INVENTORY", puplayers );
+		style.fontSize = 36;
+		style.alignment = TextAnchor.MiddleCenter;
+		GUILayout.Label( "INVENTORY", style );
 		GUILayout.BeginHorizontal();
 		GUILayout.BeginVertical(GUILayout.Width(400));
 		
 		GUI.color = Color.white;
-		puplayers.alignment = TextAnchor.MiddleRight;
-		puplayers.normal.textColor = Color.white;
-		puplayers.fontSize = 10;
+		style.alignment = TextAnchor.MiddleRight;
+		style.normal.textColor = Color.white;
+		style.fontSize = 10;
 		GUILayout.Space( 10 );
-		GUILayout.Label( "CURRENTLY CARRYING", puplayers );
+		GUILayout.Label( "CURRENTLY CARRYING", style );
 		GUILayout.Label( "[DRAG & DROP] to combine marked items.");
 		GUILayout.Space( 10 );
 		
@@ -661,23 +657,23 @@ public class PlayerInventory : MonoBehaviour
 			//loop textbox icons horizontally
 				for(int x = 0; x < 7; x++)
 				{
-					puplayers.normal.background = HUD.Get.SlotText;
-					Texture2D text = HUD.Get.SlotText;
+					style.normal.background = HUD.Get.SlotText;
+					Texture2D icon = HUD.Get.SlotText;
 					if(Items.Count > i)
 					{
 						// The slot of the item being dragged is drawn empty; the dragged icon
 						// follows the mouse in Dragging.
 						if(DraggedItem != Items[i])
 						{
-						text = Items[i].icon;
+						icon = Items[i].icon;
 						
 						if(SelectedItem == Items[i])
-							puplayers.normal.background = HUD.Get.Red;
+							style.normal.background = HUD.Get.Red;
 							
 							if(combineSelection == Items[i])
-							puplayers.normal.background = HUD.Get.FastInvSlot;
+							style.normal.background = HUD.Get.FastInvSlot;
 						
-						GUILayout.Box(	text, puplayers, GUILayout.Width(60), GUILayout.Height(60) );
+						GUILayout.Box(	icon, style, GUILayout.Width(60), GUILayout.Height(60) );
 						Rect posRect = GUILayoutUtility.GetLastRect();
 						
 						if(JoystickDraggedItem && SelectedItem == Items[i])
@@ -707,9 +703,9 @@ public class PlayerInventory : MonoBehaviour
 							
 						}
 						
-						foreach(Item Child in Items[i].CombinedItems)
+						foreach(Item child in Items[i].CombinedItems)
 						{	
-							GUI.DrawTexture(posRect, Child.icon);
+							GUI.DrawTexture(posRect, child.icon);
 						}
 						
 						if(posRect.Contains(Event.current.mousePosition))
@@ -720,8 +716,6 @@ public class PlayerInventory : MonoBehaviour
 							if(Event.current.type != EventType.Layout)
 							{
 								selectedInt = i;
-								float half = posRect.width/2;
-								
 								GUI.DrawTexture(posRect, HUD.Get.SlotFocus);
 								
 								
@@ -755,7 +749,7 @@ public class PlayerInventory : MonoBehaviour
 						}
 						
 						} else {
-							GUILayout.Box(	text, puplayers, GUILayout.Width(60), GUILayout.Height(60) );
+							GUILayout.Box(	icon, style, GUILayout.Width(60), GUILayout.Height(60) );
 							Rect posRect = GUILayoutUtility.GetLastRect();
 							if(posRect.Contains(Event.current.mousePosition))
 							{
@@ -765,7 +759,7 @@ public class PlayerInventory : MonoBehaviour
 					
 					} else {
 						//end of tex box
-						GUILayout.Button( string.Empty, puplayers, GUILayout.Width(60), GUILayout.Height(60) );
+						GUILayout.Button( string.Empty, style, GUILayout.Width(60), GUILayout.Height(60) );
 
 					}
 					GUILayout.Space(5);
@@ -777,39 +771,38 @@ public class PlayerInventory : MonoBehaviour
 		}
 		
 		
-		puplayers.normal.background = null;
-		puplayers.fontSize = 16;
+		style.normal.background = null;
+		style.fontSize = 16;
 		GUILayout.BeginHorizontal();
 		GUILayout.FlexibleSpace();
 		
 		if(SelectedItem && SelectedItem.GetComponent<Item>().CombinedItems.Count > 0)
-		if(GUILayout.Button( "BREAK", puplayers, GUILayout.Width(100)) )
+		if(GUILayout.Button( "BREAK", style, GUILayout.Width(100)) )
 		{
 			BreakItems(SelectedItem.GetComponent<Item>());
 		}
 		
 		if(SelectedItem)
-		if(GUILayout.Button( "DROP", puplayers, GUILayout.Width(100)) )
+		if(GUILayout.Button( "DROP", style, GUILayout.Width(100)) )
 		{
 			DropItem(SelectedItem);
 			SelectedItem = null;
 		}
 		
-		if( GUILayout.Button( "EQUIP", puplayers, GUILayout.Width(100)) && SelectedItem != null)
+		if( GUILayout.Button( "EQUIP", style, GUILayout.Width(100)) && SelectedItem != null)
 		{
 			RemoveItem( SelectedItem );
 			Toggle();
 		}
 		
 		
-		if( GUILayout.Button( "CLOSE", puplayers,GUILayout.Width(100)) )
+		if( GUILayout.Button( "CLOSE", style,GUILayout.Width(100)) )
 			Toggle();
 		
 		GUILayout.EndHorizontal();
 		
-		puplayers.normal.background = null;
+		style.normal.background = null;
 		GUILayout.EndVertical();
-		bool renderItemInfoBar = false;
 		GUILayout.Space(10);
 		
 		GUILayout.Box(HUD.Get.Breakline, GUILayout.Height(350) );
@@ -817,16 +810,15 @@ public class PlayerInventory : MonoBehaviour
 		GUILayout.Space(10);
 			
 		GUILayout.BeginVertical(GUILayout.Width(300));
-		puplayers.alignment = TextAnchor.MiddleLeft;
+		style.alignment = TextAnchor.MiddleLeft;
 		GUILayout.Space( 10 );
-		GUILayout.Label( "CURRENTLY SELECTED", puplayers );
+		GUILayout.Label( "CURRENTLY SELECTED", style );
 		GUILayout.Space( 10 );
 		
-		Texture2D selitemTex = HUD.Get.SlotText;
-		puplayers.normal.background = HUD.Get.Red;
-		puplayers.fontSize = 10;
+		style.normal.background = HUD.Get.Red;
+		style.fontSize = 10;
 		GUILayout.BeginHorizontal();
-		GUILayout.Label( "SELECTED" , puplayers, GUILayout.Width(60));
+		GUILayout.Label( "SELECTED" , style, GUILayout.Width(60));
 		GUILayout.EndHorizontal();
 		
 		GUILayout.BeginHorizontal();
@@ -834,9 +826,8 @@ public class PlayerInventory : MonoBehaviour
 		
 		if(SelectedItem != null)
 		{
-			selitemTex = SelectedItem.icon;
-			puplayers.normal.background = null;
-			puplayers.fontSize = 16;
+			style.normal.background = null;
+			style.fontSize = 16;
 			SelectedItem.InventoryInfo();
 		} else {
 			GUILayout.FlexibleSpace();
