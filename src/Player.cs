@@ -1045,7 +1045,6 @@ public class Player : MonoBehaviour
         if (screenText != null && HUD.Get)
         {
             GUI.color = new Color(1f, 1f, 1f, screenAlpha * 0.5f);
-            int oldSize = GUI.skin.label.fontSize;
             GUIStyle stl = new GUIStyle();
             stl.alignment = TextAnchor.MiddleCenter;
             stl.fontSize = 24;
@@ -2295,7 +2294,7 @@ public class Player : MonoBehaviour
 
                         float[,,] splatmapData = terrainMain.GetAlphamaps(tx, ty, 1, 1);
                         float maxAlpha = 0;
-                        Texture2D maxTexture = null; string texname = string.Empty;
+                        Texture2D maxTexture = null;
                         // Picks the splat layer with the largest weight at that cell. If every
                         // weight is zero, no texture is chosen and no step sound plays.
                         for (int i = 0; i < terrainMain.alphamapLayers; i++)
