@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The jobs of the enemies (issue 10), each run through the game's own code on an enemy as a level
+/// The jobs of the enemies, each run through the game's own code on an enemy as a level
 /// holds it, then the rules they rest on.
 /// </summary>
 [Collection("Engine")]
@@ -19,7 +19,7 @@ public class EnemyTests
     }
 
     /// <summary>
-    /// Job 1: the enemy walks its loop and carries out each waypoint's actions in order: wait,
+    /// The enemy walks its loop and carries out each waypoint's actions in order: wait,
     /// animate, sit, use, then switch to another loop.
     /// </summary>
     [Fact]
@@ -78,7 +78,7 @@ public class EnemyTests
     }
 
     /// <summary>
-    /// Job 2: a guard who sees the player in a restricted area turns hostile, comes over and grabs
+    /// A guard who sees the player in a restricted area turns hostile, comes over and grabs
     /// the player; with no lifeline left the bust ends the game.
     /// </summary>
     [Fact]
@@ -225,7 +225,7 @@ public class EnemyTests
     }
 
     /// <summary>
-    /// Job 3: a guard who watches telekinesis at work without seeing the player fills its panic
+    /// A guard who watches telekinesis at work without seeing the player fills its panic
     /// meter, shown over its head, three at a time; at five it panics, and the panic is logged.
     /// </summary>
     [Fact]
@@ -279,7 +279,7 @@ public class EnemyTests
     }
 
     /// <summary>
-    /// Job 3, danger: a fire warns the guards around it once a second and marks its area
+    /// Danger: a fire warns the guards around it once a second and marks its area
     /// dangerous; a guard who sees it and finds no extinguisher flees it, and the fright takes a
     /// panic of four (from earlier frights) to the limit: it panics, and the panic is logged.
     /// </summary>
@@ -315,7 +315,7 @@ public class EnemyTests
     }
 
     /// <summary>
-    /// Job 4: a guard who sees a colleague die raises the alarm, runs to the body, gives it first
+    /// A guard who sees a colleague die raises the alarm, runs to the body, gives it first
     /// aid for half a minute, has it removed and goes back home; the death is logged.
     /// </summary>
     [Fact]
@@ -365,7 +365,7 @@ public class EnemyTests
     }
 
     /// <summary>
-    /// Job 5: an enemy dies by each of the ways the game kills, each reaching it as the game sends
+    /// An enemy dies by each of the ways the game kills, each reaching it as the game sends
     /// it, and leaves a body the player can drag and the things it carried as loot; the death is
     /// logged.
     /// </summary>
@@ -440,7 +440,7 @@ public class EnemyTests
     }
 
     /// <summary>
-    /// Job 6: a guard notices a shiny item lying in front of it, walks over, picks it up and
+    /// A guard notices a shiny item lying in front of it, walks over, picks it up and
     /// pockets it.
     /// </summary>
     [Fact]
@@ -535,7 +535,7 @@ public class EnemyTests
     }
 
     /// <summary>
-    /// Job 8: a save keeps what a guard carries and a guard's madness; the level comes back as it
+    /// A save keeps what a guard carries and a guard's madness; the level comes back as it
     /// was built, and loading the save pockets the items again and sets the mad guard back on its
     /// madness loop.
     /// </summary>
@@ -570,7 +570,7 @@ public class EnemyTests
     }
 
     /// <summary>
-    /// Job 7: the player walks into a conversation trigger; the two guards go to their places and
+    /// The player walks into a conversation trigger; the two guards go to their places and
     /// speak their lines in turn with subtitles; a voice behind a wall reaches the player muffled.
     /// </summary>
     [Fact]

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The game from the start (issue 7): a new game, the pause menu, saving and loading, stats,
+/// The game from the start: a new game, the pause menu, saving and loading, stats,
 /// credits, the debug menu, leaving a level and game over, through the levels as the start builds
 /// them and a person's clicks and keys.
 /// </summary>

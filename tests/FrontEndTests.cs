@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The front end before a game (issue 6): start-up, profiles, the 3D menu, options, controls and
+/// The front end before a game: start-up, profiles, the 3D menu, options, controls and
 /// quit, through the Menu level as the start builds it, driven by clicks and keys.
 /// </summary>
 public class FrontEndTests

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The rules that the game's own gameplay components carry (issue 5): fire, item results, and
+/// The rules that the game's own gameplay components carry: fire, item results, and
 /// enemies and missions through save and load. Each test builds what
 /// it needs as a level would hold it and runs frames.
 /// </summary>

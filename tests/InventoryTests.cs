@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Issue 8, the inventory: storing and equipping with the holster key, the inventory screen, the
+/// The inventory: storing and equipping with the holster key, the inventory screen, the
 /// "Picked up" notice, dropping, combining and splitting on the screen with the mouse, and the slot rules.
 /// </summary>
 [Collection("Engine")]

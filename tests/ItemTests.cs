@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Issue 8, items under the crosshair: targeting and the target menu, picking up, carrying,
+/// Items under the crosshair: targeting and the target menu, picking up, carrying,
 /// dropping, throwing, dragging, using, breaking and combining, doors and keys, the phone.
 /// </summary>
 [Collection("Engine")]

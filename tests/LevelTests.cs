@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The level's own flow (issue 11): missions, level end, triggers, tutorial, achievements,
+/// The level's own flow: missions, level end, triggers, tutorial, achievements,
 /// cutscenes, music, map, the boss and the rest of the level's scripts, each run through the
 /// game's code on objects built as a level holds them.
 /// </summary>

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Issue 8, the player and the camera: moving with the bound keys, the camera rig under the
+/// The player and the camera: moving with the bound keys, the camera rig under the
 /// mouse, falls, damage and death, and the player through save and load.
 /// </summary>
 [Collection("Engine")]

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Experience, the skill tree, casting, the enemies' skill handlers and mind control (issue 9),
+/// Experience, the skill tree, casting, the enemies' skill handlers and mind control,
 /// through the game's own code on a level built as the scene holds it, with the player's keys.
 /// </summary>
 [Collection("Engine")]

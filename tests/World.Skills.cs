@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Skills (issue 9): a level with the player and enemies, and the player's hands on the tree and
+/// Skills: a level with the player and enemies, and the player's hands on the tree and
 /// the skill keys.
 /// </summary>
 public static partial class World
