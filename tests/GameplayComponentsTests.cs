@@ -100,19 +100,19 @@ public class GameplayComponentsTests
         // The level comes back as it was built, and the save puts the state back.
         Engine.LoadLevelNow(Application.loadedLevel);
         Engine.Run(60);
-        EnemyScript jack2 = GameObject.Find("Jack").GetComponent<EnemyScript>();
-        Assert.Equal(Vector3.zero, jack2.transform.position);
+        EnemyScript loadedJack = GameObject.Find("Jack").GetComponent<EnemyScript>();
+        Assert.Equal(Vector3.zero, loadedJack.transform.position);
         main.saves.ReadSave("test_C1L2");
         Engine.Run(2);
 
-        Assert.True(Vector3.Distance(jack2.transform.position, new Vector3(5, 0, 5)) < 0.5f);
-        Assert.Equal(3, jack2.suspicionvalue);
-        Assert.Equal(2, jack2.panicvalue);
-        Assert.Same(GameObject.Find("LoopB").GetComponent<WaypointContainer>().Waypoints, jack2.Patrolling);
-        GameObject bob2 = GameObject.Find("Bob");
-        Assert.Null(bob2.GetComponent<EnemyScript>());
-        Assert.True(bob2.GetComponent<Ragdoll>().ragdolled);
-        Assert.True(Vector3.Distance(bob2.transform.Find("Hips").position, bobHips) < 0.01f);
+        Assert.True(Vector3.Distance(loadedJack.transform.position, new Vector3(5, 0, 5)) < 0.5f);
+        Assert.Equal(3, loadedJack.suspicionvalue);
+        Assert.Equal(2, loadedJack.panicvalue);
+        Assert.Same(GameObject.Find("LoopB").GetComponent<WaypointContainer>().Waypoints, loadedJack.Patrolling);
+        GameObject loadedBob = GameObject.Find("Bob");
+        Assert.Null(loadedBob.GetComponent<EnemyScript>());
+        Assert.True(loadedBob.GetComponent<Ragdoll>().ragdolled);
+        Assert.True(Vector3.Distance(loadedBob.transform.Find("Hips").position, bobHips) < 0.01f);
 
         List<Mission> missions = MissionLog.Get.Missions;
         Assert.True(missions[0].done);

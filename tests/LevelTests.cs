@@ -307,13 +307,13 @@ public class LevelTests
         Engine.Run(100);
         World.Enter(GameObject.Find("CutZone").GetComponent<Trigger>());
         Engine.Run(5);
-        GameObject cam2 = GameObject.Find("CutCam");
-        Assert.True(cam2.camera.enabled);
+        GameObject cutCam = GameObject.Find("CutCam");
+        Assert.True(cutCam.camera.enabled);
         Assert.False(HUD.Get.HudEnabled);
         Assert.True(main.CutsceneRunning);
         Assert.Equal(0.5f, Time.timeScale);
         Press(KeyCode.Escape);
-        Assert.False(cam2.activeSelf);
+        Assert.False(cutCam.activeSelf);
         Assert.True(HUD.Get.HudEnabled);
         Assert.Empty(main.MenuStack);
         // Its slow motion ends with it.
@@ -400,7 +400,7 @@ public class LevelTests
             mini.AddComponent<Camera>();
             mini.AddComponent<MiniMap>();
         });
-        Map map2 = Object.FindObjectOfType<Map>();
+        Map mapView = Object.FindObjectOfType<Map>();
         Transform marker = MissionLog.Get.Missions[0].mapTarget;
         Engine.Run(20);
         // Closed, the marker sits beside the player, pointing at the goal.
@@ -409,30 +409,30 @@ public class LevelTests
         Assert.Equal(9f, GameObject.Find("MiniMapCamera").camera.orthographicSize);
 
         Press(KeyCode.M);
-        Assert.True(map2.mapOpen);
+        Assert.True(mapView.mapOpen);
         Assert.True(main.MapOpen);
-        Assert.True(map2.camera.enabled);
+        Assert.True(mapView.camera.enabled);
         Assert.False(HUD.Get.HudEnabled);
         Assert.Equal(new Vector3(20, 0, 0), marker.position);
         Assert.Equal(new Vector3(20, 2, 0), marker.GetComponent<MapTarget>().MapText.transform.position);
 
         // Dragging with the middle button pans, the wheel zooms.
-        Vector3 before = map2.transform.position;
+        Vector3 before = mapView.transform.position;
         Input.HoldMouse(2);
         Input.SetAxis("Mouse X", 1);
         Engine.Run(20);
         Input.ReleaseMouse(2);
         Input.SetAxis("Mouse X", 0);
-        Assert.True(map2.transform.position.x < before.x - 10);
+        Assert.True(mapView.transform.position.x < before.x - 10);
         Input.SetAxis("Mouse ScrollWheel", -0.25f);
         Engine.Run(1);
         Input.SetAxis("Mouse ScrollWheel", 0);
         Engine.Run(200);
-        Assert.Equal(25f, map2.camera.orthographicSize, 1);
+        Assert.Equal(25f, mapView.camera.orthographicSize, 1);
 
         Press(KeyCode.M);
         Assert.False(main.MapOpen);
-        Assert.False(map2.camera.enabled);
+        Assert.False(mapView.camera.enabled);
         Assert.True(HUD.Get.HudEnabled);
         Assert.Equal(4f, marker.position.x, 1);
     }

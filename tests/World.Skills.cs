@@ -112,7 +112,7 @@ public static partial class World
         for (Skill s = TreeSkill(name); s.pids.Count > 0; )
         {
             s = SkillEditor.Get.skills.Find(o => o.id == s.pids[0].id);
-            buys.InsertRange(0, new object[] { s.name, 3 });
+            buys.InsertRange(0, new object[] { s.name, TreeLevel });
         }
         Learn(buys.ToArray());
         return KeyCode.Alpha1 + PlayerSkills.Get.Skills.FindIndex(o => o.name == name);
