@@ -166,7 +166,7 @@ public class AnimationSave : MonoBehaviour {
 	public void AllocateID(bool instantiated = false)
 	{
         Vector3 pos = transform.position + Vector3.one * 500;
-        id = unchecked((int)(long)((pos.x * pos.y * pos.z) % 4294967296f));
+        id = SaveID.PositionID(pos);
         
 		AnimationSave clash = MainGame.Get.saves.Animations.Find (o=>o.id == id && o != this);
 

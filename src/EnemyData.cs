@@ -17,7 +17,7 @@ public class EnemyData : MonoBehaviour
 		// same enemy of a freshly loaded level gets the same ID again. Example: an enemy starting at
 		// (0, 0, 0) gets 500 * 500 * 500 = 125000000.
 		Vector3 pos = transform.position + Vector3.one * 500f;
-		ID = unchecked((int)(long)((pos.x * pos.y * pos.z) % 4294967296f));
+		ID = SaveID.PositionID(pos);
 	}
 
 	void Start()

@@ -357,7 +357,7 @@ public class Item : MonoBehaviour
         Vector3 pos = transform.position + (Vector3.one * 500f);
         // Collisions are possible whenever two items share a position product; the resolution loop
         // below handles them.
-        id = unchecked((int)(long)((pos.x * pos.y * pos.z) % 4294967296f));
+        id = SaveID.PositionID(pos);
         Item sameID = MainGame.Get.saves.Items.Find(o => o.id == id && o != this);
         int passes = 0;
 
@@ -1233,7 +1233,7 @@ public class Item : MonoBehaviour
     void OnLevelWasLoaded(int i)
     {
         Vector3 pos = transform.position + (Vector3.one * 500f);
-        id = unchecked((int)(long)((pos.x * pos.y * pos.z) % 4294967296f));
+        id = SaveID.PositionID(pos);
         SaveData();
     }
 

@@ -9,12 +9,21 @@ public class SaveID : MonoBehaviour
 
 	public List<Item> references = new List<Item>();
 
+	/// <summary>
+	/// The product of the shifted position's axes, wrapped into int range, so that far objects get
+	/// distinct IDs; a product within int range gives the same ID as a plain cast.
+	/// </summary>
+	public static int PositionID(Vector3 pos)
+	{
+		return unchecked((int)(long)((pos.x * pos.y * pos.z) % 4294967296f));
+	}
+
 	// Position will be obtained as: pos + one * max => multipled
 	public void AllocateID()
 	{		
 		var pos = transform.position + Vector3.one * 500;
 
-		ID = unchecked((int)(long)((pos.x * pos.y * pos.z) % 4294967296f));
+		ID = PositionID(pos);
 
 		
 		SaveID clash = MainGame.Get.saves.SaveIDs.Find(o => o.ID == ID && o != this);

@@ -236,7 +236,7 @@ public class Trigger : MonoBehaviour {
     {
         Vector3 pos = this.transform.position + Vector3.one * 500;
         
-        this.id = unchecked((int)(long)((pos.x * pos.y * pos.z) % 4294967296f));
+        this.id = SaveID.PositionID(pos);
 
         Trigger trigger = MainGame.Get.saves.Triggers.Find((Trigger o) => o.ID == this.id && o != this);
 
