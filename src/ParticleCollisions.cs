@@ -60,8 +60,6 @@ public class ParticleCollisions : MonoBehaviour
 		if (Time.time > nextTimer && Time.time > 1)
 		{
 		nextTimer = Time.time + 0.2f;
-			// Reads the previous call's first event, since the buffer is refilled only below.
-			Vector3 pos = collisionEvents[0].intersection;
 		ParticleSystem part = other.GetComponent<ParticleSystem>();
 		int safeLength = part.safeCollisionEventSize;
 		// Grows the buffer to the system's safe size so GetCollisionEvents cannot overflow it; it
@@ -70,6 +68,7 @@ public class ParticleCollisions : MonoBehaviour
 			collisionEvents = new ParticleSystem.CollisionEvent[safeLength];
 
 				int numCollisionEvents = part.GetCollisionEvents(gameObject, collisionEvents);
+			Vector3 pos = collisionEvents[0].intersection;
 		if (other.GetComponent<ParticleContainer>().decalmaterial != null)
 		{
 			GameObject plane = GameObject.CreatePrimitive(PrimitiveType.Quad);
