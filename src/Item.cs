@@ -3287,8 +3287,7 @@ public class Item : MonoBehaviour
         p.type = PropertyType.Locked;
         AddProperty(p);
 
-        // The new property has no transform yet, so p.transform is null at this point.
-        if (p.transform.GetComponent<Item>().keyhash > 0)
+        if (p.transform && p.transform.GetComponent<Item>().keyhash > 0)
         {
             p.transform.GetComponent<Item>().keycol = keycol;
             p.transform.GetComponent<Item>().keyhash = keyhash;

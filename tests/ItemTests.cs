@@ -293,6 +293,14 @@ public class ItemTests
         Press(KeyCode.E, 60);
         Assert.False(door.CheckLocked());
         Assert.True(PlayerTests.Shows("OPEN/CLOSE [E]"));
+        // The lock-toggle message locks the closed door and unlocks it again.
+        door.SendMessage("LockUnlock");
+        Engine.Run(2);
+        Assert.True(door.CheckLocked());
+        Assert.Empty(World.Errors);
+        door.SendMessage("LockUnlock");
+        Engine.Run(2);
+        Assert.False(door.CheckLocked());
         Press(KeyCode.E, 60);
         Assert.Equal(DoorTorque.DoorState.OPEN, door.GetComponent<DoorTorque>().doorState);
     }
