@@ -1953,7 +1953,7 @@ public class Item : MonoBehaviour
                     rigidbody.constraints = RigidbodyConstraints.FreezeAll;
                 }
                 createSound = false;
-                if (GetComponent<NavMeshAgent>())
+                if (!GetComponent<NavMeshAgent>())
                 {
                     NavMeshAgent mav = gameObject.AddComponent<NavMeshAgent>();
                     mav.stoppingDistance = 0f;

@@ -104,6 +104,8 @@ public class ItemTests
         Player p;
         Item crate = Aimed("Vase", out p, 45, 0.45f, World.Prop(Item.PropertyType.Drag));
         Assert.True(PlayerTests.Shows("DRAG [E]"));
+        // The drag property gives it its one agent.
+        Assert.Single(crate.GetComponents<NavMeshAgent>());
         Press(KeyCode.E, 5);
         Assert.Same(crate.transform, p.DraggedItem);
         Input.Hold(KeyCode.S);
@@ -111,7 +113,7 @@ public class ItemTests
         Input.Release(KeyCode.S);
         Engine.Run(50);
         Assert.True(p.transform.position.z < -1.5f);
-        // The agent the drag gives it walks it after the player, on the floor.
+        // The agent walks it after the player, on the floor.
         Vector3 gap = crate.transform.position - p.transform.position;
         Assert.True(new Vector2(gap.x, gap.z).magnitude < 1.5f);
         Assert.Equal(0.15f, crate.transform.position.y, 2);
