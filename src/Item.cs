@@ -2057,9 +2057,9 @@ public class Item : MonoBehaviour
         swapped = null;
         foreach (ItemProperty p in Properties)
         {
-            // p.transform must be set; a Combinable property without a target throws here.
+            // A Combinable property without a target accepts any item, as in the other overload.
             // Swapping is left to the caller through swapped.
-            if (p.type == PropertyType.Combinable && combined.transform.name.GetHashCode() == p.transform.name.GetHashCode())
+            if (p.type == PropertyType.Combinable && (p.transform == null || combined.transform.name.GetHashCode() == p.transform.name.GetHashCode()))
             {
                 if (p.swapTarget != null)
                 {
@@ -2112,18 +2112,18 @@ public class Item : MonoBehaviour
                     Audio.Get.HudSound(Audio.Get.HudSnd_Correct);
                     Targetable = true;
                     returnResult = true;
-                }
-                // With a swap target, this item is replaced by a fresh instance in the inventory
-                // and the loop stops. The swap is checked whether or not the combine matched.
-                if (p.swapTarget != null)
-                {
-                    Debug.Log("SWAP TARGET");
-                    Transform ins = Instantiate(p.swapTarget, transform.position, transform.rotation) as Transform;
-                    Player.Get.GetComponent<PlayerInventory>().RemoveItem(this);
-                    Destroy(transform.gameObject);
-                    ins.GetComponent<Item>().PickUp(Player.Get.transform);
-                    Player.Get.GetComponent<PlayerInventory>().AddItem(ins.GetComponentInChildren<Item>());
-                    break;
+                    // With a swap target, this item is replaced by a fresh instance in the inventory
+                    // and the loop stops, once the combine has matched.
+                    if (p.swapTarget != null)
+                    {
+                        Debug.Log("SWAP TARGET");
+                        Transform ins = Instantiate(p.swapTarget, transform.position, transform.rotation) as Transform;
+                        Player.Get.GetComponent<PlayerInventory>().RemoveItem(this);
+                        Destroy(transform.gameObject);
+                        ins.GetComponent<Item>().PickUp(Player.Get.transform);
+                        Player.Get.GetComponent<PlayerInventory>().AddItem(ins.GetComponentInChildren<Item>());
+                        break;
+                    }
                 }
             }
 

@@ -156,6 +156,23 @@ public class InventoryTests
     }
 
     [Fact]
+    public void AnItemThatIsNotTheTargetNeitherCombinesNorSwaps()
+    {
+        Player p = World.NewLevel(Vector3.zero);
+        Item lit = World.NewItem("Lit lamp", new Vector3(9, 0.1f, 5), Vector3.one * 0.2f, World.Prop(Item.PropertyType.Pickup));
+        Item oil = Stored("Oil", 1, World.Prop(Item.PropertyType.Combinable)), water = Stored("Water", 2, World.Prop(Item.PropertyType.Combinable));
+        ItemProperty needsOil = World.Prop(Item.PropertyType.Combinable);
+        needsOil.transform = oil.transform;
+        needsOil.swapTarget = lit.transform;
+        Item lamp = Stored("Lamp", 3, needsOil);
+        PlayerInventory inv = Opened(p, water, lamp, oil);
+        Assert.True(Drag(0, 1));
+        Assert.True(lamp);
+        Assert.Equal(new[] { water, lamp, oil }, inv.Items);
+        Assert.Empty(lamp.CombinedItems);
+    }
+
+    [Fact]
     public void TheInventoryHoldsTwentyEightItemsOnceEachAndNoFixedOnes()
     {
         Player p = World.NewLevel(Vector3.zero);
