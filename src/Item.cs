@@ -3783,11 +3783,13 @@ public class Item : MonoBehaviour
 
         foreach (ItemProperty prop in d.Props)
         {
-            // Assigning to the loop local p does not change Properties.
-            ItemProperty p = Properties.Find(o => o == prop);
+            // A saved property takes the place it was saved at, where InitData restores its
+            // references.
+            int i = d.Props.IndexOf(prop);
+            ItemProperty p = i < Properties.Count ? Properties[i] : null;
             if (p != null && p.type != PropertyType.Combinable)
             {
-                p = prop;
+                Properties[i] = prop;
             }
         }
 

@@ -95,6 +95,8 @@ public class GameplayComponentsTests
         Vector3 bobHips = GameObject.Find("Bob").transform.Find("Hips").position;
         MissionLog.Get.MissionDone(1, -1, true);
         MissionLog.Get.MissionDone(2, 1, true);
+        GameObject.Find("Lamp").GetComponent<Item>().Use();
+        Engine.Run(2);
         main.saves.SaveGame(SaveManager.SaveType.SAVE, "test");
 
         // The level comes back as it was built, and the save puts the state back.
@@ -121,5 +123,6 @@ public class GameplayComponentsTests
         Assert.True(missions[1].subMissions[0].done);
         Assert.False(missions[1].subMissions[1].done);
         Assert.False(missions[2].active);
+        Assert.True(GameObject.Find("Lamp").GetComponent<Item>().IsPropertyDone(Item.PropertyType.Usable));
     }
 }

@@ -164,13 +164,14 @@ public static partial class World
     }
 
     /// <summary>
-    /// A level with two loops, two enemies and three missions, the second with two sub-missions
-    /// and the third waiting on the second.
+    /// A level with two loops, two enemies, a lamp and three missions, the second with two
+    /// sub-missions and the third waiting on the second.
     /// </summary>
     public static void BuildSaveLevel()
     {
         Loop("LoopA", new Vector3(0, 0, 40));
         Loop("LoopB", new Vector3(40, 0, 0));
+        Usable("Lamp", new Vector3(-5, 0.1f, 0));
         NewEnemy("Jack", new Vector3(0, 0, 0));
         NewEnemy("Bob", new Vector3(10, 0, 0));
         MissionLog log = MissionLog.Get;
