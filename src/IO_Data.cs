@@ -38,6 +38,8 @@ public class OptionsData : ISerializable
 	public float a_musicvolume = 0.5f;
 	public float a_sfxvolume = 0.5f;
 	public float a_voicevolume = 0.5f;
+	public float a_videovolume = 1f;
+	public bool a_subtitles = true;
 	public float g_brightness	= 1;
 	public float g_fov			= 75;
 	public int g_textQuality	= 2;
@@ -48,6 +50,7 @@ public class OptionsData : ISerializable
 	public bool g_ssao			= true;
 	public bool g_fxaa			= true;
 	public bool g_lightshafts	= true;
+	public bool g_ambientobscurance = true;
 	public int g_resolution	= 4;
 	public bool g_fullscreen	= true;
 	public int e_bloodlimit = 1;

@@ -91,6 +91,8 @@ public class Options
 		data.a_musicvolume = a_musicvolume;
 		data.a_sfxvolume = a_sfxvolume;
 		data.a_voicevolume = a_voicevolume;
+		data.a_videovolume = a_videovolume;
+		data.a_subtitles = a_subtitles;
 		//Save graphic data
 		data.g_brightness = g_brightness;
 		data.g_fov = g_fov;
@@ -102,6 +104,7 @@ public class Options
 		data.g_ssao = g_ssao;
 		data.g_fxaa = g_fxaa;
 		data.g_lightshafts = g_lightshafts;
+		data.g_ambientobscurance = g_ambientobscurance;
 		data.e_bloodlimit = 1;
 		data.g_quality = g_quality;
 		data.g_resolution = g_resolution;
@@ -125,6 +128,8 @@ public class Options
 			a_musicvolume = data.a_musicvolume;
 			a_sfxvolume = data.a_sfxvolume;
 			a_voicevolume = data.a_voicevolume;
+			a_videovolume = data.a_videovolume;
+			a_subtitles = data.a_subtitles;
 			//Load graphic data
 			g_brightness = data.g_brightness;
 			g_fov = data.g_fov;
@@ -136,6 +141,7 @@ public class Options
 			g_ssao = data.g_ssao;
 			g_fxaa = data.g_fxaa;
 			g_lightshafts = data.g_lightshafts;
+			g_ambientobscurance = data.g_ambientobscurance;
 			e_bloodlimit = 1;
 			g_quality = data.g_quality;
 			g_resolution = data.g_resolution;

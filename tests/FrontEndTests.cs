@@ -83,6 +83,8 @@ public class FrontEndTests
         World.Click("SOUND");
         GUIControl music = GUIRecorder.Controls.First(c => c.Kind == "Slider");
         GUIRecorder.Set(music.Index, "0.25");
+        GUIRecorder.Set(GUIRecorder.Controls.Where(c => c.Kind == "Slider").ElementAt(3).Index, "0.3");
+        GUIRecorder.Set(GUIRecorder.Controls.First(c => c.Kind == "Toggle").Index, "off");
         Engine.Run(2);
         World.Click("Accept", 100);
         Assert.True(File.Exists(Path.Combine(World.Data, "Options_Dana.opt")));
@@ -98,6 +100,8 @@ public class FrontEndTests
         World.StartMenu(false);
         World.Click("Dana", 100);
         Assert.Equal(0.25f, MainGame.Get.SelectedProfile.options.a_musicvolume, 3);
+        Assert.Equal(0.3f, MainGame.Get.SelectedProfile.options.a_videovolume, 3);
+        Assert.False(MainGame.Get.SelectedProfile.options.a_subtitles);
     }
 
     [Fact]
