@@ -239,7 +239,7 @@ public class PlayerSkills : MonoBehaviour
 					}
 					
 					// With a gamepad, Skill3 fires the selected slot and then slot 3 as well; the
-					// global cooldown set by the first call normally makes the second do nothing.
+					// global cooldown set by the first call makes the second do nothing.
 					if(MainGame.Get.input.GetButton("Skill3"))
 					{
 						if(MainGame.Get.input.JoysticAttached)
@@ -454,7 +454,7 @@ public class PlayerSkills : MonoBehaviour
 	
 	void Skill(Skill skill)
 	{
-		if(skill.ready && (!channeling || Player.Get.MindContrlling) && skill.correct)
+		if(skill.ready && !globalCooldown && (!channeling || Player.Get.MindContrlling) && skill.correct)
 		{
 					Player.Get.UseAnim(transform.position+transform.forward);
 					// Power must cover the cost both in real value and on the animated bar, so

@@ -101,6 +101,21 @@ public class SkillTests
     }
 
     [Fact]
+    public void TwoSkillKeysInOneFrameCastOnlyTheFirst()
+    {
+        EnemyScript jack = World.NewSkillGameWithJack();
+        World.Learn("Blind", 1, "Push", 1);
+        Engine.Run(100);
+        Assert.Equal(new[] { "Blind", "Push" }, PlayerSkills.Get.Skills.Select(s => s.name));
+        Input.Press(KeyCode.Alpha1);
+        Input.Press(KeyCode.Alpha2);
+        Engine.Run(20);
+        Assert.Equal(70f, Player.Get.Mana);
+        Assert.False(PlayerSkills.Get.Skills[0].ready);
+        Assert.True(PlayerSkills.Get.Skills[1].ready);
+    }
+
+    [Fact]
     public void DeclineRefundsThePointsAndShutsTheOpenedChildAgain()
     {
         World.NewSkillGame();
