@@ -475,22 +475,24 @@ public class Player : MonoBehaviour
     float gettingDetected = 0.0f;
     bool startDetecting = false;
     /// <summary>
-    /// Draws the meter only while it is strictly between 0 and 1. Outside that range it clamps the
-    /// value to 1, stops the drain, and removes the looping violin source. Because this runs from
-    /// OnGUI, it can run several times per frame.
+    /// Draws the meter only while it is strictly between 0 and 1 and the health bars show; hidden,
+    /// it still fills and drains. Outside that range it clamps the value to 1, stops the drain, and
+    /// removes the looping violin source. Because this runs from OnGUI, it can run several times
+    /// per frame.
     /// </summary>
     void DetectionIndicator()
     {
-        if (!HUD.Get.healthbars)
-            return;
         if (gettingDetected < 1 && gettingDetected > 0)
         {
-            GUI.color = Color.white * 0.75f;
-            GUI.DrawTexture(new Rect(Screen.width / 2 - 150, 100, 300, 25), HUD.Get.Black);
-            GUI.color = detectionColor * 0.75f;
-            GUI.DrawTexture(new Rect(Screen.width / 2 - 150, 100, 300 * gettingDetected, 25), HUD.Get.White);
-            GUI.color = Color.white * 0.75f;
-            GUIH.LabelShd(new Rect(Screen.width / 2 - 75, 100, 150, 25), detectionText, Color.white, Color.blue, new Vector2(0, 1));
+            if (HUD.Get.healthbars)
+            {
+                GUI.color = Color.white * 0.75f;
+                GUI.DrawTexture(new Rect(Screen.width / 2 - 150, 100, 300, 25), HUD.Get.Black);
+                GUI.color = detectionColor * 0.75f;
+                GUI.DrawTexture(new Rect(Screen.width / 2 - 150, 100, 300 * gettingDetected, 25), HUD.Get.White);
+                GUI.color = Color.white * 0.75f;
+                GUIH.LabelShd(new Rect(Screen.width / 2 - 75, 100, 150, 25), detectionText, Color.white, Color.blue, new Vector2(0, 1));
+            }
         }
         else
         {

@@ -97,6 +97,18 @@ public class EnemyTests
     }
 
     /// <summary>
+    /// With the health bars hidden, as the tutorial starts, the detection meter still fills.
+    /// </summary>
+    [Fact]
+    public void WithTheHealthBarsHiddenTheGuardStillTurnsHostile()
+    {
+        World.NewGuardLevel(new Vector3(0, 0, 4));
+        HUD.Get.healthbars = false;
+        EnemyScript enemy = World.Guard("Jack", Vector3.zero);
+        Assert.True(InRestrictedAreaUntil(() => enemy.state == EnemyScript.State.Aggressive, 300));
+    }
+
+    /// <summary>
     /// Escaping a bust spends a lifeline: the player presses the prompted key while held, the blast
     /// that throws the guard off (MainGame.ExplosionEffect) kills it, the bust and the lifeline are
     /// logged and the game goes on.
