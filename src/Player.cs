@@ -827,15 +827,14 @@ public class Player : MonoBehaviour
     }
 
     /// <summary>
-    /// Uses xy distance, meaning x and height rather than the floor plane, within 1.5 units. While
-    /// health is left, this knocks the player back; otherwise it throws the ragdoll away from the
-    /// blast and upward.
+    /// Uses the distance on the floor plane (x and z), within 1.5 units. While health is left, this
+    /// knocks the player back; otherwise it throws the ragdoll away from the blast and upward.
     /// </summary>
     public void Explode(Transform t)
     {
         if (shieldOn)
             return;
-        if (Vector2.Distance(t.position.xy(), transform.position.xy()) > 1.5f)
+        if (Vector2.Distance(t.position.xz(), transform.position.xz()) > 1.5f)
         {
             return;
         }

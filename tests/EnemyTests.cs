@@ -432,8 +432,8 @@ public class EnemyTests
     }
 
     /// <summary>
-    /// An explosion through the main object (an exploding crate) hurts the player and kills the
-    /// guard beside it.
+    /// An explosion through the main object (an exploding crate) kills the guard beside it and
+    /// spares the player two units off along the floor; a crate beside the player hurts it.
     /// </summary>
     [Fact]
     public void AnExplosionHurtsThePlayerAndKillsTheGuardBesideIt()
@@ -447,8 +447,16 @@ public class EnemyTests
         MainGame.Get.ExplodeObject(crate);
         Engine.Run(50);
         Assert.False(crate);
-        Assert.True(Player.Get.Health < 100);
+        Assert.Equal(100, Player.Get.Health);
         Assert.Equal(EnemyScript.State.Dead, enemy.state);
+
+        GameObject near = new GameObject("Crate");
+        near.tag = "Exploder";
+        near.transform.position = Player.Get.transform.position + new Vector3(1, 0.5f, 0);
+        MainGame.Get.ExplodeObject(near);
+        // The guard's death slows time down for a while.
+        Engine.Run(200);
+        Assert.True(Player.Get.Health < 100);
     }
 
     /// <summary>
