@@ -103,7 +103,7 @@ public class SkillTests
     [Fact]
     public void TwoSkillKeysInOneFrameCastOnlyTheFirst()
     {
-        EnemyScript jack = World.NewSkillGameWithJack();
+        World.NewSkillGameWithJack();
         World.Learn("Blind", 1, "Push", 1);
         Engine.Run(100);
         Assert.Equal(new[] { "Blind", "Push" }, PlayerSkills.Get.Skills.Select(s => s.name));
